@@ -1,0 +1,12 @@
+namespace MeldaRen.Core.Constants.Subscriptions
+{
+    /// <summary>
+    /// Explicit values 0 and 1, with FromStartDay as the default.
+    /// </summary>
+    public enum SubStartupType
+    {
+        FromStartDay = 0,
+
+        Regular = 1
+    }
+}

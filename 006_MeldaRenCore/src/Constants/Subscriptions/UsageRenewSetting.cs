@@ -1,0 +1,12 @@
+namespace MeldaRen.Core.Constants.Subscriptions
+{
+    /// <summary>
+    /// Disable (0) is the default; Roll is 1 and Reset is 2.
+    /// </summary>
+    public enum UsageRenewSetting
+    {
+        Disable = 0,
+        Roll,
+        Reset
+    }
+}

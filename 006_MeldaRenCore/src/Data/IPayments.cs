@@ -1,0 +1,27 @@
+using MeldaRen.Core.Constants;
+using MeldaRen.Core.Constants.Members;
+using MeldaRen.Core.Data.BaseObjects;
+using MeldaRen.Core.HelperClasses;
+using MeldaRen.Core.Model;
+using MeldaRen.Core.Transport;
+using MeldaRen.Core.Transport.ResultObjects;
+using System.Collections.Generic;
+using EncryptionManager.Enums;
+using EncryptionManager.Data;
+using EncryptionManager;
+using MeldaRen.Core.Exceptions;
+
+namespace MeldaRen.Core.Data
+{
+    /// <summary>
+    /// Contract for invoice totals and invoice lookup by session.
+    /// </summary>
+    public interface IPayments 
+    {
+        List<PaymentInvoiceTotals> GetInvoiceTotals(List<int> InvoiceIds);
+        /// <summary>
+        /// Paid invoices are left out unless includePaid is set.
+        /// </summary>
+        List<int> GetInvoices(string sessionId, bool includePaid = false);
+    }
+}

@@ -1,0 +1,7 @@
+namespace MeldaRen.Core.HelperClasses
+{
+    /// <summary>
+    /// How payment is collected: upfront or by UK direct debit.
+    /// </summary>
+    public enum collectionType { upfront, bacsUk };
+}

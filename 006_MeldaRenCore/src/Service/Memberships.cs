@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using MeldaRen.Core.Buisness;
+using MeldaRen.Core.Interfaces;
+
+namespace MeldaRen.Core.Service
+{
+    public partial class Memberships : IMembershipsService
+    {
+        /// <summary>
+        /// Explicit implementation, so it can only be called through an IMembershipsService
+        /// reference.
+        /// </summary>
+        IEnumerable<ISubscriptionType> IMembershipsService.GetAvailableMemberships(int memberId, string SiteId)
+        {
+            List<ISubscriptionType> returnVal = new List<ISubscriptionType>();
+
+            Subscription subscriptionBS = new Subscription();
+            var available = subscriptionBS.GetAvailableSubscriptions(memberId, SiteId, true);
+
+            foreach (var result in available)
+            {
+                // Field names differ: PaymentMethodDescription goes to PayementMethod, SubTypeId
+                // to SubscriptionTypeId.
+                returnVal.Add(
+                    new SubscriptionType() { Description = result.Description
+                                            , Duratioin = result.Duration
+                                            , Instalments = result.Instalments
+                                            , PayementMethod = result.PaymentMethodDescription
+                                            , Price = result.Price
+                                            , SubscriptionTypeId = result.SubTypeId
+                    }
+                    );
+            }
+
+            // Always a new list, empty when nothing is available.
+            return returnVal;
+        }
+    }
+}

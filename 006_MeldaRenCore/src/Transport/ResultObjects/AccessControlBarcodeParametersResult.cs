@@ -1,0 +1,13 @@
+namespace MeldaRen.Core.Transport.ResultObjects
+{
+    public enum AccessControlBarcodeParametersResult
+    {
+        /// <summary>
+        /// Valid is 0 and is the default.
+        /// </summary>
+        Valid,
+        InvalidChecksum,
+        InvalidFormat,
+        UnknownError
+    }
+}

@@ -1,0 +1,8 @@
+using MeldaRen.Core.Transport.ResultObjects.Base;
+
+namespace MeldaRen.Core.Transport.ResultObjects
+{
+    public class UndoFreezeContactResponse : BaseResponseObject
+    {
+    }
+}

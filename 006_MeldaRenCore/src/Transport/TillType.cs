@@ -1,0 +1,12 @@
+namespace MeldaRen.Core.Transport
+{
+    public enum TillType
+    {
+        /// <summary>
+        /// EPOS is 0 and is the default.
+        /// </summary>
+        EPOS = 0,
+        SystemMonitor = 1,
+        CheckIn = 2                    
+    }
+}

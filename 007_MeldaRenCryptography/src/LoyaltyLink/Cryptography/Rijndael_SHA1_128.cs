@@ -1,0 +1,156 @@
+using System;
+using System.Text;
+using System.IO;
+using System.Security.Cryptography;
+
+namespace MeldaRen.Cryptography.LoyaltyLink.Cryptography
+{
+    /// <summary>
+    /// This Class encrypts and decrypts text 
+    /// with Rijndael using a key derived from a pass phrase
+    /// </summary>
+    public sealed class Rijndael_SHA1_128 : ICryptoBase
+    {
+        #region Public Methods
+
+        public static string Encryptor(string plainText, string passPhrase, string saltValue, string hashAlgorithm, int passwordIterations, string initVector, int keySize)
+        {
+            Rijndael_SHA1_128 rinjaelSHA1 = new Rijndael_SHA1_128();
+            return rinjaelSHA1.Encrypt(plainText, passPhrase, saltValue, hashAlgorithm, passwordIterations, initVector, keySize);
+        }
+
+        public static string Decryptor(string plainText, string passPhrase, string saltValue, string hashAlgorithm, int passwordIterations, string initVector, int keySize)
+        {
+            Rijndael_SHA1_128 rinjaelSHA1 = new Rijndael_SHA1_128();
+            return rinjaelSHA1.Decrypt(plainText, passPhrase, saltValue, hashAlgorithm, passwordIterations, initVector, keySize);
+        }
+
+        public string Encrypt(string plainText, string passPhrase, string saltValue, string hashAlgorithm, int passwordIterations, string initVector, int keySize)
+        {
+            // Convert strings into byte arrays.  
+            // Let us assume that strings only contain ASCII codes.  
+            // If strings include Unicode characters, use Unicode, UTF7, or UTF8   
+            // encoding.  
+            byte[] initVectorBytes = Encoding.ASCII.GetBytes(initVector);
+            byte[] saltValueBytes = Encoding.ASCII.GetBytes(saltValue);
+
+            // Convert our plain text into a byte array.  
+            // Let us assume that plain text contains UTF8-encoded characters.  
+            byte[] plainTextBytes = Encoding.UTF8.GetBytes(plainText);
+
+            // First we must create a password, from which the key will be derived.  
+            // This password will be generated from the specified passphrase and   
+            // salt value. The password will be created using the specified hash   
+            // algorithm. Password creation can be done in several iterations.  
+            PasswordDeriveBytes password = new PasswordDeriveBytes(passPhrase, saltValueBytes, hashAlgorithm, passwordIterations);
+
+            // Use the password to generate pseudo-random bytes for the encryption   
+            // key. Specify the size of the key in bytes (instead of bits).  
+            byte[] keyBytes = password.GetBytes(Convert.ToInt32(keySize / 8));
+
+            // Create uninitialized Rijndael encryption object.  
+            // It is reasonable to set encryption mode to Cipher Block Chaining   
+            // (CBC). Use default options for other symmetric key parameters.  
+            RijndaelManaged rijndael = new RijndaelManaged();
+            rijndael.Mode = CipherMode.CBC;
+
+            // Generate encryptor from existing key bytes and initialization   
+            // vector. Key size will be defined based on the number of the key   
+            // bytes.  
+            ICryptoTransform encryptor = rijndael.CreateEncryptor(keyBytes, initVectorBytes);
+
+            byte[] cipherTextBytes;
+
+            // Define memory stream which will be used to hold encrypted data.  
+            using (MemoryStream memoryStream = new MemoryStream())
+            {
+                // Define cryptographic stream (always use Write mode for encryption).  
+                using (CryptoStream cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Write))
+                {
+                    // Start encrypting.  
+                    cryptoStream.Write(plainTextBytes, 0, plainTextBytes.Length);
+
+                    // Finish encrypting.  
+                    cryptoStream.FlushFinalBlock();
+
+                    // Convert our encrypted data from a memory stream into a byte array.  
+                    cipherTextBytes = memoryStream.ToArray();
+
+                    // Close both streams.  
+                    cryptoStream.Close();
+                }
+
+                memoryStream.Close();
+            }
+
+            // Convert encrypted data into a base64-encoded string.  
+            string cipherText = Convert.ToBase64String(cipherTextBytes);
+
+            // Return encrypted string.  
+            return cipherText;
+        }
+
+        public string Decrypt(string cipherText, string passPhrase, string saltValue, string hashAlgorithm, int passwordIterations, string initVector, int keySize)
+        {
+            // Convert strings defining encryption key characteristics into byte   
+            // arrays. Let us assume that strings only contain ASCII codes.  
+            // If strings include Unicode characters, use Unicode, UTF7, or UTF8   
+            // encoding.  
+            byte[] initVectorBytes = Encoding.ASCII.GetBytes(initVector);
+            byte[] saltValueBytes = Encoding.ASCII.GetBytes(saltValue);
+
+            // Convert our ciphertext into a byte array.  
+            byte[] cipherTextBytes = Convert.FromBase64String(cipherText);
+
+            // First we must create a password, from which the key will be   
+            // derived. This password will be generated from the specified   
+            // passphrase and salt value. The password will be created using   
+            // the specified hash algorithm. Password creation can be done in  
+            // several iterations.  
+            PasswordDeriveBytes password = new PasswordDeriveBytes(passPhrase, saltValueBytes, hashAlgorithm, passwordIterations);
+
+            // Use the password to generate pseudo-random bytes for the encryption   
+            // key. Specify the size of the key in bytes (instead of bits).  
+            byte[] keyBytes = password.GetBytes(Convert.ToInt32(keySize / 8));
+
+            // Create uninitialized Rijndael encryption object.  
+            // It is reasonable to set encryption mode to Cipher Block Chaining   
+            // (CBC). Use default options for other symmetric key parameters.  
+            RijndaelManaged rijndael = new RijndaelManaged();
+            rijndael.Mode = CipherMode.CBC;
+
+            // Generate decryptor from existing key bytes and initialization   
+            // vector. Key size will be defined based on the number of the key   
+            // bytes.  
+            ICryptoTransform decryptor = rijndael.CreateDecryptor(keyBytes, initVectorBytes);
+
+            // Define memory stream which will be used to hold encrypted data.  
+            byte[] plainTextBytes;
+            int decryptedByteCount = 0;
+
+            using (MemoryStream memoryStream = new MemoryStream(cipherTextBytes))
+            {
+                // Define cryptographic stream (always use Read mode for decryption).  
+                using (CryptoStream cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read))
+                {
+                    plainTextBytes = new byte[cipherTextBytes.Length];
+                    decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
+
+                    // Close both streams.  
+                    cryptoStream.Close();
+                }
+
+                memoryStream.Close();
+            }
+
+            // Convert decrypted data into a string.  
+            // Let us assume that the original plain text string was UTF8-encoded.  
+            string plainText = Encoding.UTF8.GetString(plainTextBytes, 0, decryptedByteCount);
+
+            // Return decrypted string.   
+            return plainText;            
+        }
+
+        #endregion
+    }
+}

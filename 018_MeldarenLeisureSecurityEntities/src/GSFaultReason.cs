@@ -1,0 +1,12 @@
+namespace Meldaren.Leisure.Security.Entities
+{
+    /// <summary>
+    /// Kept apart from ErrorType; InvalidToken is 1 here but 4 there, so they cannot be cast to
+    /// each other.
+    /// </summary>
+    public enum GSFaultReason
+    {
+        None = 0,
+        InvalidToken = 1,
+    }
+}

@@ -1,0 +1,14 @@
+using System.Runtime.Serialization;
+
+namespace Meldaren.Leisure.Security.Entities
+{
+    /// <summary>
+    /// Adds no members; only what BaseResponse carries is sent back.
+    /// </summary>
+    [DataContract]
+    public class SaveConfigurationResponse : BaseResponse
+    {
+        public SaveConfigurationResponse()
+        { }
+    }
+}
