@@ -8,6 +8,7 @@ using Meldaren.Common.Logging.Constants;
 using Meldaren.Common.Logging.Interfaces;
 using System.Linq;
 using Meldaren.Common.Logging.DataAccess;
+using ILogger = Meldaren.Common.Logging.Interfaces.ILogger;
 
 namespace Meldaren.Common.Logging
 {
@@ -136,8 +137,11 @@ namespace Meldaren.Common.Logging
 				case ErrorLevel.Warning:
 					logger.Warn(fullMessage);
 					break;
+				case ErrorLevel.DEBUG:
+					logger.Debug(fullMessage);
+					break;
 				case ErrorLevel.Error:
-				// Any level other than Info or Warning is logged as an error.
+				// Any other level is logged as an error.
 				default:
 					logger.Error(fullMessage);
 					break;
