@@ -16,6 +16,23 @@ namespace Meldaren.Common.Service
     }
     
     /// <summary>
+    /// Status of a service as the service control manager reads and sets it (the native SERVICE_STATUS).
+    /// A class, so it is passed by reference to the advapi32 calls; the type is an own-process service,
+    /// the only kind ServiceControlHelper installs.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public class SERVICE_STATUS
+    {
+        public int dwServiceType = 0x00000010;
+        public ServiceState dwCurrentState = 0;
+        public int dwControlsAccepted = 0;
+        public int dwWin32ExitCode = 0;
+        public int dwServiceSpecificExitCode = 0;
+        public int dwCheckPoint = 0;
+        public int dwWaitHint = 0;
+    }
+
+    /// <summary>
     /// Service Launch mode
     /// </summary>   
     public enum ServiceBootFlag
