@@ -6,7 +6,6 @@ using System.Linq;
 using MeldaRen.Core.Constants.Members;
 using MeldaRen.Core.Data.BaseObjects;
 using MeldaRen.Core.LoyaltyLink.BusinessObjects;
-using MeldaRen.Core.Logging;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Utilities;
 using MeldaRen.Core.Errors;

@@ -12,15 +12,6 @@ namespace MeldaRen.Core.Data
 {
     public partial class Members : BaseDataObject, IMembersData
     {
-        #region Constructor
-        public Members()
-            : base()
-        {
-            
-        }
-
-        #endregion
-
         #region DataAccess Functions
         /// <summary>
         /// Add user account deatils to GCMemberAccountDetails table.

@@ -5,7 +5,6 @@ using System.Data;
 using System.Data.Linq;
 using System.Data.SqlClient;
 using System.Linq;
-using MeldaRen.Core.BusinessServices;
 using MeldaRen.Core.Data.BaseObjects;
 using MeldaRen.Core.Transport;
 using Meldaren.Core.HelperClasses;

@@ -7,10 +7,6 @@ using System.Text;
 using MeldaRen.Core.Data.BaseObjects;
 using MeldaRen.Core.Errors;
 using MeldaRen.Core.Transport;
-using MeldaRen.Core.Utility.ExtensionMethods;
-using MeldaRen.Core.Utility.Helpers;
-using MeldaRen.Data;
-using MeldaRen.Data.Bases;
 
 namespace MeldaRen.Core.Data
 {

@@ -14,7 +14,7 @@ namespace MeldaRen.Core.LoyaltyLink.Configuration
     [Serializable]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType = true)]
     [System.Xml.Serialization.XmlRootAttribute(Namespace = "http://service.example/memberwebservice/", IsNullable = false)]
-    public class appConfig : MeldaRen.Core.LoyaltyLink.ITemplateService
+    public class appConfig : MeldaRen.Core.LoyaltyLink.Configuration.ITemplateService
     {
         private const string FOLDER_NAME = "Configuration/";
 

@@ -1,13 +1,17 @@
-using EncryptionManagerObject;
-
 namespace MeldaRen.Core.LoyaltyLink.Cryptography
 {
     /// <summary>
-    /// This is currently the only algorithm choice, so every call passes this value.
+    /// Algorithm choices of Crypto. Encryptor and Decryptor must be given the same value.
     /// </summary>
     public enum CryptoAlgorithmTypeEnum
     {
-        Rijndael_SHA1_128
+        Rijndael_SHA1_128,
+
+        // Rijndael with a 256-bit key; the default of Crypto.Decryptor
+        Rijndael,
+
+        // Triple DES with a 192-bit key
+        Tripple
     }
 
     public interface ICrypto

@@ -60,6 +60,22 @@ namespace MeldaRen.Core.LoyaltyLink.Cryptography
                     }
                 #endregion
 
+                case CryptoAlgorithmTypeEnum.Rijndael:
+                    {
+                        retVal = Rijndael_SHA1_128.Encryptor(plainText,
+                        Convert.ToString(CRYPT_KEY), Convert.ToString(CRYPT_PHRASE),
+                        "SHA1", 2, CRYPT_PHRASE.Substring(0, 16), 256);
+                        break;
+                    }
+
+                case CryptoAlgorithmTypeEnum.Tripple:
+                    {
+                        retVal = TrippleDES_SHA1.Encryptor(plainText,
+                        Convert.ToString(CRYPT_KEY), Convert.ToString(CRYPT_PHRASE),
+                        "SHA1", 2, CRYPT_PHRASE.Substring(0, 16), 192);
+                        break;
+                    }
+
                 default:
                     {
                         throw new System.ArgumentException("No encryption algorithm selected");
@@ -71,8 +87,9 @@ namespace MeldaRen.Core.LoyaltyLink.Cryptography
         /// This method requires the text you
         /// wish to dencrypt as well as what
         /// algorithm was used to encrypt the
-        /// text. An unknown algorithm throws
-        /// an ArgumentException.
+        /// text (Rijndael when not given). An
+        /// unknown algorithm throws an
+        /// ArgumentException.
         /// </summary>
         /// <param name="cipherText">
         /// The text to be dencrypted
@@ -83,7 +100,7 @@ namespace MeldaRen.Core.LoyaltyLink.Cryptography
         /// <returns>
         /// String containing decrypted text
         /// </returns>
-        public static string Decryptor(string cipherText, CryptoAlgorithmTypeEnum algorithmType)
+        public static string Decryptor(string cipherText, CryptoAlgorithmTypeEnum algorithmType = CryptoAlgorithmTypeEnum.Rijndael)
         {
             #region Locals
             string retVal = string.Empty;
@@ -101,6 +118,22 @@ namespace MeldaRen.Core.LoyaltyLink.Cryptography
                         break;
                     }
                 #endregion
+
+                case CryptoAlgorithmTypeEnum.Rijndael:
+                    {
+                        retVal = Rijndael_SHA1_128.Decryptor(cipherText,
+                        Convert.ToString(CRYPT_KEY), Convert.ToString(CRYPT_PHRASE),
+                        "SHA1", 2, CRYPT_PHRASE.Substring(0, 16), 256);
+                        break;
+                    }
+
+                case CryptoAlgorithmTypeEnum.Tripple:
+                    {
+                        retVal = TrippleDES_SHA1.Decryptor(cipherText,
+                        Convert.ToString(CRYPT_KEY), Convert.ToString(CRYPT_PHRASE),
+                        "SHA1", 2, CRYPT_PHRASE.Substring(0, 16), 192);
+                        break;
+                    }
 
                 default:
                     {

@@ -10,7 +10,6 @@ using System.Data;
 using System.Linq;
 using System.Data.SqlClient;
 using MeldaRen.Core.LoyaltyLink.BusinessObjects;
-using MeldaRen.Core.Utility;
 using System.Collections;
 #endregion
 
