@@ -685,10 +685,7 @@ namespace MeldaRen.Core.Data
                     //which will be calculated on the basis of remaining records and how quickly webservice is responding.
                     if (updatedCount % 500 == 0)
                     {
-                        // TimeSpan.Minutes is only the minutes component (0 to 59), not the total
-                        // elapsed minutes. After 1 hour 5 minutes it is 5, so this check does not
-                        // stop the loop once a full hour has passed.
-                        if (DateTime.Now.Subtract(start).Minutes > 20)                            
+                        if (DateTime.Now.Subtract(start).TotalMinutes > 20)                            
                             break;
                     }
                 }
