@@ -46,7 +46,12 @@ namespace Meldaren.Install
         /// The file list is empty.
         /// 文件列表内为空
         /// </summary>
-        FileListEmpty = 6
+        FileListEmpty = 6,
+
+        /// <summary>
+        /// The security service refused the user name and password.
+        /// </summary>
+        AuthenticationFailure = 7
     }
 
     /// <summary>
@@ -75,5 +80,12 @@ namespace Meldaren.Install
         /// import config to db to amend db
         /// </summary>
         AmendExisting,
+
+        /// <summary>
+        /// The names the custom action helpers use: copy the settings of an existing application in
+        /// the database, and run the SQL scripts.
+        /// </summary>
+        Database = ImportFromDatabase,
+        Scripts = DefaultSetting,
     }
 }

@@ -15,7 +15,13 @@ namespace MeldaRen.Cryptography.LoyaltyLink.Cryptography
         //removes the need to generate key pairs used for encryption/decryption
         RSA_PPK = 2,
                
-        AES_256 = 3
+        AES_256 = 3,
+
+        //Names the installer libraries (013, 016) use for the stored database and service passwords;
+        //one DBPASSWORD is read under DES3 and Simple256Aes alike, so they are the one symmetric algorithm here
+        Rijndael = Rijndael_SHA1_128,
+        DES3 = Rijndael_SHA1_128,
+        Simple256Aes = Rijndael_SHA1_128
     }
 
     /// <summary>
