@@ -1,4 +1,5 @@
 using MeldaRen.Core.Transport;
+using MeldaRen.Core.Utilities;
 
 namespace MeldaRen.Core
 {

@@ -6,6 +6,7 @@ namespace MeldaRen.Core.Transport
         /// 0 is Empty, so a default value reads as not loaded.
         /// </summary>
         Empty = 0,
-        Loaded = 1
+        Loaded = 1,
+        Deleted = 2
     }       
 }

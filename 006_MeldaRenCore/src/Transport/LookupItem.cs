@@ -1,7 +1,6 @@
 using MeldaRen.Core.Interfaces;
 using System.Runtime.Serialization;	//// used by contracts.
 using MeldaRen.Core.Transport;	// used for data transfer objects.
-using GarsadexCore;
 using MeldaRen.Core.Constants;
 
 

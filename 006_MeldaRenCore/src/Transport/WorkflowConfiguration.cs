@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using MeldaRen.Core.Interfaces;
 using System.Runtime.Serialization;	//// used by contracts.
 using MeldaRen.Core.Transport;	// used for data transfer objects.
-using GarsadexCore;
 using MeldaRen.Core.Constants;
 
 namespace MeldaRen.Core.Transport

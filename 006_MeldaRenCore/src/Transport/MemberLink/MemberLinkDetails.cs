@@ -4,7 +4,6 @@ using System.Linq;
 using MeldaRen.Core.Interfaces;
 using System.Runtime.Serialization;	//// used by contracts.
 using MeldaRen.Core.Transport;	// used for data transfer objects.
-using GarsadexCore;
 
 namespace MeldaRen.Core.Transport.MemberLink
 {

@@ -1,6 +1,5 @@
 using System;
 using MeldaRen.Core.Interfaces;
-using GarsadexCore;
 
 namespace MeldaRen.Core.Transport.ResultObjects
 {
