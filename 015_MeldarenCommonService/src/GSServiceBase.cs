@@ -763,11 +763,13 @@ namespace Meldaren.Common.Service
 
 					if (!m_workerPauseSignalled)
 					{
+						m_workerState = ServiceState.Started;
 						SWT_RunServiceCode();
 						HeartBeat();
 					}
 					else
 					{
+						m_workerState = ServiceState.Paused;
 						SWT_CheckConnection();
 					}
 
@@ -1139,11 +1141,13 @@ namespace Meldaren.Common.Service
 		protected override void OnPause()
 		{
 			_LogServiceMeldarenLogger("<ServiceOnPause>");
+			m_workerPauseSignalled = true;
 			base.OnPause();
 		}
 		protected override void OnContinue()
 		{
 			_LogServiceMeldarenLogger("<ServiceOnContinue>");
+			m_workerPauseSignalled = false;
 			base.OnContinue();
 		}
 		protected override void OnShutdown()
