@@ -159,7 +159,7 @@ namespace MeldaRen.Core.Data
             return ActivitesBySiteIDMap.Map(ExecuteDataTable("GCUSP_GetActivitiesBySite", CommandType.StoredProcedure));
         }
 
-        public List<Course> GetAvailableCoursesByFreeSearchPeriod(string siteId, int freeSearchPeriod, int tolerance, string activityTypeGroup, string bookingSheetId, 
+        public List<DataEntities.Course> GetAvailableCoursesByFreeSearchPeriod(string siteId, int freeSearchPeriod, int tolerance, string activityTypeGroup, string bookingSheetId, 
             string activityDescription, DateTime? dateTime,DateTime? currentDateTime=null)
         {
             ResetParameters();

@@ -4,9 +4,7 @@ using System.Data;
 
 using MeldaRen.Core.Data.BaseObjects;
 using MeldaRen.Core.HelperClasses;
-using MeldaRen.Core.Infrastructure;
 using MeldaRen.Core.Transport;
-using MeldaRen.Core.UtilityClasses;
 using System.Data.SqlClient;
 
 namespace MeldaRen.Core.Data

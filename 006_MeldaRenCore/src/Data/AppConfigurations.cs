@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 
 using MeldaRen.Core.Buisness;
-using MeldaRen.Core.Business.Customizations;
 using MeldaRen.Core.Data.BaseObjects;
-using MeldaRen.Core.Infrastructure;
 using MeldaRen.Core.Transport;
-using MeldaRen.Core.Transport.Customizations;
-using MeldaRen.Core.UtilityClasses;
 using MeldaRen.Core.HelperClasses;
 
 namespace MeldaRen.Core.Data

@@ -4,10 +4,8 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using MeldaRen.Core.Data.BaseObjects;
-using MeldaRen.Core.Data.EncryptionHelpers;
 using MeldaRen.Core.Transport.ResultObjects;
 using MeldaRen.Core.Transport;
-using MeldaRen.Core.Transport.Criteria;
 
 #endregion
 

@@ -15,6 +15,9 @@ using MeldaRen.Core.Transport;
 using MeldaRen.Core.HelperClasses;
 using MeldaRen.Core.Business;
 using MeldaRen.Core.Transport.QueryObjects;
+using SalesInvoice = MeldaRen.Core.Data.DataEntities.SalesInvoice;
+using SalesInvoiceProduct = MeldaRen.Core.Data.DataEntities.SalesInvoiceProduct;
+using ProductRestrictions = MeldaRen.Core.Buisness.ProductRestrictions;
 
 namespace MeldaRen.Core.Data
 {
@@ -993,7 +996,7 @@ namespace MeldaRen.Core.Data
                                 MemberID = creditNote.MemberID,
                                 SiteID = bookingSiteId,
                                 LinkID = salesReceiptId,
-                                StatusInd = (byte)Constants.SalesReceipt.StatusInd.Allocated,
+                                StatusInd = (byte)SaleInvoice.SalesReceiptStatus.Allocated,
                                 Reference = string.Format("Sale {0}", creditNoteInvoice),
                                 PaymentMethodID = creditNote.PaymentMethodID,
                                 UserID = request.UserId,
@@ -1075,7 +1078,7 @@ namespace MeldaRen.Core.Data
             // unpaid. Unlike the non-transfer helper, it is inserted even at zero or below.
             if (previousSalesInvoice.Total == decimal.Zero)
             {
-                previousSalesInvoice.StatusInd = (byte)SaleInvoice.StatusInd.Closed;
+                previousSalesInvoice.StatusInd = (byte)SaleInvoice.StatusInd.Paid;
             }
             if (!saleInvoices1.InsertSalesInvoice(previousSalesInvoice))
             {
@@ -1125,7 +1128,7 @@ namespace MeldaRen.Core.Data
             // Example: amount 10 and 4 sessions give total and paid of 40.
             previousSalesInvoice.Total = salesInvoice.Amount * cancelledSessions;
             previousSalesInvoice.SaleLinkID = newSalesInvoiceId;
-            previousSalesInvoice.StatusInd = (byte)SaleInvoice.StatusInd.Closed;
+            previousSalesInvoice.StatusInd = (byte)SaleInvoice.StatusInd.Paid;
             previousSalesInvoice.AmountPaid = salesInvoice.Amount * cancelledSessions;
             previousSalesInvoice.UserID = userId;
             previousSalesInvoice.RaisedDate = sysDate;
@@ -2120,7 +2123,7 @@ namespace MeldaRen.Core.Data
                             ID = resourceProductId,
                             Description = Convert.ToString(dr[ResourceProductDescription]),
                             SecondLanguageDesciption = Convert.ToString(dr[ResourceProduct2ndLangDescription]),
-                            ResourceIndicator = resourceIndicator == 0 ? ResourceTypeIndicator.NonResourceType : ResourceTypeIndicator.ResourceType
+                            ResourceIndicator = resourceIndicator == 0 ? ResourceTypeIndicator.Retail : ResourceTypeIndicator.ResourceProduct
                         };
                         if (resourceProductGroup.Products == null)
                         {
@@ -2143,7 +2146,7 @@ namespace MeldaRen.Core.Data
                             ID = resourceProductId,
                             Description = Convert.ToString(dr[ResourceProductDescription]),
                             SecondLanguageDesciption = Convert.ToString(dr[ResourceProduct2ndLangDescription]),
-                            ResourceIndicator = resourceIndicator == 0 ? ResourceTypeIndicator.NonResourceType : ResourceTypeIndicator.ResourceType
+                            ResourceIndicator = resourceIndicator == 0 ? ResourceTypeIndicator.Retail : ResourceTypeIndicator.ResourceProduct
                         };
                         bookingProduct1.Products.Add(productNameDetails);                        
                     }
@@ -2956,7 +2959,7 @@ namespace MeldaRen.Core.Data
                             ID = resourceProductId,
                             Description = Convert.ToString(dr[ResourceProductDescription]),
                             SecondLanguageDesciption = Convert.ToString(dr[ResourceProduct2ndLangDescription]),
-                            ResourceIndicator = resourceIndicator == 0 ? ResourceTypeIndicator.NonResourceType : ResourceTypeIndicator.ResourceType
+                            ResourceIndicator = resourceIndicator == 0 ? ResourceTypeIndicator.Retail : ResourceTypeIndicator.ResourceProduct
                         };
                         if (resourceProductGroup.Products == null)
                         {
@@ -2981,7 +2984,7 @@ namespace MeldaRen.Core.Data
                             ID = resourceProductId,
                             Description = Convert.ToString(dr[ResourceProductDescription]),
                             SecondLanguageDesciption = Convert.ToString(dr[ResourceProduct2ndLangDescription]),
-                            ResourceIndicator = resourceIndicator == 0 ? ResourceTypeIndicator.NonResourceType : ResourceTypeIndicator.ResourceType
+                            ResourceIndicator = resourceIndicator == 0 ? ResourceTypeIndicator.Retail : ResourceTypeIndicator.ResourceProduct
                         };
                         bookingProduct1.Products.Add(productNameDetails);
                     }

@@ -12,9 +12,9 @@ using MeldaRen.Core.Transport.ResultObjects;
 namespace MeldaRen.Core.Data
 {
     /// <summary>
-    /// The interface has no members, so it only marks the type.
+    /// This part has no members; they are listed in ICalendars.cs.
     /// </summary>
-    public interface ICalendars
+    public partial interface ICalendars
     {
     }
 

@@ -1,18 +1,13 @@
 using System.Collections.Generic;
 using System.Data;
-using MeldaRen.Core.Attributes;
 using MeldaRen.Core.Buisness;
 using MeldaRen.Core.Data.BaseObjects;
-using MeldaRen.Core.EventHandling;
 using MeldaRen.Core.HelperClasses;
-using MeldaRen.Core.Settings;
-using MeldaRen.Core.Settings.CodedValues;
 using MeldaRen.Core.Transport;
-using MeldaRen.Core.Buisness.InvoiceEventProcessing;
 using System;
 using MeldaRen.Core.Errors;
 using System.Data.SqlClient;
-using MeldaRen.Core.HelperClasses.SaleDetails;
+using static MeldaRen.Core.HelperClasses.SaleDetails;
 
 
 namespace MeldaRen.Core.Data

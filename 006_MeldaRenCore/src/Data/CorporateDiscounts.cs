@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
-using MeldaRen.Core.Buisness.CorporateDiscounts;
+using static MeldaRen.Core.Buisness.CorporateDiscounts;
 using MeldaRen.Core.Data.BaseObjects;
-using MeldaRen.Core.Settings.CodedValues;
 
 namespace MeldaRen.Core.Data
 {
@@ -31,7 +30,7 @@ namespace MeldaRen.Core.Data
                 yield return new DiscountProduct
                 {
                     DiscountAmount = Convert.ToDecimal(reader["DiscountAmount"]),
-                    DiscountType = Convert.ToInt16(reader["DiscountTypeInd"]) == (int) DiscountTypes.Percentage ? DiscountType.Percentage : DiscountType.Monetary,
+                    DiscountType = Convert.ToInt16(reader["DiscountTypeInd"]) == (int) Transport.DiscountType.Percentage ? DiscountType.Percentage : DiscountType.Amount,
                     ProductId = Convert.ToString(reader["ProductId"])
                 };
             }

@@ -1,12 +1,7 @@
 using System.Data;
 using System.Linq;
 using MeldaRen.Core.Data.BaseObjects;
-using MeldaRen.Core.Data.Help;
-using MeldaRen.Core.Data.Providers;
-using MeldaRen.Core.Settings;
 using MeldaRen.Core.Transport.QueryObjects;
-using MeldaRen.Core.Settings.CodedValues;
-using MeldaRen.Core.Attributes;
 
 namespace MeldaRen.Core.Data
 {

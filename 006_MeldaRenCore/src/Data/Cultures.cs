@@ -10,12 +10,12 @@ namespace MeldaRen.Core.Data
     {
         public DataTable GetCultures()
         {
-            return ExecuteDataTable(spName: "GCUSP_GetConfig_Cultures", spType: CommandType.StoredProcedure);
+            return ExecuteDataTable(storedProcName: "GCUSP_GetConfig_Cultures", commandType: CommandType.StoredProcedure);
         }
 
         public DataTable GetSystemCultures()
         {
-            return ExecuteDataTable(spName: "GCUSP_GetSystem_Cultures", spType: CommandType.StoredProcedure);
+            return ExecuteDataTable(storedProcName: "GCUSP_GetSystem_Cultures", commandType: CommandType.StoredProcedure);
         }
 
         public Cultures(){}

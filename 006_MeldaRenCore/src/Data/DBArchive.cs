@@ -1,6 +1,5 @@
 using System;
 using System.Configuration;
-using MeldaRen.Core.BusinessObjects;
 using MeldaRen.Core.HelperClasses;
 using Microsoft.SqlServer.Management;
 using Microsoft.SqlServer.Management.Smo.Agent;

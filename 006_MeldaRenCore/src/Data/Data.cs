@@ -4,20 +4,16 @@ using MeldaRen.Core.Data.BaseObjects;
 using MeldaRen.Core.Data.DataEntities;
 using MeldaRen.Core.Devices.Barrier;
 using MeldaRen.Core.Transport;
-using MeldaRen.Core.Transport.Enums;
 using MeldaRen.Core.Transport.QueryObjects;
 using MeldaRen.Core.Transport.ResultObjects;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using static MeldaRen.Core.Data.DataEntities.StaticDataEnums;
-using AccessControl;
 using MeldaRen.Core.HelperClasses;
 using MeldaRen.Core.Business;
-using static MeldaRen.Core.HelperClasses.SlotQueryDAO;
-using MeldaRen.Core.Transport.ResultObjects.Reservation;
 using static MeldaRen.Core.Buisness.Product;
-using static MeldaRen.Core.Buisness.SalesInvoice;
+using SalesInvoice = MeldaRen.Core.Business.SalesInvoice;
+using SalesInvoiceProduct = MeldaRen.Core.Data.DataEntities.SalesInvoiceProduct;
 
 namespace MeldaRen.Core.Data
 {

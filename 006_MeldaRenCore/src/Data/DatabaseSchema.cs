@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
-using MeldaRen.Core.Attributes;
 using MeldaRen.Core.Data.BaseObjects;
 using MeldaRen.Core.Errors;
 

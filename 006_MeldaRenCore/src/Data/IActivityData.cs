@@ -92,7 +92,7 @@ namespace MeldaRen.Core.Data
         /// <param name="activityDescription"></param>
         /// <param name="dateTime"></param>
         /// <returns></returns>
-        List<Course> GetAvailableCoursesByFreeSearchPeriod(string siteId, int freeSearchPeriod, int tolerance, string activityTypeGroup, string bookingSheetId,
+        List<DataEntities.Course> GetAvailableCoursesByFreeSearchPeriod(string siteId, int freeSearchPeriod, int tolerance, string activityTypeGroup, string bookingSheetId,
                                                     string activityDescription, DateTime? dateTime, DateTime? currentDateTime = null);
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace MeldaRen.Core.Data
         /// <summary>
         /// The start and end bounds are nullable, so either end of the date range may be left open.
         /// </summary>
-        Attendance[] GetAttendanceHistory(int memberID, DateTime? startDateTime, DateTime? endDateTime, string siteID);
+        Transport.ResultObjects.Attendance[] GetAttendanceHistory(int memberID, DateTime? startDateTime, DateTime? endDateTime, string siteID);
         AttendanceDetails[] GetAttendanceDetailHistory(int memberID, DateTime? startDateTime, DateTime? endDateTime, string siteID);
         /// <summary>
         /// Returns a summary for one member and site.

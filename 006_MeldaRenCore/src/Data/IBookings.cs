@@ -6,11 +6,13 @@ using System.Data;
 using System.Collections.Generic;
 using MeldaRen.Core.Constants.SaleInvoice;
 using MeldaRen.Core.Buisness;
-using MeldaRen.Core.Business.Bookings;
+using static MeldaRen.Core.Business.Bookings;
 using MeldaRen.Core.Data.DataEntities;
 using MeldaRen.Core.Transport.QueryObjects;
 using BookingProduct = MeldaRen.Core.Business.BookingProduct;
 using TransportProductDetails = MeldaRen.Core.Transport.ProductDetails;
+using Product = MeldaRen.Core.Buisness.Product;
+using ProductRestrictions = MeldaRen.Core.Buisness.ProductRestrictions;
 
 namespace MeldaRen.Core.Data
 {

@@ -6,7 +6,7 @@ namespace MeldaRen.Core.Data
     /// <summary>
     /// Contract for reading calendars and the time-band schedule exceptions attached to them.
     /// </summary>
-    public interface ICalendars
+    public partial interface ICalendars
     {
         List<TimeBandScheduleExceptionDetails> GetCalendarExceptionTimeBandScheduleExceptions(string timeBandScheduleId);
         CalendarDetails RetrieveCalendar(string calId);

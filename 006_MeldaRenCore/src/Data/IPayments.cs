@@ -2,14 +2,10 @@ using MeldaRen.Core.Constants;
 using MeldaRen.Core.Constants.Members;
 using MeldaRen.Core.Data.BaseObjects;
 using MeldaRen.Core.HelperClasses;
-using MeldaRen.Core.Model;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.ResultObjects;
 using System.Collections.Generic;
-using EncryptionManager.Enums;
-using EncryptionManager.Data;
 using EncryptionManager;
-using MeldaRen.Core.Exceptions;
 
 namespace MeldaRen.Core.Data
 {

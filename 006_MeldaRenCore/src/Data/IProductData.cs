@@ -1,12 +1,11 @@
 using MeldaRen.Core.Constants.Members;
 using MeldaRen.Core.Data.BaseObjects;
 using MeldaRen.Core.HelperClasses;
-using MeldaRen.Core.Model;
 using MeldaRen.Core.Transport;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using MeldaRen.Core.Data.Products;
+using static MeldaRen.Core.Data.Products;
 
 namespace MeldaRen.Core.Data
 {

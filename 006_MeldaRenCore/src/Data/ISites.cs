@@ -13,7 +13,7 @@ namespace MeldaRen.Core.Data
     {
         DataTable GetSiteById(string siteId);
 
-        List<SiteGroup> GetAllSiteGroups();
+        List<Business.SiteGroup> GetAllSiteGroups();
 
         /// <summary>
         /// Booking sheets of a site, keyed by id.
@@ -28,9 +28,9 @@ namespace MeldaRen.Core.Data
         /// <summary>
         /// Returns every site; the overload below narrows them by search text.
         /// </summary>
-        List<Sites> GetAllSites();
+        List<HelperClasses.Sites> GetAllSites();
 
-        List<Sites> GetAllSites(string SearchText);
+        List<HelperClasses.Sites> GetAllSites(string SearchText);
 
         /// <summary>
         /// Retrieve sites allowed for webpurcase

@@ -17,21 +17,21 @@ namespace MeldaRen.Core.Data
 
         List<TillItemType> GetTillItemTypes(TillType tillType);
 
-        List<Till> GetTills(string siteId, int deviceTypeId);
+        List<Transport.Till> GetTills(string siteId, int deviceTypeId);
 
-        List<Till> GetTills(string siteId, int deviceTypeId, TillType tillType);
+        List<Transport.Till> GetTills(string siteId, int deviceTypeId, TillType tillType);
 
-        List<Till> FilterTills(string siteGroupId, string deviceTypeName, string description);
+        List<Transport.Till> FilterTills(string siteGroupId, string deviceTypeName, string description);
 
-        List<Till> FilterTills(string siteGroupId, string deviceTypeName, string description, TillType tillType);
+        List<Transport.Till> FilterTills(string siteGroupId, string deviceTypeName, string description, TillType tillType);
 
-        Till GetTill(int tillId);
+        Transport.Till GetTill(int tillId);
 
         /// <summary>
         /// Saves a till together with its detail rows; the site, user and PC identify who made the
         /// change.
         /// </summary>
-        bool Save(Till till, List<TillDetail> tillDetails, string siteId, string userId, int pcId);
+        bool Save(Transport.Till till, List<TillDetail> tillDetails, string siteId, string userId, int pcId);
 
         bool Delete(int tillId, string siteId, string userId, int pcId);
 

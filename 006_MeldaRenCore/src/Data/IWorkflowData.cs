@@ -12,7 +12,7 @@ namespace MeldaRen.Core.Data
         /// <summary>
         /// Saves a workflow and returns an integer result.
         /// </summary>
-        int SaveWorkflow(Workflow workflow);
+        int SaveWorkflow(Transport.Workflow workflow);
 
         int SaveStep(Step step);
 
@@ -21,7 +21,7 @@ namespace MeldaRen.Core.Data
         /// </summary>
         void DeleteWorkFlowSteps(int workflowId);
 
-        List<Workflow> GetWorkflows(int? id, string name, string description
+        List<Transport.Workflow> GetWorkflows(int? id, string name, string description
                                         , WorkflowType type, string siteGroupId, bool? isSystem
                                         , bool? isActive, bool? isDeleted);
 

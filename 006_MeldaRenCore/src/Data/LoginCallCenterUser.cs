@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.SqlClient;
 using MeldaRen.Core.Errors;
 using MeldaRen.Core.Transport.ResultObjects;
-using MeldaRen.Core.Common.Constants;
 using MeldaRen.Core.Utilities;
 using MeldaRen.Core.Data.BaseObjects;
 

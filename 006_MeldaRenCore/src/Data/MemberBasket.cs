@@ -9,11 +9,11 @@ using MeldaRen.Core.Buisness;
 using MeldaRen.Core.Transport;
 using System.Data.SqlClient;
 using MeldaRen.Core.Data.Map;
-using MeldaRen.Core.Exceptions;
 using MeldaRen.Core.Errors;
 using MeldaRen.Core.Transport.ResultObjects;
 using MeldaRen.Core.Transport.QueryObjects;
-using MeldaRen.Core.Transport.Enums;
+using SubscriptionType = MeldaRen.Core.Transport.ResultObjects.SubscriptionType;
+using Product = MeldaRen.Core.Buisness.Product;
 
 namespace MeldaRen.Core.Data
 {

@@ -1,4 +1,3 @@
-using MeldaRen.Core.Transport.Configuration;
 
 namespace MeldaRen.Core.Data
 {

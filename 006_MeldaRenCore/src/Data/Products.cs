@@ -7,9 +7,7 @@ using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.ResultObjects;
 using MeldaRen.Core.HelperClasses;
 using System.Data;
-using MeldaRen.Core.Transport.Please;
 using System.Linq;
-using MeldaRen.Core.Transport.ResultObjects.Visit;
 
 namespace MeldaRen.Core.Data
 {

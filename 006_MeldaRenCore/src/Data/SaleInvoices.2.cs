@@ -8,7 +8,6 @@ using MeldaRen.Core.Constants;
 using MeldaRen.Core.Data.BaseObjects;
 using MeldaRen.Core.Errors;
 using MeldaRen.Core.HelperClasses.Enums;
-using MeldaRen.Core.Services;
 using MeldaRen.Core.Transport.ResultObjects;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Buisness;

@@ -369,7 +369,7 @@ namespace MeldaRen.Core.Data
                 // A null Type becomes -1 cast to ActivityType, a value that may have no named
                 // member in the enum. A null StartDateTime, BookedDateTime or ActivityId makes the
                 // conversion throw.
-                recentClassBookingDesc = new RecentActivityBookings { ActivityDescription = dr["ActivityDescription"] == DBNull.Value ? string.Empty : Convert.ToString(dr["ActivityDescription"]), ActivityId = Convert.ToString(dr["ActivityId"]), StartDateTime = Convert.ToDateTime(dr["StartDateTime"]), RemainingSessionCount = dr["RemainingSessionCount"] == DBNull.Value ? 0 : Convert.ToInt32(dr["RemainingSessionCount"]), ActType = (Activity.ActivityType)(dr["Type"] == DBNull.Value ? -1 : Convert.ToInt32(dr["Type"])), BookedDateTime = Convert.ToDateTime(dr["BookedDateTime"]) };
+                recentClassBookingDesc = new RecentActivityBookings { ActivityDescription = dr["ActivityDescription"] == DBNull.Value ? string.Empty : Convert.ToString(dr["ActivityDescription"]), ActivityId = Convert.ToString(dr["ActivityId"]), StartDateTime = Convert.ToDateTime(dr["StartDateTime"]), RemainingSessionCount = dr["RemainingSessionCount"] == DBNull.Value ? 0 : Convert.ToInt32(dr["RemainingSessionCount"]), ActType = (Constants.Activity.ActivityType)(dr["Type"] == DBNull.Value ? -1 : Convert.ToInt32(dr["Type"])), BookedDateTime = Convert.ToDateTime(dr["BookedDateTime"]) };
                 // ForwardBookingPeriod is optional in the result set. It becomes 0 when the column
                 // is missing or null.
                 if (dr.Table.Columns.Contains("ForwardBookingPeriod") && dr["ForwardBookingPeriod"] != DBNull.Value)
@@ -415,7 +415,7 @@ namespace MeldaRen.Core.Data
                     ActivityId = Convert.ToString(dr["ActivityId"]),
                     StartDateTime = Convert.ToDateTime(dr["StartDateTime"]),
                     RemainingSessionCount = dr["RemainingSessionCount"] == DBNull.Value ? 0 : Convert.ToInt32(dr["RemainingSessionCount"]),
-                    ActType = (Activity.ActivityType)(dr["Type"] == DBNull.Value ? -1 : Convert.ToInt32(dr["Type"])),
+                    ActType = (Constants.Activity.ActivityType)(dr["Type"] == DBNull.Value ? -1 : Convert.ToInt32(dr["Type"])),
                     BookedDateTime = Convert.ToDateTime(dr["BookedDateTime"]),
                     PartyBookingIndicator = dr["PartyInd"] != DBNull.Value ? Convert.ToInt16(dr["PartyInd"]) : 0
                 };
@@ -482,7 +482,7 @@ namespace MeldaRen.Core.Data
                     NetAmount = Convert.ToDecimal(dr["NetAmount"]),
                     BookingId = dr["bookingId"] == DBNull.Value ? 0 : Convert.ToInt32(dr["bookingId"]),
                     MemberId = Convert.ToInt32(dr["MemberID"]),
-                    ActType = (Activity.ActivityType)(dr["ActivityType"] == DBNull.Value ? -1 : Convert.ToInt32(dr["ActivityType"])),
+                    ActType = (Constants.Activity.ActivityType)(dr["ActivityType"] == DBNull.Value ? -1 : Convert.ToInt32(dr["ActivityType"])),
                     LinkID = dr["LinkID"] != DBNull.Value ? (int?)Convert.ToInt32(dr["LinkID"]) : null,
                     TaxCodeId = dr["TaxCodeID"] == DBNull.Value ? string.Empty : Convert.ToString(dr["TaxCodeID"]),
                     TimeBandId = dr["TimeBandID"] == DBNull.Value ? string.Empty : Convert.ToString(dr["TimeBandID"]),

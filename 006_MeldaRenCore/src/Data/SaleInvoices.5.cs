@@ -11,12 +11,8 @@ namespace MeldaRen.Core.Data
     using MeldaRen.Core.Buisness;
     using MeldaRen.Core.Data.BaseObjects;
     using MeldaRen.Core.Data.DataEntities;
-    using MeldaRen.Core.Data.LinqDatacontext;
-    using MeldaRen.Core.Logging;
-    using MeldaRen.Core.Notifications;
-    using MeldaRen.Core.Reporting;
-    using MeldaRen.Core.Reporting.Entities;
     using MeldaRen.Core.Transport.ResultObjects;
+    using SalesInvoiceProduct = MeldaRen.Core.Data.DataEntities.SalesInvoiceProduct;
 
     ///<summary>
     /// Controller class for SQL Table dbo.SaleInvoices
@@ -65,7 +61,7 @@ namespace MeldaRen.Core.Data
                 tempBasket.NetAmount = Convert.ToDecimal(memberBasketItem["NetAmount"]);
                 tempBasket.BookingId = (memberBasketItem["bookingId"] == DBNull.Value) ? 0 : Convert.ToInt32(memberBasketItem["bookingId"]);
                 tempBasket.MemberId = Convert.ToInt32(memberBasketItem["MemberID"]);
-                tempBasket.ActType = (memberBasketItem["ActivityType"] == DBNull.Value ? Constants.Activity.ActivityType.None : (Constants.Activity.ActivityType)Convert.ToInt32(memberBasketItem["ActivityType"]));
+                tempBasket.ActType = (memberBasketItem["ActivityType"] == DBNull.Value ? Constants.Activity.ActivityType.Unspecified : (Constants.Activity.ActivityType)Convert.ToInt32(memberBasketItem["ActivityType"]));
                 tempBasket.LinkID = (memberBasketItem["LinkID"] == DBNull.Value)
                                         ? (int?)null
                                         : Convert.ToInt32(memberBasketItem["LinkID"]);

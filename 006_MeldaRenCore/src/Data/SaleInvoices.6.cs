@@ -424,7 +424,7 @@ namespace MeldaRen.Core.Data
             // dates and user before it is inserted.
             salesReceipt.ID = nextSalesReceiptID;
             salesReceipt.Amount = amount;
-            salesReceipt.StatusInd = (int)Constants.SaleInvoice.SalesReceiptStatus.Processed;
+            salesReceipt.StatusInd = (int)Constants.SaleInvoice.SalesReceiptStatus.Refunded;
             // The received and processed dates share one timestamp, so the refund receipt is
             // processed as soon as it is received.
             salesReceipt.ProcessedDate = salesReceipt.ReceivedDate = DateTime.Now; 
@@ -462,7 +462,7 @@ namespace MeldaRen.Core.Data
             salesInvoice.Total = -refundAmount;
             // The credit note is raised already finalised, and its raised date and status date
             // share one timestamp.
-            salesInvoice.StatusInd = (int)Constants.SaleInvoice.StatusInd.Finalised;
+            salesInvoice.StatusInd = (int)Constants.SaleInvoice.StatusInd.Credit_Note;
             // The reference points back to the invoice being credited, e.g. "Sale 1234".
             salesInvoice.Reference = "Sale " + previousSalesInvoiceID;
             salesInvoice.RaisedDate = salesInvoice.StatusDate = DateTime.Now;
@@ -649,7 +649,7 @@ namespace MeldaRen.Core.Data
             }
             int size = 0;
             // The return value and size are not used; this call is made only for its update.
-            ReturnValue returnValue = ExecuteStoredProc("GCUSP_ConnectUpdateSalesInvoiceDetails", out size);
+            ReturnValue returnValue = ExecuteStoredProc("GCUSP_ConnectUpdateSalesInvoiceDetails", ref size);
         }
         #endregion
     }

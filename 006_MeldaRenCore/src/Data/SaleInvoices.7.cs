@@ -438,7 +438,7 @@ namespace MeldaRen.Core.Data
                 if (remainingAmount > request.BalanceToAllocate)
                 {
                     remainingAmount = request.BalanceToAllocate;
-                    invoice.StatusInd = (byte)SaleInvoiceConstants.StatusInd.PartPaid;
+                    invoice.StatusInd = (byte)SaleInvoiceConstants.StatusInd.Part_Paid;
                 }
                 else
                 {
@@ -461,7 +461,7 @@ namespace MeldaRen.Core.Data
                 // The split runs with the invoice's own payment method restored, and the credit
                 // note's method is applied again afterwards, so the invoice saved below carries
                 // the credit note's method when one was given.
-                if (invoice.StatusInd == (byte)SaleInvoiceConstants.StatusInd.PartPaid)
+                if (invoice.StatusInd == (byte)SaleInvoiceConstants.StatusInd.Part_Paid)
                 {
                     invoice.PaymentMethodID = invoicePaymentMethod;
                     ApplyPartPaymentToCourseTransferInvoice(request, invoice, remainingAmount);

@@ -8,11 +8,12 @@ using MeldaRen.Core.Constants;
 using MeldaRen.Core.Data.BaseObjects;
 using MeldaRen.Core.Data.DataEntities;
 using MeldaRen.Core.Data.Map;
-using MeldaRen.Core.NotificationSystem;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.QueryObjects;
 using MeldaRen.Core.Transport.ResultObjects;
 using MeldaRen.Core.HelperClasses;
+using SalesInvoice = MeldaRen.Core.Business.SalesInvoice;
+using PaymentAmount = MeldaRen.Core.Transport.QueryObjects.PaymentAmount;
 
 namespace MeldaRen.Core.Data
 {

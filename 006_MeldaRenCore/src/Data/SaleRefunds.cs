@@ -11,6 +11,7 @@ using MeldaRen.Core.Errors;
 using MeldaRen.Core.HelperClasses;
 using MeldaRen.Core.Transport.QueryObjects;
 using MeldaRen.Core.Transport.ResultObjects;
+using Booking = MeldaRen.Core.Buisness.Booking;
 
 namespace MeldaRen.Core.Data
 {
@@ -162,11 +163,11 @@ namespace MeldaRen.Core.Data
                 // null, the property sets below throw and the refund rolls back.
                 var refundSalesReceipt = _salesInvoices.GetSalesReceiptByID(salesReceiptId);
 
-                // Receipts with account type 1 keep their status. All others are marked Processed
+                // Receipts with account type 1 keep their status. All others are marked Refunded
                 // before the refund receipt is created.
                 if (currentSalesReceipt != null && currentSalesReceipt.AccountTypeInd != 1)
                 {
-                    currentSalesReceipt.StatusInd = (int)  SaleReceipt.ReceiptStatusInd.Processed;
+                    currentSalesReceipt.StatusInd = (int)  SaleInvoice.SalesReceiptStatus.Refunded;
                     if (!_salesInvoices.UpdateSalesReceipt(currentSalesReceipt))
                     {
                         throw new ApplicationException();
@@ -671,7 +672,7 @@ namespace MeldaRen.Core.Data
                     currentReceiptAllocation.AmountAllocated = refundedTotal;
                     _salesInvoices.UpdateSalesReceiptAllocation(currentReceiptAllocation);
                 }
-                else if (currentSaleInvoice.StatusInd == (int)SaleInvoice.StatusInd.Refunded)
+                else if (currentSaleInvoice.StatusInd == (int)SaleInvoice.StatusInd.Credited)
                 {
                     currentSaleInvoice.AmountCredited = creditTotal;
                     currentSaleInvoice.AmountRefunded = creditTotal;
@@ -784,7 +785,7 @@ namespace MeldaRen.Core.Data
                     // The full paid amount is recorded as both refunded and credited on every
                     // invoice linked to this one.
                     invoice.AmountRefunded = invoice.AmountCredited = invoice.AmountPaid;
-                    invoice.StatusInd = (int)SaleInvoice.StatusInd.Refunded; //6.
+                    invoice.StatusInd = (int)SaleInvoice.StatusInd.Credited; //6.
                     invoice.LocationInd = locationInd;
 
                     if (!_salesInvoices.UpdateSalesInvoice(invoice))

@@ -1,6 +1,5 @@
 using System.Data.SqlClient;
 using MeldaRen.Core.Data.BaseObjects;
-using MeldaRen.Core.Utility;
 using Microsoft.Win32;
 using System;
 using System.Data.SqlTypes;

@@ -59,13 +59,13 @@ namespace MeldaRen.Core.Data
         }
 
         //This will return all the Site associated to a Site Group
-        public List<Sites> GetSiteGroupSites(string siteGroupID)
+        public List<HelperClasses.Sites> GetSiteGroupSites(string siteGroupID)
         {
             ResetParameters();
             SetInputParameter("@SiteGroupID", SqlDbType.NVarChar, siteGroupID);
             
             DataTable dataTable = ExecuteDataTable("MC_GetSiteGroupSites", CommandType.StoredProcedure);
-            List<Sites> Siteslist = new List<Sites>();
+            List<HelperClasses.Sites> Siteslist = new List<HelperClasses.Sites>();
 
             foreach (DataRow row in dataTable.Rows)
             {

@@ -326,9 +326,9 @@ namespace MeldaRen.Core.Data
         /// Returns the list of all site groups
         /// 
         /// </summary>
-        public List<SiteGroup> GetAllSiteGroups()
+        public List<Business.SiteGroup> GetAllSiteGroups()
         {
-            List<SiteGroup> siteGroupDetailList = new List<SiteGroup>();
+            List<Business.SiteGroup> siteGroupDetailList = new List<Business.SiteGroup>();
             // Reset is done before the call so no stale parameters reach a procedure that takes
             // none.
             this.ResetParameters();
@@ -336,7 +336,7 @@ namespace MeldaRen.Core.Data
             DataTable data = ExecuteDataTable("GCUSP_GetAllSiteGroups", CommandType.StoredProcedure);
             foreach (DataRow dataRow in data.Rows)
             {
-                SiteGroup siteGroup = new SiteGroup();
+                Business.SiteGroup siteGroup = new Business.SiteGroup();
                 siteGroup.Id = Convert.ToString(dataRow["ID"]);
                 siteGroup.Description = Convert.ToString(dataRow["Description"]);
                 siteGroupDetailList.Add(siteGroup);

@@ -11,7 +11,6 @@ using MeldaRen.Core.HelperClasses;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.QueryObjects;
 using MeldaRen.Core.Transport.ResultObjects;
-using MeldaRen.Core.Transport.ResultObjects.MobileApp;
 using MeldaRen.Core.Utilities;
 using UsageRenewSetting = MeldaRen.Core.Constants.Subscriptions.UsageRenewSetting;
 

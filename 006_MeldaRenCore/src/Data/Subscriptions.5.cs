@@ -10,21 +10,11 @@ using MeldaRen.Core.HelperClasses;
 using System.ServiceModel;
 using MeldaRen.Core.LoyaltyLink.StoredProcedure;
 using MeldaRen.Core.MemberReference;
-using MeldaRen.Core.MemberReference.CommunicationSubject;
 using MeldaRen.Core.SessionManagement.Session;
-using MeldaRen.Core.Services.Member;
-using MeldaRen.Core.Services.Configuration;
-using MeldaRen.Core.Services.System;
-using MeldaRen.Core.Services.DataAccess;
-using MeldaRen.Core.Services.Sales;
-using MeldaRen.Core.Services.Logging;
 using MeldaRen.Core.Transport;
-using MeldaRen.Core.Transport.LogObjects;
 using MeldaRen.Core.Transport.QueryObjects;
 using MeldaRen.Core.Transport.ResultObjects;
 using MeldaRen.Core.Utilities;
-using MeldaRen.Core.WCF;
-using MeldaRen.Core.WebAccess.SessionData;
 
 namespace MeldaRen.Core.Data
 {

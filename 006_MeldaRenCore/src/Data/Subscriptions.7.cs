@@ -8,7 +8,6 @@ using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.ResultObjects;
 using MeldaRen.Core.Utilities;
 using MeldaRen.Core.HelperClasses;
-using Subscription = MeldaRen.Core.Transport.Subscription;
 
 namespace MeldaRen.Core.Data
 {

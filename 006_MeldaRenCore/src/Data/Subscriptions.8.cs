@@ -9,10 +9,10 @@ using MeldaRen.Core.Buisness;
 using MeldaRen.Core.Constants;
 using MeldaRen.Core.Constants.Subscriptions;
 using MeldaRen.Core.Data.BaseObjects;
-using MeldaRen.Core.SubscriptionResult;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.ResultObjects;
 using MeldaRen.Core.Utilities;
+using SubscriptionType = MeldaRen.Core.Transport.ResultObjects.SubscriptionType;
 
 namespace MeldaRen.Core.Data
 {

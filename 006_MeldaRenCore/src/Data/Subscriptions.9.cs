@@ -3,13 +3,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using MeldaRen.Core.Data.BaseObjects;
-using MeldaRen.Core.DataObjects;
 using MeldaRen.Core.Errors;
 using MeldaRen.Core.LoyaltyLink.StoredProcedure;
-using MeldaRen.Core.Personnel;
-using MeldaRen.Core.Services;
 using MeldaRen.Core.Transport;
-using MeldaRen.Core.Transport.IntegratingObjects;
 using MeldaRen.Core.Transport.QueryObjects;
 namespace MeldaRen.Core.Data
 {
@@ -64,7 +60,7 @@ namespace MeldaRen.Core.Data
             SetInputParameter("@JobConfigID", SqlDbType.Int, bpmJobConfigId);
             // Only a return code of exactly 1 counts as success; any other value, including 0,
             // gives false.
-            ExecuteStoredProc("GCUSP_AddChangeMembershipBPMJobStep", out returnValue);
+            ExecuteStoredProc("GCUSP_AddChangeMembershipBPMJobStep", ref returnValue);
 
             return (returnValue == 1 ? true : false);
         }
@@ -83,7 +79,7 @@ namespace MeldaRen.Core.Data
             SetInputParameter("@SourceSubscriptionRef", SqlDbType.Int, membershipChangeHistoryRequest.SourceSubscriptionRef);
             SetInputParameter("@DestinationSubscriptionRef", SqlDbType.Int, membershipChangeHistoryRequest.DestinationSubscriptionRef);
             SetInputParameter("@DowngradeDate", SqlDbType.DateTime, membershipChangeHistoryRequest.DowngradeDate);
-            ExecuteStoredProc("GCUSP_AddMembershipChangeHistory", out returnValue);
+            ExecuteStoredProc("GCUSP_AddMembershipChangeHistory", ref returnValue);
 
             return (returnValue == 1 ? true : false);
 
@@ -178,7 +174,7 @@ namespace MeldaRen.Core.Data
             // propagate to the caller.
             try
             {
-                var message = ExecuteStoredProcWithErrorDetails("GCUSP_CourseTransferStopSubscriptionRenewal", out returnValue);
+                var message = ExecuteStoredProcWithErrorDetails("GCUSP_CourseTransferStopSubscriptionRenewal", ref returnValue);
             }
             catch (SqlAppException ex)
             {

@@ -4,20 +4,16 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using MeldaRen.Core.Buisness;
-using MeldaRen.Core.Constants.Errors;
 using MeldaRen.Core.Constants.Subscriptions;
 using MeldaRen.Core.Data.BaseObjects;
-using MeldaRen.Core.Data.Helpers;
 using MeldaRen.Core.Errors;
 using MeldaRen.Core.HelperClasses;
 using MeldaRen.Core.MemberReference;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.ResultObjects;
-using MrmTransport = MeldaRen.Core.Transport.MrmTransport;
 using MeldaRen.Core.Interfaces;
 using MeldaRen.Core.Constants.Members;
 using System.Data.SqlTypes;
-using MeldaRen.Core.Constants.RestrictionBasedAction;
 
 namespace MeldaRen.Core.Data
 {
@@ -269,7 +265,7 @@ namespace MeldaRen.Core.Data
 
             int recordsAffected = 0;
 
-            ReturnValue returnvalue = ExecuteStoredProc("GCUSP_AddFixedPriceSubscriptionProducts", out recordsAffected);
+            ReturnValue returnvalue = ExecuteStoredProc("GCUSP_AddFixedPriceSubscriptionProducts", ref recordsAffected);
 
             result = (recordsAffected == 1);
 
@@ -556,20 +552,20 @@ namespace MeldaRen.Core.Data
             // date, no override price level, and the location is offsite. primaryPays falls back
             // to false when it is null.
             return InsertSubscription(
-                subscriptionDetails: subscription,
+                parameters: subscription,
                 earliestEndDate: subscription.EarliestEndDate,
                 renewalStopDate: null,
-                priceFixed: PriceFix.NotFixed,
+                fixPrice: PriceFix.NotFixed,
                 primaryPays: subscription.PrimaryPays ?? false,
                 subscriptionRef: subscriptionRef,
                 salesInvoiceId: salesInvoiceId,
                 fixIsPerpetual: false,
                 fixedPriceUntil: null,
                 reason: null,
-                overridePriceLevel: null,
+                overridePaymentMethod: null,
                 locationInd: MeldaRen.Core.MemberReference.LocationInd.Offsite,
                 pcId: pcId,
-                membershipConfigs: membershipConfigs,
+                memConfigs: membershipConfigs,
                 payingMemberId: payingMemberId);
         }
 
@@ -692,21 +688,21 @@ namespace MeldaRen.Core.Data
             try
             {
                 insertSubscriptionResult = this.InsertSubscription(
-                    subscriptionDetails: subscriptionParameters.Subscription,
+                    parameters: subscriptionParameters.Subscription,
                     earliestEndDate: subscriptionParameters.EarliestEndDate,
                     renewalStopDate: subscriptionParameters.RenewalStopDate,
-                    priceFixed: PriceFix.NotFixed,
+                    fixPrice: PriceFix.NotFixed,
                     primaryPays: subscriptionParameters.PrimaryPays,
                     subscriptionRef: subscriptionRef,
                     salesInvoiceId: salesInvoiceId,
                     fixIsPerpetual: false,
                     fixedPriceUntil: null,
                     reason: null,
-                    overridePriceLevel: subscriptionParameters.OverridePaymentMethod,
+                    overridePaymentMethod: subscriptionParameters.OverridePaymentMethod,
                     locationInd: subscriptionParameters.LocationInd,
                     pcId: subscriptionParameters.PcId,
                     addSalesToBasket: subscriptionParameters.AddSalesToBasket,
-                    membershipConfigs: subscriptionParameters.MemConfigs,
+                    memConfigs: subscriptionParameters.MemConfigs,
                     saleRaisedSiteId: subscriptionParameters.SaleRaisedSiteId,
                     newMembershipEmailSent: subscriptionParameters.NewMembershipEmailSent,
                     bpmJobConfigId: bpmJobConfigId,

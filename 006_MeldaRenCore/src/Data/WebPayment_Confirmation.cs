@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using MeldaRen.Core.Common;
 using MeldaRen.Core.Errors;
 using MeldaRen.Core.Interfaces;
 using MeldaRen.Core.Data.BaseObjects;

@@ -324,7 +324,7 @@ namespace MeldaRen.Core.Data
                             PaymentMethodID = PaymentMethodID,
                             ExternalAudit = ExternalAuditID,
                             Reference = reference,
-                            StatusInd = (byte)ReceiptStatus.PAID,
+                            StatusInd = (byte)SaleInvoice.SalesReceiptStatus.Allocated,
                             ReceivedDate = DateTime.Now,
                             TypeInd = (byte)typeInd,
                             AccountTypeInd = (byte)accountTypeInd,
@@ -342,8 +342,8 @@ namespace MeldaRen.Core.Data
             {
                 
 
-                receipt.StatusInd = (byte)ReceiptStatus.INCOMPLETE;
-                receipt.AccountTypeInd = (byte)AccountType.CASHLESS;
+                receipt.StatusInd = (byte)SaleInvoice.SalesReceiptStatus.UnAllocated;
+                receipt.AccountTypeInd = (byte)SaleInvoice.AccountType.Cashless;
                 receipt.Reference = overriddenReference;
                 if (cashlessForMemberID.HasValue)
                 {
@@ -415,7 +415,7 @@ namespace MeldaRen.Core.Data
                             // Add to Receipt Allocations
                             SalesReceiptsAllocations sra = GetSaleReceiptAllocationEntityObject(newSalesReceiptID, memberPayment.SalesInvoiceID,
                                                     webPaymentUserId, memberPayment.Cost, PCID);
-                            SalesInvoice si = GetSalesInvoiceEntityObject(memberPayment.SalesInvoiceID, (byte)SaleInvoice.Status.Paid,
+                            SalesInvoice si = GetSalesInvoiceEntityObject(memberPayment.SalesInvoiceID, (byte)SaleInvoice.StatusInd.Paid,
                                                     memberPayments.OnlineAuthID,
                                                     memberPayment.Cost, webPaymentMethodID, memberID, locationInd, siteID);
                             // The invoice is marked Paid before its allocation is inserted. Both

@@ -84,9 +84,9 @@ namespace MeldaRen.Core.Data.Map
         /// ArgumentException; a column that exists but holds no value is fine. The null check is
         /// done on each column before it is converted.
         /// </summary>
-        public static Course Map(DataRow row)
+        public static DataEntities.Course Map(DataRow row)
         {
-            Course course = new Course();
+            DataEntities.Course course = new DataEntities.Course();
 
             // Text columns that are empty become string.Empty, so a blank value and a missing
             // value look the same to callers.
@@ -172,13 +172,13 @@ namespace MeldaRen.Core.Data.Map
         }
 
         /// <summary>
-        /// Returns one Course per row, in the table's row order. An empty table gives an empty
+        /// Returns one DataEntities.Course per row, in the table's row order. An empty table gives an empty
         /// list, never null. If any row fails to convert, the whole call throws and no partial list
         /// is returned.
         /// </summary>
-        public static List<Course> Map(DataTable table)
+        public static List<DataEntities.Course> Map(DataTable table)
         {
-            var coursesList = new List<Course>();
+            var coursesList = new List<DataEntities.Course>();
             foreach (DataRow row in table.Rows)
             {
                 coursesList.Add(Map(row));

@@ -4,7 +4,6 @@ using System.Data;
 using MeldaRen.Core.Business;
 using MeldaRen.Core.Constants;
 using MeldaRen.Core.Data.DataEntities;
-using MeldaRen.Core.Extensions;
 using MeldaRen.Core;
 
 namespace MeldaRen.Core.Data.Map

@@ -21,9 +21,9 @@ namespace MeldaRen.Core.Data.Map
         /// <summary>
         /// Map each table column to a propety of SiteGroup Object.
         /// </summary>
-        public static SiteGroup Map(DataRow dataRow)
+        public static Business.SiteGroup Map(DataRow dataRow)
         {
-            var siteGroup = new SiteGroup
+            var siteGroup = new Business.SiteGroup
             {
                 Id = dataRow[ID].ToString(),
                 Description = dataRow[DESCRIPTION].ToString(),
@@ -35,9 +35,9 @@ namespace MeldaRen.Core.Data.Map
         /// <summary>
         /// Map the site group rows of a table to a site group list.
         /// </summary>
-        public static List<SiteGroup> Map(DataTable dataTable)
+        public static List<Business.SiteGroup> Map(DataTable dataTable)
         {
-            var siteGroupList = new List<SiteGroup>();
+            var siteGroupList = new List<Business.SiteGroup>();
 
             foreach (var siteGroup in dataTable.AsEnumerable())
             {
