@@ -114,6 +114,26 @@ namespace MeldaRen.Core.Data
             }
         }
 
+        /// <summary>
+        /// Removes the category row directly, with no user trace and no audit event.
+        /// </summary>
+        public void DeleteDefinedAgencyCategory(string id)
+        {
+            try
+            {
+                ResetParameters();
+
+                SetInputParameter("@Category", System.Data.SqlDbType.Char, id);
+
+                ExecuteScalar("DELETE FROM [dbo].Defined_Agency_Categories WHERE Category = @Category", System.Data.CommandType.Text);
+            }
+            catch (Exception ex)
+            {
+                AppException.LogError($"Error in DeleteDefinedAgencyCategory {id}", ex);
+                throw;
+            }
+        }
+
         #endregion
 
         #region DefinedAgency Methods

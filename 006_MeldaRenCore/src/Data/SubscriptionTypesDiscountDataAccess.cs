@@ -345,8 +345,8 @@ namespace MeldaRen.Core.Data
                     subscriptionTypesDiscount.SiteID = row["SiteID"].IsNotNull() ? row["SiteID"].ToString() : string.Empty;
                     subscriptionTypesDiscount.AppID = row["AppID"].IsNotNull() ? row["AppID"].ToString() : string.Empty;
                     subscriptionTypesDiscount.AppIDs = row["AppIDs"].IsNotNull() ? row["AppIDs"].ToString() : string.Empty;
-                    subscriptionTypesDiscount.StartDate = row["StartDate"].ToValue<DateTime?>();
-                    subscriptionTypesDiscount.EndDate = row["EndDate"].ToValue<DateTime?>();
+                    subscriptionTypesDiscount.StartDate = row["StartDate"].ToValue<DateTime?>(null);
+                    subscriptionTypesDiscount.EndDate = row["EndDate"].ToValue<DateTime?>(null);
                     subscriptionTypesDiscount.DiscountTypeIntroductory = row["DiscountTypeIntroductory"].IsNotNull()?row["DiscountTypeIntroductory"].ToString():string.Empty;
                     subscriptionTypesDiscount.DiscountTypeIntroValue = row["DiscountTypeIntroValue"].IsNotNull() ? row["DiscountTypeIntroValue"].ToValue(0.00m) : 0.00m;
                     subscriptionTypesDiscount.DiscountTypeRegular = row["DiscountTypeRegular"].IsNotNull() ? row["DiscountTypeRegular"].ToString() : string.Empty;
@@ -362,7 +362,7 @@ namespace MeldaRen.Core.Data
                     subscriptionTypesDiscount.DiscountText = row["DiscountText"].IsNotNull() ? row["DiscountText"].ToString() : string.Empty;
                     subscriptionTypesDiscount.DiscountBanner = row["DiscountBanner"].IsNotNull() ? row["DiscountBanner"].ToString() : string.Empty;
                     subscriptionTypesDiscount.DiscountSecondLanguageText = row["DiscountSecondLanguageText"].IsNotNull() ? row["DiscountSecondLanguageText"].ToString() : string.Empty;
-                    subscriptionTypesDiscount.SubStartDate = row["SubStartDate"].ToValue<DateTime?>();
+                    subscriptionTypesDiscount.SubStartDate = row["SubStartDate"].ToValue<DateTime?>(null);
                     // When AppIDs is empty it falls back to the single AppID, so callers can
                     // always read AppIDs. For example, AppID "A1" with AppIDs NULL gives AppIDs
                     // "A1".

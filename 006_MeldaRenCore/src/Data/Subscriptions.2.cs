@@ -57,7 +57,7 @@ namespace MeldaRen.Core.Data
             int locationInd = 3, int pcId = 11000, bool addSalesToBasket = false,
             MembershipConfigs memConfigs = null, int? payingMemberId = null,
             bool ddInvoicesHaveSameMemberId = false, string saleRaisedSiteId = null,
-            NewMembershipEmailSentStatus newMembershipEmailSent = NewMembershipEmailSentStatus.Never,
+            Constants.Subscriptions.NewMembershipEmailSentStatus newMembershipEmailSent = Constants.Subscriptions.NewMembershipEmailSentStatus.Never,
             int bpmJobConfigId = 0, bool isChangeOfMembership = false)
         {
             SubscriptionDetailsResult subDetails = parameters.SubscriptionDetails;
@@ -310,7 +310,7 @@ namespace MeldaRen.Core.Data
                     // payments person. This overwrites invoicePersonId for the rest of the method.
                     if (!ddInvoicesHaveSameMemberId)
                     {
-                        if (subDetails.collectionInterface == (int)CollectionInterface.Plus2DirectDebit)
+                        if (subDetails.collectionInterface == (int)Constants.Subscriptions.CollectionInterfaceInd.Direct_Debit)
                         {
                             invoicePersonId = parameters.MemberId;
                             paymentsDD = null;
@@ -458,8 +458,8 @@ namespace MeldaRen.Core.Data
         public static int GetInvoiceStatus(decimal amount)
         {
             return Math.Round(amount, 2) <= 0
-                ? Convert.ToInt32(InvoiceStatus.FullyPaid)
-                : Convert.ToInt32(InvoiceStatus.Outstanding);
+                ? Convert.ToInt32(SaleInvoice.StatusInd.Paid)
+                : Convert.ToInt32(SaleInvoice.StatusInd.Unpaid);
         }
 
         /// <summary>
@@ -644,7 +644,7 @@ namespace MeldaRen.Core.Data
                 (int)(subDetails.DurationTypeInd), memberId, subDetails.StartDate.Value, subDetails.EndDate.Value,
                 subDetails.PayementMethodId, subDetails.SiteID, Convert.ToInt32(subRef), subDetails.SubTypeId,
                 LinkMemberType.Linked, subDetails.SubscriptionRef, subDetails.EarliestEndDate, null, null, null, null, 
-                null, subDetails.NextDebitDate, subDetails.RenewalStopDate, 0, subDetails.InstalmentDueDay, memConfig, NewMembershipEmailSentStatus.Never);
+                null, subDetails.NextDebitDate, subDetails.RenewalStopDate, 0, subDetails.InstalmentDueDay, memConfig, Constants.Subscriptions.NewMembershipEmailSentStatus.Never);
             
             return (Convert.ToInt32(subRef));
         }
@@ -675,7 +675,7 @@ namespace MeldaRen.Core.Data
 
             // A zero or negative final price is recorded as fully paid.
             if (subDetails.FinalPrice <= 0)
-                invoiceStatusId = (int)InvoiceStatus.FullyPaid;
+                invoiceStatusId = (int)SaleInvoice.StatusInd.Paid;
 
             try
             {

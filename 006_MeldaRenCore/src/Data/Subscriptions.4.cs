@@ -373,7 +373,7 @@ namespace MeldaRen.Core.Data
 
         public List<SubscriptionType> GetAllSubscriptionTypes()
         {
-            return GetAllSubscriptionTypes(null);
+            return GetAllSubscriptionTypes((string)null);
         }
 
         public List<SubscriptionType> GetAllSubscriptionTypes(string searchText)

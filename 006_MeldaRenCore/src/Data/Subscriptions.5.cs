@@ -10,7 +10,6 @@ using MeldaRen.Core.HelperClasses;
 using System.ServiceModel;
 using MeldaRen.Core.LoyaltyLink.StoredProcedure;
 using MeldaRen.Core.MemberReference;
-using MeldaRen.Core.SessionManagement.Session;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.QueryObjects;
 using MeldaRen.Core.Transport.ResultObjects;

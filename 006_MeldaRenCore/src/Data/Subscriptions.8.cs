@@ -106,7 +106,7 @@ namespace MeldaRen.Core.Data
             return subscription;
         }
 
-        private bool LogSubSaleToPlus2(Transport.ResultObjects.SubscriptionDetailsResult subDetails, string siteID, string userID, int memberID, int? pcId)
+        private bool LogSubSaleToPlus2(Transport.ResultObjects.SubscriptionDetailsResult subDetails, string siteID, string userID, int memberID, int? pcId = null)
         {
             // A null pcId falls back to the web PC ID from settings, so sales made outside a
             // terminal are still logged against a PC.
@@ -119,7 +119,7 @@ namespace MeldaRen.Core.Data
             EventLog m_Event = new EventLog();
             // A false return from the event-log write is passed straight back; the sale itself is
             // not undone here.
-            if (!m_Event.WriteEventLog(siteID, 6, userID, PCId, memberID, 0, logRecord))
+            if (!m_Event.WriteEventLog(siteID, 6, userID, PCId, memberID, 0, logRecord, string.Empty, string.Empty, string.Empty, string.Empty))
             {
                 return false;
             }
@@ -227,9 +227,9 @@ namespace MeldaRen.Core.Data
 
             var checker = new CorrespondenceHelper();
             var validationResult = checker.ValidateCorrespondenceToAdd(record);
-            // Any result other than Fine throws, with the failing property name as the message,
+            // Any result other than Ok throws, with the failing property name as the message,
             // and no record is added.
-            if (validationResult.Result != CorrespondenceHelper.CorrespondenceSearchResult.Fine)
+            if (validationResult.Result != CorrespondenceHelper.ArgumentCheckResult.ValidationResult.Ok)
             {
                 throw new ArgumentException(validationResult.PropertyName);
             }

@@ -777,7 +777,7 @@ namespace MeldaRen.Core.Data
         {
             ResetParameters();
             SetInputParameter("@SubscriptionRef", SqlDbType.Int, subref);
-            string strSql = "UPDATE [dbo].Subscriptions SET NewMembershipEmailSent= " + (int)MeldaRen.Core.Constants.Subscriptions.NewMembershipEmailSentStatus.Successful + " WHERE SubscriptionRef=@SubscriptionRef";
+            string strSql = "UPDATE [dbo].Subscriptions SET NewMembershipEmailSent= " + (int)MeldaRen.Core.Constants.Subscriptions.NewMembershipEmailSentStatus.Sent + " WHERE SubscriptionRef=@SubscriptionRef";
             ExecuteCommand(strSql);
         }
         #endregion
@@ -826,7 +826,7 @@ namespace MeldaRen.Core.Data
 
             // The payment method lookup happens only when a collection date is present, so a null
             // firstCollectionDate never causes that lookup.
-            EFTSystemInd collectionSystemInd = new PaymentMethodDetails().GetEFTSystemInd(paymentMethodId);
+            EFTSystemInd collectionSystemInd = new Buisness.PaymentMethodDetails().GetEFTSystemInd(paymentMethodId);
 
             if (collectionSystemInd == EFTSystemInd.DirectDebit)
             {
