@@ -1,5 +1,5 @@
 using System.Xml.Serialization;
-using MeldaRen.Core.Transport.BookingInfo;
+using static MeldaRen.Core.Transport.BookingInfo;
 
 namespace MeldaRen.Core.Business
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MeldaRen.Core.Data;
 using MeldaRen.Core.HelperClasses;
-using MeldaRen.Core.Transport.BookingInfo;
+using static MeldaRen.Core.Transport.BookingInfo;
 using MeldaRen.Core.Transport.ResultObjects;
 using Booking = MeldaRen.Core.Transport.ResultObjects.Booking;
 

@@ -5,9 +5,8 @@ using System.Linq;
 using MeldaRen.Core.Constants;
 using MeldaRen.Core.Data;
 using MeldaRen.Core.Data.BaseObjects;
-using MeldaRen.Core.Email;
 using MeldaRen.Core.HelperClasses;
-using MeldaRen.Core.Transport.BookingInfo;
+using static MeldaRen.Core.Transport.BookingInfo;
 using MeldaRen.Core.Transport.ResultObjects;
 using MeldaRen.Core.Utilities;
 

@@ -3,7 +3,6 @@ namespace MeldaRen.Core.Business
 	using System;
 	using System.Collections.Generic;
 	using MeldaRen.Core.Transport.ResultObjects;
-	using MeldaRen.Core.Constants.Error;
 	using MeldaRen.Core.Data.BaseObjects;
 
 	/// <summary>

@@ -2,17 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using MeldaRen.Core.Buisness.Extensions;
-using MeldaRen.Core.Buisness.interfaces;
 using MeldaRen.Core.Data;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.ResultObjects;
 using MeldaRen.Core.Buisness;
-using MeldaRen.Core.Transport.ResultObjects.Payment;
 using MeldaRen.Core.Buisness.EntryPoint;
 using MeldaRen.Core.Constants;
 using System.Data;
 using System.Data.SqlClient;
+using Restrictions = MeldaRen.Core.Buisness.EntryPoint.Restrictions;
 
 namespace MeldaRen.Core.Business
 {

@@ -8,7 +8,6 @@ using MeldaRen.Core.Data;
 using System.Data;
 using MeldaRen.Core.Buisness;
 using System.Linq;
-using MeldaRen.Core.Extensions;
 using MeldaRen.Core.Errors;
 
 namespace MeldaRen.Core.HelperClasses

@@ -205,7 +205,7 @@ namespace MeldaRen.Core.HelperClasses
         /// <summary>
         /// The CollectionInterfaceInd indicator
         /// </summary>
-        public Subscriptions.CollectionInterfaceInd CollectionInterfaceInd { get; set; }
+        public Constants.Subscriptions.CollectionInterfaceInd CollectionInterfaceInd { get; set; }
 
         /// <summary>
         /// The Renewal Stop date
@@ -230,7 +230,7 @@ namespace MeldaRen.Core.HelperClasses
         /// <summary>
         /// The DurationType
         /// </summary>
-        public Subscriptions.DurationType DurationType { get; set; }
+        public Constants.Subscriptions.DurationType DurationType { get; set; }
 
         /// <summary>
         /// The Duration

@@ -5,7 +5,7 @@ using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.ResultObjects;
 using MeldaRen.Core.Buisness;
 using MeldaRen.Core.Errors;
-using MeldaRen.Core.Extensions;
+using SubscriptionType = MeldaRen.Core.Transport.ResultObjects.SubscriptionType;
 
 namespace MeldaRen.Core.HelperClasses
 {

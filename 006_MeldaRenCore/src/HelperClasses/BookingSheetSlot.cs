@@ -7,7 +7,6 @@ namespace MeldaRen.Core.HelperClasses
     using System.Linq;
     using System.Text;
     using System.Xml.Serialization;
-    using Busines.Wrapper;
     using Business;
     using Constants;
     using Constants.Booking;
@@ -19,7 +18,10 @@ namespace MeldaRen.Core.HelperClasses
     using MeldaRen.Core.Transport.ResultObjects;
     using MemberWebService.Errors;
     using Transport.QueryObjects;
-    using Transport.Resources;
+    using Bookings = MeldaRen.Core.Data.Bookings;
+    using IBookings = MeldaRen.Core.Data.IBookings;
+    using Product = MeldaRen.Core.Buisness.Product;
+    using ProductRestrictions = MeldaRen.Core.Buisness.ProductRestrictions;
 
     /// <summary>
     /// BookingSheet Slot has two roles. First is to get the list of available 

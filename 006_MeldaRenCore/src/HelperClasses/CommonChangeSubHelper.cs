@@ -7,8 +7,6 @@ using MeldaRen.Core.Buisness;
 using MeldaRen.Core.Constants.Subscriptions;
 using MeldaRen.Core.Data;
 using MeldaRen.Core.Data.BaseObjects;
-using MeldaRen.Core.Data.Interfaces;
-using MeldaRen.Core.Helpers;
 using MeldaRen.Core.LoyaltyLink.StoredProcedure;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.QueryObjects;
@@ -360,6 +358,66 @@ namespace MeldaRen.Core.HelperClasses
                 SetInputParameter("@EndDate", SqlDbType.DateTime, endDate.Value);
             }
             ExecuteNonQuery("GCUSP_FreezeContact");
+        }
+
+        /// <summary>
+        /// Stores the field's default value on the member. A date field whose default is a special
+        /// date function (DefaultTypeInd Options) gets the date that function gives from today, as
+        /// when a new member's defaults are set.
+        /// </summary>
+        public void SetMemberUserField(UserFieldDetails userFieldItem, int memberId)
+        {
+            string value = userFieldItem.DefaultValue;
+            if (userFieldItem.TypeInd == Constants.UserFieldTypeInd.Date && userFieldItem.DefaultTypeInd == Constants.UserFieldTypeInd.Options)
+            {
+                var userField = new Business.UserField(userFieldItem);
+                value = userField.DoSpecialDateCalculation(userField, DateTime.Now).ToString("dd/MM/yyyy");
+            }
+
+            IMembersData memberData = _memberData ?? new Members();
+            memberData.SaveMemberUserField(memberId, new LoyaltyLink.BusinessObjects.MemberUserField
+            {
+                ID = (short)userFieldItem.UserFieldId,
+                Val = value
+            });
+        }
+
+        /// <summary>
+        /// Adds the correspondence item to the member; an unset raised date becomes now.
+        /// </summary>
+        public void RaiseCorrespondence(CorrespondenceDetails correspondenceItem, int memberId)
+        {
+            var correspondence = new CorrespondenceDetail
+            {
+                MemberID = memberId,
+                CorrespondenceType = correspondenceItem.Type,
+                ActivateDate = correspondenceItem.ActivateDate,
+                LastActionDate = correspondenceItem.LastActionDate,
+                RaisedDate = correspondenceItem.RaisedDate == DateTime.MinValue ? DateTime.Now : correspondenceItem.RaisedDate,
+                ReminderDate = correspondenceItem.ReminderDate,
+                TerminateDate = correspondenceItem.TerminateDate,
+                NextActionDate = correspondenceItem.NextActionDate,
+                Conclusion = correspondenceItem.Conclusion,
+                Details = correspondenceItem.Details,
+                FileName = correspondenceItem.FileName,
+                HandlerUserID = correspondenceItem.HandlerUserID,
+                RaisedByUserID = correspondenceItem.RaisedByUserID,
+                LastActionUserId = correspondenceItem.RaisedByUserID,
+                Subject = correspondenceItem.Subject,
+                Priority = correspondenceItem.Priority
+            };
+            new Correspondences().Add(correspondence);
+        }
+
+        /// <summary>
+        /// Raises an invoice for the product (its price times its quantity) to the member at the
+        /// member's site.
+        /// </summary>
+        public void SellProductToMember(SaleDetails.SoldProduct cancellationFee, int memberId)
+        {
+            var member = GetMemberDetails(memberId);
+            new SaleDetails().InsertSalesInvoiceAndSalesInvoiceProducts(new[] { cancellationFee }, memberId, 0, member.SiteId, member.SiteId,
+                cancellationFee.Price * cancellationFee.Quantity, string.Empty, DateTime.Now, string.Empty, null);
         }
         #endregion
 

@@ -4,9 +4,9 @@ using System.Linq;
 using MeldaRen.Core.Buisness;
 using MeldaRen.Core.Constants;
 using MeldaRen.Core.Transport;
-using MeldaRen.Core.Transport.PublicParameters;
 using MeldaRen.Core.Transport.ResultObjects;
 using MeldaRen.Core.Utilities;
+using SubscriptionTypesDiscount = MeldaRen.Core.Transport.SubscriptionTypesDiscount;
 
 namespace MeldaRen.Core.HelperClasses
 {

@@ -1,28 +1,16 @@
 using System;
 using System.Collections.Generic;
-using MeldaRen.Core.Broadcasting.Constants;
 using MeldaRen.Core.Buisness;
 using MeldaRen.Core.Constants;
 using MeldaRen.Core.Data;
-using MeldaRen.Core.Diagnostics.Log;
-using MeldaRen.Core.Enums;
 using MeldaRen.Core.Errors;
 using MeldaRen.Core.Transport;
-using MeldaRen.Core.Transport.Enums;
 using MeldaRen.Core.Transport.QueryObjects;
 using MeldaRen.Core.Transport.ResultObjects;
-using MeldaRen.Core.Transport.ResultObjects.Reservation;
-using MeldaRen.Core.Utils;
 using static MeldaRen.Core.HelperClasses.ActivityDetails;
-using static MeldaRen.Core.HelperClasses.SlotQueryDAO;
-using SystemConfigurationIDs = MeldaRen.Core.Data.DataEntities.StaticDataEnums.SystemConfigurationIDs;
 using static MeldaRen.Core.Buisness.Product;
-using static MeldaRen.Core.Data.DataEntities.StaticDataEnums;
-using MeldaRen.Core.Errors.DataAccessErrors;
-using MeldaRen.UIConfigurator.Core;
-using MeldaRen.Core.Transport.ResultObjects.UI;
-using MeldaRen.Core.Errors.ApiErrors;
 using System.Linq;
+using Product = MeldaRen.Core.Buisness.Product;
 
 namespace MeldaRen.Core.HelperClasses
 {

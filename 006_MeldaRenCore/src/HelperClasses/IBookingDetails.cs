@@ -1,17 +1,12 @@
 using System;
 using MeldaRen.Core.Business;
-using MeldaRen.Core.Common.Logging;
-using MeldaRen.Core.Configuration;
 using MeldaRen.Core.Constants;
 using MeldaRen.Core.Data;
 using MeldaRen.Core.Data.DataEntities;
 using MeldaRen.Core.Errors;
-using MeldaRen.Core.Extensions;
 using MeldaRen.Core.HelperClasses.Enums;
-using MeldaRen.Core.Misc;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.ResultObjects;
-using Constants = MeldaRen.Core.Constants.Common;
 
 namespace MeldaRen.Core.HelperClasses
 {

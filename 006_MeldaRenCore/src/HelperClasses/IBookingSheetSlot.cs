@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using MeldaRen.Core.Business;
-using MeldaRen.Core.Configuration;
 using MeldaRen.Core.Constants;
 using MeldaRen.Core.Data;
-using MeldaRen.Core.Extensions;
 
 namespace MeldaRen.Core.HelperClasses
 {

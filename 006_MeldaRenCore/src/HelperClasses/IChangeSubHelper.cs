@@ -1,18 +1,14 @@
 using System;
 using System.Collections.Generic;
 using MeldaRen.Core.Business;
-using MeldaRen.Core.Common.Logging;
 using MeldaRen.Core.Constants;
 using MeldaRen.Core.Data;
-using MeldaRen.Core.Extensions;
 using MeldaRen.Core.LoyaltyLink.BusinessObjects;
-using MeldaRen.Core.Server.Api.InterfaceClasses.Results;
-using MeldaRen.Core.Server.Api.Logging;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.QueryObjects;
 using MeldaRen.Core.Transport.ResultObjects;
-using MeldaRen.Core.Configuration;
 using MeldaRen.Core.HelperClasses.Enums;
+using Subscriptions = MeldaRen.Core.Business.Subscriptions;
 
 namespace MeldaRen.Core.HelperClasses
 {

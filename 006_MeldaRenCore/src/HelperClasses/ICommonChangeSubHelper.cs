@@ -4,13 +4,10 @@ using System.Data;
 using MeldaRen.Core.Business;
 using MeldaRen.Core.Constants;
 using MeldaRen.Core.Data;
-using MeldaRen.Core.Extensions;
 
-using MeldaRen.Core.Server.Api.Logging;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.QueryObjects;
-using MeldaRen.Core.Configuration;
-using MeldaRen.Core.Data.CentralDataProviders;
+using Subscriptions = MeldaRen.Core.Business.Subscriptions;
 
 namespace MeldaRen.Core.HelperClasses
 {

@@ -6,9 +6,8 @@ using MeldaRen.Core.Data;
 using MeldaRen.Core.HelperClasses.Enums;
 using MeldaRen.Core.Transport.ResultObjects;
 using MeldaRen.Core.Transport.QueryObjects;
+using PaymentAmount = MeldaRen.Core.Transport.QueryObjects.PaymentAmount;
 
-using PaymentMethods = MeldaRen.Core.Constants.Common.PaymentMethods;
-using MeldaRen.Core.Misc;
 
 namespace MeldaRen.Core.HelperClasses
 {

@@ -2,7 +2,6 @@ using MeldaRen.Core.Buisness;
 using MeldaRen.Core.Data;
 using MeldaRen.Core.Data.DataEntities;
 using MeldaRen.Core.HelperClasses.Enums;
-using MeldaRen.Core.Logging;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.QueryObjects;
 using System;

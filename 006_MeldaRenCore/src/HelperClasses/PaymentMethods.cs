@@ -2,7 +2,6 @@ using System.Linq;
 using MeldaRen.Core.Buisness;
 using MeldaRen.Core.Data.BaseObjects;
 using System.Data.SqlClient;
-using MeldaRen.Core.Data.SQLFactory;
 using MeldaRen.Core.Transport;
 
 namespace MeldaRen.Core.HelperClasses

@@ -6,7 +6,6 @@ using System.Security.Principal;
 using Microsoft.SqlServer.Management.Smo.Agent;
 using Microsoft.SqlServer.Management.Common;
 using Microsoft.SqlServer.Management.Smo;
-using MeldaRen.Core.Transport.Requests;
 using MeldaRen.Core.Data.BaseObjects;
 using MeldaRen.Core.Constants;
 
@@ -80,7 +79,7 @@ namespace MeldaRen.Core.HelperClasses
             }
         }
 
-        private JobScheduleCollection GetJobSchedules(string jobName, string connectionString)
+        private JobScheduleCollection<Job> GetJobSchedules(string jobName, string connectionString)
         {
             Job job = GetJob(jobName, connectionString);
 

@@ -12,7 +12,6 @@ using MeldaRen.Core.MemberReference;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.QueryObjects;
 using PaymentMethodDetails = MeldaRen.Core.Data.PaymentMethodDetails;
-using SaleInvoice = MeldaRen.Core.Buisness.SaleInvoice;
 
 namespace MeldaRen.Core.HelperClasses
 {
@@ -101,7 +100,7 @@ namespace MeldaRen.Core.HelperClasses
             //Refuse if id is not provided
             if (!(salesInvoiceID > 0)) return false;
 
-            SaleInvoice invoice = new SaleInvoice(salesInvoiceID);
+            Buisness.SaleInvoice invoice = new Buisness.SaleInvoice(salesInvoiceID);
 
             //Refuse if invoice with specified is is not found
             if (!(invoice.DataState == DataState.Loaded)) return false;
@@ -119,10 +118,10 @@ namespace MeldaRen.Core.HelperClasses
             // The receipt type is taken only from this invoice's type.
             ClearSaleInvoiceTypeInds();
             _saleInvoiceTypeInds.Add((byte)invoice.TypeInd);
-            SaleInvoice receipt = new SaleInvoice(_locationInd, GetTypeIndForSalesReceipt());
+            Buisness.SaleInvoice receipt = new Buisness.SaleInvoice(_locationInd, GetTypeIndForSalesReceipt());
 
             //Finalize the Payment
-            bool payInv = receipt.PayInvoices(new List<SaleInvoice>() { invoice }, memberID, receiptPaymentMethodId, paymentSiteID, userId, onlineAuthID);
+            bool payInv = receipt.PayInvoices(new List<Buisness.SaleInvoice>() { invoice }, memberID, receiptPaymentMethodId, paymentSiteID, userId, onlineAuthID);
 
             return payInv;
         }
@@ -313,7 +312,7 @@ namespace MeldaRen.Core.HelperClasses
             List<int> addedIdList = new List<int>();
             foreach (int id in salesInvoiceId)
             {
-                SaleInvoice saleInvoice = new SaleInvoice(id, GetSaleInvoicesDataObject());
+                Buisness.SaleInvoice saleInvoice = new Buisness.SaleInvoice(id, GetSaleInvoicesDataObject());
 
                 decimal totalInvoiceAmount = Math.Round(saleInvoice.Total, 2);
 
@@ -458,7 +457,7 @@ namespace MeldaRen.Core.HelperClasses
                         }
                         // The new remainder invoice becomes the one the loop works on, with its
                         // own freshly loaded total.
-                        saleInvoice = new SaleInvoice(newSalesInvoiceID, GetSaleInvoicesDataObject());
+                        saleInvoice = new Buisness.SaleInvoice(newSalesInvoiceID, GetSaleInvoicesDataObject());
                         totalInvoiceAmount = Math.Round(saleInvoice.Total, 2);
                     }
                     // Once a payment is used up it is recorded once, and the next payment amount,
@@ -642,7 +641,7 @@ namespace MeldaRen.Core.HelperClasses
         public List<Transport.ResultObjects.PaymentAmount> PayInvoicesWithSplitPayments(List<int> salesInvoiceIDs, int memberID, int onlineAuthID, string paymentSiteID, string paymentMethodID, string userId, string reference, int pcid, out decimal totalPaid, List<PaymentAmount> paymentAmounts)
         {
             var result = new List<Transport.ResultObjects.PaymentAmount>();
-            List<SaleInvoice> saleInvoices = new List<SaleInvoice>();
+            List<Buisness.SaleInvoice> saleInvoices = new List<Buisness.SaleInvoice>();
 
             if (memberID == -999)
             {
@@ -721,7 +720,7 @@ namespace MeldaRen.Core.HelperClasses
             ClearSaleInvoiceTypeInds();
             foreach (int sid in salesInvoiceIDs)
             {
-                SaleInvoice si = new SaleInvoice(sid);
+                Buisness.SaleInvoice si = new Buisness.SaleInvoice(sid);
                 // The given reference is used only for invoices that have no reference of their
                 // own.
                 if (string.IsNullOrEmpty(si.Reference)) si.Reference = reference;
@@ -788,11 +787,11 @@ namespace MeldaRen.Core.HelperClasses
             SaleInvoices saleInvoicesData = new SaleInvoices();
             decimal paymentRemainingAmount = paymentAmount.Amount;
 
-            foreach (SaleInvoice si in saleInvoices)
+            foreach (Buisness.SaleInvoice si in saleInvoices)
             {
                 int salesInvoiceId = si.ID;
                 decimal totalInvoiceAmount = si.Total;
-                SaleInvoice salesInvoice = si;
+                Buisness.SaleInvoice salesInvoice = si;
 
                 // Each invoice is worked through until its total is settled. The equal and smaller
                 // cases end the loop by setting it to zero.
@@ -811,11 +810,11 @@ namespace MeldaRen.Core.HelperClasses
                         SystemConfiguration idData = new SystemConfiguration();
                         int newSalesInvoiceID = Convert.ToInt32(idData.GetNextItemValue("NextSalesInvoiceID", paymentSiteID, true));
                         InsertSalesInvoice(newSalesInvoiceID, memberID, memberID, salesInvoice.PaymentMethodId, totalInvoiceAmount, salesInvoice.Reference, (byte)salesInvoice.TypeInd, salesInvoice.LinkId, salesInvoice.UserId, salesInvoice.PCID, salesInvoice.SiteId, (byte)salesInvoice.StatusInd, salesInvoice.DueDate, salesInvoice.RaisedSiteId, salesInvoiceId, false, 3);
-                        SaleInvoice receipt = new SaleInvoice(_locationInd, GetTypeIndForSalesReceipt());
-                        var receiptId = receipt.PayInvoicesWithSingleReceipt(new List<SaleInvoice>() { salesInvoice }, memberID, string.IsNullOrEmpty(paymentAmount.PaymentMethod) ? paymentMethodID : paymentAmount.PaymentMethod, paymentSiteID, userId, onlineAuthID, salesInvoice.Reference, pcid, out totalPaid);
+                        Buisness.SaleInvoice receipt = new Buisness.SaleInvoice(_locationInd, GetTypeIndForSalesReceipt());
+                        var receiptId = receipt.PayInvoicesWithSingleReceipt(new List<Buisness.SaleInvoice>() { salesInvoice }, memberID, string.IsNullOrEmpty(paymentAmount.PaymentMethod) ? paymentMethodID : paymentAmount.PaymentMethod, paymentSiteID, userId, onlineAuthID, salesInvoice.Reference, pcid, out totalPaid);
                         var r = new Transport.ResultObjects.PaymentAmount{ Amount = totalPaid, SalesReceiptId = receiptId, SalesInvoiceIds = new List<int> { salesInvoice.ID } };
                         result.Add(r);
-                        salesInvoice = new SaleInvoice(newSalesInvoiceID);
+                        salesInvoice = new Buisness.SaleInvoice(newSalesInvoiceID);
                         // This moves to the next payment amount. Because the totals matched, there
                         // is always a next one while invoice value remains.
                         paymentAmount = paymentAmounts[++paymentAmountCounter];
@@ -827,8 +826,8 @@ namespace MeldaRen.Core.HelperClasses
                     {
                         totalInvoiceAmount = 0.0m;
                         salesInvoice.Reference = string.IsNullOrEmpty(paymentAmount.PaymentReference) ? reference : paymentAmount.PaymentReference;
-                        SaleInvoice receipt = new SaleInvoice(_locationInd, GetTypeIndForSalesReceipt());
-                        var receiptId = receipt.PayInvoicesWithSingleReceipt(new List<SaleInvoice>() { salesInvoice }, memberID, string.IsNullOrEmpty(paymentAmount.PaymentMethod) ? paymentMethodID : paymentAmount.PaymentMethod, paymentSiteID, userId, onlineAuthID, salesInvoice.Reference, pcid, out totalPaid);
+                        Buisness.SaleInvoice receipt = new Buisness.SaleInvoice(_locationInd, GetTypeIndForSalesReceipt());
+                        var receiptId = receipt.PayInvoicesWithSingleReceipt(new List<Buisness.SaleInvoice>() { salesInvoice }, memberID, string.IsNullOrEmpty(paymentAmount.PaymentMethod) ? paymentMethodID : paymentAmount.PaymentMethod, paymentSiteID, userId, onlineAuthID, salesInvoice.Reference, pcid, out totalPaid);
                         var r = new Transport.ResultObjects.PaymentAmount { Amount = totalPaid, SalesReceiptId = receiptId, SalesInvoiceIds = new List<int> { salesInvoice.ID } };
                         result.Add(r);
                         continue;
@@ -840,8 +839,8 @@ namespace MeldaRen.Core.HelperClasses
                         paymentRemainingAmount = paymentRemainingAmount - totalInvoiceAmount;
                         totalInvoiceAmount = 0.0m;
                         salesInvoice.Reference = string.IsNullOrEmpty(paymentAmount.PaymentReference) ? reference : paymentAmount.PaymentReference;
-                        SaleInvoice receipt = new SaleInvoice(_locationInd, GetTypeIndForSalesReceipt());
-                        var receiptId = receipt.PayInvoicesWithSingleReceipt(new List<SaleInvoice>() { salesInvoice }, memberID, string.IsNullOrEmpty(paymentAmount.PaymentMethod) ? paymentMethodID : paymentAmount.PaymentMethod, paymentSiteID, userId, onlineAuthID, salesInvoice.Reference, pcid, out totalPaid);
+                        Buisness.SaleInvoice receipt = new Buisness.SaleInvoice(_locationInd, GetTypeIndForSalesReceipt());
+                        var receiptId = receipt.PayInvoicesWithSingleReceipt(new List<Buisness.SaleInvoice>() { salesInvoice }, memberID, string.IsNullOrEmpty(paymentAmount.PaymentMethod) ? paymentMethodID : paymentAmount.PaymentMethod, paymentSiteID, userId, onlineAuthID, salesInvoice.Reference, pcid, out totalPaid);
                         var r = new Transport.ResultObjects.PaymentAmount { Amount = totalPaid, SalesReceiptId = receiptId, SalesInvoiceIds = new List<int> { salesInvoice.ID } };
                         result.Add(r);
                         continue;
@@ -859,7 +858,7 @@ namespace MeldaRen.Core.HelperClasses
         /// </summary>
         private int Pay(List<int> salesInvoiceIDs, int memberID, int onlineAuthID, string paymentSiteID, string paymentMethodID, string userId, string reference, int pcid, out decimal totalPaid, AccountTypeEnum accountType)
         {
-            var saleInvoices = new List<SaleInvoice>();
+            var saleInvoices = new List<Buisness.SaleInvoice>();
             DataTable dt;
 
             //Validate member
@@ -931,7 +930,7 @@ namespace MeldaRen.Core.HelperClasses
             ClearSaleInvoiceTypeInds();
             foreach (int sid in salesInvoiceIDs)
             {
-                SaleInvoice si = new SaleInvoice(sid);
+                Buisness.SaleInvoice si = new Buisness.SaleInvoice(sid);
                 if (string.IsNullOrEmpty(si.Reference)) si.Reference = reference;
 
                 
@@ -1019,7 +1018,7 @@ namespace MeldaRen.Core.HelperClasses
                         else if (totalInvoicingAmount < accInfo.UnAllocatedAmount)
                             receiptStatus = Constants.SaleInvoice.SalesReceiptStatus.PartAllocated;
 
-                        SaleInvoice receipt = new SaleInvoice(_locationInd, GetTypeIndForSalesReceipt());
+                        Buisness.SaleInvoice receipt = new Buisness.SaleInvoice(_locationInd, GetTypeIndForSalesReceipt());
                         id = receipt.TransferAndPayInvoicesWithExistingReceipt(saleInvoices, memberID, paymentMethodID, paymentSiteID, userId, onlineAuthID, reference, pcid, AccountTypeEnum.Cashless, receiptStatus, out totalPaid);
 
                         var config = new SharedGlobalConfig();
@@ -1053,7 +1052,7 @@ namespace MeldaRen.Core.HelperClasses
 
             // The Invoicing account type is refused. The other types pay with one receipt.
             if (accountType == AccountTypeEnum.Invoicing) throw new NotImplementedException("Invoicing Module operation is not supported");
-            SaleInvoice receipt2 = new SaleInvoice(_locationInd, GetTypeIndForSalesReceipt());
+            Buisness.SaleInvoice receipt2 = new Buisness.SaleInvoice(_locationInd, GetTypeIndForSalesReceipt());
             return receipt2.PayInvoicesWithSingleReceipt(saleInvoices, memberID, paymentMethodID, paymentSiteID, userId, onlineAuthID, reference, pcid, out totalPaid);
         }
 

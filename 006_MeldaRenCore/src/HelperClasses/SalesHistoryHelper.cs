@@ -8,7 +8,6 @@ using MeldaRen.Core.Data;
 using MeldaRen.Core.Data.BaseObjects;
 using MeldaRen.Core.Transport.ResultObjects;
 using MeldaRen.Core.Utilities;
-using SaleInvoice = MeldaRen.Core.Constants.SaleInvoice;
 using System.Data;
 
 namespace MeldaRen.Core.HelperClasses

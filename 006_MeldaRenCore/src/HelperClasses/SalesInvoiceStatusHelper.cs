@@ -1,4 +1,4 @@
-using MeldaRen.Core.Transport.BookingInfo;
+using static MeldaRen.Core.Transport.BookingInfo;
 
 namespace MeldaRen.Core.HelperClasses
 {

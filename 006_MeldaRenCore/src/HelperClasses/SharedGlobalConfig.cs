@@ -3,8 +3,6 @@ using MeldaRen.Core.Constants;
 using MeldaRen.Core.Constants.Subscriptions;
 using MeldaRen.Core.Data;
 using MeldaRen.Core.Errors;
-using MeldaRen.Core.Modules.Parameters;
-using MeldaRen.Core.Utility;
 using System;
 
 

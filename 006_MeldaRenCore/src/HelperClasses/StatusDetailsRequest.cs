@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using MeldaRen.Core.Buisness;
 using System.Data;
 using MeldaRen.Core.Constants;
-using MeldaRen.Core.StaticClasses;
 
 namespace MeldaRen.Core.HelperClasses
 {

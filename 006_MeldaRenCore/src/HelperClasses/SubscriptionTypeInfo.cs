@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.ServiceModel;
-using System.ServiceModel.Web;
-using MeldaRen.Core.Transport.ServiceInterfaces;
 using MeldaRen.Core.Errors;
 using MeldaRen.Core.Transport.ResultObjects;
 using System.ServiceModel.Description;

@@ -1,5 +1,5 @@
 using MeldaRen.Core.Buisness;
-using MeldaRen.Core.Data.DataProtection;
+using static MeldaRen.Core.Data.DataProtection;
 using MeldaRen.Core.Transport;
 using System;
 using System.Collections.Generic;

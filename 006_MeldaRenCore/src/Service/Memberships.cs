@@ -7,6 +7,21 @@ namespace MeldaRen.Core.Service
     public partial class Memberships : IMembershipsService
     {
         /// <summary>
+        /// The member's subscriptions, each wrapped for external applications.
+        /// </summary>
+        IEnumerable<ISubscription> IMembershipsService.GetMemberships(int MemberId)
+        {
+            List<ISubscription> returnVal = new List<ISubscription>();
+
+            foreach (Buisness.Subscription subscription in new Business.Subscriptions(MemberId))
+            {
+                returnVal.Add(new Subscription(subscription));
+            }
+
+            return returnVal;
+        }
+
+        /// <summary>
         /// Explicit implementation, so it can only be called through an IMembershipsService
         /// reference.
         /// </summary>
@@ -14,7 +29,7 @@ namespace MeldaRen.Core.Service
         {
             List<ISubscriptionType> returnVal = new List<ISubscriptionType>();
 
-            Subscription subscriptionBS = new Subscription();
+            Buisness.Subscription subscriptionBS = new Buisness.Subscription();
             var available = subscriptionBS.GetAvailableSubscriptions(memberId, SiteId, true);
 
             foreach (var result in available)
