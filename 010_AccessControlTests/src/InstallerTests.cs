@@ -89,6 +89,28 @@ namespace AccessControl.Tests
         }
 
         [TestMethod]
+        public void DeferredSettings_FromCustomActionData_KeepSingleDatabaseFlag_AndDecryptCredentials()
+        {
+            var data = new CustomActionData();
+            data.Add("DBPREFIX", "Leisure");
+            data.Add("DBSERVER", "127.0.0.1,14330");
+            data.Add("DBUSER", Crypto.Encryptor("installer", CryptoAlgorithmTypeEnum.Simple256Aes));
+            data.Add("DBPASSWORD", Crypto.Encryptor("pa;ss", CryptoAlgorithmTypeEnum.Simple256Aes));
+            data.Add("DBISSINGLEDATABASE", "True");
+            string config = Path.Combine(dir, "AccessControlConfig.config");
+            File.WriteAllText(config, "<configuration><appSettings /></configuration>");
+
+            new SettingsHelper().WriteDeferredDatabaseSettings(new CustomActionData(data.ToString()), config);
+
+            var doc = new XmlDocument();
+            doc.Load(config);
+            Func<string, string> setting = key => ((XmlElement)doc.SelectSingleNode("//appSettings/add[@key='" + key + "']")).GetAttribute("value");
+            Assert.AreEqual("True", setting("dbIsSingleDatabase"));
+            Assert.AreEqual("installer", setting("dbUser"));
+            Assert.AreEqual("pa;ss", Crypto.Decryptor(setting("dbPassword"), CryptoAlgorithmTypeEnum.Simple256Aes));
+        }
+
+        [TestMethod]
         public void IisRecycleTime_ReplacesThePoolsSchedule_WithOneTimeWithoutSeconds()
         {
             string host = Path.Combine(dir, "applicationHost.config");
@@ -124,6 +146,12 @@ namespace AccessControl.Tests
             {
                 FillConfigValues(iniFilePath);
                 AddDatabaseInformationToConfig((IInstallerSession)null, configFilePath);
+            }
+
+            public void WriteDeferredDatabaseSettings(CustomActionData data, string configFilePath)
+            {
+                FillConfigValuesFromCustomAction(data);
+                AddDatabaseInformationToConfig(data, configFilePath);
             }
 
             public void SetRecycleTime(CustomActionData data)

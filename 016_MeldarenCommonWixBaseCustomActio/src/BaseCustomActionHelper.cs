@@ -168,6 +168,10 @@ namespace Meldaren.Common.WixBaseCustomAction
             {
                 _dbname = session.GetInstallerPropertyValue("DBPREFIX");
             }
+            if (session.GetInstallerPropertyValue("DBISSINGLEDATABASE") != null)
+            {
+                bool.TryParse(session.GetInstallerPropertyValue("DBISSINGLEDATABASE"), out _dbIsSingleDatabase);
+            }
             if (session.GetInstallerPropertyValue("DBSERVER") != null)
             {
                 _datasource = session.GetInstallerPropertyValue("DBSERVER");
@@ -211,6 +215,10 @@ namespace Meldaren.Common.WixBaseCustomAction
             if (GetInstallerPropertyValueFromCustomAction(customAction, "DBPREFIX") != null)
             {
                 _dbname = GetInstallerPropertyValueFromCustomAction(customAction, "DBPREFIX");
+            }
+            if (GetInstallerPropertyValueFromCustomAction(customAction, "DBISSINGLEDATABASE") != null)
+            {
+                bool.TryParse(GetInstallerPropertyValueFromCustomAction(customAction, "DBISSINGLEDATABASE"), out _dbIsSingleDatabase);
             }
             if (GetInstallerPropertyValueFromCustomAction(customAction, "DBSERVER") != null)
             {
