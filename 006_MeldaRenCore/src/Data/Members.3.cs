@@ -666,7 +666,7 @@ namespace MeldaRen.Core.Data
                 acctDetail.Reference = Convert.ToString(row["Reference"]);
                 // SignatureDate is read as a nullable date, so a missing signature date stays null
                 // instead of throwing.
-                acctDetail.SignatureDate = dataTable.Rows[0]["SignatureDate"].ToValue<DateTime?>();
+                acctDetail.SignatureDate = dataTable.Rows[0]["SignatureDate"].ToValue<DateTime?>(null);
                 // SiteId is always returned as an empty string, because the result set is not read
                 // for it.
                 acctDetail.SiteId = "";

@@ -316,7 +316,7 @@ namespace MeldaRen.Core.Data
             // is deleted.
             var eventLog = new EventLog(this);
             eventLog.WriteEventLog(siteIdForLogging, newEventLogTypeInd, userIdForLogging, pcIdForLogging, memberId, 0,
-                newEventLogDescription, "MemberPayment_Tokens");
+                newEventLogDescription, "MemberPayment_Tokens", string.Empty, string.Empty, string.Empty);
         }
 
         public void DeletePaymentToken(int memberId, int counter, string siteIdForLogging, string userIdForLogging,
@@ -335,7 +335,7 @@ namespace MeldaRen.Core.Data
 
             var eventLog = new EventLog(this);
             eventLog.WriteEventLog(siteIdForLogging, eventLogTypeIndDelete, userIdForLogging, pcIdForLogging,
-                memberId, 0, "Payment Token Deleted", "MemberPayment_Tokens");
+                memberId, 0, "Payment Token Deleted", "MemberPayment_Tokens", string.Empty, string.Empty, string.Empty);
         }
 
         /// <summary>

@@ -98,7 +98,7 @@ namespace MeldaRen.Core.Data
 			{
 				if(doEventLog)
 				{
-					eventLog.WriteEventLog(member.SiteID, 519, data.UserId, data.PcId, member.MemberId, 0, "The user has withdrawn consent to receive information about : " + campaign.Name, "Members Consent History");
+					eventLog.WriteEventLog(member.SiteID, 519, data.UserId, data.PcId, member.MemberId, 0, "The user has withdrawn consent to receive information about : " + campaign.Name, "Members Consent History", string.Empty, string.Empty, string.Empty);
 				}
 
 				if(doCorrespondence && campaign.CategoryId != "COMPREF")
@@ -131,7 +131,7 @@ namespace MeldaRen.Core.Data
 			{
 				if(doEventLog)
 				{
-					eventLog.WriteEventLog(member.SiteID, 519, data.UserId, data.PcId, member.MemberId, 0, "The user has withdrawn consent to receive information via " + channel.Name, "Members Consent History");
+					eventLog.WriteEventLog(member.SiteID, 519, data.UserId, data.PcId, member.MemberId, 0, "The user has withdrawn consent to receive information via " + channel.Name, "Members Consent History", string.Empty, string.Empty, string.Empty);
 				}
 
 				if(doCorrespondence)

@@ -182,7 +182,7 @@ namespace MeldaRen.Core.Data
                 RaisedDate = dr.IsNull(RaisedDate) ? DateTime.MinValue : Convert.ToDateTime(dr[RaisedDate]),
                 Subject = (string)dr[Subject],
                 Details = (string)dr[Details],
-                Type = (Members.MessageType) (byte)(dr.IsNull(Type) ? 99 : Convert.ToInt32(dr[Type])),
+                Type = (Constants.Members.MessageType) (byte)(dr.IsNull(Type) ? 99 : Convert.ToInt32(dr[Type])),
                 Id = Convert.ToInt32(dr["ID"]),                
                 UserName = dr[UserName].ToString()
             };  

@@ -14,6 +14,9 @@ using System.Data.SqlTypes;
 using System.Linq;
 using MeldaRen.Core.Interfaces;
 using MeldaRen.Core.LoyaltyLink.Configuration;
+using EventLog = MeldaRen.Core.Utilities.EventLog;
+using Members = MeldaRen.Core.Data.Members;
+using SystemConfigurations = MeldaRen.Core.Data.SystemConfigurations;
 
 namespace MeldaRen.Core.LoyaltyLink.BusinessObjects
 {
@@ -1807,7 +1810,7 @@ namespace MeldaRen.Core.LoyaltyLink.BusinessObjects
         {
             SystemConfigurations sysConfig = new SystemConfigurations();
 
-            string statusId = sysConfig.GetConfigurationValue(SystemConfigurations.Configurations.WebDefaultStatus.ToString(), siteId);
+            string statusId = sysConfig.GetConfigurationValue(SystemConfigurations.WebDefault_Status, siteId);
 
             return statusId;
         }
