@@ -47,6 +47,21 @@ namespace MeldaRen.Core
         /// <summary>
         /// Means action is impossible because the booking is a waiting list.
         /// </summary>
-        WaitingList = 64
+        WaitingList = 64,
+
+        /// <summary>
+        /// The user may cancel inside the cut off period.
+        /// </summary>
+        OverrideCutOffPeriod = 128,
+
+        /// <summary>
+        /// The booking may be seen but the cancel is only shown, not allowed to change anything.
+        /// </summary>
+        ReadOnlyCancellation = 256,
+
+        /// <summary>
+        /// Means cancel is impossible; the same flag as CanNotAction.
+        /// </summary>
+        CanNotCancel = CanNotAction
     }
 }

@@ -13,6 +13,10 @@ namespace MeldaRen.Core.Constants
 		Wednesday = 4,
 		Thursday = 5,
 		Friday = 6,
-		Saturday = 7
+		Saturday = 7,
+		/// <summary>
+		/// A special day on one date: the Exception rows (0).
+		/// </summary>
+		DatedSpecialDay = Exception
 	}
 }

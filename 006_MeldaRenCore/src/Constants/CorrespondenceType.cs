@@ -17,6 +17,10 @@ namespace MeldaRen.Core.Constants
 		/// XmlIgnore leaves Email out of XML serialisation.
 		/// </summary>
 		[XmlIgnore]
-		Email = 8
+		Email = 8,
+		Issue = 9,
+		Documentation = 10,
+		Reminder = 11,
+		System = 12
 	}
 }

@@ -10,6 +10,8 @@ namespace MeldaRen.Core.Constants
 		CheckAtEntry = 1,
 		Current = 2,
 		Valid = 3,
-		ValidOverlap = 4
+		ValidOverlap = 4,
+		AddedOrAdjusted = 5,
+		ValidAndCapacity = 6
 	}
 }

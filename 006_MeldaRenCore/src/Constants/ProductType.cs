@@ -16,5 +16,11 @@ namespace MeldaRen.Core.Constants
         /// Resource with Density Checking.
         /// </summary>
         DensityResource = 2,
+        /// <summary>
+        /// The product type of a sold product (TypeInd): a standard product, or a cashless credit
+        /// top up (2, as the procedures that split top ups expect).
+        /// </summary>
+        Standard = 0,
+        CashlessCredit = 2,
     }
 }

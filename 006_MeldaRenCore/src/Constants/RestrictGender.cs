@@ -10,6 +10,11 @@ namespace MeldaRen.Core.Constants
 
         Female_Restriction,
 
-        No_Restriction
+        No_Restriction,
+
+        /// <summary>
+        /// Open to all genders: the same as No_Restriction.
+        /// </summary>
+        All = No_Restriction
     }
 }

@@ -47,6 +47,10 @@ namespace MeldaRen.Core.Constants
         /// <summary>
         /// Occurs when a vending transaction and the subscription has not yet started
         /// </summary>
-        Not_Yet_Started = 2048
+        Not_Yet_Started = 2048,
+        /// <summary>
+        /// A usage subscription whose renewal was cancelled and whose usage is all used up.
+        /// </summary>
+        Both_CancelRenewal_Usage_Completed = 4096
     }
 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using MeldaRen.Core.Business;
 using MeldaRen.Core.Constants;
-using Constants=MeldaRen.Core.Constants.Common;
 using System;
 
 

@@ -1,5 +1,4 @@
 using MeldaRen.Core.Constants;
-using Constants=MeldaRen.Core.Constants.Common;
 using System;
 namespace MeldaRen.Core.Interfaces
 {

@@ -11,6 +11,7 @@ namespace MeldaRen.Core.Transport
         /// </summary>
         NotSet = -1,
         Day = 1,
-        Month = 4
+        Month = 4,
+        NONE = NotSet
     }
 }

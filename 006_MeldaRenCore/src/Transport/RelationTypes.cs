@@ -5,6 +5,10 @@ namespace MeldaRen.Core.Transport
         /// <summary>
         /// 0 means all relation types.
         /// </summary>
+        /// <summary>
+        /// -1 asks for no relations at all.
+        /// </summary>
+        None = -1,
         All = 0,
         MemberLinks = 1,
         CorporateLinks = 2

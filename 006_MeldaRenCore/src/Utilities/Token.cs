@@ -118,7 +118,7 @@ namespace MeldaRen.Core.Utilities
         }
 
         //Find the errors in the input token 
-        public enum TokenResultStatus : int { Error = -1, Empty = 0 ,PlainText = 1, Encrypted = 2}
+        public enum TokenResultStatus : int { Error = -1, Empty = 0 ,PlainText = 1, Encrypted = 2, Failure = -2, Expired = -3}
 
 
     }

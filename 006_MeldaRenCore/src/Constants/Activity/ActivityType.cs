@@ -8,6 +8,10 @@ namespace MeldaRen.Core.Constants.Activity
         Unspecified = -1,
         Activities = 0,
         Classes = 1,
-        Courses = 2
+        Courses = 2,
+        /// <summary>
+        /// Sale lines give every reservation booking (class or course) activity type 1.
+        /// </summary>
+        Booking = 1
     }
 }

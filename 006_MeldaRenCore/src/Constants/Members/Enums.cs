@@ -6,7 +6,12 @@ namespace MeldaRen.Core.Constants.Members
     public enum CredentialType
     {
         Pin = 0,
-        Password = 1
+        Password = 1,
+        /// <summary>
+        /// Site and Member name the credentials of a whole site or of members in the encryption job.
+        /// </summary>
+        Site = 2,
+        Member = 3
     }
 
     public enum MainEmailColumn : byte
@@ -90,6 +95,10 @@ namespace MeldaRen.Core.Constants.Members
         MemberID = 0,
         LoginID,
         CardID,
-        HomeEmailAddress
+        HomeEmailAddress,
+        /// <summary>
+        /// The member id, under the name some callers use.
+        /// </summary>
+        IDMembers = MemberID
     }
 }

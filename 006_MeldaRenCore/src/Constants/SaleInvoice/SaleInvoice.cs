@@ -33,7 +33,28 @@ namespace MeldaRen.Core.Constants.SaleInvoice
         /// Pocket has no explicit value and follows Bookings, so it is 4.
         /// </summary>
         [EnumMember]
-        Pocket
+        Pocket,
+
+        /// <summary>
+        /// An item sold offline and entered afterwards.
+        /// </summary>
+        [EnumMember]
+        Offline_Item = 5,
+
+        /// <summary>
+        /// Names used by some callers for the values above; they are not part of the data contract.
+        /// </summary>
+        Subscription = Subscriptions,
+        POS_Connect = POS,
+        Booking = Bookings,
+        /// <summary>
+        /// The invoices raised for a booking, found by its booking reference.
+        /// </summary>
+        SalesInvoice = Bookings,
+        /// <summary>
+        /// A booking paid through the member's basket; its link id is the booking reference.
+        /// </summary>
+        BookingBasket = Bookings
     }
 
     /// <summary>
@@ -79,10 +100,37 @@ namespace MeldaRen.Core.Constants.SaleInvoice
         Pending,
 
         /// <summary>
+        /// The amount was written off and is still counted as owed.
+        /// </summary>
+        [EnumMember]
+        WriteOff = 9,
+
+        /// <summary>
+        /// The payment attempt failed.
+        /// </summary>
+        [EnumMember]
+        Failed = 10,
+
+        /// <summary>
+        /// A line paid through a payment linked to another sale.
+        /// </summary>
+        [EnumMember]
+        LinkedPayment = 11,
+
+        /// <summary>
         /// Not_Set is 99, kept clear of the sequential values above.
         /// </summary>
         [EnumMember]
-        Not_Set = 99
+        Not_Set = 99,
+
+        /// <summary>
+        /// Names used by some callers for the values above; they are not part of the data contract.
+        /// None, UnPaid and Current are an invoice with nothing paid yet, PartialPayment one part paid.
+        /// </summary>
+        None = Unpaid,
+        UnPaid = Unpaid,
+        Current = Unpaid,
+        PartialPayment = Part_Paid
     }
 
     /// <summary>
@@ -155,5 +203,43 @@ namespace MeldaRen.Core.Constants.SaleInvoice
         Allocated,
         Voided,
         Refunded
+    }
+
+    /// <summary>
+    /// The account an invoice is raised against (AccountTypeInd, a byte column; see AccountType).
+    /// Kept as constants so that they compare with the byte directly.
+    /// </summary>
+    public static class AccountTypeInd
+    {
+        /// <summary>
+        /// A sale to the member on the normal account.
+        /// </summary>
+        public const byte MemberSale = (byte)AccountType.Normal;
+
+        /// <summary>
+        /// A normal account invoice that the member is debited with.
+        /// </summary>
+        public const byte Debit = (byte)AccountType.Normal;
+    }
+
+    /// <summary>
+    /// Where a sale or receipt was raised (LocationInd). Point of sale is 3, reception and the
+    /// call centre 2, fitness 4.
+    /// </summary>
+    public enum LocationInd
+    {
+        Undefined = 0,
+        ExternalTerminal = 5,
+        BookerSoftware = 6,
+        WellbeingKioskSoftware = 7
+    }
+
+    /// <summary>
+    /// BookAllSlotsInd of a booking: 0 (or none) books one slot of a course, 1 books all of them.
+    /// </summary>
+    public enum BookAllSlotsIndicator
+    {
+        SingleSlot = 0,
+        BookAllSlots = 1
     }
 }

@@ -24,5 +24,10 @@ namespace MeldaRen.Core.Constants.Subscriptions
         Invoicing_Account,
 
         EFT,
+
+        /// <summary>
+        /// Paid in the normal way, not collected by an interface: the same as Manual.
+        /// </summary>
+        Normal = Manual,
     }
 }

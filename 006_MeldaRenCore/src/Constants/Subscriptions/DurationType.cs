@@ -16,6 +16,14 @@ namespace MeldaRen.Core.Constants.Subscriptions
         /// <summary>
         /// DURATION_TYPE_WEEK
         /// </summary>
-        Weekly
+        Weekly,
+        /// <summary>
+        /// Names used by some callers: Month, Months and DirectDebit (monthly collections) are
+        /// Monthly, Days is Daily.
+        /// </summary>
+        Month = Monthly,
+        Months = Monthly,
+        DirectDebit = Monthly,
+        Days = Daily
     }
 }

@@ -7,6 +7,10 @@ namespace MeldaRen.Core.Constants.Subscriptions
     {
         Never,
         Unsent,
-        Sent
+        Sent,
+        /// <summary>
+        /// The email went out: the same as Sent.
+        /// </summary>
+        Successful = Sent
     }
 }

@@ -7,6 +7,11 @@ namespace MeldaRen.Core.Constants.Subscriptions
     {
         FromStartDay = 0,
 
-        Regular = 1
+        Regular = 1,
+
+        /// <summary>
+        /// Starts on the earliest day, the selected one: the same as FromStartDay.
+        /// </summary>
+        Earliest = FromStartDay
     }
 }

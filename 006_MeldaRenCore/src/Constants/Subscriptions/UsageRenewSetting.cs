@@ -7,6 +7,10 @@ namespace MeldaRen.Core.Constants.Subscriptions
     {
         Disable = 0,
         Roll,
-        Reset
+        Reset,
+        /// <summary>
+        /// A usage subscription may only be renewed once all of its usage is used.
+        /// </summary>
+        AllowRenewalOnlyIfItHasBeenFullyUtilised
     }
 }

@@ -1,4 +1,3 @@
-using MeldaRen.Core.Constants.Member;
 
 namespace MeldaRen.Core.Transport.QueryObjects
 {
