@@ -1,7 +1,6 @@
 using MeldaRen.Core.Business;
 using MeldaRen.Core.Constants;
 using MeldaRen.Core.Data;
-using MeldaRen.Core.Runtime;
 using MeldaRen.Core.Utilities;
 
 using System;
@@ -13,7 +12,6 @@ using System.Web;
 using System.Xml.Serialization;
 using MeldaRen.Core.Errors;
 using MeldaRen.Core.Buisness.EntryPoint;
-using MeldaRen.Core.Business.Map;
 using MeldaRen.Core.Data.Map;
 using MeldaRen.Core.Data.DataEntities;
 using MeldaRen.Core.Transport.QueryObjects;
@@ -259,7 +257,7 @@ namespace MeldaRen.Core.Buisness
 			string memberId = activityId;
 			// Only bookings from midnight two years ago onward are counted, so older sessions
 			// never count toward allowedSessions.
-			Bookings bookins = new Bookings(memberId, DateTime.Now.AddYears(-2).Date);
+			Business.Bookings bookins = new Business.Bookings(memberId, DateTime.Now.AddYears(-2).Date);
 			if (bookins.Count > 0)
 			{
 				if (allowedSessions == 0)
@@ -362,9 +360,9 @@ namespace MeldaRen.Core.Buisness
 			{
 				if (_serverName == null)
 				{
-					return new Correspondences();
+					return new Data.Correspondences();
 				}
-				return new Correspondences(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName);
+				return new Data.Correspondences(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName);
 			}
 
 			return CorrespondencesData;
@@ -376,9 +374,9 @@ namespace MeldaRen.Core.Buisness
 			{
 				if (_serverName == null)
 				{
-					return new SaleInvoices();
+					return new Data.SaleInvoices();
 				}
-				return new SaleInvoices(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName);
+				return new Data.SaleInvoices(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName);
 			}
 
 			return SaleInvoicesData;
@@ -390,10 +388,10 @@ namespace MeldaRen.Core.Buisness
 			{
 				if (_serverName == null)
 				{
-					return new Restrictions();
+					return new Data.Restrictions();
 				}
 
-				return new Restrictions(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName);
+				return new Data.Restrictions(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName);
 			}
 
 			return RestrictionsData;
@@ -420,10 +418,10 @@ namespace MeldaRen.Core.Buisness
 			{
 				if (_serverName == null)
 				{
-					return new Subscriptions();
+					return new Data.Subscriptions();
 				}
 
-				return new Subscriptions(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName);
+				return new Data.Subscriptions(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName);
 			}
 
 			return SubscriptionData; 
@@ -435,10 +433,10 @@ namespace MeldaRen.Core.Buisness
 			{
 				if (_serverName == null)
 				{
-					return new Members();
+					return new Data.Members();
 				}
 
-				return new Members(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName);
+				return new Data.Members(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName);
 			}
 
 			return MembersData;
@@ -450,9 +448,9 @@ namespace MeldaRen.Core.Buisness
 			{
 				if (_serverName == null)
 				{
-					return new Products();
+					return new Data.Products();
 				}
-				return new Products(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName);
+				return new Data.Products(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName);
 			}
 
 			return ProductData;
@@ -464,9 +462,9 @@ namespace MeldaRen.Core.Buisness
 			{
 				if (_serverName == null)
 				{
-					return new SaleInvoices();
+					return new Data.SaleInvoices();
 				}
-				return new SaleInvoices(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName);
+				return new Data.SaleInvoices(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName);
 			}
 
 			return SaleInvoicesData;
@@ -478,9 +476,9 @@ namespace MeldaRen.Core.Buisness
 			{
 				if (_serverName == null)
 				{
-					return new Activities();
+					return new Data.Activities();
 				}
-				return new Activities(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName);
+				return new Data.Activities(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName);
 			}
 
 			return ActivityData;
@@ -532,8 +530,8 @@ namespace MeldaRen.Core.Buisness
 				// Now, when set, replaces the clock for the search window and the current time, so
 				// results can be reproduced for a fixed moment.
 				DateTime yourClassDate = ((Now != null) ? Now.Value : DateTime.Now);
-				Nullable<int> nullValue = null;
-				List<Course> result;
+				Nullable<DateTime> nullValue = null;
+				List<Data.DataEntities.Course> result;
 				if (Now == null)
 					result = activity.GetAvailableCoursesByFreeSearchPeriod(siteId, freeSearchPeriod, tolerance, activityTypeGroup, bookingSheetId, activityDescription, dateTime, nullValue);
 				else
@@ -657,8 +655,8 @@ namespace MeldaRen.Core.Buisness
 			else
 			{
 				// This sentinel stands in for the whole result when entry is refused.
-				Course denyAccessCourse = new Course { ID = null, Description = "DenyEntry" };
-				courses = new List<Course> { denyAccessCourse };
+				Data.DataEntities.Course denyAccessCourse = new Data.DataEntities.Course { ID = null, Description = "DenyEntry" };
+				courses = new List<Data.DataEntities.Course> { denyAccessCourse };
 			}
 
 			return courses;
@@ -666,26 +664,26 @@ namespace MeldaRen.Core.Buisness
 
 		public DataTable GetActivityInfoFromGroup(string activityGroupId, int memberId, int timeSpan)
 		{
-			Activities activities = new Activities();
+			Data.Activities activities = new Data.Activities();
 			return activities.GetActivityInfoFromGroup(activityGroupId, memberId, timeSpan);
 		}
 
 		public DataTable GetActivityInfoFromGroup(string activityGroupId, int memberId, string priceLevelId, int timeSpan)
 		{
-			Activities activities = new Activities();
+			Data.Activities activities = new Data.Activities();
 			return activities.GetActivityInfoFromGroup(activityGroupId, memberId, timeSpan);
 		}
 
 		public MeldaRen.Core.Constants.Activity.ActivityType GetActivityTypeFromBookingRef(int bookingRef)
 		{
-			Activities activities = new Activities();
+			Data.Activities activities = new Data.Activities();
 			return activities.GetActivityTypeFromBookingRef(bookingRef);
 		}
 
 		public ActivityWaitingList GetBookeeCountForActivityWithWaitingList(string activityId, DateTime? startDateTime, DateTime? endDateTime, List<int> excludeDays, int timeSpan)
 		{
 			StringBuilder sbXmlExcludeDays = new StringBuilder();
-			Activities activity;
+			Data.Activities activity;
 			if (excludeDays.Count > 0)
 			{
 				sbXmlExcludeDays.Append("<root>");
@@ -695,7 +693,7 @@ namespace MeldaRen.Core.Buisness
 				sbXmlExcludeDays.Append("</root>");
 			}
 
-			activity = new Activities();
+			activity = new Data.Activities();
 			return activity.GetBookeeCountForActivityWithWaitingList(activityId, startDateTime, endDateTime, sbXmlExcludeDays.ToString(), timeSpan);
 		}
 

@@ -1,7 +1,6 @@
 using System;
 using MeldaRen.Core.Business;
 using MeldaRen.Core.Utilities;
-using MeldaRen.Core.Runtime;
 
 namespace MeldaRen.Core.Buisness
 {

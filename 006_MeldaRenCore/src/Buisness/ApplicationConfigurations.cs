@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using MeldaRen.Core;
 using MeldaRen.Core.Data;
-using MeldaRen.Core.Data.Interfaces;
 using MeldaRen.Core.Data.BaseObjects;
 using MeldaRen.Core.Transport;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using MeldaRen.Core.Data;
-using MeldaRen.Core.Data.Interfaces;
 using MeldaRen.Core.Data.BaseObjects;
 
 namespace MeldaRen.Core.Buisness

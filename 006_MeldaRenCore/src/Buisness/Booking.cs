@@ -16,10 +16,12 @@ using MeldaRen.Core.Data;
 using MeldaRen.Core.Buisness.EntryPoint;
 using MeldaRen.Core.Business;
 using MeldaRen.Core.HelperClasses;
-using MeldaRen.Core.Targeting;
 using MeldaRen.Core.Data.DataEntities;
 using ActivityType = MeldaRen.Core.Constants.Activity.ActivityType;
 using BookingDetails = MeldaRen.Core.Transport.BookingDetails;
+using IBookings = MeldaRen.Core.Data.IBookings;
+using EventLog = MeldaRen.Core.Utilities.EventLog;
+using EntryPoints = MeldaRen.Core.Buisness.EntryPoint.EntryPoints;
 
 namespace MeldaRen.Core.Buisness
 {
@@ -1391,7 +1393,7 @@ namespace MeldaRen.Core.Buisness
             switch (bookingType)
             {
                 case ActivityType.Activities:
-                    if (bookingData.CancelActivityBooking(bookingRef, pcId, bookingId, saleId, returnUsage, webUserId, useFinancials, siteIdForLogging, refundId, bookingIsChange: false) > 0)
+                    if (bookingData.CancelActivityBooking(bookingRef, pcId, bookingId, saleId, returnUsage, webUserId, useFinancials, siteIdForLogging, refundId, moveBooking: false) > 0)
                     {
                         retVal = true;
                     }
@@ -1661,7 +1663,7 @@ namespace MeldaRen.Core.Buisness
             switch (bookingType)
             {
                 case ActivityType.Activities:
-                    val = bookingData.CancelActivityBooking(bookingRef, pcId, bookingId, saleId, returnUsage, userId, useFinancials, siteIdForLogging, bookingIsChange: false);
+                    val = bookingData.CancelActivityBooking(bookingRef, pcId, bookingId, saleId, returnUsage, userId, useFinancials, siteIdForLogging, moveBooking: false);
                     result = (val > 0) ? true : false;
                     break;
                 case ActivityType.Classes:
@@ -2101,7 +2103,7 @@ namespace MeldaRen.Core.Buisness
 
         private MemberDetails GetMemberDetails(int memberId)
         {
-            Members memberData = new Members();
+            Data.Members memberData = new Data.Members();
             List<MemberDetails> members = memberData.GetMembersByDetails(memberId.ToString(), string.Empty, string.Empty);
             if (members != null && members.Count > 0)
                 return members.FirstOrDefault();

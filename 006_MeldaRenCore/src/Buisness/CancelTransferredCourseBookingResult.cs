@@ -44,7 +44,7 @@ namespace MeldaRen.Core.Buisness
         /// Gets or sets the original invoice status ind.
         /// </summary>
         /// <value>The original invoice status ind.</value>
-        public SaleInvoice.StatusInd OriginalInvoiceStatusInd { get; set; }
+        public Constants.SaleInvoice.StatusInd OriginalInvoiceStatusInd { get; set; }
 
         /// <summary>
         /// Gets or sets the original sales invoice identifier.

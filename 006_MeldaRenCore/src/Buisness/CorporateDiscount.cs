@@ -11,6 +11,6 @@ namespace MeldaRen.Core.Buisness
     {
         public IEnumerable<ProductSubscriptionTypesDiscount> OneOffDiscounts;
 
-        public SubscriptionTypesDiscount RegularDiscount;
+        public Transport.SubscriptionTypesDiscount RegularDiscount;
     }
 }

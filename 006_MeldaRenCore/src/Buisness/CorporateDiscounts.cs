@@ -46,7 +46,7 @@ namespace MeldaRen.Core.Buisness
             }
             // The regular discount decides whether any discount applies; if the regular products
             // cannot share one percentage, the one-off discounts are dropped too.
-            SubscriptionTypesDiscount regularDiscount = ToSubscriptionTypeDiscount(corporateDiscountProducts, products, discountLength);
+            Transport.SubscriptionTypesDiscount regularDiscount = ToSubscriptionTypeDiscount(corporateDiscountProducts, products, discountLength);
 
             if (regularDiscount == null)
             {
@@ -94,7 +94,7 @@ namespace MeldaRen.Core.Buisness
         /// <param name="products">Products</param>
         /// <param name="discountLength">Discount length</param>
         /// <returns>SubscriptionTypeDiscount object</returns>
-        public SubscriptionTypesDiscount ToSubscriptionTypeDiscount(IEnumerable<DiscountProduct> corporateDiscountProducts, IEnumerable<SubscriptionProductResult> products, DiscountLength discountLength)
+        public Transport.SubscriptionTypesDiscount ToSubscriptionTypeDiscount(IEnumerable<DiscountProduct> corporateDiscountProducts, IEnumerable<SubscriptionProductResult> products, DiscountLength discountLength)
         {
 
             // Regular products are those with OneOffPaymentInd 0; only their discounts can feed
@@ -103,7 +103,7 @@ namespace MeldaRen.Core.Buisness
             var nonOneOffIds = regularPrice.Select(p => p.ProductID.ToLowerInvariant());
             var nonOneOffDiscounts = corporateDiscountProducts.Where(d => nonOneOffIds.Contains(d.ProductId.ToLowerInvariant()));
 
-            SubscriptionTypesDiscount systemTypeDiscount = new SubscriptionTypesDiscount
+            Transport.SubscriptionTypesDiscount systemTypeDiscount = new Transport.SubscriptionTypesDiscount
             {
                 DiscountText = Description,
                 IsPerpetual = discountLength == DiscountLength.Perpetual,

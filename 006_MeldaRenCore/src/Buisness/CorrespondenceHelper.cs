@@ -6,7 +6,6 @@ using MeldaRen.Core.Transport.QueryObjects;
 
 using MeldaRen.Core.Constants;
 using MeldaRen.Core.Errors;
-using MeldaRen.Core.Data.DataSets;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Data.BaseObjects;
 

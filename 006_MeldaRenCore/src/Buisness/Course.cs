@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using MeldaRen.Core.Buisness.BaseObjects;
 using MeldaRen.Core.Constants;
-using MeldaRen.Core.Contracts;
 using MeldaRen.Core.Data;
 using MeldaRen.Core.Data.DataEntities;
 using MeldaRen.Core.Errors;
@@ -12,7 +11,7 @@ using MeldaRen.Core.HelperClasses;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.ResultObjects;
 using MeldaRen.Core.Transport.QueryObjects;
-using MeldaRen.Core.Transport.QueryObjects.BookingRequests;
+using static MeldaRen.Core.Transport.QueryObjects.BookingRequests;
 
 namespace MeldaRen.Core.Buisness
 {
@@ -120,7 +119,7 @@ namespace MeldaRen.Core.Buisness
             };
 
             int bookingId = 0;
-            using (HelperClasses.BookingDetails bookingDetails = new BookingDetails(false))
+            using (HelperClasses.BookingDetails bookingDetails = new HelperClasses.BookingDetails(false))
             {
                 // Create a booking Request
                 bookingId = bookingDetails.CreateBooking(createBookingRequest, out err, out bookingInfo);

@@ -27,9 +27,9 @@ namespace MeldaRen.Core.Buisness
         public DateTime ProRataDate { get; set; }
 
 
-        public SubscriptionTypesDiscount DiscountsInfo { get; private set; }
+        public Transport.SubscriptionTypesDiscount DiscountsInfo { get; private set; }
 
-        public DiscountCalculator(DiscountCategory category, SubscriptionTypesDiscount discountInfo)
+        public DiscountCalculator(DiscountCategory category, Transport.SubscriptionTypesDiscount discountInfo)
         {
             _category = category;
             this.DiscountsInfo = discountInfo;
@@ -38,7 +38,7 @@ namespace MeldaRen.Core.Buisness
             this.SetCorrectDiscountByCategory(category);
         }
 
-        public DiscountCalculator(SubscriptionTypesDiscount discountInfo)
+        public DiscountCalculator(Transport.SubscriptionTypesDiscount discountInfo)
         {
             this.DiscountsInfo = discountInfo;
         }

@@ -16,7 +16,7 @@ namespace MeldaRen.Core.Buisness
         /// tolerance and freeSearchPeriod are numeric windows passed straight to the search; null
         /// dates leave the range open.
         /// </summary>
-        List< Course> GetAvailableCourses(int memberId, string priceLevelId, string siteId, int freeSearchPeriod, int tolerance, string entryPointId, string activityTypeGroup, string bookingSheetId, string activityDescription, DateTime? dateTime, DateTime? endDateTime, ApplicationFacingType facing, bool infringeOnUnpaidSalesInBasket);
+        List<Data.DataEntities.Course> GetAvailableCourses(int memberId, string priceLevelId, string siteId, int freeSearchPeriod, int tolerance, string entryPointId, string activityTypeGroup, string bookingSheetId, string activityDescription, DateTime? dateTime, DateTime? endDateTime, ApplicationFacingType facing, bool infringeOnUnpaidSalesInBasket);
 
         /// <summary>
         /// Kept for existing callers; new code should use the request overload below.

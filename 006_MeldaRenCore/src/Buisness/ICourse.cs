@@ -11,6 +11,6 @@ namespace MeldaRen.Core.Buisness
        /// <summary>
        /// One request may return several courses, each with its sessions.
        /// </summary>
-       List< Course> GetCourseDetailsWithSessions(GetCourseRequest request); 
+       List<MeldaRen.Core.Transport.ResultObjects.Course> GetCourseDetailsWithSessions(GetCourseRequest request); 
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MeldaRen.Core.Data.DataEntities.DataProtection;
 using MeldaRen.Core.Transport;
 
 namespace MeldaRen.Core.Buisness

@@ -3,17 +3,12 @@ using System.Collections.Generic;
 using System.Transactions;
 using MeldaRen.Core.Data;
 using MeldaRen.Core.Data.DataEntities;
-using MeldaRen.Core.HelperClasses.DataStructures;
-using MeldaRen.Core.ApplicationLog;
 using MeldaRen.Core.HelperClasses;
 using MeldaRen.Core.Utilities;
-using MeldaRen.Core.Data.QueryObject;
 using MeldaRen.Core.Transport.ResultObjects;
 using MeldaRen.Core.Data.BaseObjects;
-using MeldaRen.Core.Printing;
 using System.Threading;
 using MeldaRen.Core.Transport;
-using MeldaRen.Core.Data.Reporting;
 
 namespace MeldaRen.Core.Buisness
 {

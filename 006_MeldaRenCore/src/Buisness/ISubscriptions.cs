@@ -163,13 +163,13 @@ namespace MeldaRen.Core.Buisness
 		/// Each overload below adds parameters to the one before it. Check which overload a call
 		/// binds to before adding or reordering arguments.
 		/// </summary>
-		List<SubscriptionType> GetAvailableSubscriptions(
+		List<Transport.ResultObjects.SubscriptionType> GetAvailableSubscriptions(
 				int memberId,
 				string siteId,
 				bool webBookableOnly,
 				DateTime startDateTime);
 
-		List<SubscriptionType> GetAvailableSubscriptions(
+		List<Transport.ResultObjects.SubscriptionType> GetAvailableSubscriptions(
 				int memberId,
 				string siteId,
 				bool webBookableOnly,
@@ -178,7 +178,7 @@ namespace MeldaRen.Core.Buisness
 				DateTime? collectionRunDate,
 				int noOfEFTDates);
 
-		List<SubscriptionType> GetAvailableSubscriptions(
+		List<Transport.ResultObjects.SubscriptionType> GetAvailableSubscriptions(
 				int memberId,
 				string siteId,
 				bool webBookableOnly,
@@ -191,7 +191,7 @@ namespace MeldaRen.Core.Buisness
 		/// <summary>
 		/// promoCode defaults to an empty string, so callers may leave it out.
 		/// </summary>
-		List<SubscriptionType> GetAvailableSubscriptions(
+		List<Transport.ResultObjects.SubscriptionType> GetAvailableSubscriptions(
 				int memberId, 
 				string siteId, 
 				bool webBookableOnly,
@@ -207,7 +207,7 @@ namespace MeldaRen.Core.Buisness
 		/// adhereToPlus2ProRataLogic comes before the promo code. A call that passes a string tenth
 		/// binds to the previous overload instead of this one.
 		/// </summary>
-		List<SubscriptionType> GetAvailableSubscriptions(
+		List<Transport.ResultObjects.SubscriptionType> GetAvailableSubscriptions(
 				int memberId,
 				string siteId,
 				bool webBookableOnly,
@@ -308,7 +308,7 @@ namespace MeldaRen.Core.Buisness
 			ref DateTime startDate,
 			ref Guid uniqueID);
 
-		SubscriptionTypesDiscount FetchDiscounts(
+		Transport.SubscriptionTypesDiscount FetchDiscounts(
 			string SubID,
 			string appId,
 			string siteid,

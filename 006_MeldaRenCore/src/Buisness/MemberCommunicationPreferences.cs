@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using MeldaRen.Core.Data;
-using MeldaRen.Core.Data.Constants;
 using MeldaRen.Core.Interfaces;
-using MeldaRen.Core.ServiceContracts;
 using MeldaRen.Core.Transport;
 
 namespace MeldaRen.Core.Buisness

@@ -2,7 +2,6 @@ using System;
 using MeldaRen.Core.Buisness.BaseObjects;
 using MeldaRen.Core.Constants;
 using MeldaRen.Core.Data;
-using MeldaRen.Core.Data.Constants;
 using MeldaRen.Core.Transport;
 
 namespace MeldaRen.Core.Buisness

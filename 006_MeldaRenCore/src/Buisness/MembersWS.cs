@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using MeldaRen.Core.Constants;
 using MeldaRen.Core.LoyaltyLink.BusinessObjects;
-using MeldaRen.Core.PaymentMethod;
 using MeldaRen.Core.Transport;
 using System.Web.Services;
 using MeldaRen.Core.Interfaces;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using MeldaRen.Core.Constants;
 using MeldaRen.Core.MemberReference;
-using MeldaRen.Core.PaymentMethod;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Constants.Subscriptions;
 using CollectionInterfaceInd = MeldaRen.Core.Constants.Subscriptions.CollectionInterfaceInd;

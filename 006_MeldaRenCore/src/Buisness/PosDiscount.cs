@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using MeldaRen.Core.Buisness.BaseObjects;
 using MeldaRen.Core.Data;
-using MeldaRen.Core.Data.Constants;
 using MeldaRen.Core.Transport;
 
 namespace MeldaRen.Core.Buisness

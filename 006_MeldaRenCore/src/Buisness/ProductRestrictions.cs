@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using MeldaRen.Core.Buisness.BaseObjects;
-using MeldaRen.Core.Constants.EventArg;
 using MeldaRen.Core.Data;
 using MeldaRen.Core.Constants;
 using MeldaRen.Core.Errors;
@@ -340,8 +339,8 @@ namespace MeldaRen.Core.Buisness
 
                                 switch (matchedSub.CollectioninterfaceInd)
                                 {
-                                    case Subscriptions.CollectionInterfaceInd.External:
-                                    case Subscriptions.CollectionInterfaceInd.EFT:
+                                    case Constants.Subscriptions.CollectionInterfaceInd.External:
+                                    case Constants.Subscriptions.CollectionInterfaceInd.EFT:
                                         {
                                             allowProductOnUnpaidSub = true;
                                         } break;

@@ -6,7 +6,6 @@ using MeldaRen.Core.Data;
 using MeldaRen.Core.Data.BaseObjects;
 using MeldaRen.Core.HelperClasses;
 using MeldaRen.Core.Transport.ResultObjects;
-using Product = MeldaRen.Core.Transport.Product;
 
 namespace MeldaRen.Core.Buisness
 {
@@ -76,7 +75,7 @@ namespace MeldaRen.Core.Buisness
 		/// </summary>
 		public IProductData GetProductData()
 		{
-			return ProductData ?? (ProductData = _serverName == null ? new Products() : new Products(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName));
+			return ProductData ?? (ProductData = _serverName == null ? new Data.Products() : new Data.Products(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName));
 		}
 
 		#endregion Get ProductData Class
@@ -90,7 +89,7 @@ namespace MeldaRen.Core.Buisness
 		{
             // Uses a new default Products object for each call, not GetProductData, when no data
             // object is injected.
-            var productData = ProductData ?? new Products();
+            var productData = ProductData ?? new Data.Products();
 		    DataTable dataTable = productData.GetMultipleProductsPriceDetail(memberID, productIDs, priceLevelID, selectedDateTime, siteID);
 
             if (dataTable == null)
@@ -217,7 +216,7 @@ namespace MeldaRen.Core.Buisness
 
 		public IList<Product> GetMultipleProductsDetail(List<string> productIDs)
 		{
-            var productData = ProductData ?? new Products();
+            var productData = ProductData ?? new Data.Products();
 		    DataTable dataTable = productData.GetMultipleProductsDetail(productIDs);
 
 		    if (dataTable == null)
@@ -283,7 +282,7 @@ namespace MeldaRen.Core.Buisness
 
         public bool IsProductFromCurrentSiteGroupID(string productId, string siteId)
         {
-            IProductData productData = ProductData ?? new Products();
+            IProductData productData = ProductData ?? new Data.Products();
             return productData.IsProductFromCurrentSiteGroupID(productId, siteId);
         }
 
@@ -293,7 +292,7 @@ namespace MeldaRen.Core.Buisness
 
         public Product.ProductWithPrice GetProductByBarCode(String cardId)
         {
-            var productData = ProductData ?? new Products();
+            var productData = ProductData ?? new Data.Products();
             DataTable dataTable = productData.GetProductByBarCode(cardId);                   
 
             // Only the first matching row is used. An empty result or null returns null.

@@ -4,14 +4,9 @@ using System.Linq;
 using System.Data;
 using MeldaRen.Core.Data;
 using MeldaRen.Core.Data.BaseObjects;
-using MeldaRen.Core.Data.dsTableAdapters;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.ResultObjects;
 using MeldaRen.Core.LoyaltyLink.BusinessObjects;
-using MeldaRen.Core.LoyaltyLink.DataObjects.Base;
-using MeldaRen.Core.LoyaltyLink.Interfaces;
-using MeldaRen.Core.LoyaltyLink.ValueObjects;
-using MeldaRen.Core.Buisness.Security;
 
 namespace MeldaRen.Core.Buisness
 {

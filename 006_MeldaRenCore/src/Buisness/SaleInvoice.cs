@@ -455,7 +455,7 @@ namespace MeldaRen.Core.Buisness
 
 			// The receipt location and type passed to the constructor are handed to the data layer
 			// so that PaySubInvoices can use them; with the other constructors both stay null.
-			SaleInvoices _dataSaleInvoices = new SaleInvoices(_locationIndForSalesReceipt, _typeIndForSalesReceipt);
+			Data.SaleInvoices _dataSaleInvoices = new Data.SaleInvoices(_locationIndForSalesReceipt, _typeIndForSalesReceipt);
 			// Every invoice in the list is paid with status Paid and no caId; the whole list goes
 			// in one call, and an empty list is passed on as is.
 			return _dataSaleInvoices.PaySubInvoices(invoiceDetails, Core.Constants.SaleInvoice.StatusInd.Paid, memberId, externalAuditId, paymentMethod, userId, siteId, reference, pcId,caId:null);
@@ -474,7 +474,7 @@ namespace MeldaRen.Core.Buisness
 				invoiceDetails.Add(invoice.GetDetails());
 			}
 
-			SaleInvoices _dataSaleInvoices = new SaleInvoices(_locationIndForSalesReceipt, _typeIndForSalesReceipt);
+			Data.SaleInvoices _dataSaleInvoices = new Data.SaleInvoices(_locationIndForSalesReceipt, _typeIndForSalesReceipt);
 			// This call and the transfer call always use a new SaleInvoices, never the injected
 			// _dataSaleInvoices, so a test double given to the constructor does not reach the
 			// payment path.
@@ -494,7 +494,7 @@ namespace MeldaRen.Core.Buisness
 				invoiceDetails.Add(invoice.GetDetails());
 			}
 
-			SaleInvoices _dataSaleInvoices = new SaleInvoices(_locationIndForSalesReceipt, _typeIndForSalesReceipt);
+			Data.SaleInvoices _dataSaleInvoices = new Data.SaleInvoices(_locationIndForSalesReceipt, _typeIndForSalesReceipt);
 			return _dataSaleInvoices.TransferAndPayInvoicesWithExistingReceipt(invoiceDetails, MeldaRen.Core.Constants.SaleInvoice.StatusInd.Paid, memberId, externalAuditId, paymentMethod, userId, siteId, reference, pcid, accountType, salesReceiptStatus, out totalPaid);
 		}
 
@@ -502,7 +502,7 @@ namespace MeldaRen.Core.Buisness
 
 		public string GetInvoiceDescription(int invoiceId)
 		{
-			SaleInvoices _dataSaleInvoice = new SaleInvoices();
+			Data.SaleInvoices _dataSaleInvoice = new Data.SaleInvoices();
 
 			return _dataSaleInvoice.GetInvoiceDescription(invoiceId);
 		}
@@ -525,7 +525,7 @@ namespace MeldaRen.Core.Buisness
 
 		public List<SaleInvoiceProduct> GetInvoicesProducts(List<int> invoiceIds)
 		{
-			SaleInvoices _saleInvoices = new SaleInvoices();
+			Data.SaleInvoices _saleInvoices = new Data.SaleInvoices();
             // The IDs are sent as one comma separated string, so an empty list gives an empty
             // string to the query.
             string invoiceIdsInStringFormat = invoiceIds.ToCommaSeparatedString();
@@ -534,7 +534,7 @@ namespace MeldaRen.Core.Buisness
 
 		public bool Void()
 		{
-			SaleInvoices _dataSaleInvoice = new SaleInvoices();
+			Data.SaleInvoices _dataSaleInvoice = new Data.SaleInvoices();
 
 			// Void acts on the current _ID; on a new object that was never loaded this is 0.
 			return _dataSaleInvoice.Void(_ID);

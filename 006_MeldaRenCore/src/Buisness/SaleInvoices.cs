@@ -1732,7 +1732,7 @@ namespace MeldaRen.Core.Buisness
                 {
                     detail.BookingRef = Convert.ToString(detail.LinkId);
                 }
-                if (detail.BookAllSlotInd == (int)SaleInvoice.BookAllSlotsIndicator.BookAllSlots && detail.ActivityType == (int)MeldaRen.Core.Constants.Activity.ActivityType.Booking && detail.ChargeProductsOnceInd.HasValue &&
+                if (detail.BookAllSlotInd == (int)Constants.SaleInvoice.BookAllSlotsIndicator.BookAllSlots && detail.ActivityType == (int)MeldaRen.Core.Constants.Activity.ActivityType.Booking && detail.ChargeProductsOnceInd.HasValue &&
                     detail.ProduceOneInvoiceInd == 1)
                 {
                     // Book-all-slots bookings charged as one invoice repeat the same booking
@@ -1804,7 +1804,7 @@ namespace MeldaRen.Core.Buisness
             foreach (var details in saleRefundDetails)
             {
                 details.Quantity = details.Quantity == 0 ? 1 : details.Quantity; // I4G5 - 1124091
-                if (details.BookAllSlotInd == (int) SaleInvoice.BookAllSlotsIndicator.BookAllSlots &&
+                if (details.BookAllSlotInd == (int) Constants.SaleInvoice.BookAllSlotsIndicator.BookAllSlots &&
                     details.ActivityType == (int) MeldaRen.Core.Constants.Activity.ActivityType.Booking &&
                     details.ChargeProductsOnceInd.HasValue &&
                     details.ProduceOneInvoiceInd == 1)

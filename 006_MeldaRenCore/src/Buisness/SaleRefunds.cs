@@ -5,7 +5,6 @@ using System.Linq;
 
 using MeldaRen.Core.Data;
 using MeldaRen.Core.Data.BaseObjects;
-using MeldaRen.Core.Data.DataSets;
 using MeldaRen.Core.Errors;
 using MeldaRen.Core.Properties;
 using MeldaRen.Core.Transport;

@@ -7,9 +7,7 @@ using System.Linq;
 using System.Text;
 using MeldaRen.Core.Data;
 using MeldaRen.Core.Buisness.BaseObjects;
-using MeldaRen.Core.Common;
 using MeldaRen.Core.Transport.ResultObjects;
-using Meldaren.Core.Helpers.Extensions;
 using MeldaRen.Core.HelperClasses;
 
 namespace MeldaRen.Core.Buisness
@@ -104,7 +102,7 @@ namespace MeldaRen.Core.Buisness
 
         }
 
-        public List<SubscriptionType> GetAvailableSubscriptions(int memberId, string siteId, bool webBookableOnly)
+        public List<Transport.ResultObjects.SubscriptionType> GetAvailableSubscriptions(int memberId, string siteId, bool webBookableOnly)
         {
             using (var subscriptions = new Subscriptions())
             {
@@ -129,7 +127,7 @@ namespace MeldaRen.Core.Buisness
             }
         }
 
-        public List<SubscriptionType> GetAvailableSubscriptionsWithoutPrice(List<string> subTypeGroupIds, int memberId, string siteId, bool webBookableOnly, DateTime startDate, string priceLevelId = "", bool? filterCorporateSubscriptions = null, bool upgradeDowngrade = false)
+        public List<Transport.ResultObjects.SubscriptionType> GetAvailableSubscriptionsWithoutPrice(List<string> subTypeGroupIds, int memberId, string siteId, bool webBookableOnly, DateTime startDate, string priceLevelId = "", bool? filterCorporateSubscriptions = null, bool upgradeDowngrade = false)
         {
             using (var subscriptions = new Subscriptions())
             {
@@ -144,7 +142,7 @@ namespace MeldaRen.Core.Buisness
             }
         }
 
-        public List<SubscriptionType> GetAvailableSubscriptions(int memberId, string siteId, bool webBookableOnly, DateTime startDateTime)
+        public List<Transport.ResultObjects.SubscriptionType> GetAvailableSubscriptions(int memberId, string siteId, bool webBookableOnly, DateTime startDateTime)
         {
             // An unknown member throws an ArgumentException before any pricing is done.
             var member = GetMembersData().Retrieve(memberId);
@@ -167,7 +165,7 @@ namespace MeldaRen.Core.Buisness
                 // counted twice. E.g. products 50 and 20 with fee 20 gives Price 50.
                 sd.Price = (subDetail.lstMrmSubProducts.Sum(e => e.Price) - subDetail.startupFee);
                 sd.PriceTotal = subDetail.FinalPrice;
-                sd.NextCollectionDate = getEndDate(subDetail.duration, (Subscriptions.DurationType)subDetail.durationType, subDetail.subStartDay, subDetail.cutOffDay, startDateTime, subDetail.SubStartMonth, subDetail.CutOffMonth, false);
+                sd.NextCollectionDate = getEndDate(subDetail.duration, (Constants.Subscriptions.DurationType)subDetail.durationType, subDetail.subStartDay, subDetail.cutOffDay, startDateTime, subDetail.SubStartMonth, subDetail.CutOffMonth, false);
                 // Collection falls the day after the current period ends, e.g. an end date of 31
                 // Jan gives 1 Feb.
                 sd.NextCollectionDate = sd.NextCollectionDate.Value.AddDays(1);
@@ -175,17 +173,17 @@ namespace MeldaRen.Core.Buisness
             return availableSubs;
         }
 
-        public List<SubscriptionType> GetAvailableSubscriptions(int memberId, string siteId, bool webBookableOnly, DateTime startDateTime, bool? useEFTDateModule, DateTime? collectionRunDate, int noOfEFTDates)
+        public List<Transport.ResultObjects.SubscriptionType> GetAvailableSubscriptions(int memberId, string siteId, bool webBookableOnly, DateTime startDateTime, bool? useEFTDateModule, DateTime? collectionRunDate, int noOfEFTDates)
         {
             return GetAvailableSubscriptions(memberId, siteId, webBookableOnly, startDateTime, useEFTDateModule, collectionRunDate, noOfEFTDates, new string[0]);
         }
 
-        public List<SubscriptionType> GetAvailableSubscriptions(int memberId, string siteId, bool webBookableOnly, DateTime startDateTime, bool? useEFTDateModule, DateTime? collectionRunDate, int noOfEFTDates, IEnumerable<string> subTypeIdsToInclude)
+        public List<Transport.ResultObjects.SubscriptionType> GetAvailableSubscriptions(int memberId, string siteId, bool webBookableOnly, DateTime startDateTime, bool? useEFTDateModule, DateTime? collectionRunDate, int noOfEFTDates, IEnumerable<string> subTypeIdsToInclude)
         {
             return GetAvailableSubscriptions(memberId, siteId, webBookableOnly, startDateTime, useEFTDateModule, collectionRunDate, noOfEFTDates, subTypeIdsToInclude, null, "");
         }
 
-        public List<SubscriptionType> GetAvailableSubscriptions(int memberId, string siteId, bool webBookableOnly, DateTime startDateTime, bool? useEFTDateModule, DateTime? collectionRunDate, int noOfEFTDates, IEnumerable<string> subTypeIdsToInclude, string appId, bool adhereToPlus2ProRataLogic, string promoCode = "")
+        public List<Transport.ResultObjects.SubscriptionType> GetAvailableSubscriptions(int memberId, string siteId, bool webBookableOnly, DateTime startDateTime, bool? useEFTDateModule, DateTime? collectionRunDate, int noOfEFTDates, IEnumerable<string> subTypeIdsToInclude, string appId, bool adhereToPlus2ProRataLogic, string promoCode = "")
         {
             // Stored on the instance before delegating, so later pricing on this object uses this
             // pro-rata setting until it is set again.
@@ -206,7 +204,7 @@ namespace MeldaRen.Core.Buisness
                 //sub start date
                 validSub.SubValidStart.Date <= startDate.Date
                 &&
-                (validSub.CollectionInterfaceInd == Subscriptions.CollectionInterfaceInd.External || validSub.CollectionInterfaceInd == Subscriptions.CollectionInterfaceInd.EFT)
+                (validSub.CollectionInterfaceInd == Constants.Subscriptions.CollectionInterfaceInd.External || validSub.CollectionInterfaceInd == Constants.Subscriptions.CollectionInterfaceInd.EFT)
                 &&
                 (
                     //automatic renewal end date
@@ -239,19 +237,19 @@ namespace MeldaRen.Core.Buisness
         /// </summary>
         private static DateTime NextCycleEndDate(ValidSubscriptionForMember validSub)
         {
-            if (validSub.DurationType == Subscriptions.DurationType.Monthly)
+            if (validSub.DurationType == Constants.Subscriptions.DurationType.Monthly)
             {
                 DateTime temp = validSub.SubValidEnd;
                 temp = temp.AddMonths(validSub.Duration);
                 return temp.Date;
             }
-            else if (validSub.DurationType == Subscriptions.DurationType.Weekly)
+            else if (validSub.DurationType == Constants.Subscriptions.DurationType.Weekly)
             {
                 DateTime temp = validSub.SubValidEnd;
                 temp = temp.AddDays(validSub.Duration * 7);
                 return temp.Date;
             }
-            else if (validSub.DurationType == Subscriptions.DurationType.Daily)
+            else if (validSub.DurationType == Constants.Subscriptions.DurationType.Daily)
             {
                 DateTime temp = validSub.SubValidEnd;
                 temp = temp.AddDays(validSub.Duration);
@@ -261,7 +259,7 @@ namespace MeldaRen.Core.Buisness
                 return validSub.SubValidEnd;
         }
 
-        public List<SubscriptionType> GetValidMemberSubscription(int memberId, DateTime startDateTime) 
+        public List<Transport.ResultObjects.SubscriptionType> GetValidMemberSubscription(int memberId, DateTime startDateTime) 
         {
             ISubscriptionData sd = GetSubscriptionData();
             return sd.GetValidMemberSubscription(memberId, startDateTime);
@@ -274,7 +272,7 @@ namespace MeldaRen.Core.Buisness
         /// site has both the direct-debit module and set dates on; otherwise they come back
         /// unpriced.
         /// </summary>
-        public List<SubscriptionType> GetAvailableSubscriptions(int memberId, string siteId, bool webBookableOnly, DateTime startDateTime, bool? useEFTDateModule, DateTime? collectionRunDate, int noOfEFTDates, IEnumerable<string> subTypeIdsToInclude, string appId, string promoCode = "")
+        public List<Transport.ResultObjects.SubscriptionType> GetAvailableSubscriptions(int memberId, string siteId, bool webBookableOnly, DateTime startDateTime, bool? useEFTDateModule, DateTime? collectionRunDate, int noOfEFTDates, IEnumerable<string> subTypeIdsToInclude, string appId, string promoCode = "")
         {
             var member = GetMembersData().Retrieve(memberId);
             if (member == null)
@@ -287,7 +285,7 @@ namespace MeldaRen.Core.Buisness
             // An empty or null include list means no filtering; otherwise only listed sub type ids
             // are kept, in the stored order.
             var filteredSubs = (subTypeIdsToInclude != null && subTypeIdsToInclude.Count() > 0) ?
-                                new List<SubscriptionType>(availableSubs.Where(s => subTypeIdsToInclude.Contains(s.SubTypeId))) : availableSubs;
+                                new List<Transport.ResultObjects.SubscriptionType>(availableSubs.Where(s => subTypeIdsToInclude.Contains(s.SubTypeId))) : availableSubs;
 
             // Releases the reference to the unfiltered list; filteredSubs may still be that same
             // list when no filter was applied.
@@ -322,7 +320,7 @@ namespace MeldaRen.Core.Buisness
                         SubscriptionDetailsResult sub;
                         // Daily subs collect on the fixed debit date; other duration types fall
                         // through to the normal end-date calculation even with the EFT module on.
-                        if (sd.DurationType == Subscriptions.DurationType.Daily)
+                        if (sd.DurationType == Constants.Subscriptions.DurationType.Daily)
                         {
                             if (collectionRunDate.HasValue)
                             {
@@ -362,7 +360,7 @@ namespace MeldaRen.Core.Buisness
                                 sd.PriceProRata = sub.FinalPrice - sub.startupFee;
                                 sd.Price = (sub.lstMrmSubProducts.Sum(e => e.Price) - sub.startupFee);
                                 sd.PriceTotal = sub.FinalPrice;
-                                sd.NextCollectionDate = getEndDate(sub.duration, (Subscriptions.DurationType)sub.durationType, sub.subStartDay, sub.cutOffDay, startDateTime, sub.SubStartMonth, sub.CutOffMonth, false);
+                                sd.NextCollectionDate = getEndDate(sub.duration, (Constants.Subscriptions.DurationType)sub.durationType, sub.subStartDay, sub.cutOffDay, startDateTime, sub.SubStartMonth, sub.CutOffMonth, false);
                                 sd.NextCollectionDate = sd.NextCollectionDate.Value.AddDays(1);
 
                                 AddProductDetails(sd, sub.lstMrmSubProducts);
@@ -390,7 +388,7 @@ namespace MeldaRen.Core.Buisness
                         sd.PriceProRata = sub.FinalPrice - sub.startupFee;
                         sd.Price = (sub.lstMrmSubProducts.Sum(e => e.Price) - sub.startupFee);
                         sd.PriceTotal = sub.FinalPrice;
-                        sd.NextCollectionDate = getEndDate(sub.duration, (Subscriptions.DurationType)sub.durationType, sub.subStartDay, sub.cutOffDay, startDateTime, sub.SubStartMonth, sub.CutOffMonth, false);
+                        sd.NextCollectionDate = getEndDate(sub.duration, (Constants.Subscriptions.DurationType)sub.durationType, sub.subStartDay, sub.cutOffDay, startDateTime, sub.SubStartMonth, sub.CutOffMonth, false);
                         sd.NextCollectionDate = sd.NextCollectionDate.Value.AddDays(1);
 
                         AddProductDetails(sd, sub.lstMrmSubProducts);

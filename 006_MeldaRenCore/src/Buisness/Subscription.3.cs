@@ -5,14 +5,11 @@ using System.Data;
 using System.Linq;
 using MeldaRen.Core.Buisness.BaseObjects;
 using MeldaRen.Core.Business;
-using MeldaRen.Core.Business.Calendar;
 using MeldaRen.Core.Constants;
 using MeldaRen.Core.Constants.Subscriptions;
 using MeldaRen.Core.Data;
-using MeldaRen.Core.DataTutorials;
 using MeldaRen.Core.HelperClasses;
 using MeldaRen.Core.Interfaces;
-using MeldaRen.Core.Managers;
 using MeldaRen.Core.Properties;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.ResultObjects;
@@ -22,7 +19,7 @@ namespace MeldaRen.Core.Buisness
     public partial class Subscription : BaseBusinessObject, ISubscriptions
     {
         private SubscriptionDetailsResult PopulateSubDicounts(string appId,
-            SubscriptionType subscriptionType,
+            Transport.ResultObjects.SubscriptionType subscriptionType,
             SubscriptionDetailsParameters param,
             bool useEFT,
             DateTime? collectionRunDate,
@@ -225,13 +222,13 @@ namespace MeldaRen.Core.Buisness
         /// Splits products by OneOffPaymentInd: 1 is a one-off item and any other value is a
         /// recurring product. Both lists are replaced, never merged.
         /// </summary>
-        private void AddProductDetails(SubscriptionType subscription, IEnumerable<SubscriptionProductResult> products)
+        private void AddProductDetails(Transport.ResultObjects.SubscriptionType subscription, IEnumerable<SubscriptionProductResult> products)
         {
-            List<SubscriptionType.Product> oneOffProducts = new List<SubscriptionType.Product>();
-            List<SubscriptionType.Product> subscriptionProducts = new List<SubscriptionType.Product>();
+            List<Transport.ResultObjects.SubscriptionType.Product> oneOffProducts = new List<Transport.ResultObjects.SubscriptionType.Product>();
+            List<Transport.ResultObjects.SubscriptionType.Product> subscriptionProducts = new List<Transport.ResultObjects.SubscriptionType.Product>();
             foreach (SubscriptionProductResult subscriptionProduct in products)
             {
-                SubscriptionType.Product product = new SubscriptionType.Product()
+                Transport.ResultObjects.SubscriptionType.Product product = new Transport.ResultObjects.SubscriptionType.Product()
                 {
                     Id = subscriptionProduct.ProductID,
                     Price = subscriptionProduct.Price,
@@ -472,17 +469,17 @@ namespace MeldaRen.Core.Buisness
             return subscriptions.AddFixedPriceSubscriptionProducts(fixPrice, productId, subscriptionReference);
         }
 
-        public SubscriptionTypesDiscount FetchDiscounts(string subId, string appId, string siteid,
+        public Transport.SubscriptionTypesDiscount FetchDiscounts(string subId, string appId, string siteid,
             DateTime? startDate = default(DateTime?), string promoCode = "")
         {
-            SubscriptionTypesDiscount search = new SubscriptionTypesDiscount()
+            Transport.SubscriptionTypesDiscount search = new Transport.SubscriptionTypesDiscount()
             {
                 SubTypeID = subId,
                 AppID = appId,
                 SiteID = siteid,
                 IsActive = true
             };
-            List<SubscriptionTypesDiscount> result;
+            List<Transport.SubscriptionTypesDiscount> result;
 
             Data.Promotions promotions = new Data.Promotions();
             Promotion promotion = null;
@@ -519,7 +516,7 @@ namespace MeldaRen.Core.Buisness
             // no row covers the start date, falls back to rows starting after it that also have a
             // SubStartDate, earliest SubStartDate first. Returns null when the list is null or
             // nothing matches.
-            SubscriptionTypesDiscount lSubscriptionTypesDiscount = result == null ? null :
+            Transport.SubscriptionTypesDiscount lSubscriptionTypesDiscount = result == null ? null :
                  result.Count(p => (p.SiteID == siteid || string.IsNullOrEmpty(p.SiteID)) &&
                           (((p.StartDate <= startDate || p.StartDate ==
                           null)//Give precedence to start dates previous or current to subscription start.

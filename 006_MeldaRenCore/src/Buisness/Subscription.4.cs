@@ -8,7 +8,6 @@ using Constants = MeldaRen.Core.Constants;
 using Data = MeldaRen.Core.Data;
 using Helpers = MeldaRen.Core.HelperClasses;
 using Interfaces = MeldaRen.Core.Interfaces;
-using Resources = MeldaRen.Core.Resources;
 using Transport = MeldaRen.Core.Transport;
 using Utils = MeldaRen.Core.Utilities;
 
@@ -323,7 +322,7 @@ namespace MeldaRen.Core.Buisness
 					}
 
 					//---Index to check if Discount was applied when remembership is auto and if Discount is not None
-					copyOfSub.IsRegularDiscountApplied = sub.autoRenew.HasValue && sub.autoRenew.Value && discountCalc.DiscountsInfo.IsRegularDiscountApplied(sub.autoRenew) &&
+					copyOfSub.IsRegularDiscountApplied = sub.autoRenew == 1 && discountCalc.DiscountsInfo.IsRegularDiscountApplied(sub.autoRenew) &&
 																							 discountCalc.DiscountsInfo.DiscountTypeRegular != null && discountCalc.DiscountsInfo.DiscountTypeRegular.ToLower() != "none";
 				}
 

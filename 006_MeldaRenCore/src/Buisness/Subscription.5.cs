@@ -5,11 +5,8 @@ using System.Linq;
 
 using MeldaRen.Core.Buisness.BaseObjects;
 using MeldaRen.Core.Data;
-using MeldaRen.Core.Extensions;
-using MeldaRen.Core.MkeLogging;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.ResultObjects;
-using MeldaRen.Core.Utility;
 
 namespace MeldaRen.Core.Buisness {
 	public partial class Subscription : BaseBusinessObject, ISubscriptions {		
@@ -166,7 +163,7 @@ namespace MeldaRen.Core.Buisness {
 				// start date above, those always pass this test.
 				if (existingDisc != null && existingDisc.DiscountTypeInd > 0 && ((subDetailsParams.IsDiscounted && subDetailsParams.StartDate <= subDetailsParams.DiscountUntil.Value) || (subDetailsParams.IsFixPrice && subDetailsParams.StartDate <= subDetailsParams.FixPriceUntil.Value))) { 
 
-					var disc = new SubscriptionTypesDiscount();
+					var disc = new Transport.SubscriptionTypesDiscount();
 					disc.DiscountTypeRegular = ((DiscountType)existingDisc.DiscountTypeInd).ToString();
 					disc.DiscountTypeRegularValue = existingDisc.DiscountToApply;
 

@@ -1,21 +1,12 @@
 using System;
 using System.Linq;
-using MeldaRen.Core.Config;
 using MeldaRen.Core.Data;
 using MeldaRen.Core.Buisness.BaseObjects;
-using MeldaRen.Core.Data.Linq;
 using MeldaRen.Core.HelperClasses;
 using MeldaRen.Core.Interfaces;
-using MeldaRen.Core.SubscriptionTypeProcesses;
 using MeldaRen.Core.Transport;
-using MeldaRen.Core.Transport.BusinessObjects;
-using MeldaRen.Core.Transport.EventArgs;
-using MeldaRen.Core.Transport.MessageObjects;
-using MeldaRen.Core.Transport.Reports;
 using MeldaRen.Core.Transport.ResultObjects;
-using MeldaRen.Core.Transport.Settings;
 using MeldaRen.Core.Utilities;
-using MeldaRen.Core.Utilities.Validation.SprocValidation;
 
 namespace MeldaRen.Core.Buisness
 {
@@ -432,7 +423,7 @@ namespace MeldaRen.Core.Buisness
         /// the current-term and next-term prices onto productInfo. noOfTerms is 0 unless both a
         /// part-year amount and at least 12 months beyond it exist.
         /// </summary>
-        private decimal GetProRataYearlyPrice(ref SubscriptionProductResult productInfo, SubscriptionProductDetail subscriptionProduct, SubscriptionTypesDiscount discountInfo, int duration, int fixedSubStartDay, int cutOffDay, int fixedSubStartMonth, DateTime SelectedDate, DateTime SelectedEndDate, int autoRenewal, out int noOfTerms)
+        private decimal GetProRataYearlyPrice(ref SubscriptionProductResult productInfo, SubscriptionProductDetail subscriptionProduct, Transport.SubscriptionTypesDiscount discountInfo, int duration, int fixedSubStartDay, int cutOffDay, int fixedSubStartMonth, DateTime SelectedDate, DateTime SelectedEndDate, int autoRenewal, out int noOfTerms)
         {
             int terms = 0, numberOfTerms = 0; DiscountCalculator discountCalculator = new DiscountCalculator(discountInfo);
             decimal price = 0m, dailyProRataPriceNextTerm = 0m, dailyProRataPrice = 0m, dailyPrice = 0m, amountToPay = 0m, amountToPayNextTerm = 0m;
@@ -619,7 +610,7 @@ namespace MeldaRen.Core.Buisness
         /// introDiscountApplied is never set here, so the regular discount is always left to
         /// ApplyDiscountOnPeriodAndProrata.
         /// </summary>
-        internal decimal GetProRataMonthlyPrice(ref SubscriptionProductResult productInfo, SubscriptionProductDetail subscriptionProduct, SubscriptionTypesDiscount discountInfo, int duration, int fixedSubStartDay, int cutOffDay, DateTime SelectedDate, DateTime SelectedEndDate, int autoRenewal, out int noOfTerms, int decimalPlaces = 2, bool useRealCutOff = false)
+        internal decimal GetProRataMonthlyPrice(ref SubscriptionProductResult productInfo, SubscriptionProductDetail subscriptionProduct, Transport.SubscriptionTypesDiscount discountInfo, int duration, int fixedSubStartDay, int cutOffDay, DateTime SelectedDate, DateTime SelectedEndDate, int autoRenewal, out int noOfTerms, int decimalPlaces = 2, bool useRealCutOff = false)
         {
             DiscountCalculator discountCalculator = new DiscountCalculator(discountInfo);
             decimal gross;

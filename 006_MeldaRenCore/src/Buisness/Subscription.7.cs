@@ -1,13 +1,9 @@
 using MeldaRen.Core.Constants;
-using MeldaRen.Core.Factory;
+using MeldaRen.Core.Constants.Subscriptions;
 using MeldaRen.Core.Interfaces;
-using MeldaRen.Core.Payments.Mobile;
-using MeldaRen.Core.Procedures;
 using MeldaRen.Core.Transport;
-using MeldaRen.Core.Transport.Request;
 using MeldaRen.Core.Transport.ResultObjects;
 using MeldaRen.Core.Utilities;
-using MeldaRen.Core.Utilities.Resources;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -55,7 +51,7 @@ namespace MeldaRen.Core.Buisness
         /// <param name="subscriptionProducts"></param>
         /// <param name="autoRenewal"></param>
         /// <param name="addInRenewalPrices"></param>
-        private void FillSubscriptionProductsForRenewal(SubscriptionProductResult productInfo, SubscriptionProducts subscriptionProducts, MeldaRen.Core.Transport.SubscriptionTypesDiscount discountInfo, int autoRenewal, bool addInRenewalPrices)
+        private void FillSubscriptionProductsForRenewal(SubscriptionProductResult productInfo, SubscriptionProducts subscriptionProducts, MeldaRen.Core.Transport.SubscriptionTypesDiscount discountInfo, int autoRenewal, bool addInRenewalPrices = false)
         {
             if (subscriptionProducts != null)
             {

@@ -5,12 +5,8 @@ using System.Linq;
 using MeldaRen.Core.Buisness.BaseObjects;
 using MeldaRen.Core.Business;
 using MeldaRen.Core.Constants;
-using MeldaRen.Core.EFModels.Adapters;
-using MeldaRen.Core.Exceptions;
 using MeldaRen.Core.Interfaces;
-using MeldaRen.Core.interfaces.BPM;
 using MeldaRen.Core.Transport;
-using MeldaRen.Core.Transport.BPM;
 using MeldaRen.Core.Transport.QueryObjects;
 using MeldaRen.Core.Transport.ResultObjects;
 using MeldaRen.Core.Utilities;
@@ -24,7 +20,7 @@ namespace MeldaRen.Core.Buisness
         /// </summary>
         public SubscriptionProducts GetDiscountedPrice(List<SubscriptionProductResult> lstMrmSubProducts, DateTime SelectedDate, DateTime SelectedEndDate,
             int fixedSubStartDay, int cuttOffDay, int durationType, int duration, int proRata, int fixedSubStartMonth,
-            SubscriptionTypesDiscount subscriptionTypesDiscount, int autoRenewal, out decimal proRataPrice, out decimal startupFee, DateTime? discountUntilDate, out int noOfTerms,
+            Transport.SubscriptionTypesDiscount subscriptionTypesDiscount, int autoRenewal, out decimal proRataPrice, out decimal startupFee, DateTime? discountUntilDate, out int noOfTerms,
             ref List<SubscriptionProductResult> upFrontStartupProduct, ref List<SubscriptionProductResult> chargedOnDDProduct,
             ChargeSubscriptionExtrasOn chargeOneOffFeeOn, ChargeSubscriptionExtrasOn chargeProRataOn, DateTime NextDirectDebitDate, bool isSubscriptionViewOrRenewSelected = false, bool isMeldaren360FOH = false,
             int decimalPlaces = 2, IEnumerable<ProductSubscriptionTypesDiscount> individualOneOffDiscounts = null,bool useRealCutOff=false)
@@ -127,7 +123,7 @@ namespace MeldaRen.Core.Buisness
                             // overridden amount is charged as it is.
                             if (productInfo.PriceOverridden)
                             {
-                                discountCalculatorForStandardProduct = new DiscountCalculator((SubscriptionTypesDiscount)null);
+                                discountCalculatorForStandardProduct = new DiscountCalculator((Transport.SubscriptionTypesDiscount)null);
                             }
                             else
                             {
@@ -293,7 +289,7 @@ namespace MeldaRen.Core.Buisness
         /// Converts the member-relative discount types to a plain "fix" price for this product. For
         /// example, 20 percent off a price of 50 gives a fixed value of 40.
         /// </summary>
-        internal void SetRegularValueAndTypeForFixDiscounts(SubscriptionTypesDiscount subscriptionTypesDiscount, decimal price, bool isMeldaren360FOH)
+        internal void SetRegularValueAndTypeForFixDiscounts(Transport.SubscriptionTypesDiscount subscriptionTypesDiscount, decimal price, bool isMeldaren360FOH)
         {
             var amount = price;
             if (subscriptionTypesDiscount.DiscountTypeRegular.StringToDiscountType() == DiscountType.FixMemberAmountOff)
@@ -315,7 +311,7 @@ namespace MeldaRen.Core.Buisness
             }
         }
         
-        public decimal CalculateDiscountedOneOffs(SubscriptionTypesDiscount subDiscount, SubscriptionDetailsResult sub, int memberId, string priceLevelId, IEnumerable<ProductSubscriptionTypesDiscount> individualOneOffs)
+        public decimal CalculateDiscountedOneOffs(Transport.SubscriptionTypesDiscount subDiscount, SubscriptionDetailsResult sub, int memberId, string priceLevelId, IEnumerable<ProductSubscriptionTypesDiscount> individualOneOffs = null)
         {
             var discountedOneOffTotal = 0M;
             var subscriptionOneOff = new MeldaRen.Core.Data.Subscriptions().GetSubscriptionOneOffProductsWithPrices(sub.SubId, priceLevelId, memberId);
@@ -339,7 +335,7 @@ namespace MeldaRen.Core.Buisness
             return discountedOneOffTotal;
         }
 
-        private DiscountCalculator GetDiscountedOneOffProduct(SubscriptionTypesDiscount subscriptionTypesDiscount, string productId, ref decimal defaultPrice, ProductSubscriptionTypesDiscount individualDiscount)
+        private DiscountCalculator GetDiscountedOneOffProduct(Transport.SubscriptionTypesDiscount subscriptionTypesDiscount, string productId, ref decimal defaultPrice, ProductSubscriptionTypesDiscount individualDiscount)
         {
             DiscountCalculator discountCalculator = null;
             // && binds tighter than ||, so the block also runs when only an individual discount is

@@ -201,7 +201,7 @@ namespace MeldaRen.Core.Buisness
             SystemConfiguration systemConfiguration = new SystemConfiguration();
             // When no data layer was injected, a new SystemConfigurations is created for this call
             // only. The other methods follow the same fallback.
-            ISystemConfigurations systemConfigurationData = this.SystemConfigurationData ?? new SystemConfigurations();
+            ISystemConfigurations systemConfigurationData = this.SystemConfigurationData ?? new Data.SystemConfigurations();
 
             SystemConfigurationDetails details = systemConfigurationData.RetrieveNextValue(nextItemID, siteID, autoUpdate);
 
@@ -229,7 +229,7 @@ namespace MeldaRen.Core.Buisness
         public string GetDirectDebitReference(string siteId)
         {
             SystemConfiguration systemConfiguration = new SystemConfiguration();
-            ISystemConfigurations systemConfigurationData = this.SystemConfigurationData ?? new SystemConfigurations();
+            ISystemConfigurations systemConfigurationData = this.SystemConfigurationData ?? new Data.SystemConfigurations();
 
             // The bank account reference prefix is tried first. When it is null or empty, the
             // DatabasePrefix setting for the same site is read instead.
@@ -309,7 +309,7 @@ namespace MeldaRen.Core.Buisness
         /// <returns>Value</returns>
         private string GetValueFromConfig(string siteId, string key)
         {
-            ISystemConfigurations systemConfigurationData = this.SystemConfigurationData ?? new SystemConfigurations();
+            ISystemConfigurations systemConfigurationData = this.SystemConfigurationData ?? new Data.SystemConfigurations();
             return systemConfigurationData.GetConfigurationValue(key, siteId);
         }
 
@@ -320,7 +320,7 @@ namespace MeldaRen.Core.Buisness
         /// <returns>Config Value list</returns>
         public List<SystemConfigurationDetails> GetSystemConfigurationList(string siteId, string configId)
         {
-            ISystemConfigurations systemConfigurationData = this.SystemConfigurationData ?? new SystemConfigurations();
+            ISystemConfigurations systemConfigurationData = this.SystemConfigurationData ?? new Data.SystemConfigurations();
             return systemConfigurationData.GetConfigurationList(siteId,configId);
         }
 
@@ -337,7 +337,7 @@ namespace MeldaRen.Core.Buisness
             if (configIds == null || configIds.Count == 0)
                 throw new ArgumentNullException("Configuration Ids");
             
-            ISystemConfigurations objSystemConfigurations = this.SystemConfigurationData ?? new SystemConfigurations();
+            ISystemConfigurations objSystemConfigurations = this.SystemConfigurationData ?? new Data.SystemConfigurations();
 
             IList<SystemConfigurationDetails> configurationValues = objSystemConfigurations.Retrieve(siteId, configIds);
 
@@ -352,7 +352,7 @@ namespace MeldaRen.Core.Buisness
         /// <returns>VerifoneDevice Object</returns>
         public VerifoneDevice GetVerifoneDevice(string siteId)
         {
-            ISystemConfigurations objSystemConfigurations = this.SystemConfigurationData ?? new SystemConfigurations();
+            ISystemConfigurations objSystemConfigurations = this.SystemConfigurationData ?? new Data.SystemConfigurations();
 
             VerifoneDevice verifoneDevice = objSystemConfigurations.GetVerifoneDevice(siteId);
             // The PIN is always decrypted, but the supervisor PIN only when it has a value. An
@@ -371,7 +371,7 @@ namespace MeldaRen.Core.Buisness
         /// <returns>Verifone Device List</returns>
         public IList<VerifoneDevice> GetVerifoneDevicesWithPaging(VerifoneDeviceSearchWithPaging deviceSearchInfo)
         {
-            ISystemConfigurations objSystemConfigurations = this.SystemConfigurationData ?? new SystemConfigurations();
+            ISystemConfigurations objSystemConfigurations = this.SystemConfigurationData ?? new Data.SystemConfigurations();
 
             IList<VerifoneDevice> verifoneDeviceList = objSystemConfigurations.GetVerifoneDevicesWithPaging(deviceSearchInfo);
 
@@ -385,7 +385,7 @@ namespace MeldaRen.Core.Buisness
         /// <returns>Device Count</returns>
         public int GetVerifoneDeviceCount(string siteId)
         {
-            ISystemConfigurations objSystemConfigurations = this.SystemConfigurationData ?? new SystemConfigurations();
+            ISystemConfigurations objSystemConfigurations = this.SystemConfigurationData ?? new Data.SystemConfigurations();
 
             int vDiveceCount = objSystemConfigurations.GetVerifoneDeviceCount(siteId);
 
@@ -407,7 +407,7 @@ namespace MeldaRen.Core.Buisness
             // matches how the read path treats it.
             device.SupervisorPin = string.IsNullOrEmpty(device.SupervisorPin)?device.SupervisorPin:Crypto.Encryptor(device.SupervisorPin, CryptoAlgorithmTypeEnum.Original);
 
-            ISystemConfigurations objSystemConfigurations = this.SystemConfigurationData ?? new SystemConfigurations();
+            ISystemConfigurations objSystemConfigurations = this.SystemConfigurationData ?? new Data.SystemConfigurations();
 
             int deviceId = objSystemConfigurations.AddVerifoneDevice(device);
 
@@ -427,7 +427,7 @@ namespace MeldaRen.Core.Buisness
             device.SupervisorPin = string.IsNullOrEmpty(device.SupervisorPin) ? device.SupervisorPin : Crypto.Encryptor(device.SupervisorPin, CryptoAlgorithmTypeEnum.Original);
 
 
-            ISystemConfigurations objSystemConfigurations = this.SystemConfigurationData ?? new SystemConfigurations();
+            ISystemConfigurations objSystemConfigurations = this.SystemConfigurationData ?? new Data.SystemConfigurations();
 
             objSystemConfigurations.EditVerifoneDevice(device);
         }
@@ -438,7 +438,7 @@ namespace MeldaRen.Core.Buisness
         /// <param name="siteId">Site Id</param>
         public void DeleteVerifoneDevice(string siteId)
         {
-            ISystemConfigurations objSystemConfigurations = this.SystemConfigurationData ?? new SystemConfigurations();
+            ISystemConfigurations objSystemConfigurations = this.SystemConfigurationData ?? new Data.SystemConfigurations();
 
             objSystemConfigurations.DeleteVerifoneDevice(siteId);
         }
@@ -453,7 +453,7 @@ namespace MeldaRen.Core.Buisness
         {
             // This always uses a new SystemConfigurations and ignores SystemConfigurationData. The
             // using block disposes it once the single retrieve is done.
-            using (SystemConfigurations systemConfigurationData = new SystemConfigurations())
+            using (Data.SystemConfigurations systemConfigurationData = new Data.SystemConfigurations())
             {
                 var details = systemConfigurationData.Retrieve(this.SystemConfigurationId, this.SiteId);
                 // When the row is not loaded, the object keeps the id and site id set by the

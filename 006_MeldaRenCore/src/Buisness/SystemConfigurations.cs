@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using ConstSystemConfigurations = MeldaRen.Core.Constants.SystemConfigurations;
 
 using MeldaRen.Core.Data;
 using MeldaRen.Core.Transport;

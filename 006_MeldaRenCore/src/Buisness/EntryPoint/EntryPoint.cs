@@ -1,5 +1,4 @@
 using MeldaRen.Core.Buisness.BaseObjects;
-using MeldaRen.Core.Buisness.Logic;
 using MeldaRen.Core.Constants;
 using MeldaRen.Core.Data.BaseObjects;
 using MeldaRen.Core.Transport;
@@ -354,7 +353,7 @@ namespace MeldaRen.Core.Buisness.EntryPoint
         /// <summary>
         /// Null unless the object was built from EntryPointDetails.
         /// </summary>
-        public MeldaRen.Core.Buisness.Logic.Restrictions Restrictions
+        public MeldaRen.Core.Buisness.EntryPoint.Restrictions Restrictions
         {
             get
             {
@@ -362,7 +361,7 @@ namespace MeldaRen.Core.Buisness.EntryPoint
             }
         }
 
-        public MeldaRen.Core.Buisness.Logic.Infringements Infringements
+        public MeldaRen.Core.Buisness.EntryPoint.Infringements Infringements
         {
             get
             {
@@ -372,8 +371,8 @@ namespace MeldaRen.Core.Buisness.EntryPoint
         #endregion
 
         #region Private Members
-        private MeldaRen.Core.Buisness.Logic.Restrictions _restrictions = null;
-        private MeldaRen.Core.Buisness.Logic.Infringements _infringements = null;
+        private MeldaRen.Core.Buisness.EntryPoint.Restrictions _restrictions = null;
+        private MeldaRen.Core.Buisness.EntryPoint.Infringements _infringements = null;
         #endregion
         
         #region Constructors
