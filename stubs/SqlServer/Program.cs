@@ -62,6 +62,8 @@ namespace SqlServerStandIn
         readonly MemoryStream _buf = new MemoryStream();
         readonly BinaryWriter _w;
         MySqlConnection _db;
+        string _loginDatabase;
+        int _reset;
         int _packetSize = 4096;
         long _transaction;
 
@@ -79,6 +81,7 @@ namespace SqlServerStandIn
                 for (byte[] body; (body = ReadMessage(out byte type)) != null;)
                 {
                     _buf.SetLength(0);
+                    if (_reset != 0 && _db != null) ResetSession();
                     if (!Handle(type, new TdsReader(body))) break;
                 }
             }
@@ -101,6 +104,7 @@ namespace SqlServerStandIn
             {
                 if (!ReadFully(header, 8)) return null;
                 type = header[0];
+                _reset |= header[1] & 0x18;                         // RESETCONNECTION(SKIPTRAN): a pooled connection taken again
                 var part = new byte[(header[2] << 8 | header[3]) - 8];
                 if (!ReadFully(part, part.Length)) return null;
                 body.Write(part, 0, part.Length);
@@ -116,7 +120,7 @@ namespace SqlServerStandIn
         }
 
         /// <summary>Sends what the handlers wrote to _buf as one message of type 0x04 (tabular result).</summary>
-        void Send(byte type = 0x04)
+        void Send()
         {
             byte[] all = _buf.ToArray();
             int room = _packetSize - 8, id = 1, at = 0;
@@ -125,7 +129,7 @@ namespace SqlServerStandIn
                 int n = Math.Min(room, all.Length - at);
                 bool last = at + n == all.Length;
                 var packet = new byte[n + 8];
-                packet[0] = type;
+                packet[0] = 0x04;
                 packet[1] = (byte)(last ? 0x01 : 0x00);
                 packet[2] = (byte)((n + 8) >> 8);
                 packet[3] = (byte)(n + 8);
@@ -152,10 +156,11 @@ namespace SqlServerStandIn
                         else if (type == 0x0E) TransactionRequest(r);
                         else throw new TdsError(0, $"TDS message type 0x{type:X2} is not handled by the stand-in");
                     }
-                    catch (Exception ex) when (ex is MySqlException || ex is TdsError || ex is NotSupportedException || ex is InvalidCastException || ex is FormatException || ex is OverflowException)
+                    catch (Exception ex)
                     {
                         int number = ex is MySqlException my ? my.Number : ex is TdsError te ? te.Number : 0;
                         Console.WriteLine("error {0}: {1}", number, ex.Message);
+                        _buf.SetLength(0);                          // no half-written token goes out
                         WriteError(number, ex.Message, 16);
                         WriteDone(type == 0x03 ? DoneProc : Done, DoneError, 0, 0);
                     }
@@ -185,7 +190,7 @@ namespace SqlServerStandIn
         bool Login(TdsReader r)
         {
             _packetSize = Math.Max(512, Math.Min(32767, BitConverter.ToInt32(Fixed(r, 8, 4), 0)));
-            string user = LoginString(r, 40), password = LoginString(r, 44, true), database = LoginString(r, 68);
+            string user = LoginString(r, 40), password = LoginString(r, 44, true), database = _loginDatabase = LoginString(r, 68);
             try
             {
                 var csb = new MySqlConnectionStringBuilder
@@ -220,6 +225,14 @@ namespace SqlServerStandIn
             return true;
         }
 
+        /// <summary>As SQL Server does for a pooled connection taken again: no open transaction, the login's database.</summary>
+        void ResetSession()
+        {
+            if ((_reset & 0x08) != 0) Execute("ROLLBACK", new List<MySqlParameter>());
+            _reset = 0;
+            if (_loginDatabase.Length > 0 && _db.Database != _loginDatabase) _db.ChangeDatabase(_loginDatabase);
+        }
+
         static byte[] Fixed(TdsReader r, int offset, int n) { r.Pos = offset; return r.Bytes(n); }
 
         /// <summary>A string of LOGIN7 whose offset and length stand at the given place; the password is unscrambled.</summary>
@@ -239,7 +252,9 @@ namespace SqlServerStandIn
             r.SkipAllHeaders();
             string sql = r.Chars((r.Remaining()) / 2);
             Console.WriteLine("batch: " + sql.Split('\n')[0]);
+            string database = _db.Database;
             long count = Query(Tsql(sql), new List<MySqlParameter>(), Done);
+            if (_db.Database != database) EnvChange(1, _db.Database, database);     // after USE
             WriteDone(Done, count >= 0 ? DoneCount : (ushort)0, 0, Math.Max(count, 0));
         }
 

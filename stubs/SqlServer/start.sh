@@ -12,7 +12,9 @@ if ! mariadb-admin ping >/dev/null 2>&1; then
     service mariadb start >/dev/null
     for _ in $(seq 30); do mariadb-admin ping >/dev/null 2>&1 && break; sleep 1; done
 fi
-mariadb -e "CREATE USER IF NOT EXISTS '$login'@'%' IDENTIFIED BY '$password';
+# SQL Server's master catalog is an empty database here
+mariadb -e "CREATE DATABASE IF NOT EXISTS master;
+            CREATE USER IF NOT EXISTS '$login'@'%' IDENTIFIED BY '$password';
             CREATE USER IF NOT EXISTS '$login'@'localhost' IDENTIFIED BY '$password';
             GRANT ALL ON *.* TO '$login'@'%' WITH GRANT OPTION; GRANT ALL ON *.* TO '$login'@'localhost' WITH GRANT OPTION;"
 pidfile=/tmp/sqlserver-standin-$port.pid
