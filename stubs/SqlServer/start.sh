@@ -19,7 +19,7 @@ mariadb -e "CREATE DATABASE IF NOT EXISTS master;
             GRANT ALL ON *.* TO '$login'@'%' WITH GRANT OPTION; GRANT ALL ON *.* TO '$login'@'localhost' WITH GRANT OPTION;"
 pidfile=/tmp/sqlserver-standin-$port.pid
 if [ -f "$pidfile" ] && kill -0 "$(cat "$pidfile")" 2>/dev/null; then exit 0; fi
-dotnet build SqlServerStandIn.csproj -nologo -v q -clp:ErrorsOnly >/dev/null
+dotnet build SqlServerStandIn.csproj -nologo -v q -clp:ErrorsOnly >/tmp/sqlserver-standin-build.log || { cat /tmp/sqlserver-standin-build.log; exit 1; }
 exe=bin${BuildSlot:+.$BuildSlot}/Debug/SqlServerStandIn.exe
 SQLSERVER_STANDIN_PORT=$port nohup mono "$exe" >"/tmp/sqlserver-standin-$port.log" 2>&1 &
 echo $! >"$pidfile"
