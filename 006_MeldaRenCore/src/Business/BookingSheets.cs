@@ -6,6 +6,7 @@ using MeldaRen.Core.HelperClasses;
 using static MeldaRen.Core.Transport.BookingInfo;
 using MeldaRen.Core.Transport.ResultObjects;
 using Booking = MeldaRen.Core.Transport.ResultObjects.Booking;
+using OpeningTimes = MeldaRen.Core.HelperClasses.OpeningTimes;
 
 namespace MeldaRen.Core.Business
 {

@@ -25,7 +25,7 @@ namespace MeldaRen.Core.Business
 		public List<SubType> GetSubsTypesWithPaging(string subTypeGroupId, string subTypeId, int pageNumber, int pageSize, int sortBy, int sortOrder)
 		{
 			// Each call creates its own Subscriptions instance; no state is kept between calls.
-			Subscriptions _subscription = new Subscriptions();
+			Data.Subscriptions _subscription = new Data.Subscriptions();
 			return _subscription.GetSubsTypesWithPaging(subTypeGroupId, subTypeId, pageNumber, pageSize, sortBy, sortOrder);
 		}
 		
@@ -37,7 +37,7 @@ namespace MeldaRen.Core.Business
 		/// <returns></returns>
 		public int GetSubsTypesCount(string subTypeGroupId, string subTypeId)
 		{
-			Subscriptions _subscription = new Subscriptions();
+			Data.Subscriptions _subscription = new Data.Subscriptions();
 			return _subscription.GetSubsTypesCount(subTypeGroupId, subTypeId);
 		}
 
@@ -49,7 +49,7 @@ namespace MeldaRen.Core.Business
 		public SubType GetSubType(string subTypeId)
 		{	
 			SubType subType = null;
-			Subscriptions _subscription = new Subscriptions();			
+			Data.Subscriptions _subscription = new Data.Subscriptions();			
 			// Asks for page 1 with page size 1, so at most the first matching subtype comes back.
 			// The group filter is passed as null.
 			List< SubType > subsTypes= _subscription.GetSubsTypesWithPaging(null, subTypeId, 1, 1, 1, 0);
@@ -66,7 +66,7 @@ namespace MeldaRen.Core.Business
 		/// <param name="subType"></param>
 		public void UpdateSubType(SubType subType)
 		{			
-			Subscriptions _subscription = new Subscriptions();
+			Data.Subscriptions _subscription = new Data.Subscriptions();
 			_subscription.UpdateSubsType(subType);
 		}
 	}

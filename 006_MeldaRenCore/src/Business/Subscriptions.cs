@@ -11,6 +11,7 @@ using MeldaRen.Core.Constants;
 using System.Data;
 using System.Data.SqlClient;
 using Restrictions = MeldaRen.Core.Buisness.EntryPoint.Restrictions;
+using CorporateDiscounts = MeldaRen.Core.Buisness.CorporateDiscounts;
 
 namespace MeldaRen.Core.Business
 {

@@ -738,7 +738,7 @@ namespace MeldaRen.Core.HelperClasses
 
                         fetchedSlot = courseSlots;
                     }
-                    else if (!fetchedSlot.Exists(slot => slot.SlotStatus == BookingSheetSlot.SlotStatuses.Available || (bookingRequest.MemberId == 0 && slot.SlotStatus == BookingSheetSlot.SlotStatuses.Booked && activityDetails.ReservationTypeDetails == ActivityDetails.ReservationType.None && slot.MaxBookees > slot.BookeesCount)))
+                    else if (!fetchedSlot.Exists(slot => slot.SlotStatus == BookingSheetSlot.SlotStatuses.Available || (bookingRequest.MemberId == 0 && slot.SlotStatus == BookingSheetSlot.SlotStatuses.Booked && activityDetails.ReservationTypeDetails == ActivityDetails.ReservationType.NotApplicable && slot.MaxBookees > slot.BookeesCount)))
                     {
                         errorMessage = new ErrorMessage(CustomErrorMessages.NoSlotsInTimeSpanSpecified, bookingRequest.StartDateTime, endDateTimeToPass);
 

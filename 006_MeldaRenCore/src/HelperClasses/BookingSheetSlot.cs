@@ -22,6 +22,15 @@ namespace MeldaRen.Core.HelperClasses
     using IBookings = MeldaRen.Core.Data.IBookings;
     using Product = MeldaRen.Core.Buisness.Product;
     using ProductRestrictions = MeldaRen.Core.Buisness.ProductRestrictions;
+    using Activities = MeldaRen.Core.Data.Activities;
+    using Booking = MeldaRen.Core.Buisness.Booking;
+    using Correspondences = MeldaRen.Core.Data.Correspondences;
+    using MemberBasket = MeldaRen.Core.Data.MemberBasket;
+    using Members = MeldaRen.Core.Data.Members;
+    using Products = MeldaRen.Core.Data.Products;
+    using SaleInvoices = MeldaRen.Core.Data.SaleInvoices;
+    using SubscriptionType = MeldaRen.Core.Transport.ResultObjects.SubscriptionType;
+    using Subscriptions = MeldaRen.Core.Data.Subscriptions;
 
     /// <summary>
     /// BookingSheet Slot has two roles. First is to get the list of available 
@@ -391,9 +400,9 @@ namespace MeldaRen.Core.HelperClasses
                 memberDetails,
                 DateTime.Now, //  Entry Points will take care of current system date against slot date time by default.
                 DateTime.Now, //  Entry Points will take care of current system date against slot date time by default.
-                doRestrictionsCheck: true,
-                doMemberBlockCheck: true,
-                applicationFacingType: facing,
+                doFullCheck: true,
+                isForBookingOrActivity: true,
+                facing: facing,
                 infringeOnUnpaidSalesInBasket: infringeOnUnpaidSalesInBasket) || entryPoint.EntryStatus == EntrypointResponse.DenyEntry)
             {
                 var emptyTime = new BookingSheetSlot
@@ -952,19 +961,19 @@ namespace MeldaRen.Core.HelperClasses
             MeldaRen.Core.Buisness.ProductObjectPool productObjectPool = new MeldaRen.Core.Buisness.ProductObjectPool(
                     product: new MeldaRen.Core.Buisness.Product(
                         productData: ProductData, 
-                        DBName: this._dbName, 
-                        ServerName: this._serverName, 
-                        UserId: this._userId, 
-                        Password: this._password, 
-                        UseTrustedSecurity: this._useTrustedSecurity, 
-                        ApplicationName: this._applicationName), 
+                        dbName: this._dbName, 
+                        serverName: this._serverName, 
+                        userId: this._userId, 
+                        password: this._password, 
+                        useTrustedSecurity: this._useTrustedSecurity, 
+                        applicationName: this._applicationName), 
                     productData: ProductData,
-                    DBName: _dbName, 
-                    ServerName: _serverName, 
-                    UserId: _userId, 
-                    Password: _password, 
-                    UseTrustedSecurity: _useTrustedSecurity, 
-                    ApplicationName: _applicationName
+                    dbName: _dbName, 
+                    serverName: _serverName, 
+                    userId: _userId, 
+                    password: _password, 
+                    useTrustedSecurity: _useTrustedSecurity, 
+                    applicationName: _applicationName
                 );
             
             // Restrictions and basic details are loaded before price levels, because the pool's

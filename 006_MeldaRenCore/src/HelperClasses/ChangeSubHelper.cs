@@ -9,6 +9,8 @@ using MeldaRen.Core.Constants;
 using MeldaRen.Core.Transport.QueryObjects;
 using MeldaRen.Core.LoyaltyLink.StoredProcedure;
 using MeldaRen.Core.Data;
+using SystemConfigurations = MeldaRen.Core.Data.SystemConfigurations;
+using SaleInvoices = MeldaRen.Core.Data.SaleInvoices;
 
 namespace MeldaRen.Core.HelperClasses
 {

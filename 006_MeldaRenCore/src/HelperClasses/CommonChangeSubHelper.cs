@@ -11,6 +11,8 @@ using MeldaRen.Core.LoyaltyLink.StoredProcedure;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.QueryObjects;
 using MeldaRen.Core.Transport.ResultObjects;
+using Members = MeldaRen.Core.Data.Members;
+using Correspondences = MeldaRen.Core.Data.Correspondences;
 
 namespace MeldaRen.Core.HelperClasses
 {

@@ -465,14 +465,14 @@ namespace MeldaRen.Core.HelperClasses
         private DateTime GetNextInstallmentDate(SubscriptionDetailsResult sub, int collectionNumber)
         {
 
-            switch ((Subscriptions.DurationType)(sub.durationType))
+            switch ((Constants.Subscriptions.DurationType)(sub.durationType))
             {
-                case Subscriptions.DurationType.Daily:
+                case Constants.Subscriptions.DurationType.Daily:
                     // Collection 1 is NextDebitDate itself; e.g. duration 2 daily and collection 3
                     // gives NextDebitDate plus 4 days.
                     return sub.NextDebitDate.Value.AddDays((collectionNumber - 1) * sub.duration);
 
-                case Subscriptions.DurationType.Weekly:
+                case Constants.Subscriptions.DurationType.Weekly:
                     return sub.NextDebitDate.Value.AddDays((collectionNumber - 1) * sub.duration * 7);
 
                 default:

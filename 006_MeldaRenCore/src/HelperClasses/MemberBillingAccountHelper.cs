@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Linq.Expressions;
+using Members = MeldaRen.Core.Data.Members;
 
 namespace MeldaRen.Core.HelperClasses
 {
@@ -56,11 +57,11 @@ namespace MeldaRen.Core.HelperClasses
                         throw new Exception("Top amount should be equal or greater than total unpaid Sales amount");
 
                     var salesInvoiceIds = memberUnpaidSales.AsEnumerable().Select(p => p.Field<int>("ID")).ToList();
-                    var saleInvoices = new List<SaleInvoice>();
+                    var saleInvoices = new List<Buisness.SaleInvoice>();
 
                     foreach (int salesInvoiceId in salesInvoiceIds)
                     {
-                        var si = new SaleInvoice(salesInvoiceId);
+                        var si = new Buisness.SaleInvoice(salesInvoiceId);
 
                         // Any invoice without its own reference takes on the top-up's reference
                         // before its details are gathered.

@@ -58,7 +58,7 @@ namespace MeldaRen.Core.HelperClasses
 
         private Server CreateServer(string connectionString)
         {
-            return new Server(new ServerConnection(new System.Data.SqlClient.SqlConnection(connectionString)));
+            return new Server(new ServerConnection(new Microsoft.Data.SqlClient.SqlConnection(connectionString)));
         }
 
         /// <summary>

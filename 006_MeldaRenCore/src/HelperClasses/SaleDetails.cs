@@ -12,6 +12,11 @@ using MeldaRen.Core.MemberReference;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.QueryObjects;
 using PaymentMethodDetails = MeldaRen.Core.Data.PaymentMethodDetails;
+using MemberBasket = MeldaRen.Core.Data.MemberBasket;
+using Members = MeldaRen.Core.Data.Members;
+using SaleInvoices = MeldaRen.Core.Data.SaleInvoices;
+using SystemConfigurations = MeldaRen.Core.Data.SystemConfigurations;
+using WebPayments = MeldaRen.Core.Data.WebPayments;
 
 namespace MeldaRen.Core.HelperClasses
 {
@@ -110,7 +115,7 @@ namespace MeldaRen.Core.HelperClasses
                 return false;
 
             //Prepare Receipt
-            var config = new SystemConfigurations(paymentSiteID);
+            var config = new Buisness.SystemConfigurations(paymentSiteID);
             // With no explicit method, invoices above zero use the web payment method and others
             // use the default method from the site configuration.
             var receiptPaymentMethodId = paymentMethodID ?? (invoice.Total > 0 ? config["WebPaymentMethod"] : config["DefaultPaymentMethod"]);
@@ -693,7 +698,7 @@ namespace MeldaRen.Core.HelperClasses
                 throw new ArgumentException("Reference cannot be greater than 25 characters", "Reference");
             }
 
-            Sites sites = new Sites();
+            Data.Sites sites = new Data.Sites();
             dt = sites.GetSiteById(paymentSiteID);
             if (dt == null || dt.Rows.Count == 0)
             {
@@ -903,7 +908,7 @@ namespace MeldaRen.Core.HelperClasses
             }
 
             // Validate SiteId
-            Sites sites = new Sites();
+            Data.Sites sites = new Data.Sites();
             dt = sites.GetSiteById(paymentSiteID);
             if (dt == null || dt.Rows.Count == 0)
             {

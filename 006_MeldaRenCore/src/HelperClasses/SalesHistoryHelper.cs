@@ -9,6 +9,10 @@ using MeldaRen.Core.Data.BaseObjects;
 using MeldaRen.Core.Transport.ResultObjects;
 using MeldaRen.Core.Utilities;
 using System.Data;
+using Correspondences = MeldaRen.Core.Data.Correspondences;
+using Restrictions = MeldaRen.Core.Data.Restrictions;
+using Members = MeldaRen.Core.Data.Members;
+using Products = MeldaRen.Core.Data.Products;
 
 namespace MeldaRen.Core.HelperClasses
 {

@@ -4,6 +4,7 @@ using MeldaRen.Core.Constants.Subscriptions;
 using MeldaRen.Core.Data;
 using MeldaRen.Core.Errors;
 using System;
+using PaymentMethodDetails = MeldaRen.Core.Buisness.PaymentMethodDetails;
 
 
 namespace MeldaRen.Core.HelperClasses

@@ -401,7 +401,7 @@ namespace MeldaRen.Core.HelperClasses
                 // or Booked when this member holds it.
                 if (resourceInd == 2) // Resource required
                 {
-                    notAvailableSlot.SlotStatus = dataRow.IsNull("MemberId") ? SlotStatus.Available : SlotStatus.Booked;
+                    notAvailableSlot.SlotStatus = dataRow.IsNull("MemberId") ? SlotStatus.Available : SlotStatus.BookedBySelf;
                     notAvailableSlot.ActivityId = Convert.ToString(dataRow["ActivityId"]);
                     notAvailableSlot.DateFrom = Convert.ToDateTime(dataRow["StartDateTime"]);
                     notAvailableSlot.DateTo = Convert.ToDateTime(dataRow["EndDateTime"]);
@@ -428,7 +428,7 @@ namespace MeldaRen.Core.HelperClasses
                 {
                     DataColumnCollection columns = dataRow.Table.Columns;
                     
-                    notAvailableSlot.SlotStatus = dataRow.IsNull("MemberId") ? SlotStatus.Unavailable : SlotStatus.Booked;
+                    notAvailableSlot.SlotStatus = dataRow.IsNull("MemberId") ? SlotStatus.Unavailable : SlotStatus.BookedBySelf;
 
                     if (notAvailableSlot.SlotStatus == SlotStatus.Unavailable)
                     {
@@ -456,7 +456,7 @@ namespace MeldaRen.Core.HelperClasses
                 else
                 {
                     // No Activity? That's strange.
-                    notAvailableSlot.SlotStatus = dataRow.IsNull("MemberId") ? SlotStatus.Unavailable : SlotStatus.Booked;
+                    notAvailableSlot.SlotStatus = dataRow.IsNull("MemberId") ? SlotStatus.Unavailable : SlotStatus.BookedBySelf;
 
                     if(notAvailableSlot.SlotStatus == SlotStatus.Unavailable)
                     {

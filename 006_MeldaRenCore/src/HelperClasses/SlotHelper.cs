@@ -9,6 +9,10 @@ using MeldaRen.Core.Constants;
 using MeldaRen.Core.Constants.Booking;
 using MeldaRen.Core.Data;
 using MeldaRen.Core.Errors;
+using Products = MeldaRen.Core.Data.Products;
+using Activities = MeldaRen.Core.Data.Activities;
+using Members = MeldaRen.Core.Data.Members;
+using EntryPoints = MeldaRen.Core.Buisness.EntryPoint.EntryPoints;
 
 namespace MeldaRen.Core.HelperClasses
 {

@@ -131,7 +131,7 @@ namespace MeldaRen.Core.HelperClasses
         {
             if (!string.IsNullOrEmpty(value))
             {
-                value = Crypto.Encryptor(value, CryptoAlgorithmTypeEnum.SH1);
+                value = Crypto.Encryptor(value, CryptoAlgorithmTypeEnum.Rijndael_SHA1_128);
             }
             _wcsl.SaveItem(reference, (int)type, key, value);
         }
@@ -150,7 +150,7 @@ namespace MeldaRen.Core.HelperClasses
                     // skipped here rather than decrypted.
                     if (!string.IsNullOrEmpty(Convert.ToString(row["Value"])))
                     {
-                        row["Value"] = Crypto.Decryptor(row["Value"].ToString(), CryptoAlgorithmTypeEnum.SH1);
+                        row["Value"] = Crypto.Decryptor(row["Value"].ToString(), CryptoAlgorithmTypeEnum.Rijndael_SHA1_128);
                     }
                 }
 
