@@ -1,5 +1,4 @@
 using System;
-using MeldaRen.Core.Exceptions;
 using System.Data.SqlClient;
 
 namespace MeldaRen.Core.Errors

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using MeldaRen.Core.Google.Objects;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.ResultObjects;
 namespace MeldaRen.Core.Interfaces

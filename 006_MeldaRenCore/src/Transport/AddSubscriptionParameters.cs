@@ -1,5 +1,4 @@
 using System;
-using MeldaRen.Core.Business.Sales;
 using MeldaRen.Core.Constants;
 using MeldaRen.Core.Transport.ResultObjects;
 

@@ -1,7 +1,5 @@
 namespace MeldaRen.Core.Transport
 {
-    using MeldaRen.Core.Buisness;
-
     /// <summary>
     /// Starts as NotSet so a new period does not pass IsExists until a type is set.
     /// </summary>
@@ -10,7 +8,7 @@ namespace MeldaRen.Core.Transport
         public NoticePeriod()
         {
             // set the type as not set by default to avoid any problems
-            this.DurationType = MeldaRen.Core.Buisness.NoticeDurationType.NotSet;
+            this.DurationType = NoticeDurationType.NotSet;
         }
         
         public int Duration { get; set; }
@@ -23,7 +21,7 @@ namespace MeldaRen.Core.Transport
         /// </summary>
         public bool IsExists()
         {
-            return Duration >= 0 && DurationType != MeldaRen.Core.Buisness.NoticeDurationType.NotSet;
+            return Duration >= 0 && DurationType != NoticeDurationType.NotSet;
         }
     }
 }

@@ -3,10 +3,11 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using MeldaRen.Core.Data;
+using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.ResultObjects;
 using MeldaRen.Core.Utilities;
 
-namespace MeldaRen.Core.Transport
+namespace MeldaRen.Core.Buisness
 {
     /// <summary>
     /// Per-request cache of product restrictions, basic details and prices keyed by time slot, so
@@ -73,8 +74,8 @@ namespace MeldaRen.Core.Transport
         {
             return ProductData ?? (ProductData =
                                                _serverName == null
-                                                   ? (IProductData)new Products()
-                                                   : new Products(_dbName, _serverName, _userId, _password, _useTrustedSecurity,
+                                                   ? (IProductData)new Data.Products()
+                                                   : new Data.Products(_dbName, _serverName, _userId, _password, _useTrustedSecurity,
                                                                   _applicationName));
         }
 
@@ -210,7 +211,7 @@ namespace MeldaRen.Core.Transport
             }
             // Unlike GetProductData this ignores the stored connection settings, and a data source
             // it creates is not cached.
-            IProductData productData = ProductData ?? (IProductData)new Products();
+            IProductData productData = ProductData ?? (IProductData)new Data.Products();
             _productDetailsByPricelevelAndDateRange = productData.GetMultipleProductDetailsByPricelevelAndDateRange(String.Join(",", productIds.ToArray()), memberPriceLevelId, memberId, startDateTime, endDateTime, isInfringed, siteID, duration, frequency);
             // Only a data source made here is disposed; an injected one belongs to the caller.
             if (ProductData == null) productData.Dispose();

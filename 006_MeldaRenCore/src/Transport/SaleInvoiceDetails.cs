@@ -48,7 +48,7 @@ namespace MeldaRen.Core.Transport
         public int DishonourBookingId { get; set; }
         public decimal SubscriptionDiscountAmount { get; set; }
         public string PaymentDescription { get; set; }
-        public Subscriptions.CollectionInterfaceInd CollectionInterfaceInd { get; set; }
+        public Constants.Subscriptions.CollectionInterfaceInd CollectionInterfaceInd { get; set; }
         public int DiscountLinkId { get; set; }
 
         /// <summary>

@@ -49,7 +49,7 @@ namespace MeldaRen.Core.Utilities
             // empty.
             try
             {
-                crypting.CryptResultData = Crypto.Encryptor(plainText, CryptoAlgorithmTypeEnum.RijndaelManaged);
+                crypting.CryptResultData = Crypto.Encryptor(plainText, CryptoAlgorithmTypeEnum.Rijndael_SHA1_128);
                 crypting.Success = true;
             }
             catch (Exception)
@@ -73,7 +73,7 @@ namespace MeldaRen.Core.Utilities
             // A wrong key or malformed input returns Success false rather than throwing.
             try
             {
-                crypting.CryptResultData = Crypto.Decryptor(encryptedText, CryptoAlgorithmTypeEnum.RijndaelManaged);
+                crypting.CryptResultData = Crypto.Decryptor(encryptedText, CryptoAlgorithmTypeEnum.Rijndael_SHA1_128);
                 crypting.Success = true;
             }
             catch (Exception)

@@ -244,7 +244,7 @@ namespace MeldaRen.Core.Utilities
             var membersSalesInfoList = new List<MembersSalesInfo>();
             var saleInvoiceIds = salesInvoices.Select(s => s.ID).ToList();
 
-            var saleInvoice = new SaleInvoice();
+            var saleInvoice = new Buisness.SaleInvoice();
             var salesInvoiceProducts = saleInvoice.GetInvoicesProducts(saleInvoiceIds);
 
             if (salesInvoiceProducts != null)
@@ -287,7 +287,7 @@ namespace MeldaRen.Core.Utilities
 
         public static MembersSalesInfo CreateMembersSalesInfo(this Member member,
                                                                     int? primaryMemberId,
-                                                                    SaleInvoice saleInvoice,
+                                                                    Buisness.SaleInvoice saleInvoice,
                                                                     IEnumerable<SaleInvoiceProduct> salesInvoiceProducts)
         {
             var membersSalesInfo = new MembersSalesInfo()
@@ -484,7 +484,7 @@ namespace MeldaRen.Core.Utilities
         /// <param name="source">SubscriptionTypesDiscount on which this method will be called</param>
         /// <param name="autoRenewal">1 for On</param>
         /// <returns></returns>
-        public static bool IsRegularDiscountApplied(this SubscriptionTypesDiscount source, int autoRenewal)
+        public static bool IsRegularDiscountApplied(this Transport.SubscriptionTypesDiscount source, int autoRenewal)
         {
             return (source.DiscountUntilUnit > 0 || source.IsPerpetual);
         }

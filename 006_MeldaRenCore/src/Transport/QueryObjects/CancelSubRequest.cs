@@ -1,6 +1,6 @@
 using MeldaRen.Core.Constants.Subscriptions;
 using MeldaRen.Core.Errors;
-using MeldaRen.Core.HelperClasses.SaleDetails;
+using static MeldaRen.Core.HelperClasses.SaleDetails;
 using MeldaRen.Core.Transport.QueryObjects.Base;
 using System;
 

@@ -6,7 +6,6 @@ using MeldaRen.Core.Constants;
 using MeldaRen.Core.Errors;
 using MeldaRen.Core.Transport.QueryObjects.Base;
 using MeldaRen.Core.HelperClasses.Enums;
-using MeldaRen.Core.UnitOfWork;
 using System.ComponentModel;
 
 namespace MeldaRen.Core.Transport.QueryObjects

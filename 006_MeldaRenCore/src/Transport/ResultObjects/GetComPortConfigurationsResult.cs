@@ -8,7 +8,11 @@ namespace MeldaRen.Core.Transport.ResultObjects
         None = 0,
         FrontOfHouse = 1,
         Plus2 = 2,
-        Access = 3
+        Access = 3,
+        /// <summary>
+        /// The access control hardware service; its ports are the AotfComPort sections.
+        /// </summary>
+        Aotf = 4
     }
 
     public enum ComPortDeviceTypes
@@ -22,6 +26,7 @@ namespace MeldaRen.Core.Transport.ResultObjects
         CustomerDisplayUnit = 6,        
         CashDrawer = 8,
         Kwik440 = 10,      
+        KwikAccessBT140 = 11,
     }
 
     public enum ComPortSwipeTypes
@@ -31,6 +36,10 @@ namespace MeldaRen.Core.Transport.ResultObjects
         /// </summary>
         MemberProduct = 0,
         LockerMan = 1,
-        Booking = 2
+        Booking = 2,
+        /// <summary>
+        /// A smart card read by an access control reader.
+        /// </summary>
+        SwipeSmartCard = 3
     }
 }
