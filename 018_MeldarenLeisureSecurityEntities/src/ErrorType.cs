@@ -44,5 +44,10 @@ namespace Meldaren.Leisure.Security.Entities
         /// User is required to reset their password.
         /// </summary>
         PasswordReset = 7,
+
+        /// <summary>
+        /// The request failed; the client's ConfigurationManager raises this one as an exception.
+        /// </summary>
+        Error = 8,
     }
 }

@@ -8,5 +8,10 @@ namespace Meldaren.Leisure.Security.Entities
     {
         None = 0,
         InvalidToken = 1,
+
+        /// <summary>
+        /// The caller lacks the permission the operation demands.
+        /// </summary>
+        AccessDenied = 2,
     }
 }
