@@ -11,6 +11,17 @@ namespace MeldaRen.Core.Constants
 		Product = 1,
 		Subscription = 2,
 		Booking = 3,
-		ExternalData = 4
+		ExternalData = 4,
+		/// <summary>
+		/// Names the access control service uses for the values above: a plain card swipe (member
+		/// swipe, library) is Unknown, a membership swipe is Subscription, a single entry (product)
+		/// swipe is Product, an external or other system's barcode is ExternalData.
+		/// </summary>
+		MemberSwipe = Unknown,
+		Library = Unknown,
+		Membership = Subscription,
+		SingleEntry = Product,
+		External = ExternalData,
+		OtherBarcode = ExternalData
 	}
 }

@@ -18,6 +18,17 @@ namespace MeldaRen.Core.Constants
 		NoPermittedSite = 9,
 		NoPermittedProduct = 10,
 		NoPermittedResource = 11,
-		StatusRestriction = 12
+		StatusRestriction = 12,
+		/// <summary>
+		/// Responses of the access control service's own checks, after the entry point checks above.
+		/// </summary>
+		MembershipGracePeriodExpired = 13,
+		MembershipInvalid = 14,
+		MembershipUsageGracePeriodExpired = 15,
+		MembershipUsagesExceeded = 16,
+		MachineNotAllowedForClassificationTypeAndScope = 17,
+		NoStaffAttendanceAndMachineNotAllowedForClassificationTypeAndScopeForMinimumOf = 18,
+		NoSuchTrainingSessionExistForMemberNowTheyAreTryingToAccessAreaRestrictedToTrainers = 19,
+		MemberIsNotAllowedEntry = 20
 	}
 }

@@ -9,6 +9,18 @@ namespace MeldaRen.Core.Constants
 		None = -1,
 		AllowEntry = 0,
 		ChargeInfringment = 1,
-		DenyEntry = 2
+		DenyEntry = 2,
+		/// <summary>
+		/// Entry waits for staff to override it: the monitor shows the red screen with a question mark.
+		/// </summary>
+		Overwrite = 3,
+		/// <summary>
+		/// Names the access control service uses for the values above.
+		/// </summary>
+		Allow = AllowEntry,
+		AllowWithInfringement = ChargeInfringment,
+		Deny = DenyEntry,
+		IsOverridden = Overwrite,
+		OverwriteQuestionMarkRedScreen = Overwrite
 	}
 }

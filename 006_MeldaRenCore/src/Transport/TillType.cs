@@ -7,6 +7,10 @@ namespace MeldaRen.Core.Transport
         /// </summary>
         EPOS = 0,
         SystemMonitor = 1,
-        CheckIn = 2                    
+        CheckIn = 2,
+        /// <summary>
+        /// The layout of the configuration screen.
+        /// </summary>
+        Configuration = 3
     }
 }

@@ -116,7 +116,7 @@ namespace MeldaRen.Core.Utilities
         /// <typeparam name="T"></typeparam>
         /// <param name="rowCell"></param>
         /// <returns></returns>
-        public static T GetObjectValue<T>(object rowCell)
+        public static T GetObjectValue<T>(this object rowCell)
             where T : class
         {
             Object obj = rowCell;
