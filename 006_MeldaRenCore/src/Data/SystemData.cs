@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
-using MeldaRen.Core.Configuration;
 using MeldaRen.Core.Constants;
 using MeldaRen.Core.Data.BaseObjects;
 using MeldaRen.Core.Errors;

@@ -534,12 +534,12 @@ namespace MeldaRen.Core.Data
             {
                 foreach (SaleInvoiceProduct invoiceProd in webPayment.InvoiceProducts)
                 {
-                    if (invoiceProd.TypeInd == ProductType.CashlessCredit)
+                    if (invoiceProd.TypeInd == (int)ProductType.CashlessCredit)
                     {
                         hasCashlessCreditProduct = true;
                         cashlessForMemberID = webPayment.ForMemberID;
                     }
-                    if (invoiceProd.TypeInd == ProductType.Standard)
+                    if (invoiceProd.TypeInd == (int)ProductType.Standard)
                     {
                         hasStandardProduct = true;
                     }
@@ -566,7 +566,7 @@ namespace MeldaRen.Core.Data
                     WebPayment webPayment = memberPayments.OrderBy(s => s.SalesInvoiceID).FirstOrDefault();
                     foreach (SaleInvoiceProduct saleInvoiceProduct in webPayment.InvoiceProducts)
                     {
-                        if (saleInvoiceProduct.TypeInd == ProductType.CashlessCredit)
+                        if (saleInvoiceProduct.TypeInd == (int)ProductType.CashlessCredit)
                         {
                             reference = saleInvoiceProduct.ProductID;
                             break;
