@@ -12,7 +12,7 @@ namespace MeldaRen.Core.Buisness
     public class CachedApplicationConfigurations : IApplicationConfiguration
     {
         private const string Prefix = "meldaren.core.appconfig";
-        private readonly Cache _cache;
+        private readonly System.Web.Caching.Cache _cache;
         private string _dbName = null;
         private string _serverName = null;
         private string _userId = null;

@@ -20,7 +20,7 @@ namespace MeldaRen.Core.Buisness
 
         private Data.SystemConfigurations _systemConfigurations;
 
-        private Cache _cache
+        private System.Web.Caching.Cache _cache
         {
             get
             {

@@ -132,7 +132,7 @@ namespace MeldaRen.Core.Buisness
                 // Now make sure all cancellation invoices and net zero cost (excl add pmts and card fees) invoices
                 // are also marked as paid
 
-                SaleInvoices saleInvoices = new SaleInvoices();
+                Data.SaleInvoices saleInvoices = new Data.SaleInvoices();
                 MemberBasket memBasket = new MemberBasket();
 
                 List<int> saleInvoicesIds = new List<int>();

@@ -107,7 +107,9 @@ namespace MeldaRen.Core.Buisness
             {
                 DiscountText = Description,
                 IsPerpetual = discountLength == DiscountLength.Perpetual,
-                DiscountUntilUnit = discountLength == DiscountLength.OneMonth ? 1 : 0,
+                DiscountUntilUnit = discountLength == DiscountLength.OneMonth ? 1
+                    : discountLength == DiscountLength.TwelveMonth ? 11
+                    : discountLength == DiscountLength.Yearly ? 12 : 0,
                 IsActive = true,
                 DiscountTypeOneOff = "none"
             };
@@ -191,7 +193,16 @@ namespace MeldaRen.Core.Buisness
         {
             Perpetual,
             IntroductoryOnly,
-            OneMonth
+            OneMonth,
+            /// <summary>
+            /// Twelve months for a start on or after the cut-off day: the first payment already
+            /// covers the month after the start, so 11 periods follow the renewal date.
+            /// </summary>
+            TwelveMonth,
+            /// <summary>
+            /// Twelve months counted off the renewal date, for a start before the cut-off day.
+            /// </summary>
+            Yearly
         }
     }
 }

@@ -218,7 +218,7 @@ namespace MeldaRen.Core.Buisness
         /// <param name="printSaleDetails">Indicates whether the sales information has to be printed</param>
         /// <param name="printPaymentDetails">Indicates whether the payment information has to be printed</param>
         /// <param name="showReadings">Indicates whether we want to create a snapshot</param>
-        /// <param name="totals">List of Counted Totals</param>
+        /// <param name="countedTotals">List of Counted Totals</param>
         /// <returns>Reading Id</returns>
         int GenerateReading(
         ReadingType type,
@@ -241,7 +241,7 @@ namespace MeldaRen.Core.Buisness
         bool printPaymentDetails = false,
         bool showReadings = false,
         bool isBlind = false,
-        List<CountedTotal> totals = null,
+        List<CountedTotal> countedTotals = null,
         bool printCashless = false
             );
 

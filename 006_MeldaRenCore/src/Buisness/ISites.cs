@@ -4,6 +4,7 @@ using MeldaRen.Core.Business;
 using MeldaRen.Core.Data.BaseObjects;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.ResultObjects;
+using SiteDetails = MeldaRen.Core.Transport.SiteDetails;
 
 #endregion
 namespace MeldaRen.Core.Buisness

@@ -24,22 +24,22 @@ namespace MeldaRen.Core.Buisness
 		/// The till and its detail lines are saved together. Site, user and PC IDs are passed on
 		/// both save and delete.
 		/// </summary>
-		bool Save(Till till, List<TillDetail> tillDetails, string siteId, string userId, int pcId);
+		bool Save(Transport.Till till, List<TillDetail> tillDetails, string siteId, string userId, int pcId);
 
 		bool Delete(int tillId, string siteId, string userId, int pcId);
 
 		List<TillDetail> GetTillDetail(int tillId, string tillName);
 
-		List<Till> GetTills(string siteId, int deviceTypeId);
+		List<Transport.Till> GetTills(string siteId, int deviceTypeId);
 
-		Till GetTill(int tillId);
+		Transport.Till GetTill(int tillId);
 
-		List<Till> FilterTills(string siteGroupId, string deviceTypeName, string description);
+		List<Transport.Till> FilterTills(string siteGroupId, string deviceTypeName, string description);
 
 		/// <summary>
 		/// Same filter as the overload above, narrowed further by till type.
 		/// </summary>
-		List<Till> FilterTills(string siteGroupId, string deviceTypeName, string description, TillType tillType);
+		List<Transport.Till> FilterTills(string siteGroupId, string deviceTypeName, string description, TillType tillType);
 
 		ITillData TillData { get; set; }
 

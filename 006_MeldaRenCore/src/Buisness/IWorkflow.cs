@@ -14,12 +14,12 @@ namespace MeldaRen.Core.Buisness
 		/// </summary>
 		/// <param name="workflow">The workflow.</param>
 		/// <returns></returns>
-		int SaveWorkflow(Workflow workflow);
+		int SaveWorkflow(Transport.Workflow workflow);
 
 		/// <summary>
 		/// Saves the workflow together with its steps and returns an int, as SaveWorkflow does.
 		/// </summary>
-		int SaveWorkflowWithSteps(Workflow workflow);
+		int SaveWorkflowWithSteps(Transport.Workflow workflow);
 
 		/// <summary>
 		/// Saves the steps against an existing workflow ID.
@@ -44,7 +44,7 @@ namespace MeldaRen.Core.Buisness
 		/// <param name="isActive">if set to <c>true</c> [is active].</param>
 		/// <param name="isDeleted">if set to <c>true</c> [is deleted].</param>
 		/// <returns></returns>
-		List<Workflow> GetWorkflows(
+		List<Transport.Workflow> GetWorkflows(
 			int? id,
 			string name,
 			string description,

@@ -23,6 +23,9 @@ using AccountTypeEnum = MeldaRen.Core.HelperClasses.Enums.AccountTypeEnum;
 using AccountStatus = MeldaRen.Core.HelperClasses.Enums.AccountStatus;
 using AccountAction = MeldaRen.Core.HelperClasses.Enums.AccountAction;
 using SubAccountHolderAction = MeldaRen.Core.HelperClasses.Enums.SubAccountHolderAction;
+using ParentalConsentForOnlineServices = MeldaRen.Core.Transport.ParentalConsentForOnlineServices;
+using UserFields = MeldaRen.Core.Business.UserFields;
+using UserField = MeldaRen.Core.Business.UserField;
 
 namespace MeldaRen.Core.Buisness
 {

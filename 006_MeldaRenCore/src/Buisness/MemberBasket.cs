@@ -521,8 +521,6 @@ namespace MeldaRen.Core.Buisness
                                             string.Empty, out message, locationInd, typeInd: typeInd, linkId: linkId,
                                               includeInvoicingSales: includeInvoicingSales,
                                               accountTypeInd: accountTypeInd
-                                              , insertZeroBalancePayments: false
-                                              , extendedOverdueBalanceExits: false
                                               );
 
             // Any receipt id of 0 or less counts as failure, and then nothing is allocated or
@@ -731,9 +729,7 @@ namespace MeldaRen.Core.Buisness
                                             string.Empty, out message, locationInd, typeInd: typeInd, linkId: linkId,
                                              includeInvoicingSales: includeInvoicingSales,
                                              accountTypeInd: accountTypeInd,
-                                              salesInvoicesToPayOff: (payOffSelectedInvoicesOnly ? salesInvoiceIds : null)
-                                             , insertZeroBalancePayments: false
-                                              , extendedOverdueBalanceExits: false
+                                              salesInvoiceIds: (payOffSelectedInvoicesOnly ? salesInvoiceIds : null)
                                               );
 
             // A receipt id of 0 or less means failure, and the basket is left untouched.

@@ -15,7 +15,7 @@ namespace MeldaRen.Core.Buisness
   /// A list of members that refills itself from the data service; each load clears it first, so it
   /// only ever holds the latest page or search result.
   /// </summary>
-  public class MembersWS : List<Member>, IMemberRelations
+  public class MembersWS : List<LoyaltyLink.BusinessObjects.Member>, IMemberRelations
     {
         public MembersWS()
         {
@@ -38,7 +38,7 @@ namespace MeldaRen.Core.Buisness
             // A DBNull LastEditDate or BirthDate becomes Convert.ToDateTime(null), which is
             // DateTime.MinValue, and so does a result set without a LastEditDate column; callers
             // see MinValue rather than a null.
-            foreach(var member in members.Rows.Cast<DataRow>().Select(row=> new Member()
+            foreach(var member in members.Rows.Cast<DataRow>().Select(row=> new LoyaltyLink.BusinessObjects.Member()
             {
                 Id = Convert.ToInt32(row["ID"]),
                 HomeContactDetails = new HomeContactDetails()
@@ -79,7 +79,7 @@ namespace MeldaRen.Core.Buisness
            sort, rowIndex, maxPageCount, out totalCount);
             // Replaces the list contents with this search page only.
             Clear();
-            foreach (var member in members.Rows.Cast<DataRow>().Select(row => new Member()
+            foreach (var member in members.Rows.Cast<DataRow>().Select(row => new LoyaltyLink.BusinessObjects.Member()
             {
                 Id = Convert.ToInt32(row["ID"]),
                 SiteID = Convert.ToString(row["SiteId"]),

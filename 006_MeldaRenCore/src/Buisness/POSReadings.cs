@@ -556,8 +556,8 @@ namespace MeldaRen.Core.Buisness
                 pcId,
                 forUserId,
                 forPCId,
-                isFinalReading: false,
-                serverReadingId: newId);
+                isFinal: false,
+                nextReadingId: newId);
 
             // An id below 1 means the insert did not produce a row. Throwing here stops detail
             // lines from being written against an invalid id. The Z, shift and terminal wrappers
@@ -1236,10 +1236,10 @@ namespace MeldaRen.Core.Buisness
             
             if (countedTotals != null)
             {
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, "User Entered Totals", "[{User Entered Totals}]", amount: 0.0m, isBold: false, existance: false);
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, amount: 0.0m, isBold: false, existance: false);
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, "Description      Amount    Entered   Variance", "[{Description}!12] [{Amount}!-9] [{Entered}!-9] [{Variance}!-9]", amount: 0.0m, isBold: false, existance: false);
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, "------------ ---------- ---------- ----------", "[-!12] [-!-9] [-!-9] [-!-9]", amount: 0.0m, isBold: false, existance: false);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, "User Entered Totals", "[{User Entered Totals}]", value: 0.0m, overIsBlindFlag: false, showInRestrictedView: false);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, value: 0.0m, overIsBlindFlag: false, showInRestrictedView: false);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, "Description      Amount    Entered   Variance", "[{Description}!12] [{Amount}!-9] [{Entered}!-9] [{Variance}!-9]", value: 0.0m, overIsBlindFlag: false, showInRestrictedView: false);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, "------------ ---------- ---------- ----------", "[-!12] [-!-9] [-!-9] [-!-9]", value: 0.0m, overIsBlindFlag: false, showInRestrictedView: false);
                 decimal totalPaymentTotal = 0.0m;
                 decimal totalUserAmount = 0.0m;
                 // Receipts is defaulted to an empty list so the grouping below works when the data
@@ -1329,7 +1329,7 @@ namespace MeldaRen.Core.Buisness
                             });
                     }
 
-                    posReadingsData.InsertReadingDetail(readingId, sequenceId++, "------------ ---------- ---------- ----------", "[-!13] [-!-10] [-!-10] [-!-10]", amount: 0.0m, isBold: false, existance: false);
+                    posReadingsData.InsertReadingDetail(readingId, sequenceId++, "------------ ---------- ---------- ----------", "[-!13] [-!-10] [-!-10] [-!-10]", value: 0.0m, overIsBlindFlag: false, showInRestrictedView: false);
                     // These totals span every receipt and every counted entry. They can differ
                     // from the banked totalPaymentAmount used for the overall variance.
                     totalPaymentTotal = receipts.Sum(e => e.Amount);
@@ -1338,9 +1338,9 @@ namespace MeldaRen.Core.Buisness
                         readingId,
                         sequenceId++, string.Format("{1} {2} {3} {4}", "Total".LimitLength(9), "Total".LimitLength(12), totalPaymentTotal.FormatCurrency(cultureString).LimitLengthNumber(10), totalUserAmount.FormatCurrency(cultureString).LimitLengthNumber(10), (totalUserAmount - totalPaymentTotal).FormatCurrency(cultureString).LimitLengthNumber(10)),
                         string.Format("[{1}!11] {2} {3} {4}", "Total".LimitLength(9), "Total".LimitLength(11), totalPaymentTotal.FormatCurrency(cultureString), totalUserAmount.FormatCurrency(cultureString), (totalUserAmount - totalPaymentTotal).FormatCurrency(cultureString)),
-                        amount: totalPaymentTotal,
-                        isBold: false,
-                        existance: false);
+                        value: totalPaymentTotal,
+                        overIsBlindFlag: false,
+                        showInRestrictedView: false);
 
                     // When this block runs, eventLogDetail becomes the receipt total and the
                     // counted total. The second is written with decimal.ToString rather than
@@ -1354,7 +1354,7 @@ namespace MeldaRen.Core.Buisness
                     eventLogDetail = eventLogDetail + "/" + 0;
                 }
 
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, amount: 0.0m, isBold: false, existance: false);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, value: 0.0m, overIsBlindFlag: false, showInRestrictedView: false);
             }
 
             // Refund receipts are summed and negated for printing. For example, refunds of -5.00
@@ -1368,14 +1368,14 @@ namespace MeldaRen.Core.Buisness
                     sequenceId++,
                     string.Format("{{Refunds Total}} {0} {1}", refundCount.ToString().LimitLengthNumber(7), refundTotal.FormatCurrency(cultureString).LimitLengthNumber(13)),
                     string.Format("[{{Refunds Total}}!16] [{0}!-5] {1}", refundCount, refundTotal.FormatCurrency(cultureString)),
-                    amount: 0.0m, isBold: false, existance: false);
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, amount: 0.0m, isBold: false, existance: false);
+                    value: 0.0m, overIsBlindFlag: false, showInRestrictedView: false);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, value: 0.0m, overIsBlindFlag: false, showInRestrictedView: false);
             }
 
             posReadingsData.InsertReadingDetail(readingId, sequenceId++,
                 string.Format("User Entered Total     {0}", amount.FormatCurrency(cultureString).LimitLengthNumber(13)),
                 string.Format("[{{User Entered Total}}!23]       {0}", amount.FormatCurrency(cultureString)),
-                amount: 0.0m, isBold: false, existance: true);
+                value: 0.0m, overIsBlindFlag: false, showInRestrictedView: true);
 
             // The overall variance is the caller's amount minus the banked receipts total. For
             // example, 100.00 entered against 98.50 banked gives +1.50.
@@ -1393,9 +1393,9 @@ namespace MeldaRen.Core.Buisness
                     string.Format("Variance               {0}", 0.0m.FormatCurrency(cultureString).LimitLengthNumber(13)),
                     string.Format("[{{Variance}}!23]    {0}", 0.0m.FormatCurrency(cultureString)),
                     variance, false, false);
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, amount: 0.0m, isBold: false, existance: true);
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, "There is no variance", "[{There is no variance}]", amount: 0.0m, isBold: false, existance: true);
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, amount: 0.0m, isBold: false, existance: false);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, value: 0.0m, overIsBlindFlag: false, showInRestrictedView: true);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, "There is no variance", "[{There is no variance}]", value: 0.0m, overIsBlindFlag: false, showInRestrictedView: true);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, value: 0.0m, overIsBlindFlag: false, showInRestrictedView: false);
             }
             else if (absoluteVariance == 0 & hasPaymentMethodVariance)
             {
@@ -1403,10 +1403,10 @@ namespace MeldaRen.Core.Buisness
                     string.Format("Variance               {0}", 0.0m.FormatCurrency(cultureString).LimitLengthNumber(13)),
                     string.Format("[{{Variance}}!23]    {0}", 0.0m.FormatCurrency(cultureString)),
                     variance, false, false);
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, amount: 0.0m, isBold: false, existance: true);
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, "There is no overall variance", "[{There is no variance}]", amount: 0.0m, isBold: false, existance: true);
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, "There is a Payment Method variance", "[{There is a Payment Method variance}]", amount: 0.0m, isBold: false, existance: true);
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, amount: 0.0m, isBold: false, existance: false);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, value: 0.0m, overIsBlindFlag: false, showInRestrictedView: true);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, "There is no overall variance", "[{There is no variance}]", value: 0.0m, overIsBlindFlag: false, showInRestrictedView: true);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, "There is a Payment Method variance", "[{There is a Payment Method variance}]", value: 0.0m, overIsBlindFlag: false, showInRestrictedView: true);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, value: 0.0m, overIsBlindFlag: false, showInRestrictedView: false);
             }
             else if (absoluteVariance <= lowVarianceAmount & hasPaymentMethodVariance)
             {
@@ -1414,10 +1414,10 @@ namespace MeldaRen.Core.Buisness
                     string.Format("Variance               {0}", variance.FormatCurrency(cultureString).LimitLengthNumber(13)),
                     string.Format("[{{Variance}}!23]    {0}", variance.FormatCurrency(cultureString)),
                     variance, false, false);
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, amount: 0.0m, isBold: false, existance: true);
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, "There is an acceptable variance", "[{THERE IS AN ACCEPTABLE VARIANCE}]", amount: 0.0m, isBold: false, existance: true);
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, "There is a Payment Method variance", "[{There is a Payment Method variance}]", amount: 0.0m, isBold: false, existance: true);
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, amount: 0.0m, isBold: false, existance: false);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, value: 0.0m, overIsBlindFlag: false, showInRestrictedView: true);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, "There is an acceptable variance", "[{THERE IS AN ACCEPTABLE VARIANCE}]", value: 0.0m, overIsBlindFlag: false, showInRestrictedView: true);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, "There is a Payment Method variance", "[{There is a Payment Method variance}]", value: 0.0m, overIsBlindFlag: false, showInRestrictedView: true);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, value: 0.0m, overIsBlindFlag: false, showInRestrictedView: false);
             }
             else if (absoluteVariance <= lowVarianceAmount)
             {
@@ -1425,9 +1425,9 @@ namespace MeldaRen.Core.Buisness
                     string.Format("Variance               {0}", variance.FormatCurrency(cultureString).LimitLengthNumber(13)),
                     string.Format("[{{Variance}}!23]    {0}", variance.FormatCurrency(cultureString)),
                     variance, false, false);
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, amount: 0.0m, isBold: false, existance: true);
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, "There is an acceptable variance", "[{THERE IS AN ACCEPTABLE VARIANCE}]", amount: 0.0m, isBold: false, existance: true);
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, amount: 0.0m, isBold: false, existance: false);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, value: 0.0m, overIsBlindFlag: false, showInRestrictedView: true);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, "There is an acceptable variance", "[{THERE IS AN ACCEPTABLE VARIANCE}]", value: 0.0m, overIsBlindFlag: false, showInRestrictedView: true);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, value: 0.0m, overIsBlindFlag: false, showInRestrictedView: false);
             }
             else if (absoluteVariance > lowVarianceAmount)
             {
@@ -1435,9 +1435,9 @@ namespace MeldaRen.Core.Buisness
                     string.Format("Variance               {0}", variance.FormatCurrency(cultureString).LimitLengthNumber(13)),
                     string.Format("[{{Variance}}!23]    {0}", variance.FormatCurrency(cultureString)),
                     variance, false, false);
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, amount: 0.0m, isBold: false, existance: true);
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, "THERE IS AN UNACCEPTABLE VARIANCE", "[{THERE IS AN UNACCEPTABLE VARIANCE}]", amount: 0.0m, isBold: false, existance: true);
-                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, amount: 0.0m, isBold: false, existance: false);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, value: 0.0m, overIsBlindFlag: false, showInRestrictedView: true);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, "THERE IS AN UNACCEPTABLE VARIANCE", "[{THERE IS AN UNACCEPTABLE VARIANCE}]", value: 0.0m, overIsBlindFlag: false, showInRestrictedView: true);
+                posReadingsData.InsertReadingDetail(readingId, sequenceId++, string.Empty, string.Empty, value: 0.0m, overIsBlindFlag: false, showInRestrictedView: false);
             }
 
             if (showReadings)
@@ -1459,48 +1459,48 @@ namespace MeldaRen.Core.Buisness
 
                     posReadingsData.InsertReadingDetail(readingId,
                         sequenceId++,
-                        string.Empty, string.Empty, amount: 0.0m, isBold: false, existance: false);
+                        string.Empty, string.Empty, value: 0.0m, overIsBlindFlag: false, showInRestrictedView: false);
 
                     posReadingsData.InsertReadingDetail(readingId,
                         sequenceId++,
                         string.Format("{0} : {1}", "Date".LimitLength(13), item.RunDate.ToString(dateFormat)),
                         string.Format("[{{Date}}!13] {0}", item.RunDate.ToString(dateFormat)),
-                        amount: 0.0m, isBold: false, existance: false);
+                        value: 0.0m, overIsBlindFlag: false, showInRestrictedView: false);
 
                     posReadingsData.InsertReadingDetail(readingId,
                         sequenceId++,
                         string.Format("{0} : {1}", "Reading".LimitLength(13), item.ReadingType.ToString()),
                         string.Format("[{{Reading}}!13] {0}", item.ReadingType.ToString()),
-                        amount: 0.0m, isBold: false, existance: false);
+                        value: 0.0m, overIsBlindFlag: false, showInRestrictedView: false);
 
                     posReadingsData.InsertReadingDetail(readingId,
                         sequenceId++,
                         string.Format("{0} : {1}", "Details".LimitLength(13), item.Details ?? ""),
                         string.Format("[{{Details}}!13] {0}", item.Details ?? ""),
-                        amount: 0.0m, isBold: false, existance: false);
+                        value: 0.0m, overIsBlindFlag: false, showInRestrictedView: false);
 
                     posReadingsData.InsertReadingDetail(readingId,
                         sequenceId++,
                         string.Format("{0} : {1}", "SiteID".LimitLength(13), item.SiteId),
                         string.Format("[{{SiteID}}!13] {0}", item.SiteId),
-                        amount: 0.0m, isBold: false, existance: false);
+                        value: 0.0m, overIsBlindFlag: false, showInRestrictedView: false);
 
                     posReadingsData.InsertReadingDetail(readingId,
                         sequenceId++,
                         string.Format("{0} : {1}", "UserID".LimitLength(13), item.UserId),
                         string.Format("[{{UserID}}!13] {0}", item.UserId),
-                        amount: 0.0m, isBold: false, existance: false);
+                        value: 0.0m, overIsBlindFlag: false, showInRestrictedView: false);
 
                     posReadingsData.InsertReadingDetail(readingId,
                         sequenceId++,
                         string.Format("{0} : {1}", "PCID".LimitLength(13), item.PCID.HasValue ? item.PCID.ToString() : ""),
                         string.Format("[{{PCID}}!13] {0}", item.PCID.HasValue ? item.PCID.ToString() : ""),
-                        amount: 0.0m, isBold: false, existance: false);
+                        value: 0.0m, overIsBlindFlag: false, showInRestrictedView: false);
 
                 }
                 posReadingsData.InsertReadingDetail(readingId,
                                 sequenceId++,
-                                string.Empty, string.Empty, amount: 0.0m, isBold: false, existance: false);
+                                string.Empty, string.Empty, value: 0.0m, overIsBlindFlag: false, showInRestrictedView: false);
             }
 
             // The event detail is written back to the reading row only after every line is stored.

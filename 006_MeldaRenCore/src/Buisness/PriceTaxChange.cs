@@ -49,17 +49,17 @@ namespace MeldaRen.Core.Buisness
 
         public int ApplyTaxPriceChangesToSales(string oldTaxId, string newTaxId, bool? applyTCToNotDD, bool? applyTCToDD, bool? applyTCToDueDD, bool? applyPCToHostedRes, DateTime priceChangeDate)
         {
-            return new SaleInvoices().UpdateSalesTaxPriceInfo(priceChangeDate, applyTCToNotDD, applyTCToDD, applyTCToDueDD, applyPCToHostedRes, oldTaxId, newTaxId);
+            return new Data.SaleInvoices().UpdateSalesTaxPriceInfo(priceChangeDate, applyTCToNotDD, applyTCToDD, applyTCToDueDD, applyPCToHostedRes, oldTaxId, newTaxId);
         }
 
         public int ApplyTaxChangeToSales(string oldTaxId, string newTaxId, bool applyTCToNotDD, bool applyTCToDD, bool applyTCToDueDD, DateTime priceChangeDate)
         {
-            return new SaleInvoices().UpdateSalesTaxPriceInfo(priceChangeDate, applyTCToNotDD, applyTCToDD, applyTCToDueDD, null, oldTaxId, newTaxId);
+            return new Data.SaleInvoices().UpdateSalesTaxPriceInfo(priceChangeDate, applyTCToNotDD, applyTCToDD, applyTCToDueDD, null, oldTaxId, newTaxId);
         }
 
         public int ApplyPriceChangeToSales(DateTime priceChangeDate, bool applyPCToHostedRes)
         {
-            return new SaleInvoices().UpdateSalesTaxPriceInfo(priceChangeDate, null, null, null, applyPCToHostedRes, null, null);
+            return new Data.SaleInvoices().UpdateSalesTaxPriceInfo(priceChangeDate, null, null, null, applyPCToHostedRes, null, null);
         }
     }
 }

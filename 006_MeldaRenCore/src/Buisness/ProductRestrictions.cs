@@ -69,8 +69,8 @@ namespace MeldaRen.Core.Buisness
             // parameterless Products, so the constructors without connection details use that one.
             return _productData ?? (_productData = 
                 _serverName == null ? 
-                    new Products() as IProductData : 
-                    new Products(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName));
+                    new Data.Products() as IProductData : 
+                    new Data.Products(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName));
         }
 
         /// <summary>
@@ -291,7 +291,7 @@ namespace MeldaRen.Core.Buisness
                 genderCheck = GenderType.Unknown;
             }
 
-            return SlotWorkHelper.IsValidGender(_restrictedGender, genderCheck, ref restrictedGender, facingType);
+            return SlotWorkHelper.IsValidGender(_restrictedGender, genderCheck, out restrictedGender, facingType);
         }
 
         /// <summary>

@@ -8,6 +8,7 @@ using MeldaRen.Core.Data.BaseObjects;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.QueryObjects;
 using MeldaRen.Core.Transport.ResultObjects;
+using SiteGroup = MeldaRen.Core.Business.SiteGroup;
 
 namespace MeldaRen.Core.Buisness
 {

@@ -456,9 +456,9 @@ namespace MeldaRen.Core.Buisness
 			// The receipt location and type passed to the constructor are handed to the data layer
 			// so that PaySubInvoices can use them; with the other constructors both stay null.
 			Data.SaleInvoices _dataSaleInvoices = new Data.SaleInvoices(_locationIndForSalesReceipt, _typeIndForSalesReceipt);
-			// Every invoice in the list is paid with status Paid and no caId; the whole list goes
+			// Every invoice in the list is paid with status Paid; the whole list goes
 			// in one call, and an empty list is passed on as is.
-			return _dataSaleInvoices.PaySubInvoices(invoiceDetails, Core.Constants.SaleInvoice.StatusInd.Paid, memberId, externalAuditId, paymentMethod, userId, siteId, reference, pcId,caId:null);
+			return _dataSaleInvoices.PaySubInvoices(invoiceDetails, Core.Constants.SaleInvoice.StatusInd.Paid, memberId, externalAuditId, paymentMethod, userId, siteId, reference, pcId);
 		}
 
 		/// <summary>

@@ -129,7 +129,7 @@ namespace MeldaRen.Core.Buisness {
 																		AdjustedPrice = d.FixedPrice,
 																		OriginalProductPrice = d.FixedPrice,
 																		DiscountToApply = d.FixedPrice,
-																		DiscountTypeInd = (byte)DiscountType.Fixed
+																		DiscountTypeInd = (byte)DiscountType.Fix
 																	}
 														 )
 				);

@@ -8,6 +8,7 @@ using MeldaRen.Core.HelperClasses;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.QueryObjects;
 using MeldaRen.Core.Utilities;
+using EventLog = MeldaRen.Core.Utilities.EventLog;
 
 namespace MeldaRen.Core.Buisness
 {

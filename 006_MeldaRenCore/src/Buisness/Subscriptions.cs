@@ -6,16 +6,11 @@ using System.Text;
 using MeldaRen.Core.Buisness;
 using MeldaRen.Core.Buisness.BaseObjects;
 using MeldaRen.Core.Constants;
-using MeldaRen.Core.Constants.Exceptions;
 using MeldaRen.Core.Constants.Subscriptions;
-using MeldaRen.Core.Constants.Transactions.Direct;
-using MeldaRen.Core.Constants.Transactions.SettlementPaths;
 using MeldaRen.Core.Data;
 using MeldaRen.Core.Transport.ResultObjects;
-using MeldaRen.Core.Transport.ExtensionMethods;
 using MeldaRen.Core.Transport.QueryObjects;
 using Microsoft.SqlServer.Server;
-using MeldaRen.Core.Extensions.IListExtensions;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.HelperClasses;
 using MeldaRen.Core.Interfaces;
@@ -318,7 +313,7 @@ namespace MeldaRen.Core.Buisness
             // Only unpaid debit invoices due on or before the given date count. Credits and
             // invoices falling due later never make the subscription unpaid. The full DateTime is
             // compared, so a due time later on the same day as date is not counted.
-            if (SubscriptionInvoices.FindAll(si=>si.StatusInd == Constants.Status.Unpaid && si.DueDate <= date && si.AccountTypeInd==AccountTypeInd.Debit).Count > 0)
+            if (SubscriptionInvoices.FindAll(si=>si.StatusInd == Constants.SaleInvoice.StatusInd.Unpaid && si.DueDate <= date && si.AccountTypeInd==Constants.SaleInvoice.AccountTypeInd.Debit).Count > 0)
             {
                 result = true;
             }

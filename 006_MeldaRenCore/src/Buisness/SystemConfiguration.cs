@@ -358,9 +358,9 @@ namespace MeldaRen.Core.Buisness
             // The PIN is always decrypted, but the supervisor PIN only when it has a value. An
             // empty or null supervisor PIN comes back unchanged, so callers must accept either
             // form.
-            verifoneDevice.Pin = Crypto.Decryptor(verifoneDevice.Pin, CryptoAlgorithmTypeEnum.Original);
+            verifoneDevice.Pin = Crypto.Decryptor(verifoneDevice.Pin, CryptoAlgorithmTypeEnum.Rijndael_SHA1_128);
             verifoneDevice.SupervisorPin = string.IsNullOrEmpty(verifoneDevice.SupervisorPin)?verifoneDevice.SupervisorPin:
-                                             Crypto.Decryptor(verifoneDevice.SupervisorPin, CryptoAlgorithmTypeEnum.Original);
+                                             Crypto.Decryptor(verifoneDevice.SupervisorPin, CryptoAlgorithmTypeEnum.Rijndael_SHA1_128);
             return verifoneDevice;
         }
 
@@ -402,10 +402,10 @@ namespace MeldaRen.Core.Buisness
             // This changes the caller's object in place. After the call, device.Pin and
             // device.SupervisorPin hold encrypted text, so passing the same instance again would
             // encrypt them twice.
-            device.Pin = Crypto.Encryptor(device.Pin, CryptoAlgorithmTypeEnum.Original);
+            device.Pin = Crypto.Encryptor(device.Pin, CryptoAlgorithmTypeEnum.Rijndael_SHA1_128);
             // An empty or null supervisor PIN is stored as it is and never encrypted, which
             // matches how the read path treats it.
-            device.SupervisorPin = string.IsNullOrEmpty(device.SupervisorPin)?device.SupervisorPin:Crypto.Encryptor(device.SupervisorPin, CryptoAlgorithmTypeEnum.Original);
+            device.SupervisorPin = string.IsNullOrEmpty(device.SupervisorPin)?device.SupervisorPin:Crypto.Encryptor(device.SupervisorPin, CryptoAlgorithmTypeEnum.Rijndael_SHA1_128);
 
             ISystemConfigurations objSystemConfigurations = this.SystemConfigurationData ?? new Data.SystemConfigurations();
 
@@ -423,8 +423,8 @@ namespace MeldaRen.Core.Buisness
             // Unlike the add path, an empty or null PIN is left as it is here, not encrypted. Each
             // PIN is encrypted only when a value is supplied, and the caller's object is changed
             // in place.
-            device.Pin = string.IsNullOrEmpty(device.Pin) ? device.Pin : Crypto.Encryptor(device.Pin, CryptoAlgorithmTypeEnum.Original);
-            device.SupervisorPin = string.IsNullOrEmpty(device.SupervisorPin) ? device.SupervisorPin : Crypto.Encryptor(device.SupervisorPin, CryptoAlgorithmTypeEnum.Original);
+            device.Pin = string.IsNullOrEmpty(device.Pin) ? device.Pin : Crypto.Encryptor(device.Pin, CryptoAlgorithmTypeEnum.Rijndael_SHA1_128);
+            device.SupervisorPin = string.IsNullOrEmpty(device.SupervisorPin) ? device.SupervisorPin : Crypto.Encryptor(device.SupervisorPin, CryptoAlgorithmTypeEnum.Rijndael_SHA1_128);
 
 
             ISystemConfigurations objSystemConfigurations = this.SystemConfigurationData ?? new Data.SystemConfigurations();

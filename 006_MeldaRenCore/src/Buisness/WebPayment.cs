@@ -7,7 +7,6 @@ using MeldaRen.Core.Transport.ResultObjects;
 using MeldaRen.Core.Buisness.BaseObjects;
 using MeldaRen.Core.Data;
 
-using Msg = MeldaRen.Core.Transport.Messages.MessageList;
 
 using ConstSaleInv = MeldaRen.Core.Constants.SaleInvoice;
 using System.Data.SqlClient;

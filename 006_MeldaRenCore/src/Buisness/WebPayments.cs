@@ -4,12 +4,10 @@ using System.Collections.Generic;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Data;
 
-using MessageList = MeldaRen.Core.Transport.Messages.MessageList;
 
 using ConstSaleInv = MeldaRen.Core.Constants.SaleInvoice;
 using MeldaRen.Core.Constants;
 using System.Linq;
-using MeldaRen.Core.Extentions;
 
 namespace MeldaRen.Core.Buisness
 {

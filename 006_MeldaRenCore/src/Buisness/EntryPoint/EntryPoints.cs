@@ -9,6 +9,7 @@ using MeldaRen.Core.Business;
 using MeldaRen.Core.Constants;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.ResultObjects;
+using CollectionInterfaceType = MeldaRen.Core.Constants.Subscriptions.CollectionInterfaceInd;
 
 namespace MeldaRen.Core.Buisness.EntryPoint
 {
