@@ -5,7 +5,8 @@ namespace EncryptionManager
 {
     public enum CryptoAlgorithmTypeEnum : int
     {
-        Rijndael_SHA1_128 = 0
+        Rijndael_SHA1_128 = 0,
+        Rijndael = Rijndael_SHA1_128
     }
 
     public interface ICryptoBase

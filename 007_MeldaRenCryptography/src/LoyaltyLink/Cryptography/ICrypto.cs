@@ -21,7 +21,8 @@ namespace MeldaRen.Cryptography.LoyaltyLink.Cryptography
         //one DBPASSWORD is read under DES3 and Simple256Aes alike, so they are the one symmetric algorithm here
         Rijndael = Rijndael_SHA1_128,
         DES3 = Rijndael_SHA1_128,
-        Simple256Aes = Rijndael_SHA1_128
+        Simple256Aes = Rijndael_SHA1_128,
+        AES = Rijndael_SHA1_128
     }
 
     /// <summary>
