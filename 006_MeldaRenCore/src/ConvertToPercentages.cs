@@ -1,7 +1,6 @@
 using MeldaRen.Core.Transport;
-using MeldaRen.Core.Utilities;
 
-namespace MeldaRen.Core
+namespace MeldaRen.Core.Utilities
 {
     public static class ConverterFactory
     {
