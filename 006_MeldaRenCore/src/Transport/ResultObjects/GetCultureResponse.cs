@@ -1,4 +1,4 @@
-using MeldaRen.Core.HelperClasses;
+using System.Globalization;
 using MeldaRen.Core.Transport.ResultObjects.Base;
 
 
@@ -6,7 +6,8 @@ using MeldaRen.Core.Transport.ResultObjects.Base;
 namespace MeldaRen.Core.Transport.ResultObjects
 {
     /// <summary>
-    /// Carries the CultureInfo type from HelperClasses, not System.Globalization.
+    /// Carries the culture as System.Globalization.CultureInfo, the type the rest of the assembly uses
+    /// under that name.
     /// </summary>
     public sealed class GetCultureResponse : BaseResponseObject
     {
