@@ -82,7 +82,7 @@ namespace AccessControlWixCustomAction
                 // Prepares the shared InstallerSession for the "Members" database before the
                 // helper reads it; the helper then works from InstallerSession rather than the raw
                 // session.
-                CreateHelperInstances(session, DB_NAME, true, true); 
+                CreateHelperInstances(session, DB_NAME, true, false); 
                 var helper = new CustomActionHelper();
 
                 var data = session.CustomActionData;
@@ -131,7 +131,7 @@ namespace AccessControlWixCustomAction
             {
                 // The helper gets only InstallerSession and no CustomActionData, so this setup
                 // call must run first.
-                CreateHelperInstances(session, DB_NAME, true, true); 
+                CreateHelperInstances(session, DB_NAME, true, false); 
                 var helper = new CustomActionHelper();
                 return helper.RunPostInstallTasks(InstallerSession);
             }
@@ -156,7 +156,7 @@ namespace AccessControlWixCustomAction
             try
             {
 
-                CreateHelperInstances(session, DB_NAME, true, true);                 
+                CreateHelperInstances(session, DB_NAME, true, false);                 
                 // Despite its name, this flag is true when the "Installed" condition is false,
                 // that is, when the product is not yet installed; the helper receives that value
                 // as is.
