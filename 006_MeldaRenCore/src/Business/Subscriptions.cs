@@ -101,7 +101,7 @@ namespace MeldaRen.Core.Business
         /// <summary>
         /// Used for a filtered search of the subscriptions
         /// </summary>
-        public Subscriptions FilterEntrypointSubs(FilterType filter, DateTime? startDateTime, DateTime? endDateTime)
+        public Subscriptions FilterEntrypointSubs(FilterType filter, DateTime? startDateTime = null, DateTime? endDateTime = null)
         {
             return FilterEntrypointSubs(this, filter, startDateTime, endDateTime);
         }
@@ -109,8 +109,8 @@ namespace MeldaRen.Core.Business
         internal static Subscriptions FilterEntrypointSubs(List<MeldaRen.Core.Buisness.Subscription> list, FilterType filter, DateTime? startDateTime, DateTime? endDateTime)
         {
             // Returns null, not an empty list, for a null or empty input and for FilterType.None,
-            // so callers must check for null. Current needs startDateTime, and Valid and
-            // ValidOverlap need both dates; a null value throws InvalidOperationException.
+            // so callers must check for null. Current needs startDateTime, and Valid, ValidOverlap
+            // and ValidAndCapacity need both dates; a null value throws InvalidOperationException.
             if (list == null || list.Count <= 0) return null;
             var subs = new Subscriptions();
             subs.Clear();
@@ -130,6 +130,16 @@ namespace MeldaRen.Core.Business
                     break;
                 case FilterType.ValidOverlap:
                     subs.AddRange(list.Where(sub => sub.IsAnyPartValid(startDateTime.Value, endDateTime.Value)));
+                    break;
+                case FilterType.AddedOrAdjusted:
+                    // The list holds the member's allocated subscriptions, each one added or since
+                    // adjusted, so all of them are taken.
+                    subs.AddRange(list);
+                    break;
+                case FilterType.ValidAndCapacity:
+                    // Valid for the whole span and with usage left; a sub with no usage limit
+                    // always has capacity.
+                    subs.AddRange(list.Where(sub => sub.IsValid(startDateTime.Value, endDateTime.Value) && (!sub.IsUsage || sub.UsageRemaining > 0)));
                     break;
             }
 
