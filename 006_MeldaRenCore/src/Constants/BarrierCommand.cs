@@ -9,7 +9,11 @@ namespace MeldaRen.Core.Constants
 		/// </summary>
 		Doorman = 0,
 		Kwik440 = 1,
-		Pelnorex = 2
+		Pelnorex = 2,
+		/// <summary>
+		/// The entry points the access control service drives through the Pelnorex (GAT) service.
+		/// </summary>
+		AccessControl = Pelnorex
 	}
 
 	/// <summary>

@@ -8,6 +8,10 @@ namespace MeldaRen.Core.Transport.ResultObjects
         Valid,
         InvalidChecksum,
         InvalidFormat,
-        UnknownError
+        UnknownError,
+        /// <summary>
+        /// The barcode decoded: the same as Valid.
+        /// </summary>
+        Success = Valid
     }
 }
