@@ -49,7 +49,6 @@ namespace ClientMugshotSetupAction {
         //Installer needs to pass in any arguments to install.
         public override void Install(IDictionary stateSaver) {
             base.Install(stateSaver);
-            _logger = GetLogger();
 
             Dictionary<string, string> configs = new Dictionary<string, string>();
 
@@ -71,6 +70,8 @@ namespace ClientMugshotSetupAction {
                 _dbUser = Context.Parameters["dbUser1"];
                 _dbPassword = Context.Parameters["dbPassword1"];
             }
+            // The logger writes under an event source named after the database prefix, so it is made once that is known.
+            _logger = GetLogger();
             // Both values must be non-null, since Trim is called on them. When both are blank, the
             // inherited default credentials are used.
             if (string.IsNullOrEmpty(_dbUser.Trim()) && string.IsNullOrEmpty(_dbPassword.Trim())) {

@@ -54,6 +54,14 @@ namespace Microsoft.Deployment.WindowsInstaller
         }
 
         /// <summary>
+        /// The names of the properties set so far, for the runner (RunAction) that lists them as msiexec's log does.
+        /// </summary>
+        internal IEnumerable<string> PropertyNames
+        {
+            get { return properties.Keys; }
+        }
+
+        /// <summary>
         /// The deferred action's data, parsed from the CustomActionData property.
         /// </summary>
         public CustomActionData CustomActionData
