@@ -55,8 +55,9 @@ namespace AccessControlWixCustomAction
             {
                 var helper = new CustomActionHelper();
                 // The shared SecurityInstaller is created once and reused by later actions in the
-                // same process; it is built from InstallerSession, which this method does not set
-                // up itself.
+                // same process; it logs through InstallerSession, which a deferred action (a process
+                // of its own) has not set up yet.
+                InstallerSession = InstallerSession ?? new InstallerSession(session);
                 SecurityInstaller = SecurityInstaller ?? new SecurityInstaller(InstallerSession);
                 ActionResult result = helper.RunSecurityInstaller(SecurityInstaller, null, session.CustomActionData, session);
                 return result;
