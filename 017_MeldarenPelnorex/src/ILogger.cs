@@ -10,7 +10,9 @@ namespace Meldaren.Pelnorex
     {
         None,
         Normal,
-        Eleven
+        Eleven,
+        // Errors only: the level that silences ordinary messages.
+        Error = None
     }
 
     public interface ILogger

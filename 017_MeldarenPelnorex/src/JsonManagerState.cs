@@ -18,5 +18,9 @@ namespace Meldaren.Pelnorex
         Error,
         DeviceAdded,
         ReadyForCardSwipes,
+        // Names the hardware service waits on before adding a reader: the log-in has finished
+        // (Connected) or a reader is already running (ReadyForCardSwipes, where locker data arrives).
+        DeviceInfoReceived = Connected,
+        LockerDataReceived = ReadyForCardSwipes,
     }
 }

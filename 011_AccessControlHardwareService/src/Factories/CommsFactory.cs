@@ -6,7 +6,7 @@ using AccessControlHardwareService.Handlers;
 using Meldaren.Common.Logging;
 using Newtonsoft.Json.Linq;
 using AccessControlHardwareService.Helpers;
-using AccessControlHardwareService.Constants.Chipsets;
+using static AccessControlHardwareService.Constants.Chipsets;
 
 namespace AccessControlHardwareService.Factories
 {
@@ -184,7 +184,7 @@ namespace AccessControlHardwareService.Factories
                 return c.Chipset;
             }
 
-            return AccessControlHardwareService.Constants.Chipsets.Chipset.Unknown;
+            return global::AccessControlHardwareService.Constants.Chipsets.Chipset.Unknown;
         }
 
         public int BoardCount(string comPort)

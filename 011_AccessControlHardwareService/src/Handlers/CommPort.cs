@@ -4,7 +4,7 @@ using System.IO.Ports;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
-using AccessControlHardwareService.Constants.Chipsets;
+using static AccessControlHardwareService.Constants.Chipsets;
 using Meldaren.Common.Logging;
 
 namespace AccessControlHardwareService.Handlers
@@ -102,7 +102,7 @@ namespace AccessControlHardwareService.Handlers
         #endregion //Variables
 
         #region Attributes
-        private Chipset _chipset = AccessControlHardwareService.Constants.Chipsets.Chipset.Unknown;
+        private Chipset _chipset = global::AccessControlHardwareService.Constants.Chipsets.Chipset.Unknown;
         private string _readerPrefix = "0";
         #endregion Attributes
 
@@ -166,6 +166,12 @@ namespace AccessControlHardwareService.Handlers
                 // missed. An open failure returns false, and _isOpen stays false.
                 _port.Open();
                 _isOpen = true;
+                // Mono never raises DataReceived, so there a thread of the port's own raises it
+                // whenever bytes are waiting.
+                if (Type.GetType("Mono.Runtime") != null)
+                {
+                    new Thread(RaiseDataReceivedOnMono) { IsBackground = true, Name = "Read " + PortName }.Start(_port);
+                }
                 return true;
             }
             catch (System.Exception)
@@ -185,6 +191,31 @@ namespace AccessControlHardwareService.Handlers
                 _port = null;
 
                 _isOpen = false;
+            }
+        }
+
+        /// <summary>
+        /// Ends when the port is closed or replaced.
+        /// </summary>
+        private void RaiseDataReceivedOnMono(object port)
+        {
+            try
+            {
+                while (_isOpen && ReferenceEquals(_port, port))
+                {
+                    if (_port.BytesToRead > 0)
+                    {
+                        commPort_DataReceived(port, null);
+                    }
+                    else
+                    {
+                        Thread.Sleep(20);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                // closed while reading
             }
         }
 

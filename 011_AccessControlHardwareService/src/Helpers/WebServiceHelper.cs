@@ -140,7 +140,7 @@ namespace AccessControlHardwareService.Helpers
 
                 JObject jsonResult = JObject.Parse(result);
 
-                return Convert.ToBoolean(jsonResult["Invoked"].ToString());
+                return Convert.ToBoolean(jsonResult["result"].ToString());
             }
         }
 
@@ -159,7 +159,7 @@ namespace AccessControlHardwareService.Helpers
 
                 JObject jsonResult = JObject.Parse(result);
 
-                return Convert.ToBoolean(jsonResult["Invoked"].ToString());
+                return Convert.ToBoolean(jsonResult["result"].ToString());
             }
         }
 
