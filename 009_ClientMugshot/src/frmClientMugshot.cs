@@ -572,7 +572,7 @@ namespace ClientMugshot
             // Only the file path is read again at each picture. The database and web service
             // settings need a restart, so the message is shown only when the panel was open with
             // one of those methods.
-            if (_showingConfig && _configManager.MugshotConfig.SaveLocation != SaveLocation.SaveToFile)
+            if (_showingConfig && _configManager.MugshotConfig.SaveLocation != SaveLocation.File)
             {
                 MessageBox.Show("In order to apply any changes you have made to the configuration, you will need to exit out of Client Mugshot (by right-clicking the icon in the system tray) and restart it", "Apply changes", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
@@ -631,13 +631,13 @@ namespace ClientMugshot
             // are.
             switch (mugshotConfig.SaveLocation)
             {
-                case SaveLocation.SaveToFile:
+                case SaveLocation.File:
                     PopulateFileConfigs(mugshotConfig);
                     break;
-                case SaveLocation.SaveToDB:
+                case SaveLocation.Database:
                     PopulateDbConfigs(mugshotConfig);
                     break;
-                case SaveLocation.SaveToWeb:
+                case SaveLocation.MWS:
                     PoplulateMwsConfigs(mugshotConfig);
                     break;
                 default:
@@ -652,13 +652,13 @@ namespace ClientMugshot
         {
             switch (mugshotConfig.SaveLocation)
             {
-                case SaveLocation.SaveToFile:
+                case SaveLocation.File:
                     SaveFileConfigs(mugshotConfig);
                     break;
-                case SaveLocation.SaveToDB:
+                case SaveLocation.Database:
                     SaveDbConfigs(mugshotConfig);
                     break;
-                case SaveLocation.SaveToWeb:
+                case SaveLocation.MWS:
                     SaveMwsConfigs(mugshotConfig);
                     break;
                 default:
