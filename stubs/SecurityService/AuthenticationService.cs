@@ -4,7 +4,8 @@ using System.Data.SqlClient;
 using System.ServiceModel;
 using Meldaren.Leisure.Security.Entities;
 using Meldaren.Security.Client.Common.AuthenticationService;
-using MeldaRen.Cryptography.LoyaltyLink.Cryptography;
+using DbCrypto = EncryptionManager.Crypto;
+using DbCryptoAlgorithm = EncryptionManager.CryptoAlgorithmTypeEnum;
 
 namespace SecurityServiceStandIn
 {
@@ -67,7 +68,7 @@ namespace SecurityServiceStandIn
         }
 
         /// <summary>
-        /// Database credentials (the password encrypted with the product's Rijndael helper) that open a
+        /// Database credentials (the password encrypted as 012 sends it, with 005's Rijndael) that open a
         /// connection to the named SQL Server give a session of the admin user; any others give null.
         /// </summary>
         public Guid? AuthenticateDbCredentials(string appName, string dbprefix, string dbserver, string dbuser, string dbpass)
@@ -78,7 +79,7 @@ namespace SecurityServiceStandIn
                 {
                     DataSource = dbserver,
                     UserID = dbuser,
-                    Password = Crypto.Decryptor(dbpass, CryptoAlgorithmTypeEnum.Rijndael),
+                    Password = DbCrypto.Decryptor(dbpass, DbCryptoAlgorithm.Rijndael),
                     ConnectTimeout = 15,
                 };
                 using (var sql = new SqlConnection(connection.ConnectionString))

@@ -6,9 +6,13 @@
 // save (applications, feature sets, features, roles, permissions, users, event types, third-party systems,
 // configuration) in memory and in a data file of its own, and answers the gets from what it holds. It signs in
 // a user whose name and password match one it holds, gives a token and accepts that token until logout.
-// Settings (App.config, or environment variables SECURITY_STANDIN_<NAME>): Port, AdminUserName, AdminPassword
-// (the user held from the start, a global super admin) and DataFile.
+// With HttpsPort set it serves the two services over https too (https://127.0.0.1:HTTPSPORT/Services/..., transport
+// security as the installers' clients use): Mono's HttpListener takes the certificate and key for that port from
+// .mono/httplistener/HTTPSPORT.cer and .pvk in the user's config folder (XDG_CONFIG_HOME), which start.sh makes.
+// Settings (App.config, or environment variables SECURITY_STANDIN_<NAME>): Port, HttpsPort, AdminUserName,
+// AdminPassword (the user held from the start, a global super admin) and DataFile.
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Configuration;
 using System.IO;
@@ -32,24 +36,39 @@ namespace SecurityServiceStandIn
 
             var store = new SecurityStore(dataFile, Setting("AdminUserName", "admin"), Setting("AdminPassword", "admin"));
             string baseAddress = "http://127.0.0.1:" + port + "/Services/";
+            string httpsPort = Setting("HttpsPort", "");
+            string httpsAddress = "https://127.0.0.1:" + httpsPort + "/Services/";
 
-            // no base address: the two hosts would both claim it for their help pages
-            var authHost = new ServiceHost(new AuthenticationService(store));
-            authHost.AddServiceEndpoint(typeof(IAuthenticationServiceHost), NewBinding(), baseAddress + "AuthenticationService.svc");
-            var adminHost = new ServiceHost(new SecurityAdminService(store));
-            adminHost.AddServiceEndpoint(typeof(ISecurityAdminService), NewBinding(), baseAddress + "SecurityAdminService.svc");
-            authHost.Description.Behaviors.Add(new FaultsAsSent());
-            adminHost.Description.Behaviors.Add(new FaultsAsSent());
-            authHost.Open();
-            adminHost.Open();
-            Console.WriteLine("Security service stand-in listening on {0} (AuthenticationService.svc, SecurityAdminService.svc)", baseAddress);
+            var hosts = new List<ServiceHost>
+            {
+                NewHost(new AuthenticationService(store), typeof(IAuthenticationServiceHost), NewBinding(), baseAddress + "AuthenticationService.svc"),
+                NewHost(new SecurityAdminService(store), typeof(ISecurityAdminService), NewBinding(), baseAddress + "SecurityAdminService.svc"),
+            };
+            // https in hosts of its own: Mono opens but never starts an https endpoint beside an http one in one host
+            if (httpsPort != "")
+            {
+                hosts.Add(NewHost(new AuthenticationService(store), typeof(IAuthenticationServiceHost), NewBinding(BasicHttpSecurityMode.Transport), httpsAddress + "AuthenticationService.svc"));
+                hosts.Add(NewHost(new SecurityAdminService(store), typeof(ISecurityAdminService), NewBinding(BasicHttpSecurityMode.Transport), httpsAddress + "SecurityAdminService.svc"));
+            }
+            foreach (ServiceHost host in hosts)
+                host.Open();
+            Console.WriteLine("Security service stand-in listening on {0}{1} (AuthenticationService.svc, SecurityAdminService.svc)", baseAddress, httpsPort != "" ? " and " + httpsAddress : "");
 
             var stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
             AppDomain.CurrentDomain.ProcessExit += (s, e) => stop.Set();
             stop.WaitOne();
-            adminHost.Close();
-            authHost.Close();
+            foreach (ServiceHost host in hosts)
+                host.Close();
+        }
+
+        static ServiceHost NewHost(object service, Type contract, Binding binding, string address)
+        {
+            // no base address: the hosts would all claim it for their help pages
+            var host = new ServiceHost(service);
+            host.AddServiceEndpoint(contract, binding, address);
+            host.Description.Behaviors.Add(new FaultsAsSent());
+            return host;
         }
 
         /// <summary>
@@ -76,8 +95,9 @@ namespace SecurityServiceStandIn
             public void Validate(ServiceDescription description, ServiceHostBase host) { }
         }
 
-        static BasicHttpBinding NewBinding() =>
-            new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue, MaxBufferSize = int.MaxValue };
+        // Exact: Mono's HttpListener then listens on the address's host (127.0.0.1) only, not on every address
+        static BasicHttpBinding NewBinding(BasicHttpSecurityMode mode = BasicHttpSecurityMode.None) =>
+            new BasicHttpBinding(mode) { MaxReceivedMessageSize = int.MaxValue, MaxBufferSize = int.MaxValue, HostNameComparisonMode = HostNameComparisonMode.Exact };
 
         public static string Setting(string name, string fallback) =>
             Environment.GetEnvironmentVariable("SECURITY_STANDIN_" + name.ToUpperInvariant()) ?? ConfigurationManager.AppSettings[name] ?? fallback;
