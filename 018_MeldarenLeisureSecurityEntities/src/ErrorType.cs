@@ -49,5 +49,15 @@ namespace Meldaren.Leisure.Security.Entities
         /// The request failed; the client's ConfigurationManager raises this one as an exception.
         /// </summary>
         Error = 8,
+
+        /// <summary>
+        /// The user signed in but does not hold the feature asked for.
+        /// </summary>
+        NoPermissions = UnAuthorised,
+
+        /// <summary>
+        /// No licence is free for another sign-in.
+        /// </summary>
+        NoneAvailable = 9,
     }
 }

@@ -13,6 +13,7 @@ using MeldaRen.Core.Data;
 using MeldaRen.Core.Transport;
 using MeldaRen.Core.Transport.ResultObjects;
 using Newtonsoft.Json.Linq;
+using ComPort = AccessControl.ResponseTypes.ComPort;
 
 namespace AccessControl.Controllers
 {

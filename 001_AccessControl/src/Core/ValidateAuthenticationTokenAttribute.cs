@@ -64,7 +64,7 @@ namespace AccessControl.Core
 
                 // A helper set on the field is used as is, so the per-request connection index and
                 // profiler flag only apply when none was set.
-                ISecurityHelper securityHelper = this.SecurityHelper ?? new SecurityHelper(dbConnectionIndex: dbConnectionIndex, useSupportSqlProfilerApplicationName: useSupportSqlProfilerApplicationName);
+                ISecurityHelper securityHelper = this.SecurityHelper ?? new SecurityHelper(appId: System.Configuration.ConfigurationManager.AppSettings["appid"], dbConnectionIndex: dbConnectionIndex, useSupportSqlProfilerApplicationName: useSupportSqlProfilerApplicationName);
 
                 AuthenticateResponse authenticate = null;
 

@@ -7,6 +7,7 @@ using MeldaRen.Core.Buisness.EntryPoint;
 using MeldaRen.Core.Constants;
 using MeldaRen.Core.Data;
 using MeldaRen.Core.Transport.ResultObjects;
+using EntryPoints = MeldaRen.Core.Buisness.EntryPoint.EntryPoints;
 
 namespace AccessControl.Handlers
 {

@@ -7,6 +7,7 @@ using MeldaRen.Core.Constants;
 using MeldaRen.Core.Data;
 using MeldaRen.Core.Transport.EntryPoint;
 using MeldaRen.Core.Transport.ResultObjects;
+using EntryPoints = MeldaRen.Core.Buisness.EntryPoint.EntryPoints;
 using System;
 using System.Linq;
 

@@ -1,12 +1,15 @@
 using MeldaRen.Core.Buisness;
 using MeldaRen.Core.Buisness.EntryPoint;
-using MeldaRen.Core.Buisness.Product;
+using static MeldaRen.Core.Buisness.Product;
 using MeldaRen.Core.Constants;
 using MeldaRen.Core.Data;
 using MeldaRen.Core.Data.BaseObjects;
 using MeldaRen.Core.HelperClasses;
 using SoldProduct = MeldaRen.Core.HelperClasses.SaleDetails.SoldProduct;
 using EntryPoints = MeldaRen.Core.Buisness.EntryPoint.EntryPoints;
+using ProductWithPrice = MeldaRen.Core.Buisness.Product.ProductWithPrice;
+using Members = MeldaRen.Core.Data.Members;
+using Attendance = MeldaRen.Core.Buisness.Attendance;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -500,7 +503,7 @@ namespace AccessControl.Helpers
                 using (var salesDetailsObject = new MeldaRen.Core.HelperClasses.SaleDetails())
                 {
                     // The site id is passed for both site arguments.
-                    return salesDetailsObject.InsertSalesInvoiceAndSalesInvoiceProducts(soldProductsList.ToArray(), member.MemberId, pcId, siteId, siteId, grandTotal, cashupId, DateTime.Now, userId, paymentMethod);
+                    return salesDetailsObject.InsertSalesInvoiceAndSalesInvoiceProducts(soldProductsList.ToArray(), member.MemberId, pcId, siteId, siteId, grandTotal, cashupId, DateTime.Now, userId, paymentMethod, null);
                 }
             }
 

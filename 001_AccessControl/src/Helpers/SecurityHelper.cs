@@ -6,17 +6,10 @@ using AccessControl.Models;
 using MeldaRen.Core.LoyaltyLink.Cryptography;
 using Meldaren.Leisure.Security.Entities;
 using Meldaren.Security.Client.Common;
+using Feature = AccessControl.Models.Feature;
 
 namespace AccessControl.Helpers
 {
-	public interface ISecurityHelper
-	{
-		AuthenticateResponse Authenticate(string userName, string encryptedPassword);
-		AuthenticateResponse Authenticate(string authToken, out string userName);
-		AuthenticateResponse AuthorizeFeature(string authToken, string featureName, string featureSetName, out string userName);
-		bool Logout(string authenticationToken);
-	}
-
 	/// <summary>
 	/// Authenticates staff against the central security service and caches successful results in
 	/// the process-wide memory cache.

@@ -44,6 +44,8 @@ namespace AccessControl.Helpers
         Booking = 1,
         Subscription = 2,
         Product = 3,
-        Barcode = 4
+        Barcode = 4,
+        // A plain member card: it names no subscription, so the one the entry point check finds is used
+        IntegratedAccess = Member
     }
 }

@@ -22,12 +22,12 @@ namespace AccessControl.Managers
         static bool _useTrustedSecurity;
 
         /// <summary>
-        /// The stored dbPassword setting is encrypted; this turns it back into plain text for the
-        /// connection.
+        /// The stored dbPassword setting is encrypted, the same way Connection reads it; this turns
+        /// it back into plain text for the connection.
         /// </summary>
         static string Decrypt(string encryptedText)
         {
-            return Crypto.Decryptor(encryptedText);
+            return Crypto.Decryptor(encryptedText, CryptoAlgorithmTypeEnum.Rijndael_SHA1_128);
         }
 
         internal static DatabaseContext GetDefaultDbContext()

@@ -1636,7 +1636,10 @@ namespace MeldaRen.Core.Data.BaseObjects
             TechnoGym = 4,
             Links = 5,
             Shared = 6,
-            SignalR = 7
+            SignalR = 7,
+            // the access-control (CRC door controller) database, and the one read-only lookups such as pictures are served from
+            CRC = 8,
+            Read = 9
         }
 
         /// <summary>

@@ -22,7 +22,10 @@ namespace MeldaRen.Cryptography.LoyaltyLink.Cryptography
         Rijndael = Rijndael_SHA1_128,
         DES3 = Rijndael_SHA1_128,
         Simple256Aes = Rijndael_SHA1_128,
-        AES = Rijndael_SHA1_128
+        AES = Rijndael_SHA1_128,
+        //Names the access-control web service (001) uses for the passwords and tokens it passes on
+        RijndaelSHA = Rijndael_SHA1_128,
+        TripleDES = DES3
     }
 
     /// <summary>
