@@ -1,6 +1,7 @@
 namespace ClientMugshot.BL.MWS.Member {
     using System;
     using System.ComponentModel;
+    using System.Runtime.Serialization;
     using System.ServiceModel;
     using System.Xml.Serialization;
 
@@ -8,22 +9,23 @@ namespace ClientMugshot.BL.MWS.Member {
     // name; their shapes follow the service's own types in MeldaRen.Core.
 
     /// <summary>
-    /// The SOAP header that signs every call to the member web service.
+    /// The SOAP header that signs every call to the member web service. Mono writes message headers
+    /// with the data contract serializer, hence the data contract beside the XML type.
     /// </summary>
-    [Serializable]
+    [DataContract(Namespace="http://www.meldarenmrm.com/memberwebservice/")]
     [XmlType(Namespace="http://www.meldarenmrm.com/memberwebservice/")]
     public class AuthHeader {
+        [DataMember(Order=0)]
         [XmlElement(Order=0)]
         public string Username { get; set; }
 
+        [DataMember(Order=1)]
         [XmlElement(Order=1)]
         public string Password { get; set; }
 
+        [DataMember(Order=2)]
         [XmlElement(Order=2)]
         public string AppName { get; set; }
-
-        [XmlAnyAttribute]
-        public System.Xml.XmlAttribute[] AnyAttr { get; set; }
     }
 
     [Serializable]
