@@ -46,12 +46,7 @@ namespace Meldaren.Install
         /// The file list is empty.
         /// 文件列表内为空
         /// </summary>
-        FileListEmpty = 6,
-
-        /// <summary>
-        /// The security service refused the user name and password.
-        /// </summary>
-        AuthenticationFailure = 7
+        FileListEmpty = 6
     }
 
     /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using Meldaren.Leisure.Security.Entities;
 using Meldaren.Common.Installer.AuthService;
-using Meldaren.Install;
 
 namespace Meldaren.Common.Installer
 {

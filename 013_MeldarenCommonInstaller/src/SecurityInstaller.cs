@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using Meldaren.Common.Installer.Security;
-using Meldaren.Install;
 using Meldaren.Leisure.Security.Entities;
 using Meldaren.Leisure.Security.Entities.Base;
 
@@ -94,14 +93,14 @@ namespace Meldaren.Common.Installer
         /// </summary>
         public InstallationResults InstallApplications(string applicationName, string xml, string userName, string userPassword)
         {
-            var results = new InstallationResults { Result = InstallationReturnCode.Success };
+            var results = new InstallationResults { InstallationResult = InstallationReturnCode.Success };
 
             if (SecurityHelper.Authenticate(applicationName, userName, userPassword, installMode: true, token: null))
             {
                 var securityConfiguration = GetSecurityConfiguration(xml);
                 if (securityConfiguration == null)
                 {
-                    results.Result = InstallationReturnCode.NotSet;
+                    results.InstallationResult = InstallationReturnCode.NoData;
                     return results;
                 }
 
@@ -111,11 +110,11 @@ namespace Meldaren.Common.Installer
                 results = SaveApplicationsData(securityConfiguration.ApplicationConfigurations);
             }
             else
-                results.Result = InstallationReturnCode.AuthenticationFailure;
+                results.InstallationResult = InstallationReturnCode.AuthenticationFailure;
 
             // Errors is never cleared, so a second call on the same instance also reports the
             // errors of earlier calls.
-            results.Errors.AddRange(Errors);
+            results.AddErrors(Errors);
 
             return results;
         }
@@ -163,15 +162,15 @@ namespace Meldaren.Common.Installer
 
         /// <summary>
         /// The first exception stops the loop, so applications after the failing one are not saved,
-        /// and the result becomes Failure with only that message recorded.
+        /// and the result becomes Errors with only that message recorded.
         /// </summary>
         private InstallationResults SaveApplicationsData(List<ApplicationConfiguration> applicationConfigurations)
         {
-            var results = new InstallationResults { Result = InstallationReturnCode.Success };
+            var results = new InstallationResults { InstallationResult = InstallationReturnCode.Success };
 
             if (applicationConfigurations == null)
             {
-                results.Result = InstallationReturnCode.NotSet;
+                results.InstallationResult = InstallationReturnCode.NoData;
                 return results;
             }
 
@@ -183,7 +182,7 @@ namespace Meldaren.Common.Installer
             catch (Exception ex)
             {
                 Errors.Add(new InstallationError(ex.Message));
-                results.Result = InstallationReturnCode.Failure;
+                results.InstallationResult = InstallationReturnCode.Errors;
             }
 
             return results;

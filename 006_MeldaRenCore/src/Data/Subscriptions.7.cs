@@ -182,7 +182,7 @@ namespace MeldaRen.Core.Data
                             result.CancellationNoticePeriod = new NoticePeriod()
                             {
                                 Duration = unit,
-                                DurationType = unitType >= 0 ? (NoticeDurationType)Enum.Parse(typeof(NoticeDurationType), unitType.ToString()) : NoticeDurationType.NotSet
+                                DurationType = unitType >= 0 ? (NoticeDurationType)Enum.Parse(typeof(NoticeDurationType), unitType.ToString()) : NoticeDurationType.NONE
                             };
                         }
                     }

@@ -93,12 +93,8 @@ namespace MeldaRen.Core.HelperClasses
             string paymentManagerBaseUrl, string paymentManagerAppId, string paymentMethodId, string additionalQueryStringItems,
             out string onlineAuthId)
         {
-            AddToSession(paymentSessionId, memberId, salesInvoiceIds);
-            onlineAuthId = TakeNextOnlineAuthId(siteId);
-            _webPaymentsData.InsertWebPaymentConfirmation(paymentSessionId, siteId, memberId, payOffSales, returnUrl, cancelUrl, postbackUrl, paymentManagerAppId);
-
-            return BuildUrl(paymentSessionId, siteId, memberId, encryptData, preferredPaymentProvider, paymentManagerBaseUrl,
-                paymentManagerAppId, paymentMethodId, onlineAuthId, null, additionalQueryStringItems);
+            return Prepare(paymentSessionId, siteId, memberId, encryptData, payOffSales, salesInvoiceIds, null, returnUrl, cancelUrl, postbackUrl,
+                preferredPaymentProvider, paymentManagerBaseUrl, paymentManagerAppId, paymentMethodId, additionalQueryStringItems, out onlineAuthId);
         }
 
         /// <summary>
@@ -117,12 +113,8 @@ namespace MeldaRen.Core.HelperClasses
                 .Distinct()
                 .ToList();
 
-            AddToSession(paymentSessionId, memberId, salesInvoiceIds);
-            onlineAuthId = TakeNextOnlineAuthId(siteId);
-            _webPaymentsData.InsertWebPaymentConfirmation(paymentSessionId, siteId, memberId, payOffSales, returnUrl, cancelUrl, postbackUrl, paymentManagerAppId);
-
-            return BuildUrl(paymentSessionId, siteId, memberId, encryptData, preferredPaymentProvider, paymentManagerBaseUrl,
-                paymentManagerAppId, paymentMethodId, onlineAuthId, salesReceiptIds, additionalQueryStringItems);
+            return Prepare(paymentSessionId, siteId, memberId, encryptData, payOffSales, salesInvoiceIds, salesReceiptIds, returnUrl, cancelUrl, postbackUrl,
+                preferredPaymentProvider, paymentManagerBaseUrl, paymentManagerAppId, paymentMethodId, additionalQueryStringItems, out onlineAuthId);
         }
 
         /// <summary>
@@ -137,6 +129,22 @@ namespace MeldaRen.Core.HelperClasses
 
             return BuildUrl(paymentSessionId, siteId, memberId, encryptData, preferredPaymentProvider, paymentManagerBaseUrl,
                 paymentManagerAppId, paymentMethodId, null, null, additionalQueryStringItems);
+        }
+
+        /// <summary>
+        /// The steps both preparations share; the URL names the receipts when they are given.
+        /// </summary>
+        private string Prepare(string paymentSessionId, string siteId, int memberId, bool encryptData, bool payOffSales,
+            IEnumerable<int> salesInvoiceIds, IEnumerable<int> salesReceiptIds, string returnUrl, string cancelUrl, string postbackUrl,
+            string preferredPaymentProvider, string paymentManagerBaseUrl, string paymentManagerAppId, string paymentMethodId,
+            string additionalQueryStringItems, out string onlineAuthId)
+        {
+            AddToSession(paymentSessionId, memberId, salesInvoiceIds);
+            onlineAuthId = TakeNextOnlineAuthId(siteId);
+            _webPaymentsData.InsertWebPaymentConfirmation(paymentSessionId, siteId, memberId, payOffSales, returnUrl, cancelUrl, postbackUrl, paymentManagerAppId);
+
+            return BuildUrl(paymentSessionId, siteId, memberId, encryptData, preferredPaymentProvider, paymentManagerBaseUrl,
+                paymentManagerAppId, paymentMethodId, onlineAuthId, salesReceiptIds, additionalQueryStringItems);
         }
 
         private void AddToSession(string paymentSessionId, int memberId, IEnumerable<int> salesInvoiceIds)

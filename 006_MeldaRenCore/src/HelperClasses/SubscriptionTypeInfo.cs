@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.ServiceModel;
+using System.ServiceModel.Web;
 using MeldaRen.Core.Errors;
 using MeldaRen.Core.Transport.ResultObjects;
 using System.ServiceModel.Description;

@@ -1,5 +1,7 @@
 namespace MeldaRen.Core.Transport
 {
+    using MeldaRen.Core.Buisness;
+
     /// <summary>
     /// Starts as NotSet so a new period does not pass IsExists until a type is set.
     /// </summary>
