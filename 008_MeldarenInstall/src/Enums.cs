@@ -46,7 +46,12 @@ namespace Meldaren.Install
         /// The file list is empty.
         /// 文件列表内为空
         /// </summary>
-        FileListEmpty = 6
+        FileListEmpty = 6,
+
+        /// <summary>
+        /// The security service refused the user name and password.
+        /// </summary>
+        AuthenticationFailure = 7
     }
 
     /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using Meldaren.Leisure.Security.Entities;
 using Meldaren.Common.Installer.AuthService;
+using Meldaren.Install;
 
 namespace Meldaren.Common.Installer
 {

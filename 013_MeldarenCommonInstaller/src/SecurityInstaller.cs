@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using Meldaren.Common.Installer.Security;
+using Meldaren.Install;
 using Meldaren.Leisure.Security.Entities;
 using Meldaren.Leisure.Security.Entities.Base;
 
@@ -93,14 +94,14 @@ namespace Meldaren.Common.Installer
         /// </summary>
         public InstallationResults InstallApplications(string applicationName, string xml, string userName, string userPassword)
         {
-            var results = new InstallationResults { InstallationResult = InstallationReturnCode.Success };
+            var results = new InstallationResults { Result = InstallationReturnCode.Success };
 
             if (SecurityHelper.Authenticate(applicationName, userName, userPassword, installMode: true, token: null))
             {
                 var securityConfiguration = GetSecurityConfiguration(xml);
                 if (securityConfiguration == null)
                 {
-                    results.InstallationResult = InstallationReturnCode.NoData;
+                    results.Result = InstallationReturnCode.NotSet;
                     return results;
                 }
 
@@ -110,11 +111,11 @@ namespace Meldaren.Common.Installer
                 results = SaveApplicationsData(securityConfiguration.ApplicationConfigurations);
             }
             else
-                results.InstallationResult = InstallationReturnCode.AuthenticationFailure;
+                results.Result = InstallationReturnCode.AuthenticationFailure;
 
             // Errors is never cleared, so a second call on the same instance also reports the
             // errors of earlier calls.
-            results.AddErrors(Errors);
+            results.Errors.AddRange(Errors);
 
             return results;
         }
@@ -162,15 +163,15 @@ namespace Meldaren.Common.Installer
 
         /// <summary>
         /// The first exception stops the loop, so applications after the failing one are not saved,
-        /// and the result becomes Errors with only that message recorded.
+        /// and the result becomes Failure with only that message recorded.
         /// </summary>
         private InstallationResults SaveApplicationsData(List<ApplicationConfiguration> applicationConfigurations)
         {
-            var results = new InstallationResults { InstallationResult = InstallationReturnCode.Success };
+            var results = new InstallationResults { Result = InstallationReturnCode.Success };
 
             if (applicationConfigurations == null)
             {
-                results.InstallationResult = InstallationReturnCode.NoData;
+                results.Result = InstallationReturnCode.NotSet;
                 return results;
             }
 
@@ -182,7 +183,7 @@ namespace Meldaren.Common.Installer
             catch (Exception ex)
             {
                 Errors.Add(new InstallationError(ex.Message));
-                results.InstallationResult = InstallationReturnCode.Errors;
+                results.Result = InstallationReturnCode.Failure;
             }
 
             return results;
