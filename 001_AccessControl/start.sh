@@ -12,6 +12,8 @@ mkdir -p "$run/eventlog"
 bash ../stubs/SqlServer/start.sh
 db=$(sed -n 's/.*key="databasename" value="\([^"]*\)".*/\1/p' Web.config)
 mariadb -e "CREATE DATABASE IF NOT EXISTS \`$db\`"
+# the schema and procedures (Database/*.sql, in name order); the sample data in Database/Sample is loaded by hand
+for f in Database/*.sql; do mariadb "$db" <"$f"; done
 dotnet build AccessControl.csproj -nologo -v q -clp:ErrorsOnly >"$run/build.log" || { cat "$run/build.log"; exit 1; }
 app=$PWD/bin${BuildSlot:+.$BuildSlot}/Debug
 if ! { [ -f "$run/fastcgi.pid" ] && kill -0 "$(cat "$run/fastcgi.pid")" 2>/dev/null; }; then

@@ -147,8 +147,13 @@ namespace AccessControl.Core
 
                 // Replaces any incoming token header with the issued one so the action reads the
                 // token just granted rather than a duplicate value.
-                HttpContext.Current.Request.Headers.Remove("AuthenticationToken");
-                HttpContext.Current.Request.Headers.Add("AuthenticationToken", authenticate.AuthenticationToken);
+                // Outside IIS's integrated pipeline (Mono's System.Web) the request headers are read-only once loaded
+                // (Count loads them); they are opened for the change as IIS leaves them.
+                var requestHeaders = HttpContext.Current.Request.Headers;
+                if (requestHeaders.Count >= 0)
+                    typeof(System.Collections.Specialized.NameObjectCollectionBase).GetProperty("IsReadOnly", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(requestHeaders, false);
+                requestHeaders.Remove("AuthenticationToken");
+                requestHeaders.Add("AuthenticationToken", authenticate.AuthenticationToken);
 
                 base.OnActionExecuting(actionContext);
 			}

@@ -27,7 +27,7 @@ namespace AccessControl.Managers
         /// </summary>
         static string Decrypt(string encryptedText)
         {
-            return Crypto.Decryptor(encryptedText, CryptoAlgorithmTypeEnum.Rijndael_SHA1_128);
+            return EncryptionManager.Crypto.Decryptor(encryptedText, EncryptionManager.CryptoAlgorithmTypeEnum.Rijndael_SHA1_128);
         }
 
         internal static DatabaseContext GetDefaultDbContext()

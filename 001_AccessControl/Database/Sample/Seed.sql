@@ -1,0 +1,51 @@
+-- SAMPLE data for trying the access-control web service (001) with the hardware service (011) and its stand-ins
+-- on this machine: not part of the schema. Load it by hand after 001_AccessControl/start.sh:
+--   mariadb AccessControl <001_AccessControl/Database/Sample/Seed.sql
+-- (the user 'hardware' lives in the security stand-in: Database/Sample/seed-security.sh). Running it again
+-- puts the sample back as it was.
+SET @site = '1', @pc = @@hostname;  -- the PC: this machine (MariaDB runs here too)
+
+-- the security service (the stand-in) for every site, and the sites
+REPLACE INTO SystemConfiguration (ID, SiteID, Val) VALUES ('SecurityServiceURL', '', 'http://127.0.0.1:18090/Services');
+REPLACE INTO Sites (ID, Description) VALUES ('HO', 'Head office'), (@site, 'Sample leisure centre');
+
+-- settings of the access application ("appid" Access): both hardware jobs on, the GAT service, the messages
+INSERT IGNORE INTO AppConfiguration (ApplicationID, Category) VALUES
+    ('Access', 'Kwik440Access'), ('Access', 'PelnorexAccess'), ('Access', 'MessageSettings'), ('Access', 'GeneralSettings');
+DELETE p FROM AppConfigProperty p JOIN AppConfiguration a ON a.AreaID = p.AreaID WHERE a.ApplicationID = 'Access';
+INSERT INTO AppConfigProperty (AreaID, PropertyKey, SiteID, PropertyValue)
+SELECT a.AreaID, v.k, NULL, v.val FROM AppConfiguration a JOIN (
+    SELECT 'Kwik440Access' c, 'UseKwik440' k, 'true' val UNION ALL
+    SELECT 'PelnorexAccess', 'UsePelnorex', 'true' UNION ALL
+    SELECT 'PelnorexAccess', 'GATDirect', '127.0.0.1:7100' UNION ALL
+    SELECT 'MessageSettings', 'WelcomeMessage', 'Welcome' UNION ALL
+    SELECT 'MessageSettings', 'WelcomeMessageTimeout', '2000' UNION ALL
+    SELECT 'MessageSettings', 'SuccessMessage', 'Enjoy your visit' UNION ALL
+    SELECT 'MessageSettings', 'SuccessMessageTimeout', '2000' UNION ALL
+    SELECT 'MessageSettings', 'DeniedMessage', 'Please see reception' UNION ALL
+    SELECT 'MessageSettings', 'DeniedMessageTimeout', '3000' UNION ALL
+    SELECT 'MessageSettings', 'InvalidCardMessage', 'Card not recognised' UNION ALL
+    SELECT 'MessageSettings', 'InvalidCardMessageTimeout', '3000' UNION ALL
+    SELECT 'GeneralSettings', 'PCID', '1' UNION ALL
+    SELECT 'GeneralSettings', 'UserId', 'hardware'
+) v ON v.c = a.Category WHERE a.ApplicationID = 'Access';
+
+-- the PC the hardware service runs on (its COMPUTERNAME, which 011's start.sh sets to the host name) and its door
+-- board port COM1: 9600 baud (index 5), 8 data bits (index 4), no handshake, no parity, one stop bit,
+-- a KwikAccess BT140 (11) reading smart cards (3), board prefix 1 (stored plus one), one board
+DELETE d FROM PcDetails d JOIN PCs p ON p.PcID = d.PcID WHERE p.ComputerName = @pc;
+DELETE FROM PCs WHERE ComputerName = @pc;
+INSERT INTO PCs (ComputerName, SiteID) VALUES (@pc, @site);
+SET @pcid = LAST_INSERT_ID();
+INSERT INTO PcDetails (PcID, SectionName, ItemName, Val) VALUES
+    (@pcid, 'AotfComPort1', 'BaudRate', '5'), (@pcid, 'AotfComPort1', 'Databits', '4'), (@pcid, 'AotfComPort1', 'Handshaking', '0'),
+    (@pcid, 'AotfComPort1', 'Parity', '0'), (@pcid, 'AotfComPort1', 'Stopbits', '0'), (@pcid, 'AotfComPort1', 'DeviceType', '11'),
+    (@pcid, 'AotfComPort1', 'DeviceSwipeType', '3'), (@pcid, 'AotfComPort1', 'DevicePrefix', '2'), (@pcid, 'AotfComPort1', 'BoardCount', '1');
+
+-- two entry points: board 1 behind prefix 1 ("$1:1:1" to the service) and the GAT reader 127.0.0.1:7101;
+-- members without a current subscription are denied, swipes within 10 seconds at the same point are
+-- duplicates
+REPLACE INTO EntryPoints (ID, SiteID, Description, SwipeDecoderPrefix, Kwik440Ind, Kwik440SlaveNo, Kwik440DoorOpenTime,
+    PelnorexReader, DuplicateSwipeDuration, DuplicateSwipeScope) VALUES
+    ('1', @site, 'Main turnstile', '1', 1, 0, 5, NULL, 10, 0),
+    ('2', @site, 'Gym door', NULL, 2, 0, 5, '127.0.0.1:7101', 10, 0);
