@@ -49,3 +49,16 @@ REPLACE INTO EntryPoints (ID, SiteID, Description, SwipeDecoderPrefix, Kwik440In
     PelnorexReader, DuplicateSwipeDuration, DuplicateSwipeScope) VALUES
     ('1', @site, 'Main turnstile', '1', 1, 0, 5, NULL, 10, 0),
     ('2', @site, 'Gym door', NULL, 2, 0, 5, '127.0.0.1:7101', 10, 0);
+
+-- a member with the card 1001 (and one with 1002 and no subscription)
+DELETE FROM Members WHERE CardId IN ('1001', '1002');
+INSERT INTO Members (ID, CardId, SiteId, FirstNames, LastName, Gender, BirthDate, JoinDate, AddedDate, StatusId, StatusDate, PriceLevelId) VALUES
+    (1001, '1001', @site, 'Ann', 'Example', 2, '1980-05-01', '2025-01-01', '2025-01-01', 'A', '2025-01-01', 'STD'),
+    (1002, '1002', @site, 'Bob', 'Sample', 1, '1975-09-12', '2025-01-01', '2025-01-01', 'A', '2025-01-01', 'STD');
+
+-- a monthly subscription (unlimited uses) current for Ann since the start of the month
+REPLACE INTO SubscriptionTypes (ID, Description, MaximumUsage, Duration, DurationTypeInd) VALUES ('MONTH', 'Monthly membership', 0, 1, 2);
+DELETE FROM Subscriptions WHERE MemberId IN (1001, 1002);
+INSERT INTO Subscriptions (MemberId, SubTypeId, SiteID, CreationDate, StartDate, EndDate, OrginalStartDate) VALUES
+    (1001, 'MONTH', @site, NOW(), DATE_FORMAT(CURDATE(), '%Y-%m-01'), LAST_DAY(CURDATE()) + INTERVAL 1 DAY - INTERVAL 1 SECOND,
+     DATE_FORMAT(CURDATE(), '%Y-%m-01'));
