@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Meldaren.Leisure.Security.Entities;
-using Meldaren.Security.Client.Common.SecurityAdminService;
+using Meldaren.Common.Installer.SecurityService;
 using System.ServiceModel;
 
 

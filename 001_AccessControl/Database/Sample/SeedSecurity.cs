@@ -9,7 +9,7 @@ using System.Linq;
 using System.ServiceModel;
 using Meldaren.Leisure.Security.Entities;
 using Meldaren.Security.Client.Common.AuthenticationService;
-using Meldaren.Security.Client.Common.SecurityAdminService;
+using Meldaren.Common.Installer.SecurityService;
 
 static class SeedSecurity
 {
