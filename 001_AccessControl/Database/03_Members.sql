@@ -1,4 +1,5 @@
 -- Members, their cards and the external access list, with the procedures of the swipe path (ValidateController).
+-- The readers convert dates and numbers without a null check: such columns are NOT NULL here and in the other scripts.
 CREATE TABLE IF NOT EXISTS Members (
     ID INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     CardId NVARCHAR(255) NULL,
@@ -6,8 +7,8 @@ CREATE TABLE IF NOT EXISTS Members (
     TitleId NVARCHAR(15) NULL, Title NVARCHAR(25) NULL, Salutation NVARCHAR(50) NULL,
     FirstNames NVARCHAR(25) NOT NULL, LastName NVARCHAR(25) NOT NULL,
     Gender TINYINT UNSIGNED NOT NULL DEFAULT 0,
-    BirthDate DATETIME NULL, JoinDate DATETIME NOT NULL, AddedDate DATETIME NOT NULL,
-    StatusId NVARCHAR(15) NULL, StatusDate DATETIME NULL,
+    BirthDate DATETIME NOT NULL, JoinDate DATETIME NOT NULL, AddedDate DATETIME NOT NULL,
+    StatusId NVARCHAR(15) NULL, StatusDate DATETIME NOT NULL,
     PriceLevelId NVARCHAR(15) NULL, InfringementPriceLevelID NVARCHAR(15) NULL,
     LinkedTo INT NOT NULL DEFAULT 0, PrimaryMemberInd INT NOT NULL DEFAULT 1,
     CorporateID INT NOT NULL DEFAULT 0, CorporateContactInd INT NOT NULL DEFAULT 0, CorporatePrimaryContactInd INT NOT NULL DEFAULT 0,

@@ -7,8 +7,8 @@ CREATE TABLE IF NOT EXISTS Correspondence (
     Priority SMALLINT NOT NULL DEFAULT 0,
     Subject NVARCHAR(100) NULL, Details NVARCHAR(4000) NULL, Conclusion NVARCHAR(4000) NULL, FileName NVARCHAR(255) NULL,
     RaisedByUserID NVARCHAR(15) NULL, HandlerUserID NVARCHAR(15) NULL,
-    RaisedDate DATETIME NOT NULL, ActivateDate DATETIME NULL, ReminderDate DATETIME NULL, NextActionDate DATETIME NULL,
-    LastActionDate DATETIME NULL, TerminateDate DATETIME NULL,
+    RaisedDate DATETIME NOT NULL, ActivateDate DATETIME NOT NULL, ReminderDate DATETIME NOT NULL, NextActionDate DATETIME NOT NULL,
+    LastActionDate DATETIME NOT NULL, TerminateDate DATETIME NOT NULL,
     KEY (MemberID)
 );
 
