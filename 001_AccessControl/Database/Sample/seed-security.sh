@@ -5,7 +5,7 @@
 set -euo pipefail
 cd "$(dirname "$0")/../../.."
 bin=019_MeldarenSecurityClientCommon/bin${BuildSlot:+.$BuildSlot}/Debug
-[ -f "$bin/Meldaren.Security.Client.Common.dll" ] || dotnet build 019_MeldarenSecurityClientCommon/*.csproj -nologo -v q -clp:ErrorsOnly >/dev/null
+dotnet build 019_MeldarenSecurityClientCommon/*.csproj -nologo -v q -clp:ErrorsOnly >/dev/null
 exe=$(mktemp -d)/SeedSecurity.exe
 mcs -nologo -r:System.ServiceModel.dll -r:System.Runtime.Serialization.dll -r:"$bin/Meldaren.Leisure.Security.Entities.dll" \
     -r:"$bin/Meldaren.Security.Client.Common.dll" -r:"$bin/Meldaren.Common.Installer.dll" -out:"$exe" 001_AccessControl/Database/Sample/SeedSecurity.cs
