@@ -11,9 +11,9 @@ namespace MeldaRen.Core.Constants
 		ChargeInfringment = 1,
 		DenyEntry = 2,
 		/// <summary>
-		/// Entry waits for staff to override it: the monitor shows the red screen with a question mark.
+		/// A denied entry waits for staff to override it: the monitor shows the red screen with a question mark.
 		/// </summary>
-		Overwrite = 3,
+		Overwrite = DenyEntry,
 		/// <summary>
 		/// Names the access control service uses for the values above.
 		/// </summary>
