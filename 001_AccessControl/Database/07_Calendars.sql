@@ -1,5 +1,6 @@
--- Calendars of subscription types: days whose time band schedule differs (closed days, restricted bands).
--- A subscription type without a calendar, or a calendar without exceptions, is valid at any time.
+-- Calendars of subscription types: a row per weekday (RecordTypeInd 1 Sunday .. 7 Saturday) and per dated special
+-- day (0), each naming its time band schedule. A subscription is valid at a time only when the schedule of that day
+-- has a band holding the time that does not restrict entry: a type without a calendar is valid at no time.
 CREATE TABLE IF NOT EXISTS Calendars (
     CalendarId NVARCHAR(15) NOT NULL PRIMARY KEY,
     Description NVARCHAR(50) NOT NULL

@@ -56,8 +56,22 @@ INSERT INTO Members (ID, CardId, SiteId, FirstNames, LastName, Gender, BirthDate
     (1001, '1001', @site, 'Ann', 'Example', 2, '1980-05-01', '2025-01-01', '2025-01-01', 'A', '2025-01-01', 'STD'),
     (1002, '1002', @site, 'Bob', 'Sample', 1, '1975-09-12', '2025-01-01', '2025-01-01', 'A', '2025-01-01', 'STD');
 
+-- the calendar of the subscription type: every weekday (rows 1 Sunday .. 7 Saturday, dated in a week that starts on
+-- a Sunday) has the schedule ALLDAY, one band 00:00:00-23:59:59 that does not restrict entry; without it no time is
+-- valid for the subscription and the entry check answers "Invalid Entry Time"
+REPLACE INTO TimeBands (TimeBandId, Description, RestrictEntryInd) VALUES ('ALLDAY', 'All day', 0);
+REPLACE INTO TimeBandSchedules (TimeBandScheduleId, Description) VALUES ('ALLDAY', 'Open all day');
+DELETE FROM TimeBandScheduleExceptions WHERE TimeBandScheduleId = 'ALLDAY';
+INSERT INTO TimeBandScheduleExceptions (TimeBandScheduleId, TimeBandId, StartTime, EndTime) VALUES
+    ('ALLDAY', 'ALLDAY', '1900-01-01 00:00:00', '1900-01-01 23:59:59');
+REPLACE INTO Calendars (CalendarId, Description) VALUES ('ALLWEEK', 'Every day, all day');
+DELETE FROM CalendarExceptions WHERE CalendarId = 'ALLWEEK';
+INSERT INTO CalendarExceptions (CalendarId, CDATE, RecordTypeInd, TimeBandScheduleId)
+SELECT 'ALLWEEK', '2000-01-01' + INTERVAL d DAY, d, 'ALLDAY' FROM (SELECT 1 d UNION ALL SELECT 2 UNION ALL SELECT 3
+    UNION ALL SELECT 4 UNION ALL SELECT 5 UNION ALL SELECT 6 UNION ALL SELECT 7) w;
+
 -- a monthly subscription (unlimited uses) current for Ann since the start of the month
-REPLACE INTO SubscriptionTypes (ID, Description, MaximumUsage, Duration, DurationTypeInd) VALUES ('MONTH', 'Monthly membership', 0, 1, 2);
+REPLACE INTO SubscriptionTypes (ID, Description, CalendarID, MaximumUsage, Duration, DurationTypeInd) VALUES ('MONTH', 'Monthly membership', 'ALLWEEK', 0, 1, 2);
 DELETE FROM Subscriptions WHERE MemberId IN (1001, 1002);
 INSERT INTO Subscriptions (MemberId, SubTypeId, SiteID, CreationDate, StartDate, EndDate, OrginalStartDate) VALUES
     (1001, 'MONTH', @site, NOW(), DATE_FORMAT(CURDATE(), '%Y-%m-01'), LAST_DAY(CURDATE()) + INTERVAL 1 DAY - INTERVAL 1 SECOND,
