@@ -100,8 +100,8 @@ namespace AccessControl.Tests
             Directory.CreateDirectory(Path.Combine(dir, "Access", "Web"));
             File.WriteAllText(Path.Combine(api, "Configuration", "AccessControlConfig.config"), "<appSettings />");
             File.WriteAllText(Path.Combine(api, "Web.config"), "<configuration><system.serviceModel><client>"
-                + "<endpoint address=\"https://old/Services/AuthenticationService.svc\" binding=\"basicHttpBinding\" bindingConfiguration=\"BasicHttpsBinding_IAuthenticationService\" contract=\"AuthenticationService.IAuthenticationService\" />"
-                + "<endpoint address=\"https://old/Services/SecurityAdminService.svc\" binding=\"basicHttpBinding\" contract=\"SecurityAdminService.ISecurityAdminService\" />"
+                + "<endpoint address=\"https://127.0.0.1:9/Services/AuthenticationService.svc\" binding=\"basicHttpBinding\" bindingConfiguration=\"BasicHttpsBinding_IAuthenticationService\" contract=\"AuthenticationService.IAuthenticationService\" />"
+                + "<endpoint address=\"https://127.0.0.1:9/Services/SecurityAdminService.svc\" binding=\"basicHttpBinding\" contract=\"SecurityAdminService.ISecurityAdminService\" />"
                 + "</client></system.serviceModel></configuration>");
             // the web service's assembly, whose version goes to the web front end's config.json
             File.Copy(typeof(Meldaren.Install.SqlManager).Assembly.Location, Path.Combine(api, "bin", "AccessControl.dll"));

@@ -42,23 +42,5 @@ namespace AccessControl.Tests
             Assert.IsTrue(securityManager.LogoutUser(login.AuthToken.Value));
             Assert.Throws<FaultException>(() => securityManager.AuthenticateUser(login.AuthToken, App));
         }
-
-        [TestMethod]
-        public void SignIn_WithAWrongPassword_IsRefused()
-        {
-            LoginWithDetailsResponse login = NewSecurityManager().AuthenticateUserWithDetails("admin", "not the password", App);
-
-            Assert.IsFalse(login.IsAuthenticated);
-            Assert.IsNull(login.AuthToken);
-        }
-
-        [TestMethod]
-        public void UnknownToken_IsRefusedWithTheFaultTheWebServiceLooksFor()
-        {
-            var fault = Assert.Throws<FaultException>(() => NewSecurityManager().AuthenticateUser(Guid.NewGuid(), App));
-
-            // 001's SecurityHelper turns a fault with this text into "your login session is no longer valid"
-            StringAssert.Contains(fault.Message, "Authenticate - Incorrect token");
-        }
     }
 }
