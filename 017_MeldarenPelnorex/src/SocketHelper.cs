@@ -269,10 +269,16 @@ namespace Meldaren.Pelnorex
         public void Close()
         {
             Connected = false;
+            if (_client != null)
+            {
+                _client.Close();
+                _client = null;
+            }
         }
 
         public void Dispose()
         {
+            Close();
         }
     }
 }

@@ -5,7 +5,7 @@
 // plain), the client name, registers the readers that DC_AddFunlineDeviceRequest names and starts them
 // (FL_StartRequest), sends a card event (FL_CardIdentificationRequest) for a card that its user types and shows
 // the allow or deny (FL_CardIdentificationResponse) that comes back, and answers locker-info requests (no locker)
-// and DC_TerminateAllDevicesRequest.
+// and DC_TerminateAllDevicesRequest. Each client has its own connection, log-in and readers, as many as connect.
 // Usage: mono GatService.exe [port, default GAT_STANDIN_PORT or 7100]; then type "<card>" (first reader) or
 // "<reader> <card>".
 using System;
@@ -26,10 +26,9 @@ namespace GatService
     {
         private readonly TcpListener listener;
         private readonly object gate = new object();
-        private Socket client;
-        private string token;
-        private bool loggedIn;
-        private readonly List<string> readers = new List<string>();
+        private readonly List<Client> clients = new List<Client>();
+        /// <summary>Each started reader and the client that started it.</summary>
+        private readonly Dictionary<string, Client> readers = new Dictionary<string, Client>();
         private readonly Dictionary<Guid, string> cardEvents = new Dictionary<Guid, string>();
 
         /// <summary>What happened, for the user: a line per message in or out.</summary>
@@ -39,7 +38,15 @@ namespace GatService
 
         public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
 
-        public string[] StartedReaders { get { lock (gate) return readers.ToArray(); } }
+        public string[] StartedReaders { get { lock (gate) return readers.Keys.ToArray(); } }
+
+        /// <summary>One connection and its log-in.</summary>
+        private sealed class Client
+        {
+            public Socket Socket;
+            public string Token;
+            public bool LoggedIn;
+        }
 
         public GatService(int port)
         {
@@ -54,14 +61,15 @@ namespace GatService
         public bool Swipe(string reader, string card)
         {
             Guid id = Guid.NewGuid();
+            Client client;
             lock (gate)
             {
-                reader = reader ?? readers.FirstOrDefault();
-                if (client == null || reader == null || !readers.Contains(reader))
+                reader = reader ?? readers.Keys.FirstOrDefault();
+                if (reader == null || !readers.TryGetValue(reader, out client))
                     return false;
                 cardEvents[id] = reader + " " + card;
             }
-            Send(new JObject
+            Send(client, new JObject
             {
                 ["Caption"] = "FL_CardIdentificationRequest",
                 ["Id"] = id.ToString(),
@@ -80,21 +88,17 @@ namespace GatService
                 Socket socket;
                 try { socket = listener.AcceptSocket(); }
                 catch (Exception) { return; }
-                lock (gate)
-                {
-                    client = socket;
-                    loggedIn = false;
-                    token = null;
-                    readers.Clear();
-                }
+                Client client = new Client { Socket = socket };
+                lock (gate) clients.Add(client);
                 Show("client connected from " + socket.RemoteEndPoint);
-                Serve(socket);
-                Show("client gone");
+                new Thread(() => Serve(client)) { IsBackground = true, Name = "GatService client" }.Start();
             }
         }
 
-        private void Serve(Socket socket)
+        private void Serve(Client client)
         {
+            Socket socket = client.Socket;
+            string from = socket.RemoteEndPoint.ToString();
             byte[] buffer = new byte[4096];
             List<byte> pending = new List<byte>();
             while (true)
@@ -104,8 +108,9 @@ namespace GatService
                 catch (Exception) { count = 0; }
                 if (count == 0)
                 {
-                    lock (gate) if (client == socket) client = null;
+                    lock (gate) { clients.Remove(client); Stop(client); }
                     socket.Close();
+                    Show("client " + from + " gone");
                     return;
                 }
                 pending.AddRange(buffer.Take(count));
@@ -114,13 +119,20 @@ namespace GatService
                 {
                     int start = pending.IndexOf(0x02);
                     if (start >= 0 && start < end)
-                        Handle(Encoding.UTF8.GetString(pending.GetRange(start + 1, end - start - 1).ToArray()));
+                        Handle(client, Encoding.UTF8.GetString(pending.GetRange(start + 1, end - start - 1).ToArray()));
                     pending.RemoveRange(0, end + 1);
                 }
             }
         }
 
-        private void Handle(string text)
+        /// <summary>The readers a client started stop.</summary>
+        private void Stop(Client client)
+        {
+            foreach (string reader in readers.Where(r => r.Value == client).Select(r => r.Key).ToList())
+                readers.Remove(reader);
+        }
+
+        private void Handle(Client client, string text)
         {
             JObject message;
             try { message = JObject.Parse(text); }
@@ -130,33 +142,33 @@ namespace GatService
             switch (caption)
             {
                 case "AuthenticationRequestA":
-                    token = Guid.NewGuid().ToString("N");
+                    client.Token = Guid.NewGuid().ToString("N");
                     Show("log-in asked, token sent");
-                    Reply(message, new JObject { ["Caption"] = "AuthenticationResponseA", ["AuthenticationString"] = Encrypt(token) });
+                    Reply(client, message, new JObject { ["Caption"] = "AuthenticationResponseA", ["AuthenticationString"] = Encrypt(client.Token) });
                     break;
                 case "AuthenticationRequestB":
-                    loggedIn = token != null && (string)message["AuthenticationString"] == token;
-                    Show(loggedIn ? "logged in" : "log-in refused: the token did not come back");
-                    Reply(message, new JObject { ["Caption"] = "AuthenticationResponseB", ["LoggedIn"] = loggedIn });
+                    client.LoggedIn = client.Token != null && (string)message["AuthenticationString"] == client.Token;
+                    Show(client.LoggedIn ? "logged in" : "log-in refused: the token did not come back");
+                    Reply(client, message, new JObject { ["Caption"] = "AuthenticationResponseB", ["LoggedIn"] = client.LoggedIn });
                     break;
                 case "DC_SetClientNameRequest":
                     Show("client name " + message["Parameters"]?["name"]);
-                    Reply(message, Status("DC_SetClientNameResponse", loggedIn));
+                    Reply(client, message, Status("DC_SetClientNameResponse", client.LoggedIn));
                     break;
                 case "DC_AddFunlineDeviceRequest":
                     JToken p = message["Parameters"];
-                    Show("reader " + device + " registered at " + p?["remoteLocation"] + ":" + p?["tcpPort"] + (loggedIn ? "" : " REFUSED: not logged in"));
-                    JObject added = Status("DC_AddFunlineDeviceResponse", loggedIn);
+                    Show("reader " + device + " registered at " + p?["remoteLocation"] + ":" + p?["tcpPort"] + (client.LoggedIn ? "" : " REFUSED: not logged in"));
+                    JObject added = Status("DC_AddFunlineDeviceResponse", client.LoggedIn);
                     added["UniqueDeviceId"] = device;
-                    Reply(message, added);
+                    Reply(client, message, added);
                     break;
                 case "FL_StartRequest":
-                    bool known = loggedIn && device != null;
-                    if (known) lock (gate) if (!readers.Contains(device)) readers.Add(device);
+                    bool known = client.LoggedIn && device != null;
+                    if (known) lock (gate) readers[device] = client;
                     Show("reader " + device + (known ? " started, ready for cards" : " not started"));
                     JObject started = Status("FL_StartResponse", known);
                     started["UniqueDeviceId"] = device;
-                    Reply(message, started);
+                    Reply(client, message, started);
                     break;
                 case "FL_CardIdentificationResponse":
                     Guid id;
@@ -171,12 +183,12 @@ namespace GatService
                     break;
                 case "CR_GetLockerInfoRequest":
                     Show("locker info asked for " + device + ": no locker");
-                    Reply(message, new JObject { ["Caption"] = "CR_GetLockerInfoResponse", ["UniqueDeviceId"] = device, ["Parameters"] = new JObject { ["LockerOneNumber"] = 0 } });
+                    Reply(client, message, new JObject { ["Caption"] = "CR_GetLockerInfoResponse", ["UniqueDeviceId"] = device, ["Parameters"] = new JObject { ["LockerOneNumber"] = 0 } });
                     break;
                 case "DC_TerminateAllDevicesRequest":
-                    lock (gate) readers.Clear();
+                    lock (gate) Stop(client);
                     Show("all readers stopped");
-                    Reply(message, Status("DC_TerminateAllDevicesResponse", true));
+                    Reply(client, message, Status("DC_TerminateAllDevicesResponse", true));
                     break;
                 default:
                     Show("not handled: " + text);
@@ -189,24 +201,22 @@ namespace GatService
             return new JObject { ["Caption"] = caption, ["RequestStatus"] = new JObject { ["Successful"] = successful } };
         }
 
-        private void Reply(JObject request, JObject response)
+        private void Reply(Client client, JObject request, JObject response)
         {
             response["Id"] = Guid.NewGuid().ToString();
             response["RequestId"] = request["Id"];
             response["IsResponse"] = true;
-            Send(response);
+            Send(client, response);
         }
 
-        private void Send(JObject message)
+        private void Send(Client client, JObject message)
         {
             byte[] payload = Encoding.UTF8.GetBytes(message.ToString(Formatting.None));
             byte[] frame = new byte[payload.Length + 2];
             frame[0] = 0x02;
             payload.CopyTo(frame, 1);
             frame[frame.Length - 1] = 0x03;
-            Socket socket;
-            lock (gate) socket = client;
-            try { socket?.Send(frame); }
+            try { client.Socket.Send(frame); }
             catch (SocketException) { }
         }
 
@@ -238,7 +248,7 @@ namespace GatService
         public void Dispose()
         {
             listener.Stop();
-            lock (gate) client?.Close();
+            lock (gate) clients.ForEach(c => c.Socket.Close());
         }
 
         static void Main(string[] args)

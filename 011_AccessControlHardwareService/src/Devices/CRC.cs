@@ -281,11 +281,10 @@ namespace AccessControlHardwareService.Devices
 
 		public override void Continue()
 		{
-			if (Invoked)
+			if (Invoked && pingTimer != null)
 			{
-				// Polls straight away on resume rather than waiting up to 3 minutes for the next
-				// timer tick.
-				DoPingCheck();
+				// Pause closed the ports, so resume opens them again and polls as start does.
+				Start();
 			}
 		}
 
