@@ -1,7 +1,14 @@
 -- SAMPLE till layouts (001 Till/*), after Seed.sql: the site groups the Till/siteGroups route names (ALL: sites HO
 -- and 1, COMBI: site 1, OTHER: HO), item types, and a desktop till of each till type with a few items
--- (MonitorBase: the configuration layout GET Till/TillDetail/device/... reads). IDs 2000-2099; running it
--- again puts them back as they were.
+-- (MonitorBase: the configuration layout GET Till/TillDetail/device/... reads), and the setting that lists the
+-- item type AttendanceGlobal (ClassAttendanceWidget/InvokeAttendance: without "true" Till/tillItemTypes leaves it
+-- out). IDs 2000-2099; running it again puts them back as they were.
+INSERT IGNORE INTO AppConfiguration (ApplicationID, Category) VALUES ('Access', 'ClassAttendanceWidget');
+DELETE p FROM AppConfigProperty p JOIN AppConfiguration a ON a.AreaID = p.AreaID
+WHERE a.ApplicationID = 'Access' AND a.Category = 'ClassAttendanceWidget';
+INSERT INTO AppConfigProperty (AreaID, PropertyKey, SiteID, PropertyValue)
+SELECT a.AreaID, 'InvokeAttendance', NULL, 'true' FROM AppConfiguration a
+WHERE a.ApplicationID = 'Access' AND a.Category = 'ClassAttendanceWidget';
 REPLACE INTO SiteGroups (ID, Description) VALUES ('ALL', 'All Sites'), ('COMBI', 'Combined Group'), ('OTHER', 'Other Site Group');
 DELETE FROM SiteGroupSites WHERE SiteGroupID IN ('ALL', 'COMBI', 'OTHER');
 INSERT INTO SiteGroupSites (SiteGroupID, SiteID) VALUES ('ALL', 'HO'), ('ALL', '1'), ('COMBI', '1'), ('OTHER', 'HO');
