@@ -1,0 +1,1 @@
+-- Nothing of the programs here belongs in this script.
