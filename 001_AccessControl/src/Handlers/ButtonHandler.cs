@@ -113,7 +113,7 @@ namespace AccessControl.Handlers
                 var products = action.Where(a => !string.IsNullOrEmpty(a.ProductID)).Select(a => a.ProductID).ToArray();
                 if (products.Length > 0)
                 {
-                    var result = memberHelper.SellProducts(member, products, eventModel.EntryPoint, accessType);
+                    var result = memberHelper.SellProducts(member, products, entryPointModel.Entrypoint.EntryPointId, accessType);
                     // A sale result of -1 makes the click report failure, but attendance for the
                     // action's entry points is still recorded.
                     if (result == -1)
