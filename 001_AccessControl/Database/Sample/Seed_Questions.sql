@@ -26,9 +26,9 @@ DELETE FROM Members WHERE ID BETWEEN 2200 AND 2299;
 INSERT INTO Members (ID, CardId, SiteId, FirstNames, LastName, Gender, BirthDate, JoinDate, AddedDate, StatusId, StatusDate, PriceLevelId) VALUES
     (2201, '2201', @site, 'Gus', 'Asked', 1, '1985-06-07', '2025-01-01', '2025-01-01', 'A', '2025-01-01', 'STD'),
     (2202, '2202', @site, 'Hana', 'Asked', 2, '1992-08-09', '2025-01-01', '2025-01-01', 'A', '2025-01-01', 'STD');
-DELETE FROM Subscriptions WHERE SubscriptionRef BETWEEN 2200 AND 2299 OR MemberId BETWEEN 2200 AND 2299;
-INSERT INTO Subscriptions (SubscriptionRef, MemberId, SubTypeId, SiteID, CreationDate, StartDate, EndDate, OrginalStartDate)
-SELECT r, r, '2201', @site, NOW(), DATE_FORMAT(CURDATE(), '%Y-%m-01'), LAST_DAY(CURDATE()) + INTERVAL 1 DAY - INTERVAL 1 SECOND,
+DELETE FROM Subscriptions WHERE MemberId BETWEEN 2200 AND 2299;
+INSERT INTO Subscriptions (MemberId, SubTypeId, SiteID, CreationDate, StartDate, EndDate, OrginalStartDate)
+SELECT r, '2201', @site, NOW(), DATE_FORMAT(CURDATE(), '%Y-%m-01'), LAST_DAY(CURDATE()) + INTERVAL 1 DAY - INTERVAL 1 SECOND,
     DATE_FORMAT(CURDATE(), '%Y-%m-01') FROM (SELECT 2201 r UNION ALL SELECT 2202) m;
 DELETE FROM EntryPointAttendance WHERE MemberID BETWEEN 2200 AND 2299;
 DELETE p FROM SalesInvoiceProducts p JOIN SalesInvoices i ON i.ID = p.SalesInvoiceID WHERE i.MemberId BETWEEN 2200 AND 2299;
