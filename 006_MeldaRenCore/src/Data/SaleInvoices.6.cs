@@ -503,9 +503,9 @@ namespace MeldaRen.Core.Data
         /// </summary>
         /// <param name="dr">a <see cref="SqlDataReader"/> object</param>
         /// <returns>a <see cref="SaleInvoiceDetails"/> object</returns>
-        private SaleInvoiceDetails ReadDataReader(SqlDataReader dr)
+        private SaleInvoiceDetails ReadDataReader(SqlDataReader dr, SaleInvoiceDetails result = null)
         {
-            SaleInvoiceDetails result = new SaleInvoiceDetails();
+            result = result ?? new SaleInvoiceDetails();
             result.AccountTypeInd = Convert.ToByte(dr[AccountTypeInd]);
             // These amount columns are read with GetDouble, so they must come back as SQL float;
             // any other type makes the read throw.

@@ -370,9 +370,7 @@ namespace MeldaRen.Core.Data
             while (reader.Read())
             {
                 var invoice = new LinkUnpaidInvoiceDetails();
-                // The object created just above is replaced by a cast. If ReadDataReader does not
-                // return a LinkUnpaidInvoiceDetails, this throws InvalidCastException.
-                invoice = (LinkUnpaidInvoiceDetails)ReadDataReader(reader);
+                ReadDataReader(reader, invoice);
                 invoice.PrimaryPays = Convert.ToBoolean(reader[PrimaryPays]);
                 invoice.ApplyToLinks = Convert.ToBoolean(reader[ApplyToLinks]);
                 invoice.ApplyToCorporateLinks = Convert.ToBoolean(reader[ApplyToCorporateLinks]);
