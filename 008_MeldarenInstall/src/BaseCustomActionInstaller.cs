@@ -59,14 +59,15 @@ namespace Meldaren.Install
 
         /// <summary>
         /// The Core scripts in the order they must run, each with the database it runs in: the
-        /// shared database first, then System, Members and Pictures; in each, tables before
-        /// functions and procedures, data and descriptions last.
+        /// script that creates the shared database first (in Members, which is there already), then
+        /// Shared, System, Members and Pictures; in each, tables before functions and procedures,
+        /// data and descriptions last.
         /// </summary>
         protected Dictionary<string, string> CreateCoreFileList(string rootPath)
         {
             return new Dictionary<string, string>
             {
-                { Path.Combine(rootPath, "Core_Shared_Database.sql"),          "Shared" },
+                { Path.Combine(rootPath, "Core_Shared_Database.sql"),          "Members" },
                 { Path.Combine(rootPath, "Core_Shared_Tables.sql"),            "Shared" },
                 { Path.Combine(rootPath, "Core_Shared_SP.sql"),                "Shared" },
                 { Path.Combine(rootPath, "Core_Shared_DefaultData.sql"),       "Shared" },

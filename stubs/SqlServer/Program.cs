@@ -5,8 +5,8 @@
 // password. No canned answers: all data comes from MariaDB. A stored procedure call becomes a CALL with the
 // arguments in the procedure's own order, read from information_schema; a MariaDB parameter named like the
 // SQL Server one without '@' (a leading "p_" is allowed) takes its value, and an OUT parameter ReturnValue
-// that the caller does not pass gives the procedure's return status. T-SQL text gets [names] as `names`,
-// "dbo." dropped and a leading SELECT TOP n as LIMIT n; the rest goes to MariaDB as it is.
+// that the caller does not pass gives the procedure's return status. T-SQL text is made fit for MariaDB as
+// Tsql.cs says; the rest goes to MariaDB as it is.
 // Settings (App.config, or environment variables SQLSERVER_STANDIN_<NAME>): Port, MariaDbHost, MariaDbPort.
 using System;
 using System.Collections.Generic;
@@ -253,7 +253,7 @@ namespace SqlServerStandIn
             string sql = r.Chars((r.Remaining()) / 2);
             Console.WriteLine("batch: " + sql.Split('\n')[0]);
             string database = _db.Database;
-            long count = Query(Tsql(sql), new List<MySqlParameter>(), Done);
+            long count = Tsql.IsEmpty(sql) ? -1 : Query(Tsql.Translate(sql), new List<MySqlParameter>(), Done);
             if (_db.Database != database) EnvChange(1, _db.Database, database);     // after USE
             WriteDone(Done, count >= 0 ? DoneCount : (ushort)0, 0, Math.Max(count, 0));
         }
@@ -280,7 +280,7 @@ namespace SqlServerStandIn
             if (proc.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
             {
                 var values = args.Skip(2).Select(a => new MySqlParameter(a.Name, a.Value)).ToList();
-                long count = Query(Tsql((string)args[0].Value), values, DoneInProc);
+                long count = Tsql.IsEmpty((string)args[0].Value) ? -1 : Query(Tsql.Translate((string)args[0].Value), values, DoneInProc);
                 if (count >= 0) WriteDone(DoneInProc, DoneMore | DoneCount, 0, count);
             }
             else
@@ -443,17 +443,6 @@ namespace SqlServerStandIn
                     throw new TdsError(0, $"transaction request {request} is not handled by the stand-in");
             }
             WriteDone(Done, 0, 0, 0);
-        }
-
-        /// <summary>T-SQL text made fit for MariaDB: [name] becomes `name`, "dbo." goes, a leading SELECT TOP n becomes LIMIT n.</summary>
-        static string Tsql(string sql)
-        {
-            sql = Regex.Replace(sql, @"'(?:[^']|'')*'|\[([^\]]*)\]", m => m.Groups[1].Success ? "`" + m.Groups[1].Value + "`" : m.Value);
-            sql = Regex.Replace(sql, @"(?<![\w.`])`?dbo`?\.", "", RegexOptions.IgnoreCase);
-            var top = Regex.Match(sql, @"^\s*select\s+top\s*\(?\s*(\d+)\s*\)?", RegexOptions.IgnoreCase);
-            if (top.Success && !sql.Contains(";"))
-                sql = "SELECT " + sql.Substring(top.Length) + " LIMIT " + top.Groups[1].Value;
-            return sql;
         }
 
         void WriteDone(byte token, ushort status, ushort command, long count)
