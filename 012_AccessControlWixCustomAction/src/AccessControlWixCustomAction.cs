@@ -18,7 +18,7 @@ namespace AccessControlWixCustomAction
     {
         public CustomActionInstaller(string datasource, bool isSingleDb, string dbName, string dbUser, string dbPassword, string appId)
         {
-            _logger = new CustomActionLogger();
+            _logger = new CustomActionLogger(dbName);
             _targetDirectory = appId;
             _datasource = datasource;
             _dbname = dbName;
