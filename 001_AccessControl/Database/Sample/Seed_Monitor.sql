@@ -12,7 +12,8 @@ DELETE FROM Members WHERE ID BETWEEN 1800 AND 1899;
 INSERT INTO Members (ID, CardId, SiteId, Title, FirstNames, LastName, Gender, BirthDate, JoinDate, AddedDate, StatusId, StatusDate, PriceLevelId) VALUES
     (1800, '1800', '2', 'Ms', 'Cara', 'Monitor', 2, '1990-03-04', '2025-01-01', '2025-01-01', 'A', '2025-01-01', 'STD'),
     (1801, '1801', '2', 'Mr', 'Dan', 'Monitor', 1, '1988-07-08', '2025-01-01', '2025-01-01', 'A', '2025-01-01', 'STD');
-REPLACE INTO MemberPictures (MemberID, Picture, SiteID, PcID, UserID, LastEditDate) VALUES (1800,
+DELETE FROM MemberPictures WHERE MemberID BETWEEN 1800 AND 1899;
+INSERT INTO MemberPictures (MemberID, Picture, SiteID, PcID, UserID, LastEditDate) VALUES (1800,
     UNHEX(CONCAT(
     'ffd8ffe000104a46494600010100000100010000ffdb0043000a07070807060a0808080b0a0a0b0e18100e0d0d0e1d15161118231f2524',
     '221f2221262b372f26293429212230413134393b3e3e3e252e4449433c48373d3e3bffdb0043010a0b0b0e0d0e1c10101c3b2822283b3b',
