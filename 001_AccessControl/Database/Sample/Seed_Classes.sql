@@ -25,7 +25,7 @@ DELETE FROM MemberPictures WHERE MemberID = 1902;
 
 DELETE FROM Bookings WHERE ID BETWEEN 1900 AND 1999;
 INSERT INTO Bookings (ID, BookingRef, MemberID, SiteID, StartDate, EndDate, ActivityID, MaxBookees) VALUES
-    (1901, 0, 0, @site, CURDATE(), CURDATE() + INTERVAL 1 DAY - INTERVAL 1 MINUTE, '1901', 12);
+    (1901, 0, 0, @site, CURDATE(), CURDATE() + INTERVAL 1 DAY - INTERVAL 1 SECOND, '1901', 12);
 DELETE FROM BookingMembers WHERE BookingID BETWEEN 1900 AND 1999;
 INSERT INTO BookingMembers (BookingID, MemberID, BookingRef, AttendedInd, SaleStatusInd) VALUES
     (1901, 1901, 1901, 0, 2), (1901, 1902, 1902, 0, 2);
