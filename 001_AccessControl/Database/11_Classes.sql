@@ -3,7 +3,10 @@
 -- today on a resource, through MeldaRen.Core's class book-and-pay). A class is a booking (Bookings, MemberID 0) of an
 -- activity whose resource product (Activities.ProductID, a product with ResourceInd 1) is the hall; its members are
 -- BookingMembers. Products, activities and bookings are in 09_EntryRules.sql and 08_Attendance.sql.
-ALTER TABLE Products ADD COLUMN IF NOT EXISTS TypeInd INT NOT NULL DEFAULT 0,
+-- a product's price is one for every price level and time, as in 13_Questions.sql
+ALTER TABLE Products ADD COLUMN IF NOT EXISTS Price DECIMAL(18,2) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS TaxCodeID NVARCHAR(15) NULL, ADD COLUMN IF NOT EXISTS TaxRate DECIMAL(18,2) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS TypeInd INT NOT NULL DEFAULT 0,
     ADD COLUMN IF NOT EXISTS ResourceInd TINYINT UNSIGNED NOT NULL DEFAULT 0,
     ADD COLUMN IF NOT EXISTS SiteGroupId NVARCHAR(15) NULL,
     ADD COLUMN IF NOT EXISTS DepartmentId NVARCHAR(15) NULL, ADD COLUMN IF NOT EXISTS CostCentreID NVARCHAR(15) NULL,
@@ -14,7 +17,7 @@ ALTER TABLE Products ADD COLUMN IF NOT EXISTS TypeInd INT NOT NULL DEFAULT 0,
     ADD COLUMN IF NOT EXISTS DensitySlotSize INT NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS DensityUsedColour INT NOT NULL DEFAULT 0,
     ADD COLUMN IF NOT EXISTS MicrosMapping INT NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS SimultaneousUseInd INT NOT NULL DEFAULT 0,
     ADD COLUMN IF NOT EXISTS `Usage` INT NOT NULL DEFAULT 0, ADD COLUMN IF NOT EXISTS StockItemInd TINYINT UNSIGNED NOT NULL DEFAULT 0,
-    ADD COLUMN IF NOT EXISTS Ticket NVARCHAR(50) NULL, ADD COLUMN IF NOT EXISTS VIPCode NVARCHAR(15) NULL,
+    ADD COLUMN IF NOT EXISTS Ticket NVARCHAR(15) NULL, ADD COLUMN IF NOT EXISTS VIPCode NVARCHAR(15) NULL,
     ADD COLUMN IF NOT EXISTS HandlerUserId NVARCHAR(15) NULL, ADD COLUMN IF NOT EXISTS Wristband NVARCHAR(15) NULL,
     ADD COLUMN IF NOT EXISTS KioskComments NVARCHAR(255) NULL, ADD COLUMN IF NOT EXISTS WebComments NVARCHAR(255) NULL;
 -- Type 1: a reservation; BookAllSlotsInd 0 a class, 1 a course
@@ -36,13 +39,6 @@ CREATE TABLE IF NOT EXISTS ActivityGroups (
 CREATE TABLE IF NOT EXISTS ActivityPricedProducts (
     ActivityID NVARCHAR(15) NOT NULL, ProductID NVARCHAR(15) NOT NULL, Quantity INT NOT NULL DEFAULT 1,
     PRIMARY KEY (ActivityID, ProductID)
-);
--- a product's price at a price level (whether it may be bought there, its time band)
-CREATE TABLE IF NOT EXISTS ProductPrices (
-    ProductID NVARCHAR(15) NOT NULL, PriceLevelID NVARCHAR(15) NOT NULL,
-    Price DECIMAL(18,2) NOT NULL DEFAULT 0, TaxCodeID NVARCHAR(15) NULL, TaxRate DECIMAL(18,2) NOT NULL DEFAULT 0,
-    TimeBandID NVARCHAR(15) NULL, PurchaseAllowedInd TINYINT(1) NOT NULL DEFAULT 1, VariablePriceInd TINYINT(1) NOT NULL DEFAULT 0,
-    PRIMARY KEY (ProductID, PriceLevelID)
 );
 -- the subscription types a product is for (none: for everyone)
 CREATE TABLE IF NOT EXISTS ProductSubscriptionRestrictions (
@@ -165,22 +161,15 @@ BEGIN
     FROM Products p LEFT JOIN ProductSubscriptionRestrictions r ON r.ProductID = p.ID WHERE p.ID = p_ProductID;
 END //
 
--- the products (ids joined with commas) at the price level given, else the member's, else the site's default
--- (SystemConfiguration DefaultPriceLevel)
+-- the products (ids joined with commas) at the price level given: purchase allowed, no time band
 CREATE OR REPLACE PROCEDURE GCUSP_GetMultipleProductsDetailsByPriceLevel(IN p_ProductIDs NVARCHAR(3999),
     IN p_MemberPriceLevelID NVARCHAR(50), IN p_SelectedDateTime DATETIME, IN p_EndDateTime DATETIME, IN p_MemberId INT,
     IN p_IsInfringed TINYINT(1), IN p_SiteID NVARCHAR(15), IN p_AddOnPriceLevelIds NVARCHAR(3999))
 BEGIN
-    DECLARE v_PriceLevelID NVARCHAR(50) DEFAULT COALESCE(NULLIF(p_MemberPriceLevelID, ''),
-        (SELECT NULLIF(m.PriceLevelId, '') FROM Members m WHERE m.ID = p_MemberId),
-        (SELECT c.Val FROM SystemConfiguration c WHERE c.ID = 'DefaultPriceLevel' AND c.SiteID IN (IFNULL(p_SiteID, ''), '')
-         ORDER BY c.SiteID = '' LIMIT 1));
     SELECT p.ID, p.Description, p.SecondLanguageDescription, p.DepartmentID, p.CostCentreID, p.Reference, p.ResourceInd,
-        x.PriceLevelID AS PricelevelID, x.Price, x.TaxCodeID, x.TaxRate AS Rate, x.TimeBandID,
-        IFNULL(t.RestrictEntryInd, 0) AS RestrictEntryInd, x.PurchaseAllowedInd, x.VariablePriceInd
-    FROM Products p JOIN ProductPrices x ON x.ProductID = p.ID AND x.PriceLevelID = v_PriceLevelID
-        LEFT JOIN TimeBands t ON t.TimeBandId = x.TimeBandID
-    WHERE FIND_IN_SET(p.ID, REPLACE(p_ProductIDs, ' ', '')) > 0;
+        p_MemberPriceLevelID AS PricelevelID, p.Price, p.TaxCodeID, p.TaxRate AS Rate, NULL AS TimeBandID, 0 AS RestrictEntryInd,
+        1 AS PurchaseAllowedInd, 0 AS VariablePriceInd
+    FROM Products p WHERE FIND_IN_SET(p.ID, REPLACE(p_ProductIDs, ' ', '')) > 0;
 END //
 
 DELIMITER ;

@@ -1,14 +1,11 @@
 -- SAMPLE class screens (001 Classes/* and Cerberus), after Seed.sql: the hall (resource product 1901 of the site
--- group 1) with the yoga class (activity 1901, booking 1901) running all day today, priced by its fee (product
--- 1902, 5.00 at the default price level STD); Gina (with a picture) and Hank are booked on it; the squash court
--- (1903) has no class. IDs 1900-1999; running it again puts them back as they were (the dates follow today).
+-- group 1) with the yoga class (activity 1901, booking 1901) running all day today, priced by its fee (product 1902,
+-- 5.00); Gina (with a picture) and Hank are booked on it; the squash court (1903) has no class. IDs 1900-1999; running
+-- it again puts them back as they were (the dates follow today).
 SET @site = '1';
-REPLACE INTO SystemConfiguration (ID, SiteID, Val) VALUES ('DefaultPriceLevel', @site, 'STD');
 
-REPLACE INTO Products (ID, Description, ResourceInd, SiteGroupId) VALUES
-    ('1901', 'Main hall', 1, @site), ('1902', 'Yoga class fee', 0, NULL), ('1903', 'Squash court', 1, @site);
-DELETE FROM ProductPrices WHERE ProductID IN ('1901', '1902', '1903');
-INSERT INTO ProductPrices (ProductID, PriceLevelID, Price) VALUES ('1901', 'STD', 0), ('1902', 'STD', 5), ('1903', 'STD', 8);
+REPLACE INTO Products (ID, Description, ResourceInd, SiteGroupId, Price) VALUES
+    ('1901', 'Main hall', 1, @site, 0), ('1902', 'Yoga class fee', 0, NULL, 5), ('1903', 'Squash court', 1, @site, 8);
 REPLACE INTO ActivityGroups (ID, Description) VALUES ('1901', 'Yoga');
 REPLACE INTO Activities (ID, Description, ProductID, ActivityGroupId, SiteID, Type, BookAllSlotsInd, Duration, StartTimeFrequency, MaxBookees) VALUES
     ('1901', 'Yoga', '1901', '1901', @site, 1, 0, 1439, 1440, 12);
