@@ -77,6 +77,19 @@ namespace AccessControl.Tests
                     (pelnorex = new Pelnorex(web, "Tests")).Start();
             }
 
+            /// <summary>As the service's OnPause and OnContinue.</summary>
+            public void Pause()
+            {
+                crc.Stop();
+                pelnorex.Stop();
+            }
+
+            public void Continue()
+            {
+                crc.Continue();
+                pelnorex.Continue();
+            }
+
             public void Stop()
             {
                 crc?.Stop();
@@ -154,6 +167,56 @@ namespace AccessControl.Tests
                     string answer;
                     Assert.IsTrue(answers.TryTake(out answer, 5000));
                     Assert.AreEqual("PelnorexReader1 778899 False See reception", answer);
+                }
+                finally
+                {
+                    jobs.Stop();
+                }
+            }
+        }
+
+        // Pause closes the board's port and the GAT connection; continue opens the port again and logs in to the
+        // GAT service afresh, so a swipe at either after it is validated and opens.
+        [TestMethod]
+        public void PauseAndContinue_SwipesAfterContinueAreValidatedAndOpen()
+        {
+            using (Web001 web = new Web001())
+            using (Board board = new Board("COM28", 1, "2.04"))
+            using (Gat gat = new Gat(0))
+            {
+                web.Answers["getconfiguration/comports"] = "{\"ComPorts\":[{\"Port\":28,\"BaudRate\":9600,\"Databits\":8,\"DevicePrefix\":3,"
+                    + "\"DeviceType\":\"KwikAccessBT140\",\"Handshaking\":\"None\",\"Parity\":\"None\",\"Stopbits\":1,\"BoardCount\":1}]}";
+                web.Answers["getconfiguration/pelnorexconfig"] = "{\"ServiceAddress\":\"127.0.0.1:" + gat.Port
+                    + "\",\"EntryPoints\":[{\"Id\":\"12\",\"Address\":\"127.0.0.1:7101\"}]}";
+                web.Answers["validate"] = "{\"CardId\":\"12345\",\"OpenDoor\":true,\"DoorOpenTime\":3,\"EntryPoint\":\"$3:1:7\","
+                    + "\"FullName\":\"Pat Member\",\"Reason\":\"Valid\",\"Message\":\"Welcome\",\"MessageTimeout\":0}";
+                BlockingCollection<string> commands = new BlockingCollection<string>();
+                board.CommandReceived += (command, meaning) => commands.Add(command);
+                BlockingCollection<string> answers = new BlockingCollection<string>();
+                gat.Answered += (reader, card, allowed, text) => answers.Add(card + " " + allowed);
+                ManualResetEventSlim gone = new ManualResetEventSlim();
+                gat.Shown += line => { if (line.EndsWith(" gone")) gone.Set(); };
+                jobs.Start(true);
+                jobs.Start(false);
+                try
+                {
+                    jobs.Pause();
+                    Assert.IsTrue(gone.Wait(5000), "the GAT connection stays open");
+                    jobs.Continue();
+                    for (int i = 0; i < 50 && gat.StartedReaders.Length == 0; i++)
+                        Thread.Sleep(100);
+
+                    board.Swipe(1, "12345");
+                    Assert.AreEqual("ASP", (string)web.Next("validate")["ControllerType"]);
+                    string door = null;
+                    while (commands.TryTake(out door, 5000) && !door.StartsWith("G")) { }
+                    Assert.AreEqual("G1:030", door);
+
+                    Assert.IsTrue(gat.Swipe(null, "12345"));
+                    Assert.AreEqual("Pelnorex", (string)web.Next("validate")["ControllerType"]);
+                    string answer;
+                    Assert.IsTrue(answers.TryTake(out answer, 5000));
+                    Assert.AreEqual("12345 True", answer);
                 }
                 finally
                 {
