@@ -1,7 +1,9 @@
 // SQL Server stand-in, part 3: T-SQL text made fit for MariaDB. Names in [brackets] become `names`, the schema
-// dbo goes (dbo.T, db.dbo.T and db..T), a leading SELECT TOP n becomes LIMIT n, GETUTCDATE() UTC_TIMESTAMP().
+// dbo goes (dbo.T, db.dbo.T and db..T), and so do the schemas of single-database mode (System, Members, Shared, ...)
+// before a table or procedure name (FROM System.T; one database holds all), a leading SELECT TOP n becomes LIMIT n,
+// GETUTCDATE() UTC_TIMESTAMP().
 // SQL Server's catalog views become MariaDB's own data: master..sysdatabases and db.sys.objects are read from
-// information_schema (every table in the one schema dbo: SCHEMA_ID('dbo') is 1), sysfiles gives the database's
+// information_schema (every table in the one schema: SCHEMA_ID('dbo') is 1), sysfiles gives the database's
 // folder (file 1) and the log (file 2), DATABASEPROPERTYEX(name, 'Collation') the database's collation.
 // EXEC sp_executesql N'...', N'<declarations>', @a = @b runs its text in place, with @a read as @b. A batch of
 // T-SQL statements with no ';' between them (USE x followed by another statement, IF ... BEGIN ... END ELSE ...)
@@ -17,6 +19,8 @@ namespace SqlServerStandIn
     static class Tsql
     {
         const string Str = @"N?'(?:[^']|'')*'";
+        // the schemas of one database (MeldaRen.Core's and the installer's single-database mode) name a database's parts here
+        const string Schemas = "(?:Members|System|Pictures|Shared|StockControl|TechnoGym|Links|SignalR|CRC|Read)";
         static readonly Regex Tokens = new Regex(Str + @"|`[^`]*`|--[^\n]*|/\*.*?\*/|[@#\w][\w@#$.`]*|\S", RegexOptions.Singleline);
         static readonly string[] Starts = { "UPDATE", "INSERT", "DELETE", "IF", "ELSE", "BEGIN", "END", "USE", "EXEC", "EXECUTE", "DECLARE", "SELECT" };
 
@@ -32,11 +36,12 @@ namespace SqlServerStandIn
             }, RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, Str + @"|\[([^\]]*)\]", m => m.Groups[1].Success ? "`" + m.Groups[1].Value + "`" : m.Value);
             sql = Outside(sql, @"(?<![\w.`])`?dbo`?\.", "");
+            sql = Outside(sql, @"(?<=\b(?:FROM|JOIN|INTO|UPDATE|DELETE|TABLE|EXEC|EXECUTE)\s+)`?" + Schemas + @"`?\.(?=[\w`])", "");
             sql = Outside(sql, @"(?<=[\w`])\.(?:`?dbo`?)?\.(?=[\w`])", ".");
             sql = Outside(sql, @"(?:`?master`?\.)?\bsysdatabases\b", "(SELECT SCHEMA_NAME AS name, CONCAT(@@datadir, SCHEMA_NAME) AS filename FROM information_schema.SCHEMATA) AS sysdatabases");
             sql = Outside(sql, @"`?(\w+)`?\.sys\.objects\b", "(SELECT TABLE_NAME AS name, IF(TABLE_TYPE = 'VIEW', 'V', 'U') AS type, 1 AS schema_id FROM information_schema.TABLES WHERE TABLE_SCHEMA = '$1') AS objects");
             sql = Outside(sql, @"\bsysfiles\b", "(SELECT 1 AS fileid, CONCAT(@@datadir, DATABASE()) AS filename UNION ALL SELECT 2, CONCAT(@@datadir, 'ib_logfile0')) AS sysfiles");
-            sql = Outside(sql, @"\bSCHEMA_ID\s*\(\s*N?'dbo'\s*\)", "1");
+            sql = Outside(sql, @"\bSCHEMA_ID\s*\(\s*N?'(?:dbo|" + Schemas.Substring(4) + @"'\s*\)", "1");
             sql = Outside(sql, @"\bGETUTCDATE\s*\(\s*\)", "UTC_TIMESTAMP()");
             sql = Outside(sql, @"\bDATABASEPROPERTYEX\s*\(\s*([^,()]+?)\s*,\s*N?'Collation'\s*\)", "(SELECT DEFAULT_COLLATION_NAME FROM information_schema.SCHEMATA WHERE SCHEMA_NAME = $1)");
             var top = Regex.Match(sql, @"^\s*select\s+top\s*\(?\s*(\d+)\s*\)?", RegexOptions.IgnoreCase);
