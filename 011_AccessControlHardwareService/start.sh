@@ -12,6 +12,8 @@ lock=$dir/service.lock
 if [ -s "$lock" ] && kill -0 "$(cat "$lock")" 2>/dev/null; then echo "hardware service already running (pid $(cat "$lock"))"; exit 0; fi
 dotnet build AccessControlHardwareService.csproj -nologo -v q -clp:ErrorsOnly >"$dir/build.log" || { cat "$dir/build.log"; exit 1; }
 exe=$PWD/bin${BuildSlot:+.$BuildSlot}/Debug/AccessControlHardwareService.exe
+# WebApiUrl: 001 on ACCESSCONTROL_PORT when that is set (as for 001's start.sh), else App.config's
+[ -z "${ACCESSCONTROL_PORT:-}" ] || sed -i "s#\(key=\"WebApiUrl\" value=\"\)[^\"]*#\1http://127.0.0.1:$ACCESSCONTROL_PORT/#" "$exe.config"
 # A pseudo-terminal has no modem lines: Mono's SerialPort.Open sets DTR and RTS through set_signal of
 # MonoPosixHelper, whose ioctls a pty refuses. This copy of Mono's config maps set_signal to
 # get_bytes_in_buffer of the same library, an ioctl that a terminal answers.

@@ -269,10 +269,12 @@ namespace Meldaren.Pelnorex
         public void Close()
         {
             Connected = false;
-            if (_client != null)
+            // Cleared before the close, so the pending receive that the close ends finds no client.
+            TcpClient client = _client;
+            _client = null;
+            if (client != null)
             {
-                _client.Close();
-                _client = null;
+                client.Close();
             }
         }
 
