@@ -115,8 +115,7 @@ namespace AccessControl.Controllers
 
             var rectangle = new Rectangle(0, 0, newWidth, newHeight);
             var bitmap = new Bitmap(newWidth, newHeight);
-            if (image.HorizontalResolution > 0) // Mono gives 0 for a JPEG without a resolution (GDI+: 96), which SetResolution refuses
-                bitmap.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+            bitmap.SetResolution(image.HorizontalResolution, image.VerticalResolution);
 
             using (var g = Graphics.FromImage(bitmap))
             {
