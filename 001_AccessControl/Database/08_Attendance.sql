@@ -75,20 +75,8 @@ BEGIN
     ORDER BY b.StartDate;
 END //
 
--- marks the member's bookings (ids joined with commas) attended or not; the rows changed are the result
-CREATE OR REPLACE PROCEDURE GCUSP_UpdateBookingMemberAttendance(IN p_MemberId INT, IN p_BookingIds NVARCHAR(4000), IN p_AttendedInd TINYINT)
-BEGIN
-    UPDATE Bookings b SET b.AttendedInd = p_AttendedInd
-    WHERE b.MemberID = p_MemberId AND FIND_IN_SET(b.ID, REPLACE(p_BookingIds, ' ', '')) > 0;
-END //
-
--- the active question for swipes at the entry point (or at every entry point)
-CREATE OR REPLACE PROCEDURE ACUSP_GetQuestionForSwipe(IN p_MemberID INT, IN p_EntryPoint NVARCHAR(15))
-BEGIN
-    SELECT q.zIdentity, q.QuestionText, q.Timeout FROM AccessQuestions q
-    WHERE q.ActiveInd = 1 AND (q.EntryPointID IS NULL OR q.EntryPointID = p_EntryPoint)
-    ORDER BY q.EntryPointID IS NULL, q.zIdentity LIMIT 1;
-END //
+-- GCUSP_UpdateBookingMemberAttendance is in 11_Classes.sql (with the class members), ACUSP_GetQuestionForSwipe in
+-- 13_Questions.sql (questions for a subscription type)
 
 CREATE OR REPLACE PROCEDURE ACUSP_GetQuestionButtons(IN p_QuestionID INT)
 BEGIN

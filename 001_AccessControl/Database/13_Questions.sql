@@ -19,7 +19,7 @@ ALTER TABLE Products ADD COLUMN IF NOT EXISTS Price DECIMAL(18,2) NOT NULL DEFAU
 DELIMITER //
 
 -- the active question for the member's swipe at the entry point (or at every entry point), when it is for every
--- member or for a subscription type the member holds now (replaces 08_Attendance.sql's, which ignored the member)
+-- member or for a subscription type the member holds now
 CREATE OR REPLACE PROCEDURE ACUSP_GetQuestionForSwipe(IN p_MemberID INT, IN p_EntryPoint NVARCHAR(15))
 BEGIN
     SELECT q.zIdentity, q.QuestionText, q.Timeout FROM AccessQuestions q
