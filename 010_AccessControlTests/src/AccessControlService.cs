@@ -27,10 +27,11 @@ namespace AccessControl.Tests
 
         /// <summary>
         /// Sends a request to the running 001 (started on first use) with the sample user's headers (UserName,
-        /// Password) unless <paramref name="user"/> is null; a body goes as JSON.
+        /// Password) unless <paramref name="user"/> is null, and an AuthenticationToken header when one is given; a body
+        /// goes as JSON.
         /// </summary>
         internal static HttpResponseMessage Send(HttpMethod method, string path, string json = null,
-            string user = "hardware", string password = "hardware")
+            string user = "hardware", string password = "hardware", string token = null)
         {
             Start();
             var request = new HttpRequestMessage(method, path);
@@ -40,6 +41,7 @@ namespace AccessControl.Tests
                 request.Headers.Add("UserName", user);
                 request.Headers.Add("Password", password);
             }
+            if (token != null) request.Headers.Add("AuthenticationToken", token);
             if (json != null) request.Content = new StringContent(json, Encoding.UTF8, "application/json");
             return client.SendAsync(request).Result;
         }

@@ -20,9 +20,9 @@ namespace AccessControl.Tests
             Assert.AreEqual(true, (bool)signIn["isAuthenticated"], signIn.ToString());
 
             Assert.AreEqual(true, (bool)CheckToken(token)["isAuthenticated"]);
-            string logout = AccessControlService.Bash("curl -s -H Accept:application/json -H 'AuthenticationToken: " + Crypto.Encryptor(token, CryptoAlgorithmTypeEnum.TripleDES)
-                + "' http://127.0.0.1:$ACCESSCONTROL_PORT/security/logout");
-            Assert.AreEqual("true", logout);
+            HttpResponseMessage logout = AccessControlService.Send(HttpMethod.Get, "security/logout", null, null, null,
+                Crypto.Encryptor(token, CryptoAlgorithmTypeEnum.TripleDES));
+            Assert.AreEqual("true", logout.Content.ReadAsStringAsync().Result);
             Assert.AreEqual(false, (bool)CheckToken(token)["isAuthenticated"]);
         }
 
