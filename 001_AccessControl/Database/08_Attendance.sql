@@ -64,12 +64,12 @@ BEGIN
     ) AS UNSIGNED) AS DuplicateSwipe;
 END //
 
--- the member's bookings at the entry point's site that the swipe falls in: from the entry point's swipe grace
--- period (minutes) before the start to its exit grace period after the end
+-- the member's bookings (own, or a class booking the member is on) at the entry point's site that the swipe falls in:
+-- from the entry point's swipe grace period (minutes) before the start to its exit grace period after the end
 CREATE OR REPLACE PROCEDURE GCUSP_GetMemberBookingsWithinSwipeCheckPeriodForEntryPointsSite(IN p_MemberId INT, IN p_EntryPointId NVARCHAR(15))
 BEGIN
     SELECT b.ID FROM Bookings b JOIN EntryPoints e ON e.ID = p_EntryPointId AND e.SiteID = b.SiteID
-    WHERE b.MemberID = p_MemberId
+    WHERE (b.MemberID = p_MemberId OR b.ID IN (SELECT m.BookingID FROM BookingMembers m WHERE m.MemberID = p_MemberId))
       AND NOW() >= b.StartDate - INTERVAL IFNULL(e.BookingsSwipeGracePeriod, 0) MINUTE
       AND NOW() < b.EndDate + INTERVAL IFNULL(e.BookingsExitSwipeGracePeriod, 0) MINUTE
     ORDER BY b.StartDate;
