@@ -217,7 +217,7 @@ namespace GatService
             payload.CopyTo(frame, 1);
             frame[frame.Length - 1] = 0x03;
             try { client.Socket.Send(frame); }
-            catch (SocketException) { }
+            catch (Exception e) when (e is SocketException || e is ObjectDisposedException) { }   // the client is gone or the stand-in stopped
         }
 
         /// <summary>
