@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
+using Newtonsoft.Json.Linq;
 
 namespace AccessControl.Tests
 {
@@ -53,6 +54,13 @@ namespace AccessControl.Tests
             string body = response.Content.ReadAsStringAsync().Result;
             Assert.AreEqual(HttpStatusCode.OK, response.StatusCode, path + ": " + body);
             return body;
+        }
+
+        /// <summary>A swipe as a turnstile posts it to POST /validate, and the answer (which must be a 200).</summary>
+        internal static JObject Validate(string card, string entryPoint, string controllerType)
+        {
+            return JObject.Parse(Call(HttpMethod.Post, "validate",
+                "{\"CardId\":\"" + card + "\",\"EntryPoint\":\"" + entryPoint + "\",\"ControllerType\":\"" + controllerType + "\"}"));
         }
 
         /// <summary>Runs a line of bash in the checkout's root, with the test ports; a failure fails the test.</summary>

@@ -14,8 +14,7 @@ namespace AccessControl.Tests
         [TestMethod]
         public void SwipeAsksTheQuestion_ThePressOfItsActionButtonRecordsTheAttendanceAndTheSale()
         {
-            JObject swipe = JObject.Parse(AccessControlService.Call(HttpMethod.Post, "validate",
-                "{\"CardId\":\"2201\",\"EntryPoint\":\"$1:1:1\",\"ControllerType\":\"ASP\"}"));
+            JObject swipe = AccessControlService.Validate("2201", "$1:1:1", "ASP");
             Assert.AreEqual("Are you going to the gym?", (string)swipe["Question"], swipe.ToString());
             Assert.AreEqual("", Db("SELECT GROUP_CONCAT(EntryPointID) FROM EntryPointAttendance WHERE MemberID = 2201"));
 

@@ -1,4 +1,3 @@
-using System.Net.Http;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Newtonsoft.Json.Linq;
 
@@ -15,7 +14,7 @@ namespace AccessControl.Tests
         [TestMethod]
         public void BookingRefOfToday_OpensForTheBookingsMember()
         {
-            JObject booking = Validate("$T2101", "$1:1:1", "ASP");
+            JObject booking = AccessControlService.Validate("$T2101", "$1:1:1", "ASP");
 
             Assert.AreEqual(true, (bool)booking["OpenDoor"], booking.ToString());
             Assert.AreEqual("Cara Booker", (string)booking["FullName"]);
@@ -24,8 +23,8 @@ namespace AccessControl.Tests
         [TestMethod]
         public void ProductPurchase_RaisedTodayOpens_RaisedYesterdayIsRefusedAsExpired()
         {
-            JObject today = Validate("$P2101", "2", "Pelnorex");
-            JObject yesterday = Validate("$P2102", "2", "Pelnorex");
+            JObject today = AccessControlService.Validate("$P2101", "2", "Pelnorex");
+            JObject yesterday = AccessControlService.Validate("$P2102", "2", "Pelnorex");
 
             Assert.AreEqual(true, (bool)today["OpenDoor"], today.ToString());
             Assert.AreEqual(false, (bool)yesterday["OpenDoor"], yesterday.ToString());
@@ -35,7 +34,7 @@ namespace AccessControl.Tests
         [TestMethod]
         public void BookingRefOfYesterday_IsRefused()
         {
-            JObject booking = Validate("$T2103", "$1:1:1", "ASP");
+            JObject booking = AccessControlService.Validate("$T2103", "$1:1:1", "ASP");
 
             Assert.AreEqual(false, (bool)booking["OpenDoor"], booking.ToString());
             Assert.AreEqual("No valid bookings found", (string)booking["Reason"]);
@@ -44,16 +43,10 @@ namespace AccessControl.Tests
         [TestMethod]
         public void LinkedMember_IsRefusedForTheUnpaidInvoiceOfItsPrimary()
         {
-            JObject linked = Validate("2103", "$21:1:1", "ASP");
+            JObject linked = AccessControlService.Validate("2103", "$21:1:1", "ASP");
 
             Assert.AreEqual(false, (bool)linked["OpenDoor"], linked.ToString());
             Assert.AreEqual("Unpaid Sales", (string)linked["Reason"]);
-        }
-
-        private static JObject Validate(string card, string entryPoint, string controllerType)
-        {
-            return JObject.Parse(AccessControlService.Call(HttpMethod.Post, "validate",
-                "{\"CardId\":\"" + card + "\",\"EntryPoint\":\"" + entryPoint + "\",\"ControllerType\":\"" + controllerType + "\"}"));
         }
     }
 }

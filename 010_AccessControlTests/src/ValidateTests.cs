@@ -1,4 +1,3 @@
-using System.Net.Http;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Newtonsoft.Json.Linq;
 
@@ -13,10 +12,8 @@ namespace AccessControl.Tests
         [TestMethod]
         public void MemberCard_WithACurrentSubscriptionOpens_WithoutOneIsRefused()
         {
-            JObject open = JObject.Parse(AccessControlService.Call(HttpMethod.Post, "validate",
-                "{\"CardId\":\"1001\",\"EntryPoint\":\"$1:1:1\",\"ControllerType\":\"ASP\"}"));
-            JObject refused = JObject.Parse(AccessControlService.Call(HttpMethod.Post, "validate",
-                "{\"CardId\":\"1002\",\"EntryPoint\":\"$1:1:1\",\"ControllerType\":\"ASP\"}"));
+            JObject open = AccessControlService.Validate("1001", "$1:1:1", "ASP");
+            JObject refused = AccessControlService.Validate("1002", "$1:1:1", "ASP");
 
             Assert.AreEqual(true, (bool)open["OpenDoor"], open.ToString());
             Assert.AreEqual(false, (bool)refused["OpenDoor"], refused.ToString());
