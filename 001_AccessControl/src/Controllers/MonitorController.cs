@@ -80,8 +80,8 @@ namespace AccessControl.Controllers
             {
                 using (var memoryStream = new MemoryStream(bytes))
                 {
-                    var image = Image.FromStream(memoryStream);
-                    var image2 = ResizeImage(image, width, height);
+                    using (var image = Image.FromStream(memoryStream))
+                    using (var image2 = ResizeImage(image, width, height))
                     using (var memoryStream2 = new MemoryStream())
                     {
                         image2.Save(memoryStream2, ImageFormat.Jpeg);
