@@ -298,7 +298,7 @@ namespace AccessControl.Handlers
                 return;
             }
 
-            if (!barcodeData.EntryPointIds.Contains(eventModel.EntryPoint))
+            if (!barcodeData.EntryPointIds.Contains(entry.Entrypoint.EntryPointId))
             {
                 r.Reason = "Invalid entry point";
                 return;
