@@ -75,8 +75,8 @@ namespace AccessControl.Helpers
 			try
 			{
 				SecurityManager securityManager = GetSecurityManager();
-				// A cache hit returns without contacting the security service, and userName stays
-				// null on that path.
+				// A cache hit returns without contacting the security service, and userName is
+				// taken from the cached response on that path.
 				var response = GetResponseFromCache(authenticationToken);
 				if (response == null)
 				{
@@ -101,6 +101,7 @@ namespace AccessControl.Helpers
 					return authenticateResponse;
 				}
 
+				userName = response.UserName;
 				return response;
 			}
 			catch (Exception exception)
@@ -230,13 +231,25 @@ namespace AccessControl.Helpers
 			userName = null;
 			SecurityManager securityManager = GetSecurityManager();
 			LoginWithDetailsResponse validationResponse = null;
-			// A cached response is reused for any feature check; authorisation is recalculated
+			// A copy of a cached response is used for any feature check; authorisation is recalculated
 			// below from its stored feature list.
 			AuthenticateResponse cachedResponse = GetResponseFromCache(authenticationToken);
 			if (cachedResponse != null)
 			{
 				logHelper.Info.Log("\nAuthorisation is cached");
-				authenticateResponse = cachedResponse;
+				authenticateResponse = new AuthenticateResponse
+				{
+					IsAuthenticated = cachedResponse.IsAuthenticated,
+					PermittedFeatures = cachedResponse.PermittedFeatures,
+					AuthenticationErrorMessage = cachedResponse.AuthenticationErrorMessage,
+					PlaintTextToken = cachedResponse.PlaintTextToken,
+					AuthenticationToken = cachedResponse.AuthenticationToken,
+					DisplayName = cachedResponse.DisplayName,
+					FirstName = cachedResponse.FirstName,
+					LastName = cachedResponse.LastName,
+					IsGlobalSuperAdmin = cachedResponse.IsGlobalSuperAdmin,
+					UserName = cachedResponse.UserName,
+				};
 				userName = authenticateResponse.UserName;
 			}
 			else
@@ -438,6 +451,10 @@ namespace AccessControl.Helpers
 				return responseFailed;
 			}
 			// The service's error message is only passed on when an error code is present.
+			if (response == null)
+			{
+				return GetFailedAuthenticateResponse(ErrorType.NoPermissions, null, null);
+			}
 			return GetFailedAuthenticateResponse(response.ErrorType, response.Message, !string.IsNullOrEmpty(response.ErrorCode) ? response.ErrorMessage : null);
 		}
 
