@@ -149,9 +149,9 @@ namespace AccessControl.Helpers
             _config = _config ?? new ApplicationConfigHelper();
             var attendance = _config.GetPropertyValue("ClassAttendanceWidget","InvokeAttendance");
             bool attenanceflag = true;
-            // TryParse sets the flag to false on failure, but the result is ignored, so only an
+            // TryParse sets the flag to false on failure, so the default is restored then and only an
             // explicit "false" turns the filter on.
-            bool.TryParse(attendance, out attenanceflag);
+            if (!bool.TryParse(attendance, out attenanceflag)) attenanceflag = true;
             if (!attenanceflag)
             {
                 tillitems = tillitems.Where(a => a.TillItemTypeName != "AttendanceGlobal").ToList();
