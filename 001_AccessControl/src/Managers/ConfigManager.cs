@@ -70,10 +70,9 @@ namespace AccessControl.Managers
                     }
                     catch (Exception ex)
                     {
-                        // When the lookup throws, the id is added here and again just below, so
-                        // Dictionary.Add raises on the duplicate key; a repeated id in ids raises
-                        // the same way.
-                        values.Add(id, "");
+                        // When the lookup throws, the id comes back as an empty string; a repeated
+                        // id in ids makes Dictionary.Add raise on the duplicate key.
+                        value = "";
                     }
 
                     values.Add(id, value);
