@@ -98,10 +98,9 @@ namespace AccessControl.Managers
 
             dbContext.UseTrustedSecurity = false;
 
-            // Trim throws NullReferenceException if either indexed setting is missing from app
-            // settings.
-            user = user.Trim();
-            password = password.Trim();
+            // A missing indexed setting stays null rather than being trimmed.
+            user = user == null ? null : user.Trim();
+            password = password == null ? null : password.Trim();
 
             if (!String.IsNullOrEmpty(user))
             {
