@@ -57,8 +57,7 @@ namespace AccessControl.Managers
         }
 
         /// <summary>
-        /// Copies every transport row into a TillDetail; TillItemTypeId is not copied, so it stays
-        /// 0 in the result.
+        /// Copies every transport row into a TillDetail, including its TillItemTypeId.
         /// </summary>
         public TillResponse GetTillDetail(int tillId, string tillName, string siteId, bool isConfig = true, string deviceType = "desktop")
         {
@@ -84,6 +83,7 @@ namespace AccessControl.Managers
                         WidgetType = TillItem.WidgetType,
                         TillItemTypeName = TillItem.TillItemTypeName,
                         TillItemTypeDescription = TillItem.TillItemTypeDescription,
+                        TillItemTypeId = TillItem.TillItemTypeId,
                         WidgetTypeId = TillItem.WidgetTypeId,
                         PresentationTypeId = TillItem.PresentationTypeId,
                         ValueId = TillItem.ValueId,
