@@ -358,6 +358,11 @@ namespace SqlManager
             try
             {
                 _connection = OpenConnection(GetConnection);
+
+                if (_connection.State != ConnectionState.Open)
+                {
+                    return false;
+                }
             }
             catch (Exception ex)
             {
