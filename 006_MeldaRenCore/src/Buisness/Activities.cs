@@ -33,6 +33,8 @@ namespace MeldaRen.Core.Buisness
 		protected IActivityData ActivityData;
 
         private IActivityDetails _activityDetails;
+
+        private string _activityDetailsId;
         	
         /// <summary>
         /// With this constructor all connection fields stay null, so the lazy data accessors use
@@ -75,11 +77,16 @@ namespace MeldaRen.Core.Buisness
 
         public IActivityDetails GetActivityDetailsData(string activityId)
         {
-            // Builds the details object once and keeps it. Later calls return the same instance
-            // even for a different activityId. A null server name uses the parameterless
+            // Builds the details object and keeps it. Later calls return the same instance for the
+            // same activityId and build a new one for a different activityId. A null server name uses the parameterless
             // connection form. An empty server name, by contrast, takes the explicit-credential
             // branch, unlike GetAcvityData.
-            return _activityDetails ?? (_activityDetails = _serverName == null ? new ActivityDetails(activityId) : new ActivityDetails(activityId, _dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName));
+            if (_activityDetails == null || _activityDetailsId != activityId)
+            {
+                _activityDetailsId = activityId;
+                _activityDetails = _serverName == null ? new ActivityDetails(activityId) : new ActivityDetails(activityId, _dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName);
+            }
+            return _activityDetails;
         }
 
 	    public List<ActivityResults> GetAllActivities(int memberid, string siteid, string activityGroupId, int timeSpan)
@@ -207,8 +214,8 @@ namespace MeldaRen.Core.Buisness
         {
             MeldaRen.Core.Data.Activities activityData = new MeldaRen.Core.Data.Activities();
             var results = activityData.GetActivityResultsById(activityId);
-            // The details object is cached on first use, so later calls on the same instance reuse
-            // the details built for the first activity id, whatever id is passed.
+            // The details object is cached per activity id, so later calls with the same id on the
+            // same instance reuse it, and a different id builds new details.
             var obj = GetActivityDetailsData(activityId);
             obj.PopulateProducts();
             if (obj.ProductsList != null && obj.ProductsList.Count > 0)
