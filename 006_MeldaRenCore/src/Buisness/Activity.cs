@@ -537,6 +537,7 @@ namespace MeldaRen.Core.Buisness
 				else
 					result = activity.GetAvailableCoursesByFreeSearchPeriod(siteId, freeSearchPeriod, tolerance, activityTypeGroup, bookingSheetId, activityDescription, dateTime, Now);
 
+				dateTime = dateTime ?? DateTime.Today;
 				foreach (var course in result)
 				{
 					List<ClassAvailiblity> availabilityList;
