@@ -84,6 +84,17 @@ namespace MeldaRen.Core.Buisness
             return _activityGroupsData;
         }
 
+        private MeldaRen.Core.Data.ActivityGroups GetConcreteActivityGroupsData()
+        {
+            var data = GetActivityGroupsData() as MeldaRen.Core.Data.ActivityGroups;
+            if (data != null)
+                return data;
+            if (_serverName == null)
+                return new MeldaRen.Core.Data.ActivityGroups();
+            return new MeldaRen.Core.Data.ActivityGroups(_dbName, _serverName, _userId, _password,
+                                                         _useTrustedSecurity, _applicationName);
+        }
+
         /// <summary>
         /// Get all activity Groups and the descriptions data
         /// </summary>
@@ -116,10 +127,9 @@ namespace MeldaRen.Core.Buisness
 
         public Dictionary<string, Descriptions> GetActivityGroupsAndDescriptions(ActivityGroupsAndDescriptionsRequest request)
         {
-            // The request overload exists only on the concrete data class, so the cast yields null
-            // for any other IActivityGroupData, including an injected one, and the next line then
-            // throws NullReferenceException.
-            var data = GetActivityGroupsData() as MeldaRen.Core.Data.ActivityGroups;
+            // The request overload exists only on the concrete data class, so for any other
+            // IActivityGroupData a concrete data object is built from the stored settings.
+            var data = GetConcreteActivityGroupsData();
             return data.GetActivityGroupsAndDescriptions(request);
         }
 
@@ -129,9 +139,9 @@ namespace MeldaRen.Core.Buisness
         /// <returns>DataTable with the activity Group information</returns>
         public DataTable GetActivityGroupInfo(string siteId)
         {
-            // This and the methods below always build a new parameterless data object and bypass
-            // both the injected object and the stored settings.
-            var data = new MeldaRen.Core.Data.ActivityGroups();
+            // This and the methods below use the injected or cached concrete data object, or one
+            // built from the stored settings.
+            var data = GetConcreteActivityGroupsData();
             return data.GetActivityGroupInfo(siteId);
         }
 
@@ -142,7 +152,7 @@ namespace MeldaRen.Core.Buisness
         /// <param name="webBookableOnly">True to Fetch only WebBookable Activites, False to fetch all the Activites</param>
         public List<ActivityGroup> GetActivityGroups(string siteId, bool webBookableOnly)
         {
-            var data = new MeldaRen.Core.Data.ActivityGroups();
+            var data = GetConcreteActivityGroupsData();
             return data.GetActivityGroups(siteId, webBookableOnly);
         }
 
@@ -152,7 +162,7 @@ namespace MeldaRen.Core.Buisness
         /// <param name="activityGroupIds">Activity Group Id(s) for which Activity Groups should be fetched</param>
         public IList<ActivityGroup> GetActivityGroups(IList<string> activityGroupIds)
         {
-            var data = new MeldaRen.Core.Data.ActivityGroups();
+            var data = GetConcreteActivityGroupsData();
 
             var dataTable = data.GetActivityGroups(activityGroupIds);
 
