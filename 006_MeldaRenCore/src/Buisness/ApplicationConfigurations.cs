@@ -180,7 +180,7 @@ namespace MeldaRen.Core.Buisness
             // Area name, key and category are lowered before lookup, while appId is passed
             // unchanged. A null areaName, propertyKey or appCategory throws
             // NullReferenceException.
-            return new AppConfigurationProperties().GetAppConfigurationProperty (areaName.ToLower(), propertyKey.ToLower(), propertyGroup, appId, appCategory.ToLower());
+            return (AppConfigurationProperties ?? new AppConfigurationProperties()).GetAppConfigurationProperty (areaName.ToLower(), propertyKey.ToLower(), propertyGroup, appId, appCategory.ToLower());
         }
 
         /// <summary>
@@ -289,11 +289,11 @@ namespace MeldaRen.Core.Buisness
         {
             // Returns an empty list rather than null when the application, its configurations or
             // the matching area are missing.
-            Applications app = new Applications();
+            Applications app = Applications ?? new Applications();
             Application appDetails = app.GetApplicationById(applicationId);
             if (appDetails != null)
             {
-                AppConfigurations appConfigs = new AppConfigurations();
+                AppConfigurations appConfigs = AppConfigurations ?? new AppConfigurations();
                 List<AppConfiguration> appConfig = appConfigs.GetAppConfigurationByApplicationId(appDetails.Id);
 
                 if (appConfig != null && appConfig.Count > 0)
@@ -303,7 +303,7 @@ namespace MeldaRen.Core.Buisness
                     AppConfiguration item = appConfig.FirstOrDefault(c => string.Equals(c.Name, areaName, StringComparison.CurrentCultureIgnoreCase) && string.Equals(c.Category, category, StringComparison.CurrentCultureIgnoreCase));
                     if (item != null)
                     {
-                        return new AppConfigurationProperties().GetAppConfigurationPropertyByArea(item.AreaId);
+                        return (AppConfigurationProperties ?? new AppConfigurationProperties()).GetAppConfigurationPropertyByArea(item.AreaId);
                     }
                 }
             }
@@ -345,7 +345,7 @@ namespace MeldaRen.Core.Buisness
                 Category = category
             };
             
-            return new AppConfigurations().InsertAppConfiguration(appconfiguration);
+            return (AppConfigurations ?? new AppConfigurations()).InsertAppConfiguration(appconfiguration);
         }
 
         /// <summary>
@@ -367,7 +367,7 @@ namespace MeldaRen.Core.Buisness
                 Category = category
             };
 
-            return new AppConfigurations().InsertNewAppConfiguration(appconfiguration);
+            return (AppConfigurations ?? new AppConfigurations()).InsertNewAppConfiguration(appconfiguration);
         }
 
         /// <summary>
