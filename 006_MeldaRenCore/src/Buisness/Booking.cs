@@ -939,7 +939,14 @@ namespace MeldaRen.Core.Buisness
 
                 }
 
-                bookingDetail.BookingId = bd.Where(d => d.MemberID == bookingDetail.MemberId).FirstOrDefault().BookingID;
+                BasicBookingDetails memberBooking = bd.Where(d => d.MemberID == bookingDetail.MemberId).FirstOrDefault();
+                if (memberBooking == null)
+                {
+                    message = new ErrorMessage(CustomErrorMessages.BookingNotFound, bookingDetail.BookingRef, bookingDetail.MemberId);
+                    return false;
+                }
+
+                bookingDetail.BookingId = memberBooking.BookingID;
             }
             int pcId = new AppConfigHelper().GetWebConfigValue<int>("pcid", bookingDetail.AppId, 0);
 
@@ -962,7 +969,7 @@ namespace MeldaRen.Core.Buisness
                 SkipValidations = false,
                 BookingCancelFrom = null,
                 FacingType = ApplicationFacingType.MemberFacing,
-                BookingRefParam = Convert.ToInt32(bookingDetail.BookingRef)
+                BookingRefParam = string.IsNullOrEmpty(bookingDetail.BookingRef) ? (int?)null : Convert.ToInt32(bookingDetail.BookingRef)
             };
 
             //Cancelling booking
@@ -1764,7 +1771,7 @@ namespace MeldaRen.Core.Buisness
             foreach (string rgId in distinctGroups)
             {
                 // Groups are matched case-insensitively through ToUpper.
-                var listProductId = activityProducts.Where(s => string.Compare(s.ResourceGroupId.ToUpper(), rgId.ToUpper()) == 0).Select(s => s.ProductId);
+                var listProductId = activityProducts.Where(s => s.ResourceGroupId != null && string.Compare(s.ResourceGroupId.ToUpper(), rgId.ToUpper()) == 0).Select(s => s.ProductId);
                 if (listProductId != null && listProductId.Any())
                 {
                     var productStr = string.Join(",", listProductId.ToArray());
