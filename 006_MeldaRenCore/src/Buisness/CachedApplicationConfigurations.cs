@@ -52,9 +52,9 @@ namespace MeldaRen.Core.Buisness
             }
             var appConfigurations = GetApplicationConfigurationData();
             application = appConfigurations.GetApplicationDetails(applicationId);
-            // A null result is still inserted, but a null entry is never returned as a hit, so
-            // such ids go back to the data layer on every call.
-            _cache.Insert(key, application);
+            // A null result is not inserted, so such ids go back to the data layer on every call.
+            if (application != null)
+                _cache.Insert(key, application);
             return application;
         }
 
@@ -75,9 +75,9 @@ namespace MeldaRen.Core.Buisness
         /// </remarks>
         public Core.Transport.Application GetApplicationInfo(string applicationId)
         {
-            var application = GetApplicationDetails(applicationId);
-            // The cached object itself is cleared, so after this call later cache hits for the
-            // same id return an application with no configurations.
+            var application = GetApplicationConfigurationData().GetApplicationDetails(applicationId);
+            // A separately loaded object is cleared, so the cached entry for the same id keeps
+            // its configurations.
             application.ApplicationConfigurations.Clear();
 
             return application;
