@@ -423,8 +423,11 @@ namespace MeldaRen.Core.Buisness {
         /// Load Calendar Object
         /// </summary>
         private void Load() {
-            var calendarData = this.CalendarData ?? new Calendars();
-            this.SetDetails(calendarData.RetrieveCalendar(_calendarId));
+            Calendars ownedData = this.CalendarData == null ? new Calendars() : null;
+            using (ownedData) {
+                var calendarData = this.CalendarData ?? ownedData;
+                this.SetDetails(calendarData.RetrieveCalendar(_calendarId));
+            }
         }
 
         /// <summary>
