@@ -75,9 +75,9 @@ namespace MeldaRen.Core.Buisness
         {
             if(memberId > 0)
             {
-                // This path ignores the stored connection details and uses the default connection
-                // unless a data object was assigned.
-                var cashlessAccountData = CashlessAccountData ?? new Data.CashlessAccount();         
+                // This path uses the stored connection details, or the default connection when no
+                // server name was given, unless a data object was assigned.
+                var cashlessAccountData = GetCashlessAccountData();         
                 cashlessAccountData.CreateCashlessAccount(memberId, linkedToMember, creditLimit, minimumBalance, paymentMethodId);
             }
         }
