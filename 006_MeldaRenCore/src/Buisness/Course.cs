@@ -61,9 +61,8 @@ namespace MeldaRen.Core.Buisness
 
             List<MeldaRen.Core.Transport.ResultObjects.Course> courses = null;
 
-            // ds is read even when it is null, so a null data set throws instead of returning
-            // null; with a data set, the result is a list that may be empty.
-            if (ds != null || ds.Tables[0].Rows.Count >= 1)
+            // A null data set returns null; otherwise the result is a list that may be empty.
+            if (ds != null)
             {
                 courses = CreateCourseList(ds, request.CalculateSpaces);
                 FilterCoursesBySiteId(request, courses);
