@@ -200,6 +200,8 @@ namespace MeldaRen.Core.Buisness
                 {
                     if (fixDay.Equals(0))
                         fixDay = startDate.Day;
+                    if (fixDay == 29 && startDate.Month == 2 && !DateTime.IsLeapYear(startDate.Year))
+                        fixDay = 28;
                     fixDate = new DateTime(startDate.Year, startDate.Month, fixDay).AddMonths(1);
                 }
                 return fixDate.AddMonths(discountUntilPeriod * duration).AddDays(-1);
@@ -286,6 +288,8 @@ namespace MeldaRen.Core.Buisness
                 {
                     if (fixDay.Equals(0))
                         fixDay = startDate.Day;
+                    if (fixDay == 29 && startDate.Month == 2 && !DateTime.IsLeapYear(startDate.Year))
+                        fixDay = 28;
                     fixDate = new DateTime(startDate.Year, startDate.Month, fixDay).AddMonths(1);
                 }
                 return fixDate.AddDays(-1);
@@ -383,14 +387,14 @@ namespace MeldaRen.Core.Buisness
 
             if (fixdate > cutoffdate && fixMonth >= cutoffMonth)
             {
-                // This compares a plain day against the encoded values, and the branches after it
-                // follow from that comparison.
-                if ((startdate.Day >= fixdate) && (startdate.Month >= fixMonth))
+                // This compares the start date, encoded the same way, against the encoded values,
+                // and the branches after it follow from that comparison.
+                if ((startdate.Day + (startdate.Month * 100) >= fixdate) && (startdate.Month >= fixMonth))
                 {
                     return false;
                 }
                 else
-                    if (startdate.Day > cutoffdate && startdate.Month >= cutoffMonth)
+                    if (startdate.Day + (startdate.Month * 100) > cutoffdate && startdate.Month >= cutoffMonth)
                     {
                         return true;
                     }
