@@ -266,6 +266,7 @@ namespace MeldaRen.Core.Buisness.EntryPoint
          usedSubscriptionRef = null;
 
          Responses.Reset();
+         Reset();
 
          // When the entry point ignores infringements, the ignore list is filled before the checks
          // run. GetResponsesToCheck then skips those checks.
@@ -321,7 +322,7 @@ namespace MeldaRen.Core.Buisness.EntryPoint
                         Description = Convert.ToString(row[@"Description"]),
                         SiteId = Convert.ToString(row[@"SiteID"]),
                         Type = GetEntryPointType(Convert.ToString(row[@"Swipedecoderprefix"])),
-                        SwipeReaderPrefix = Convert.ToString(row[@"Swipedecoderprefix"]).Substring(2)
+                        SwipeReaderPrefix = Convert.ToString(row[@"Swipedecoderprefix"]).Length < 2 ? string.Empty : Convert.ToString(row[@"Swipedecoderprefix"]).Substring(2)
                      });
                   }
                }
@@ -341,8 +342,8 @@ namespace MeldaRen.Core.Buisness.EntryPoint
 
       private static int GetPrefixType(string prefix)
       {
-         // Null or empty gives -1. A one-character prefix throws at the Substring below.
-         if (string.IsNullOrEmpty(prefix)) return -1;
+         // Null, empty or one-character prefixes give -1.
+         if (string.IsNullOrEmpty(prefix) || prefix.Length < 2) return -1;
 
          // The match ignores case, so "!s" and "!S" give the same type.
          switch (prefix.Substring(0, 2).ToUpper())
@@ -879,6 +880,7 @@ namespace MeldaRen.Core.Buisness.EntryPoint
          // Non-member checks skip sales, correspondence, site and status checks entirely. Only the
          // one ref passed in is tested.
          _entryStatus = MeldaRen.Core.Constants.EntrypointResponse.None;
+         Responses.Reset();
          Subscriptions currentSubs = null;
          Subscriptions entrypointSubs = null;
          Subscriptions _nonMemberSubs = null;
@@ -1285,7 +1287,7 @@ namespace MeldaRen.Core.Buisness.EntryPoint
 
          // The loop stops at the first type that infringes. Later types are not evaluated and
          // their responses keep their reset values.
-         foreach (EntrypointInfringementType infringementType in infringements.Select(infr => infr.Type).Distinct())
+         foreach (EntrypointInfringementType infringementType in loginfring.Select(infr => infr.Type).Distinct())
          {
             Subscriptions memberSubs = null;
             Subscriptions currentSubs = null;
@@ -1701,8 +1703,8 @@ namespace MeldaRen.Core.Buisness.EntryPoint
       private bool IsInfringeMemberCorrespondence(int memberID, CorrespondenceType type, DateTime fromDate, DateTime toDate)
       {
          // A single database read fills the flag for every correspondence type at once. Later
-         // calls for another type reuse those flags, even when they pass a different member id or
-         // date span. For example, checking office messages after reception messages uses the span
+         // calls for another type in the same check reuse those flags.
+         // For example, checking office messages after reception messages uses the span
          // from the reception call.
          if (!_correspondenceMessages[type].HasValue)
          {
@@ -1786,9 +1788,9 @@ namespace MeldaRen.Core.Buisness.EntryPoint
       }
       
       /// <summary>
-      /// Runs only from the constructors that take an entry point, so the cached unpaid-sales flags
-      /// and correspondence flags stay for the life of this instance and carry over between
-      /// CheckEntryPoint calls. Responses.Reset at the start of each check does not clear them.
+      /// Runs from the constructors that take an entry point and at the start of each
+      /// CheckEntryPoint call, so the cached unpaid-sales flags and correspondence flags last for
+      /// one check only.
       /// Every CorrespondenceType is seeded with null so the indexer in
       /// IsInfringeMemberCorrespondence always finds a key.
       /// </summary>
