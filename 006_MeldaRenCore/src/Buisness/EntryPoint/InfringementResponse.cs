@@ -172,11 +172,11 @@ namespace MeldaRen.Core.Buisness.EntryPoint
             {
                 return Find(inf => inf.Type == type);
             }
-            // Remove matches by reference, so setting a new object of an existing type keeps the
-            // old entry and adds a duplicate; the indexer getter then still finds the old one.
+            // Setting replaces any existing entry of that type, so the indexer getter then finds
+            // the new one.
             set
             {
-                Remove(value);
+                RemoveAll(inf => inf.Type == type || inf == value);
                 Add(value);
             }
         }
