@@ -55,8 +55,7 @@ namespace MeldaRen.Core.Buisness.EntryPoint
             this._entrypointID = details.EntryPointId;
             this._response = details.RestrictionInd;
             this._type = details.RestrictionType;
-            // Keeps the incoming data state. GetDetails always reports Loaded, whatever the
-            // current state.
+            // Keeps the incoming data state. GetDetails reports the current state.
             this._dataState = details.DataState;
         }
 
@@ -68,7 +67,7 @@ namespace MeldaRen.Core.Buisness.EntryPoint
             details.EntryPointId = this._entrypointID;
             details.RestrictionInd = this._response;
             details.RestrictionType = this._type;
-            details.DataState = DataState.Loaded;
+            details.DataState = this._dataState;
 
             return details;
         }
