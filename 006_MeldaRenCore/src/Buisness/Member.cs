@@ -782,28 +782,21 @@ namespace MeldaRen.Core.Buisness
         /// <returns>Subscription object collection based on the specified filter</returns>
         public Business.Subscriptions GetMemberSubscriptionsBySite(string siteId)
         {
-            if (_memberSubscriptions == null)
-            {
-                _memberSubscriptions = new Business.Subscriptions(_MemberId, SubscriptionData, siteId);
-            }
-            return _memberSubscriptions;
+            return new Business.Subscriptions(_MemberId, SubscriptionData, siteId);
         }
 
         public Business.Subscriptions GetMemberSubscriptionsBySiteWhereNotStarted(string siteId, DateTime checkedDate)
         {
-            if(_memberSubscriptions == null)
+            var subscriptions = new Business.Subscriptions(_MemberId, SubscriptionData, siteId);
+            for (int i = subscriptions.Count - 1; i >= 0; i--)
             {
-                _memberSubscriptions = new Business.Subscriptions(_MemberId, SubscriptionData, siteId);
-                for (int i = _memberSubscriptions.Count - 1; i >= 0; i--)
+                Subscription sub = subscriptions[i];
+                if (sub.OriginalStartDate.HasValue && sub.OriginalStartDate.Value.Date > checkedDate.Date)
                 {
-                    Subscription sub = _memberSubscriptions[i];
-                    if (sub.OriginalStartDate.HasValue && sub.OriginalStartDate.Value.Date > checkedDate.Date)
-                    {
-                        _memberSubscriptions.RemoveAt(i);
-                    }
+                    subscriptions.RemoveAt(i);
                 }
             }
-            return _memberSubscriptions;
+            return subscriptions;
         }
 
         public Members LinkedMembers
@@ -1123,9 +1116,9 @@ namespace MeldaRen.Core.Buisness
         {
             MeldaRen.Core.Data.Members memberData = new MeldaRen.Core.Data.Members();
 
-            if (memberData.DoesMemberExist(_FirstNames, _LastName, _BirthDate))
+            if (memberData.DoesMemberExist(firstName, lastName, birthDate))
             {
-                return false;
+                return true;
             }
             return false;
         }
@@ -1488,7 +1481,7 @@ namespace MeldaRen.Core.Buisness
 
         public LoginInfo CheckMemberLogin(IdentificationType userIdentificationType, string userIdentificationId, ValidationType userValidationType, string userValidationID, string defaultSite, bool allowDuplicates)
         {
-            return CheckMemberLogin(userIdentificationType, userIdentificationId, userValidationType, userValidationID, defaultSite, true, null);
+            return CheckMemberLogin(userIdentificationType, userIdentificationId, userValidationType, userValidationID, defaultSite, allowDuplicates, null);
         }
         public LoginInfo CheckMemberLogin(IdentificationType userIdentificationType, string userIdentificationId, ValidationType userValidationType, string userValidationID, string defaultSite, bool allowDuplicates, int? loginAttempts)
         {
@@ -1515,7 +1508,7 @@ namespace MeldaRen.Core.Buisness
 
         public LoginInfo CheckMemberLogin(string userIdentificationId, string userValidationId, string defaultSite, bool loadDetails, bool allowDuplicates)
         {
-            return CheckMemberLogin(userIdentificationId, userValidationId, defaultSite, loadDetails, true, null);
+            return CheckMemberLogin(userIdentificationId, userValidationId, defaultSite, loadDetails, allowDuplicates, null);
         }
 
         public LoginInfo CheckMemberLogin(string userIdentificationID, string userValidationID, string defaultSite, bool loadDetails, string applicationId)
