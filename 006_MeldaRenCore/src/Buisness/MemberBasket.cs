@@ -65,13 +65,12 @@ namespace MeldaRen.Core.Buisness
 
 
         /// <summary>
-        /// SaleDetailsData is rebuilt only while no basket data object exists. Once
-        /// _memberBasketData is set, whatever is already in the property is returned, and that may
-        /// be null.
+        /// Lazily creates sale-details data unless the SaleDetailsData property was already
+        /// assigned. An assigned instance is never replaced.
         /// </summary>
         internal ISaleDetails GetSalesDetailsData()
         {
-            if (_memberBasketData == null)
+            if (SaleDetailsData == null)
             {
                 // Use default constructor
                 if (_serverName == null)
@@ -84,11 +83,11 @@ namespace MeldaRen.Core.Buisness
         }
         /// <summary>
         /// Follows the same rule as GetSalesDetailsData: the helper is created only while
-        /// _memberBasketData is null.
+        /// SalesHistoryHelperData is null.
         /// </summary>
         internal ISalesHistoryHelper GetSalesHistoryData()
         {
-            if (_memberBasketData == null)
+            if (SalesHistoryHelperData == null)
             {
                 // Use default constructor
                 if (_serverName == null)
