@@ -163,11 +163,16 @@ namespace MeldaRen.Core.Buisness
         {
             var POSReadingsData = GetPOSReadingsData();
             LastPOSReadingDate lastZReading = POSReadingsData.GetLastPOSZReadingDate(siteId);
+            if (lastZReading == null)
+            {
+                slotTime = DateTime.MinValue;
+                return false;
+            }
             // The window must be turned into real dates before the comparison below. The last Z
             // reading's EDateTime is a full date and time, while the inputs carry only times of
             // day.
             GetSlotTime(ref startTime, ref endTime);
-            // slotTime is always set to the last Z reading's end time, whether or not it falls
+            // When a Z reading exists, slotTime is set to its end time, whether or not it falls
             // inside the window.
             slotTime = lastZReading.EDateTime;
             // Both ends are inclusive. A Z reading stamped exactly at the shift start or end
