@@ -72,7 +72,8 @@ namespace MeldaRen.Core.Buisness
 
             if (! string.IsNullOrEmpty(siteID))
             {
-                List<PriceLevelsInfoOverride> priceLevelOverride = new Data.DbPriceLevels().GetPriceLevelOverrides(siteID);
+                Data.DbPriceLevels overrideData = _serverName == null ? new Data.DbPriceLevels() : new Data.DbPriceLevels(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName);
+                List<PriceLevelsInfoOverride> priceLevelOverride = overrideData.GetPriceLevelOverrides(siteID);
                 for (int cCount = 0; cCount < priceLevelInfo.Count; cCount ++)
                 {
                     if (priceLevelOverride.Any(a => a.ID == priceLevelInfo[cCount].ID && ! string.IsNullOrEmpty(a.DescriptionOverride)))
@@ -183,6 +184,7 @@ namespace MeldaRen.Core.Buisness
                             }
                         }
                     }
+                    priceLevelDetails.RemoveAll(p => !priceLevelRates.Any(r => r.PriceLevelID == p.PriceLevelID));
                 }
             }
             if (priceLevelDetails != null)
