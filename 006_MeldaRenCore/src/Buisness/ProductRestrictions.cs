@@ -377,9 +377,9 @@ namespace MeldaRen.Core.Buisness
                 }
                 else
                 {
-                    // The caller receives this object's own list, not a copy. Changing the
-                    // returned list changes the stored restrictions.
-                    subscriptionRestrictions = _subsRestrictionList;
+                    // The caller receives a copy of this object's list, so changing the
+                    // returned list leaves the stored restrictions intact.
+                    subscriptionRestrictions = new List<string>(_subsRestrictionList);
                     allowProduct = false;
                 }
             }
@@ -454,9 +454,9 @@ namespace MeldaRen.Core.Buisness
                 }
                 else
                 {
-                    // Returns the internal list itself, so every restricted type is reported as
-                    // required. The same sharing applies as in the public variant.
-                    subscriptionRestrictions = _subsRestrictionList;
+                    // Returns a copy of the internal list, so every restricted type is reported as
+                    // required. As in the public variant, the stored list is not shared.
+                    subscriptionRestrictions = new List<string>(_subsRestrictionList);
                     allowProduct = false;
                 }
             }
