@@ -302,7 +302,7 @@ namespace MeldaRen.Core.Buisness
                 {
                     ProductID = dataTable.Rows[0]["Id"].ToString(),
                     ProductDescription = dataTable.Rows[0]["Description"].ToString(),
-                    TypeInd = dataTable.Rows[0].Table.Columns.Contains("TypeInd") ? Convert.ToInt32(dataTable.Rows[0]["TypeInd"]) : 0
+                    TypeInd = dataTable.Rows[0].Table.Columns.Contains("TypeInd") && dataTable.Rows[0]["TypeInd"] != DBNull.Value ? Convert.ToInt32(dataTable.Rows[0]["TypeInd"]) : 0
                 };
             }
             return null;
