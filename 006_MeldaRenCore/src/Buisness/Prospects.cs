@@ -391,10 +391,10 @@ namespace MeldaRen.Core.Buisness
 
             //which column do we want to use
             memberDetails.MainPhoneColumn = !string.IsNullOrEmpty(phoneType) ? Convert.ToByte(phoneType) : Convert.ToByte(1);
-            // Types other than "1" and "2", including empty, write to the mobile number even
-            // though the column above was set to 1. For example, with phoneType "" the column
-            // becomes 1 but the number is stored in MobileTelephone.
-            if (phoneType == "1")
+            // An empty type writes to the home number, matching the column set above; other types
+            // apart from "1" and "2" write to the mobile number. For example, with phoneType "" the
+            // column becomes 1 and the number is stored in HomeTelephone.
+            if (phoneType == "1" || string.IsNullOrEmpty(phoneType))
             {
                 // The changed flag compares only against the target column's current value, so
                 // switching columns with an equal number is not logged.
