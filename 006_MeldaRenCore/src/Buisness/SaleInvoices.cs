@@ -580,8 +580,8 @@ namespace MeldaRen.Core.Buisness
             public static List<GetMembersInvoiceDetailsEntity> MapRemoveDuplicateSalesInvoiceId(DataTable table)
             {
                 // Rows are dropped when invoice id, product counter, quantity and product id all
-                // match. Product id is compared without case. For each invoice id, only the first
-                // stored entry is compared.
+                // match. Product id is compared without case. For each invoice id, every stored
+                // entry is compared.
                 var salesInvoiceIDWithProductCounterList = new List<SalesInvoiceIDWithProductCounter>();
                 var items = new List<GetMembersInvoiceDetailsEntity>();
                 foreach (DataRow row in table.Rows)
@@ -612,9 +612,12 @@ namespace MeldaRen.Core.Buisness
                 bool returnBool = true;
                 if (salesInvoiceIDWithProductCounterList != null && salesInvoiceIDWithProductCounterList.Count > 0)
                 {
-                    // FirstOrDefault takes the earliest entry for this invoice. A row that repeats
-                    // a later entry of the same invoice is not seen as a duplicate.
-                    var salesInvoiceIdEntity = salesInvoiceIDWithProductCounterList.Where(e => e.SalesInvoiceId == currentSalesInvoiceId).FirstOrDefault();
+                    // Any stored entry of this invoice with the same product counter, quantity and
+                    // product id marks the row as a duplicate.
+                    var salesInvoiceIdEntity = salesInvoiceIDWithProductCounterList.Where(e => e.SalesInvoiceId == currentSalesInvoiceId
+                        && e.ProductCounter == currentProductCounter
+                        && e.Quantity == currentProductQuantity
+                        && e.ProductId.ToLower() == currentProductId.ToLower()).FirstOrDefault();
                     if (salesInvoiceIdEntity != null && salesInvoiceIdEntity.SalesInvoiceId > 0)
                     {
                         if (salesInvoiceIdEntity.ProductCounter == currentProductCounter 
@@ -1114,7 +1117,9 @@ namespace MeldaRen.Core.Buisness
             
 
             var invoices = new List<SalesInvoice>();
-            var saleInvoicesData = new MeldaRen.Core.Data.SaleInvoices();
+            var saleInvoicesData = _serverName == null
+                ? new MeldaRen.Core.Data.SaleInvoices()
+                : new MeldaRen.Core.Data.SaleInvoices(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName);
 
             
 
@@ -1366,7 +1371,7 @@ namespace MeldaRen.Core.Buisness
             // lines.
             var saleRefundSummary = GetRefundSummaryFromDataSet(saleRefundDetails, dataSet, firstReceiptId);
 
-            var refundDetailsFromSales = GetRefundDetailsFromSales(saleRefundDetails, saleRefundSummary.IsPaymentSplit);
+            var refundDetailsFromSales = GetRefundDetailsFromSales(saleRefundDetails, saleRefundSummary != null && saleRefundSummary.IsPaymentSplit);
 
             refundDetailsFromSales = GetSaleRefundFromSummary(refundDetailsFromSales, saleRefundDetails);
 
@@ -1893,10 +1898,15 @@ namespace MeldaRen.Core.Buisness
         /// <summary>
         /// Marks every refund line when any invoice on the first line's sale link was paid through
         /// a loyalty points collection interface. Only that first sale link is checked, and an
-        /// empty list throws at First().
+        /// empty list is returned as it is.
         /// </summary>
         private List<SaleRefundDetail> CheckIfTransactionWasPaidWithLoyalty(List<SaleRefundDetail> refundDetails)
         {
+            if (refundDetails.Count == 0)
+            {
+                return refundDetails;
+            }
+
             var invoiceIdList = this.GetSalesInvoiceIdBySaleLinkId(refundDetails.First().SaleLinkId.ToString());
 
             var saleInvoiceList = this.GetInvoiceListDetails(invoiceIdList);
