@@ -161,7 +161,7 @@ namespace MeldaRen.Core.Buisness {
 				// or before its "until" date. For example, a start of 1 March with DiscountUntil
 				// of 28 February charges the full price. Because blank until-dates were set to the
 				// start date above, those always pass this test.
-				if (existingDisc != null && existingDisc.DiscountTypeInd > 0 && ((subDetailsParams.IsDiscounted && subDetailsParams.StartDate <= subDetailsParams.DiscountUntil.Value) || (subDetailsParams.IsFixPrice && subDetailsParams.StartDate <= subDetailsParams.FixPriceUntil.Value))) { 
+				if (existingDisc != null && existingDisc.DiscountTypeInd > 0 && ((subDetailsParams.IsDiscounted && subDetailsParams.StartDate <= subDetailsParams.DiscountUntil.Value) || (subDetailsParams.IsFixPrice && subDetailsParams.StartDate <= subDetailsParams.FixPriceUntil))) { 
 
 					var disc = new Transport.SubscriptionTypesDiscount();
 					disc.DiscountTypeRegular = ((DiscountType)existingDisc.DiscountTypeInd).ToString();
