@@ -80,6 +80,8 @@ namespace MeldaRen.Core.Buisness
                 }
                 else
                 {
+                    if (fixedSubStartMonth.Equals(0))
+                        fixedSubStartMonth = SelectedDate.Month;
                     DateTime cutOffDate = new DateTime(SelectedDate.Year, cutOffMonth, 1);
                     // Day 29 stands for the last day of the month. Taking the 1st, adding one
                     // month and subtracting one day gives 28 Feb in a common year and 29 Feb in a
@@ -127,7 +129,10 @@ namespace MeldaRen.Core.Buisness
             // null.
             if (!returnDate.HasValue)
             {
-                returnDate = new DateTime(SelectedDate.Year, fixedSubStartMonth, fixedSubStartDay);
+                // A month that rolled over from December into January belongs to the next year. When
+                // the fixed day comes after the cut-off, the plus-2 rule below adds that year itself.
+                int startYear = (fixedSubStartMonth < SelectedDate.Month && !(_adhereToPlus2ProRataLogic && fixedSubStartDay > cutOffDay)) ? SelectedDate.Year + 1 : SelectedDate.Year;
+                returnDate = new DateTime(startYear, fixedSubStartMonth, fixedSubStartDay);
                 returnDate = returnDate.Value.AddMonths(duration);
                 returnDate = returnDate.Value.AddDays(-1);
             }
@@ -704,8 +709,8 @@ namespace MeldaRen.Core.Buisness
                 }
                 else if (useRealCutOff && terms % duration == 0 && (cutOffDay == 0 || !(cutOffDay <= fixedSubStartDay && SelectedDate.Day != fixedSubStartDay) || duration == 1))
                 {
-                    amountToPay = productInfo.Price * terms;     
-                    proRataTotalAmount = tempProductPrice * terms;                
+                    amountToPay = productInfo.Price * (terms / duration);     
+                    proRataTotalAmount = tempProductPrice * (terms / duration);                
                 }
                 else
                 {
