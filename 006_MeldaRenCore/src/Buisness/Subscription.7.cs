@@ -259,7 +259,7 @@ namespace MeldaRen.Core.Buisness
                 DateTime date = startDate;
                 // When the start is in this month or later, the end is calculated from today
                 // instead of from the start date.
-                if (startDate.Month >= Now.Month)
+                if (startDate.Year > Now.Year || (startDate.Year == Now.Year && startDate.Month >= Now.Month))
                 {
                     date = Now.Date;
                 }
@@ -307,15 +307,15 @@ namespace MeldaRen.Core.Buisness
                         {
                             if (subDetails.subStartDay > 0 && subDetails.cutOffDay > 0 && curDate.Day <= subDetails.cutOffDay)
                             {
-                                // new DateTime throws if subStartDay does not exist in the target
-                                // month, such as 31 in April.
+                                // A subStartDay that does not exist in the target month, such as
+                                // 31 in April, falls on that month's last day.
                                 nextDebitDate = new DateTime(curDate.AddMonths(subDetails.duration).Year,
-                                                             curDate.AddMonths(subDetails.duration).Month, subDetails.subStartDay);
+                                                             curDate.AddMonths(subDetails.duration).Month, Math.Min(subDetails.subStartDay, DateTime.DaysInMonth(curDate.AddMonths(subDetails.duration).Year, curDate.AddMonths(subDetails.duration).Month)));
                             }
                             else if (subDetails.subStartDay > 0)
                             {
                                 nextDebitDate = new DateTime(curDate.AddMonths(subDetails.duration + 1).Year,
-                                                             curDate.AddMonths(subDetails.duration + 1).Month, subDetails.subStartDay);
+                                                             curDate.AddMonths(subDetails.duration + 1).Month, Math.Min(subDetails.subStartDay, DateTime.DaysInMonth(curDate.AddMonths(subDetails.duration + 1).Year, curDate.AddMonths(subDetails.duration + 1).Month)));
                             }
                         }
                     }
@@ -326,12 +326,12 @@ namespace MeldaRen.Core.Buisness
                             if (subDetails.subStartDay > 0 && subDetails.cutOffDay > 0 && curDate.Day <= subDetails.cutOffDay)
                             {
                                 nextDebitDate = new DateTime(curDate.AddMonths(subDetails.duration).Year,
-                                                             curDate.AddMonths(subDetails.duration).Month, subDetails.subStartDay);
+                                                             curDate.AddMonths(subDetails.duration).Month, Math.Min(subDetails.subStartDay, DateTime.DaysInMonth(curDate.AddMonths(subDetails.duration).Year, curDate.AddMonths(subDetails.duration).Month)));
                             }
                             else if (subDetails.subStartDay > 0)
                             {
                                 nextDebitDate = new DateTime(curDate.AddMonths(subDetails.duration + 1).Year,
-                                                             curDate.AddMonths(subDetails.duration + 1).Month, subDetails.subStartDay);
+                                                             curDate.AddMonths(subDetails.duration + 1).Month, Math.Min(subDetails.subStartDay, DateTime.DaysInMonth(curDate.AddMonths(subDetails.duration + 1).Year, curDate.AddMonths(subDetails.duration + 1).Month)));
                             }
                         }
                     }
@@ -382,7 +382,7 @@ namespace MeldaRen.Core.Buisness
                      && productResults != null
                 && productResults.Count > 0)
             {
-                int discountTypeIndToApply = 0;
+                int discountTypeIndToApply = discountInfo == null ? Convert.ToInt32(DiscountType.Percentage) : 0;
                 IEnumerable<int> distinctdiscountIncators = subscriptionProducts.Select(c => c.DiscountTypeInd).Distinct();
 
                 if (discountInfo != null)
