@@ -286,9 +286,9 @@ namespace MeldaRen.Core.Buisness
                         }
                         else
                         {
-                            // The fixed day must exist in the selected month; day 30 in February
-                            // makes the DateTime constructor throw.
-                            SelectedDate = new DateTime(SelectedDate.Year, SelectedDate.Month, fixedSubStartDay);
+                            // The fixed day is capped at the last day of the selected month, so
+                            // day 30 in February becomes the 28th or 29th.
+                            SelectedDate = new DateTime(SelectedDate.Year, SelectedDate.Month, Math.Min(fixedSubStartDay, DateTime.DaysInMonth(SelectedDate.Year, SelectedDate.Month)));
                             var endDate1 = SelectedDate.AddMonths(addMonths);
                             return endDate1.AddDays(-1);
                         }
@@ -409,7 +409,7 @@ namespace MeldaRen.Core.Buisness
                         // fixed start day, units + 1 months ahead. 10 Jan with fixed day 1 and 1
                         // unit gives 28 Feb in a non-leap year.
                         var endDate = SelectedDate.AddMonths(units + 1);
-                        var nextMonthEndDate = new DateTime(endDate.Year, endDate.Month, fixedSubStartDay);
+                        var nextMonthEndDate = new DateTime(endDate.Year, endDate.Month, Math.Min(fixedSubStartDay > 0 ? fixedSubStartDay : SelectedDate.Day, DateTime.DaysInMonth(endDate.Year, endDate.Month)));
                         return nextMonthEndDate.AddDays(-1);
                     }
 
@@ -628,7 +628,7 @@ namespace MeldaRen.Core.Buisness
             decimal startupFee = 0;
 
             if (mrmSubscription.durationType == (int)DurationType.DirectDebit
-                   && mrmSubscription.collectionInterface == 9 && useEFTDateModule != null)
+                   && mrmSubscription.collectionInterface == 9 && useEFTDateModule == true)
             {
                 if (useEFTDateModule == true)
                 {
