@@ -284,10 +284,9 @@ namespace MeldaRen.Core.Buisness
             StringBuilder result = new StringBuilder();
 
             result.AppendLine("Subscription: " + Description);
-            // StartDate and EndDate are nullable. Value throws when either is unset, so both must
-            // be loaded before this summary is built.
-            result.AppendLine("Start Date: " + StartDate.Value.ToLongDateString());
-            result.AppendLine("End Date: " + EndDate.Value.ToLongDateString());
+            // StartDate and EndDate are nullable. An unset date is shown as blank in this summary.
+            result.AppendLine("Start Date: " + (StartDate.HasValue ? StartDate.Value.ToLongDateString() : string.Empty));
+            result.AppendLine("End Date: " + (EndDate.HasValue ? EndDate.Value.ToLongDateString() : string.Empty));
 
             return result.ToString();
         }
