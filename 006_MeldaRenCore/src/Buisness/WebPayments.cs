@@ -393,6 +393,7 @@ namespace MeldaRen.Core.Buisness
                             // The rollback error is swallowed so that only a plain false goes back
                             // to the caller.
                             _dataWebPayment.RollbackSqlTransactionInternalSquashError();
+                            RevertSplitSessions(_dataWebPayment, sessionID, newSalesReceiptIDs);
                             return false;
                         }
                     }
@@ -413,6 +414,8 @@ namespace MeldaRen.Core.Buisness
                     // payment never leaves a log entry.
                     _dataWebPayment.CommitSqlTransactionInternal();
 
+                    try
+                    {
                     foreach (var webPaymentSales in newSalesReceiptIDs)
                     {// EventLog table
                         #region Preset webpayment logging details
@@ -436,16 +439,22 @@ namespace MeldaRen.Core.Buisness
                         WriteLogToPlus2(webPaymentSales.Value, siteID, memberID, webPaymentMethodID, webPaymentUserId, webPaymentPCID,
                             eventId, details, tableName, fieldName, fieldFrom);
                     }
+                    }
+                    catch (Exception _eLog)
+                    {
+                        message = String.Format("Payment completed but the event log could not be written\n{0}.{1}", _eLog.Message, _details);
+                    }
                 }
                 catch (Exception _e1)
                 {
                     _dataWebPayment.RollbackSqlTransactionInternalSquashError();
+                    RevertSplitSessions(_dataWebPayment, sessionID, newSalesReceiptIDs);
                     message = String.Format("Failed to complete the payment\n{0}.{1}", _e1.Message, _details);
                     return false;
                 }
                 #endregion
             }
-            catch (Exception _e) { message = String.Format("Failed to complete webpayments: {0}.{1}", _e.Message, _details); }
+            catch (Exception _e) { message = String.Format("Failed to complete webpayments: {0}.{1}", _e.Message, _details); return false; }
 
             return true;
         }
@@ -527,6 +536,13 @@ namespace MeldaRen.Core.Buisness
                         return true; 
 
             return false;
+        }
+
+        private void RevertSplitSessions(MeldaRen.Core.Data.WebPayments dataWebPayment, string sessionID, Dictionary<int, WebPayments> newSalesReceiptIDs)
+        {
+            foreach (WebPayments split in newSalesReceiptIDs.Values)
+                if (sessionID.ToUpper() != split.SessionID.ToUpper())
+                    dataWebPayment.RevertSessionId(sessionID, split[0].SessionID);
         }
 
         private void WriteLogToPlus2(WebPayments memberPayments, string siteID, int memberId, string webPaymentMethodId, string userID, int pcID,
