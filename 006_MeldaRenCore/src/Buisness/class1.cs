@@ -1046,7 +1046,7 @@ namespace MeldaRen.Core.Buisness
                                                 : p1.Results[0].Rank.CompareTo(0);  // product 1 but no product 2
                 }
                 else
-                    return p2.Results.Count > 0 ? p2.Results[0].Rank.CompareTo(0)   // no product 1 but product 2
+                    return p2.Results.Count > 0 ? -p2.Results[0].Rank.CompareTo(0)  // no product 1 but product 2
                                                 : 0;                                // no products
             });
             Reverse();
