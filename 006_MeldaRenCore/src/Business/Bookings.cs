@@ -295,6 +295,7 @@ namespace MeldaRen.Core.Business
             // credential-built data object is used and disposed here.
             using (var dataAccess = GetBookingsData())
             {
+                this.BookingsData = null;
                 return dataAccess.GetMyBookingsWithInvoiceDetail(memberId, startDateTime, endDateTime, name, contactInfo, bookingDate, bookingReference, siteId);
             }
         }
