@@ -269,7 +269,8 @@ namespace MeldaRen.Core.Business
                     // Projects 100 collections and then trims the tail where the price no longer
                     // changes, so the caller sees every price step up to the stable price.
                     CalculateNextCollectionDatesAndAmountUsingSubscriptionStartDate(sub, subscription, 100, corporateMemberId, collectionType, returnExpiredSubAmount);
-                    CollectionsUptoStablePrice(subscription);
+                    if (subscription.Collections.Count > 0)
+                        CollectionsUptoStablePrice(subscription);
 
                 }
 
