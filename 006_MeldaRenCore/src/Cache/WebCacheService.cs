@@ -24,9 +24,9 @@ namespace MeldaRen.Core.Cache
         {
 
             if (cache[key] == null && value != null)
-                cache.Add(key, value, new CacheItemPolicy { AbsoluteExpiration = new DateTimeOffset(DateTime.Now.AddMinutes(commandTimout)), Priority = CacheItemPriority.Default });
+                cache.Add(key, value, new CacheItemPolicy { AbsoluteExpiration = new DateTimeOffset(DateTime.Now.AddMinutes(expirationTime)), Priority = CacheItemPriority.Default });
             else if (cache[key] != null && value != null)
-                cache[key] = value;
+                cache.Set(key, value, new CacheItemPolicy { AbsoluteExpiration = new DateTimeOffset(DateTime.Now.AddMinutes(expirationTime)), Priority = CacheItemPriority.Default });
 
             return true;
         
