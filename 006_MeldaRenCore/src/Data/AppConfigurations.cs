@@ -90,11 +90,13 @@ namespace MeldaRen.Core.Data
             SetInputParameter("@ParentArea", SqlDbType.Int, appConfiguration.ParentArea);
             SetInputParameter("@Category", SqlDbType.NVarChar, appConfiguration.Category);
 
-            var dataReader = ExecuteStoredProc("GCUSP_InsertAppConfiguration");
             int areaId = 0;
-            // The reader is not closed here; int.Parse throws if AreaId is null or not numeric.
-            while (dataReader.Read())
-                areaId = int.Parse(dataReader["AreaId"].ToString());
+            // The using block disposes the reader; int.Parse throws if AreaId is null or not numeric.
+            using (var dataReader = ExecuteStoredProc("GCUSP_InsertAppConfiguration"))
+            {
+                while (dataReader.Read())
+                    areaId = int.Parse(dataReader["AreaId"].ToString());
+            }
 
             return areaId;
         }
