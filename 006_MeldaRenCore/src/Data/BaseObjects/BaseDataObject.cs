@@ -550,10 +550,10 @@ namespace MeldaRen.Core.Data.BaseObjects
                 // Set the command object's command type to store procedure and then execute it.
                 _commandObject.CommandTimeout = 600;
                 _commandObject.CommandType = CommandType.StoredProcedure;
-                // The connection closes when the caller closes the returned reader, which is why
-                // the finally block does not close it. The caller must close or dispose the
-                // reader.
-                reader = _commandObject.ExecuteReader(CommandBehavior.CloseConnection);
+                // Outside a transaction the connection closes when the caller closes the returned
+                // reader, which is why the finally block does not close it. The caller must close
+                // or dispose the reader.
+                reader = _commandObject.ExecuteReader(IsTransaction ? CommandBehavior.Default : CommandBehavior.CloseConnection);
             }
             catch (SqlException ex)
             {
@@ -614,7 +614,7 @@ namespace MeldaRen.Core.Data.BaseObjects
                 // Set the command object's command type to store procedure and then execute it.
                 _commandObject.CommandTimeout = 600;
                 _commandObject.CommandType = CommandType.StoredProcedure;
-                reader = _commandObject.ExecuteReader(CommandBehavior.CloseConnection);
+                reader = _commandObject.ExecuteReader(IsTransaction ? CommandBehavior.Default : CommandBehavior.CloseConnection);
             }
             catch (SqlException ex)
             {
@@ -1100,9 +1100,9 @@ namespace MeldaRen.Core.Data.BaseObjects
                 OpenConnection();
                 _commandObject.CommandTimeout = 600;
                 _commandObject.CommandType = CommandType.Text;
-                // Same ten-minute timeout and reader-owned connection as
+                // Same ten-minute timeout and reader-owned connection outside a transaction as
                 // ExecuteStoredProc(string).
-                reader = _commandObject.ExecuteReader(CommandBehavior.CloseConnection);
+                reader = _commandObject.ExecuteReader(IsTransaction ? CommandBehavior.Default : CommandBehavior.CloseConnection);
             }
             catch (SqlException ex)
             {
