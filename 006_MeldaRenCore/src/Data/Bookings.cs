@@ -967,6 +967,7 @@ namespace MeldaRen.Core.Data
             }
             if (string.IsNullOrEmpty(request.SiteIdForLogging)) request.SiteIdForLogging = bookingSiteId;
 
+            HashSet<int> processedCreditNotes = new HashSet<int>();
             foreach (int saleInvoice in request.SaleInvoices)
             {
                 // This call also fills request.CreditNoteInvoices with credit notes linked to the
@@ -982,6 +983,7 @@ namespace MeldaRen.Core.Data
 
                     foreach (int creditNoteInvoice in request.CreditNoteInvoices)
                     {
+                        if (!processedCreditNotes.Add(creditNoteInvoice)) continue;
                         var creditNote = saleInvoices1.GetSalesInvoiceByID(creditNoteInvoice);
                         // Only credit notes with money against them get a receipt. The receipt
                         // amount and its allocation both equal AmountPaid.
@@ -2111,7 +2113,8 @@ namespace MeldaRen.Core.Data
                             SecondLanguageDesciption = productGroupSecondLangDescription
                         };
                     }
-                    bookingProduct1.ResourceProductGroups.Add(resourceProductGroup);
+                    if (!bookingProduct1.ResourceProductGroups.Contains(resourceProductGroup))
+                        bookingProduct1.ResourceProductGroups.Add(resourceProductGroup);
                     // The group id is tracked across bookings too, but reuse also needs the same
                     // booking, so a new booking always starts a new group.
                     previousProductGroupId = productGroupId;
@@ -2949,7 +2952,8 @@ namespace MeldaRen.Core.Data
                             SecondLanguageDesciption = productGroupSecondLangDescription
                         };
                     }
-                    bookingProduct1.ResourceProductGroups.Add(resourceProductGroup);
+                    if (!bookingProduct1.ResourceProductGroups.Contains(resourceProductGroup))
+                        bookingProduct1.ResourceProductGroups.Add(resourceProductGroup);
                     previousProductGroupId = productGroupId;
 
                     if (!String.IsNullOrEmpty(resourceProductId))
