@@ -66,7 +66,8 @@ namespace MeldaRen.Core.Data
             SetInputParameter("@IsActive", SqlDbType.NVarChar, rule.IsActive);
             SetInputParameter("@ID", SqlDbType.Int, rule.ID);
             SetInputParameter("@ExecutionOrder", SqlDbType.Int, rule.ExecutionOrder);
-            ExecuteStoredProc("GCUSP_InsertBusinessRule");
+            SqlDataReader dr = ExecuteStoredProc("GCUSP_InsertBusinessRule");
+            dr.Close();
         }
 
         internal void DeleteBusinessRule(int ruleId)
