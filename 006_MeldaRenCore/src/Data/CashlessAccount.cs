@@ -152,10 +152,10 @@ namespace MeldaRen.Core.Data
 
                 SoldProduct[] products = new SoldProduct[] { prod };
                 SaleDetails sales = new SaleDetails();
-                // siteId is passed twice and the unit price is used as the invoice total, so for
-                // quantity 3 at 10.00 the total sent is 10.00.
+                // siteId is passed twice and the invoice total is the unit price times the quantity, so for
+                // quantity 3 at 10.00 the total sent is 30.00.
                 return sales.InsertSalesInvoiceAndSalesInvoiceProducts(products, member.MemberId, pcID, 
-                    siteId, siteId, products[0].Price, reference, DateTime.Now, userId, paymentMethodId, null, 
+                    siteId, siteId, products[0].Price * quantity, reference, DateTime.Now, userId, paymentMethodId, null, 
                     locationInd, 0, true, cashlessProductWithPrice.Price);
             }
             catch (Exception e)
