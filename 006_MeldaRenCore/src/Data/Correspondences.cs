@@ -106,16 +106,18 @@ namespace MeldaRen.Core.Data
           // null. Callers rely on the message to tell the user to refresh.
           if (dataReader.HasRows)
           {
-              // Only the first row is mapped. Any further rows, such as one per category, are
-              // ignored, so CategoryIds holds at most one id here.
+              // Scalar fields come from the first row. Each further row, such as one per category,
+              // adds its category id to CategoryIds.
               while (dataReader.Read())
               {
-                  returnObj = this.ReadDataReaderForDetail(dataReader);
-                  break;
+                  var rowObj = this.ReadDataReaderForDetail(dataReader);
+                  if (returnObj == null) returnObj = rowObj;
+                  else returnObj.CategoryIds = returnObj.CategoryIds.Concat(rowObj.CategoryIds).ToArray();
               }
           }
           else
           {
+              dataReader.Close();
               throw new Exception("The item of correspondence may have been updated or removed.  Please close this message and the correspondence items will be refreshed");
           }
           dataReader.Close();
@@ -296,10 +298,9 @@ namespace MeldaRen.Core.Data
           }
           // The throw happens when the update touched nothing, which the message treats as the
           // item having been changed or deleted elsewhere.
+          dataReader.Close();
           if (result == 0)
               throw new Exception("The item of correspondence may have been updated or removed.  Please close this message and the correspondence items will be refreshed");
-
-          dataReader.Close();
       }
 
       /// <summary>
@@ -366,6 +367,7 @@ namespace MeldaRen.Core.Data
       {
           var result = new List<CategoryGroup>();
 
+          ResetParameters();
           SqlDataReader dataReader = ExecuteStoredProc("GCUSP_GetCorrespondenceCategoryGroups");
 
           while (dataReader.Read())
