@@ -52,6 +52,7 @@ namespace MeldaRen.Core.Data
         public List<ArchiveJobHistory> GetAllJobHistory()
         {
             List<ArchiveJobHistory> list = new List<ArchiveJobHistory>();
+            ResetParameters();
             var dt = ExecuteDataTable("MC_GetAllJobHistory", CommandType.StoredProcedure);
 
             foreach (DataRow row in dt.Rows)
@@ -65,7 +66,7 @@ namespace MeldaRen.Core.Data
                 if(row["TimeCompleted"].ToString() != "")
                 archiveJob.TimeCompleted = Convert.ToDateTime(row["TimeCompleted"]);
                 archiveJob.SelectedCompletionTime = Convert.ToDateTime(row["SelectedCompletionTime"]);
-                archiveJob.Successful = Convert.ToBoolean(row["Successful"] ?? false);
+                archiveJob.Successful = !row.IsNull("Successful") && Convert.ToBoolean(row["Successful"]);
                 // The child readers call ResetParameters. This is only sound because the outer
                 // DataTable is fully loaded before the loop starts.
                 archiveJob.ArchiveJobCrieterias = GetAllJobHistoryCrieteria(archiveJob.RunId);
@@ -82,6 +83,7 @@ namespace MeldaRen.Core.Data
         public List<ArchiveJobHistory> GetAllJobHistoryExceptionList()
         {
             List<ArchiveJobHistory> list = new List<ArchiveJobHistory>();
+            ResetParameters();
             var dt = ExecuteDataTable("MC_GetAllJobHistoryForExceptionList", CommandType.StoredProcedure);
 
             foreach (DataRow row in dt.Rows)
@@ -278,6 +280,7 @@ namespace MeldaRen.Core.Data
         {
             var list = new List<string>();
 
+            ResetParameters();
             var dt = ExecuteDataTable("MC_GetAllArchiveExceptionRunIds", CommandType.StoredProcedure);
 
             foreach (DataRow row in dt.Rows)
