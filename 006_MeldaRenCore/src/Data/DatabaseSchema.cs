@@ -79,8 +79,11 @@ namespace MeldaRen.Core.Data
             // on.
             dataReader.Dispose();
 
+            if (tempTable.Count == 0)
+                return dbd;
+
             DbTable dbTable = new DbTable();
-            // Throws if the query returned no rows, because tempTable[0] does not exist.
+            // tempTable[0] exists here, since the query returned at least one row.
             dbTable.tableName = tempTable[0].tableName;
             dbTable.tableDescription = tempTable[0].tableDescription;
             dbTable.columns = new List<DbColumn>();
