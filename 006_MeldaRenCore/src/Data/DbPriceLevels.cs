@@ -82,6 +82,7 @@ namespace MeldaRen.Core.Data
         public List<PriceLevelsInfo> GetAllArchivablePriceLevels()
 
         {
+            ResetParameters();
             SqlDataReader sqlDataReader = ExecuteStoredProc("MC_GetArchivablePriceLevels");
             List<PriceLevelsInfo> priceLevelsList = new List<PriceLevelsInfo>();
 
@@ -155,6 +156,7 @@ namespace MeldaRen.Core.Data
         /// <returns></returns>
         public List<PriceLevelsInfo> GetAllPriceLevels()
         {
+            ResetParameters();
             SqlDataReader sqlDataReader = ExecuteStoredProc("GCUSP_GetAllPriceLevel");
             List<PriceLevelsInfo> priceLevelsList = new List<PriceLevelsInfo>();
 
