@@ -111,9 +111,9 @@ namespace MeldaRen.Core.Data
                                 // attachmentContentRequest rather than from the returned template.
                                 attachment.Content = attachmentContentRequest.Content;
                                 attachment.AttachmentTypeName = attachmentContentRequest.EmailTypeName;
+                                List<EmailPlaceholderMapping> attachmentMappings = GetPlaceholderNames(attachmentContentRequest);
+                                attachment.Content = ReplacePlaceholders(attachmentMappings, attachment.Content);
                             }
-                            List<EmailPlaceholderMapping> attachmentMappings = GetPlaceholderNames(request);
-                            attachment.Content = ReplacePlaceholders(mappings, attachment.Content);
                         }
                     }
                 }
