@@ -232,6 +232,7 @@ namespace MeldaRen.Core.Data
         {
             List<EmailTemplate> templates = new List<EmailTemplate>();
             SqlDataReader reader = null;
+            ResetParameters();
             // Each type has its own procedure. Any type not listed leaves the reader null, and an
             // empty list is returned.
             switch (templateType)
@@ -264,6 +265,8 @@ namespace MeldaRen.Core.Data
                     };
                     templates.Add(emailTemplate);
                 }
+            if (reader != null)
+                reader.Close();
             return templates;
         }
 
@@ -357,7 +360,9 @@ namespace MeldaRen.Core.Data
             // This changes the Enabled flag in the detail rows only; contents are left untouched.
             string sqlCommand = "UPDATE [dbo].EmailTemplate_Details SET [Enabled]=@Enabled WHERE TemplateId=@TemplateId";
 
-            ExecuteCommand(sqlCommand);
+            using (var reader = ExecuteCommand(sqlCommand))
+            {
+            }
         }
 
         public void DeleteEmailTemplate(int templateId)
