@@ -578,12 +578,12 @@ namespace MeldaRen.Core.Data
                 // EntryPoints stays unset (null) for a profile used by no entry point.
                 if(!string.IsNullOrEmpty(profile.EntryPointIds))
                 {
-                    // The list comes back with a trailing ", " that is cut off first. Splitting on
-                    // ',' alone keeps the space before every later item, so "A, B, " becomes "A,
-                    // B" and then "A" and " B".
+                    // The list comes back with a trailing ", " that is cut off first. Each item
+                    // split on ',' has its leading space removed, so "A, B, " becomes "A,
+                    // B" and then "A" and "B".
                     if(profile.EntryPointIds.EndsWith(", ")) profile.EntryPointIds = profile.EntryPointIds.Remove(profile.EntryPointIds.Length - 2);
                     profile.EntryPoints = new List<string>();
-                    profile.EntryPoints.AddRange(profile.EntryPointIds.Split(','));
+                    profile.EntryPoints.AddRange(profile.EntryPointIds.Split(',').Select(s => s.TrimStart(' ')));
                 }
                 profiles.Add(profile);
             }
