@@ -673,7 +673,7 @@ namespace MeldaRen.Core.Data
                 slotsBooking = slots;
             }
 
-            Buisness.Member member = new Buisness.Member(memberid);
+            Buisness.Member member = _serverName == null ? new Buisness.Member(memberid) : new Buisness.Member(memberid, _dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName);
 
             foreach (var slot in slotsBooking)
             {
