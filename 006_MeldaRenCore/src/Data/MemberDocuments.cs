@@ -417,9 +417,8 @@ namespace MeldaRen.Core.Data
 			}
 
 			string[] allowedExt = FILE_TYPES.Split(',');
-			// A name with no '.' makes LastIndexOf return -1 and Substring throw. This happens
-			// outside any try.
-			string ext = document.OriginalName.Substring(document.OriginalName.LastIndexOf('.')).ToLower();
+			// A name with no '.' gives an empty extension, which is then rejected as an invalid type.
+			string ext = document.OriginalName.LastIndexOf('.') < 0 ? string.Empty : document.OriginalName.Substring(document.OriginalName.LastIndexOf('.')).ToLower();
 			if (!allowedExt.Contains(ext))
 			{
 				errorMsg = "Invalid file type. Only files with an extension of " + string.Join(", ", allowedExt) + " can be uploaded";
@@ -451,6 +450,12 @@ namespace MeldaRen.Core.Data
 
 			// Now write a record to the DB
 			document.ID = AddDocument(document);
+			if (document.ID == 0)
+			{
+				DeleteDocuments(new List<string> { newFilename });
+				errorMsg = "The document record could not be saved";
+				return false;
+			}
 
 			// Events are handled a bit differently for email attachments
 			List<MemberDocument> docs = GetMemberDocuments(document.MemberId, document.ID);
@@ -918,7 +923,9 @@ namespace MeldaRen.Core.Data
 			foreach (int subscriptionRef in subscriptionRefs)
 			{
 				string sql = string.Format(@"DELETE from [dbo].Member_Documents_Subscriptions WHERE DocumentId = '{0}' AND SubscriptionRef = '{1}'", documentId, subscriptionRef);
-				ExecuteCommand(sql);
+				using (var reader = ExecuteCommand(sql))
+				{
+				}
 			}
 		}
 	}
