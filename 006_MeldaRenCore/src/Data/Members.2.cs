@@ -115,15 +115,12 @@ namespace MeldaRen.Core.Data
                     this.UpdateMember(member);
                 }
 
+                this.CommitSqlTransaction();
             }
             catch (Exception)
             {
                 this.RollbackSqlTransaction();
                 throw;
-            }
-            finally
-            {
-                this.CommitSqlTransaction();
             }
 
         }
