@@ -597,7 +597,7 @@ namespace MeldaRen.Core.Data
             else
             {
                 // Default to their current site for backwards compatibility.
-                md.PreferredSiteID = md.SiteId;
+                md.PreferredSiteID = dr.FieldExists(SiteId) ? System.Convert.ToString(dr[SiteId]) : md.SiteId;
             }
 
             if (dr.FieldExists(Salutation))
