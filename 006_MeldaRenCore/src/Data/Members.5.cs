@@ -66,8 +66,9 @@ namespace MeldaRen.Core.Data
         /// <returns></returns>
         public DateTime? GetDateOfLastDowngrade(int memberId)
         {
-            // Parameters are not reset first, so any left over from an earlier call on this object
-            // are sent as well.
+            // Parameters are reset first, so none left over from an earlier call on this object
+            // are sent.
+            ResetParameters();
             SetInputParameter("@MemberID", SqlDbType.Int, memberId);
             SqlDataReader dr = ExecuteStoredProc("GCUSP_GetMembershipDowngradeDate");
             if (dr.Read())
