@@ -501,8 +501,8 @@ namespace MeldaRen.Core.Data
                 {
                     var record = new CorrespondenceEmail
                     {
-                        ID = Convert.ToInt32(reader[MemberId]),
-                        CommunicationType = Convert.ToInt32(reader[MemberId]),
+                        ID = Convert.ToInt32(reader["ID"]),
+                        CommunicationType = Convert.ToInt32(reader["CommunicationType"]),
                         ApplicationId = Convert.ToInt32(reader["ApplicationID"]), 
                         DateSentUtc = Convert.ToDateTime(reader["DateSentUTC"]),
                         From = Convert.ToString(reader["From"]),
@@ -540,8 +540,8 @@ namespace MeldaRen.Core.Data
                 {
                     var record = new CorrespondenceEmail
                     {
-                        ID = Convert.ToInt32(reader[MemberId]),
-                        CommunicationType = Convert.ToInt32(reader[MemberId]),
+                        ID = Convert.ToInt32(reader["ID"]),
+                        CommunicationType = Convert.ToInt32(reader["CommunicationType"]),
                         ApplicationId = Convert.ToInt32(reader["ApplicationID"]),
                         DateSentUtc = Convert.ToDateTime(reader["DateSentUTC"]),
                         From = Convert.ToString(reader["From"]),
