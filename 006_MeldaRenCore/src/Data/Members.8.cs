@@ -175,8 +175,9 @@ namespace MeldaRen.Core.Data
 		}
 
 		/// <summary>
-		/// Builds the consent form XML by plain string formatting, so values are inserted without
-		/// XML escaping. A null or empty Consents list yields an empty Form element.
+		/// Builds the consent form XML by plain string formatting, so values other than the
+		/// guardian name are inserted without XML escaping. A null or empty Consents list yields
+		/// an empty Form element.
 		/// </summary>
 		private string GetXml(ConsentDetailsWrapper data)
 		{
@@ -195,7 +196,7 @@ namespace MeldaRen.Core.Data
 					// element.
 					consentXml.Append(string.Format("<ExpiryDate>{0:yyyy-MM-dd}</ExpiryDate>", consent.ExpiryDate));
 					consentXml.Append(string.Format("<CaptureDate>{0:yyyy-MM-dd}</CaptureDate>", consent.CaptureDate));
-					consentXml.Append(string.Format("<GuardianName>{0}</GuardianName>", consent.GuardianName));
+					consentXml.Append(string.Format("<GuardianName>{0}</GuardianName>", System.Security.SecurityElement.Escape(consent.GuardianName)));
 					consentXml.Append("</Consent>");
 				}
 			}
@@ -430,9 +431,11 @@ namespace MeldaRen.Core.Data
 			SetInputParameter("@MemberId", SqlDbType.Int, memberId);
 			SetInputParameter("@CanBookForOthers", SqlDbType.Bit, canBookForOthers);
 			SetInputParameter("@LinkedToMemberID", SqlDbType.Int, linkedToMemberID);
-			SqlDataReader dr = ExecuteCommand("UPDATE [dbo].Members SET CanBookForOthersInd=@CanBookForOthers WHERE ID=@MemberId AND LinkedTo=@LinkedToMemberID");
-			int rs = dr.RecordsAffected;
-			return rs;
+			using (SqlDataReader dr = ExecuteCommand("UPDATE [dbo].Members SET CanBookForOthersInd=@CanBookForOthers WHERE ID=@MemberId AND LinkedTo=@LinkedToMemberID"))
+			{
+				int rs = dr.RecordsAffected;
+				return rs;
+			}
 		}
 		public void SetDefaultLinkedIDToBookFor(int memberId, int? defaultBookForID)
 		{
