@@ -37,6 +37,7 @@ namespace MeldaRen.Core.Data
 
         public object GetEFTSystemInd(string paymentMethodId)
         {
+            ResetParameters();
             SetInputParameter("@PaymentMethodID", SqlDbType.NVarChar, 15, paymentMethodId);
             var scalarValue = ExecuteScalar("GCUSP_GetEFTSystemIDForPaymentMethod");
             return (scalarValue);
@@ -44,6 +45,7 @@ namespace MeldaRen.Core.Data
 
         public object GetCollectionInterfaceInd(string paymentMethodId)
         {
+            ResetParameters();
             SetInputParameter("@PaymentMethodID", SqlDbType.NVarChar, 15, paymentMethodId);
             var scalarValue = ExecuteScalar("GCUSP_GetCollectionInterfaceForPaymentMethod");
             return (scalarValue);
@@ -130,7 +132,9 @@ namespace MeldaRen.Core.Data
                 SetInputParameter("@PaymentMethod", SqlDbType.NVarChar, paymentMethod);
                 SetInputParameter("@SessionID", SqlDbType.NVarChar, sessionId);
 
-                SqlDataReader dataReader = ExecuteStoredProc("GCUSP_UpdateSalesInvoicePaymentMethod");
+                using (SqlDataReader dataReader = ExecuteStoredProc("GCUSP_UpdateSalesInvoicePaymentMethod"))
+                {
+                }
             }
             catch (Exception ex)
             {
