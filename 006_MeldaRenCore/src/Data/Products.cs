@@ -76,8 +76,9 @@ namespace MeldaRen.Core.Data
         /// </summary>
         public List<ProductDetails> RetriveBySite(string Site)
         {
-            // ResetParameters is not called first, so parameters set earlier on this instance are
-            // still sent with this call. Callers must leave the list clear.
+            // ResetParameters is called first, so parameters set earlier on this instance are
+            // not sent with this call.
+            this.ResetParameters();
             this.SetInputParameter("@Site", System.Data.SqlDbType.NVarChar, 15, Site);
             SqlDataReader dr = this.ExecuteStoredProc("GCUSP_ProductRetrievBySite");
             List<ProductDetails> rv = new List<ProductDetails>();
@@ -101,6 +102,7 @@ namespace MeldaRen.Core.Data
         {
             //NB! The PARAMETER 'Site' IS THE SITEGROUP ID FOR THE SITE.
 
+            this.ResetParameters();
             this.SetInputParameter("@Site", System.Data.SqlDbType.NVarChar, 15, Site);
             SqlDataReader dr = this.ExecuteStoredProc("GCUSP_ProductRetrieveWithDepDescBySite");
             List<ProductDetails> rv = new List<ProductDetails>();
@@ -115,7 +117,7 @@ namespace MeldaRen.Core.Data
         }
 
         /// <summary>
-        /// Unlike RetriveBySite, this clears the parameter list before binding, so it does not
+        /// Like RetriveBySite, this clears the parameter list before binding, so it does not
         /// depend on earlier calls.
         /// </summary>
         public List<ProductDetails> RetriveBySiteGroup(string SiteGroup)
@@ -159,8 +161,9 @@ namespace MeldaRen.Core.Data
         /// </summary>
         public List<ProductTimeBandExceptions> GetProductTimebandExceptions(string productID, DateTime startDateTime, DateTime endDateTime)
         {
-            // ResetParameters is not called first, so parameters set earlier on this instance are
-            // still sent with this call.
+            // ResetParameters is called first, so parameters set earlier on this instance are
+            // not sent with this call.
+            this.ResetParameters();
             this.SetInputParameter("@ProductID", System.Data.SqlDbType.NVarChar, 15, productID);
             this.SetInputParameter("@StartDateTime", System.Data.SqlDbType.DateTime, startDateTime);
             this.SetInputParameter("@EndDateTime", System.Data.SqlDbType.DateTime, endDateTime);
@@ -211,8 +214,9 @@ namespace MeldaRen.Core.Data
         /// <returns></returns>
         public DataTable GetProductDetails(string productID, string priceLevelID, string timebandID, int memberId)
         {
-            // ResetParameters is not called first, so parameters set earlier on this instance are
-            // still sent with this call.
+            // ResetParameters is called first, so parameters set earlier on this instance are
+            // not sent with this call.
+            this.ResetParameters();
             this.SetInputParameter("@ProductID", System.Data.SqlDbType.NVarChar, 15, productID);
             this.SetInputParameter("@PriceLevelID", System.Data.SqlDbType.NVarChar, 15, priceLevelID);
             // timebandID is passed through as given, even when it is null.
@@ -726,8 +730,9 @@ namespace MeldaRen.Core.Data
         public List<ProductSubsTypePriceLevelOverride> GetProductSubsTypePriceLevelOverride(string csvProductsIds)
         {
             List<ProductSubsTypePriceLevelOverride> rtnItems = new List<ProductSubsTypePriceLevelOverride>();
-            // ResetParameters is not called first, so parameters set earlier on this instance are
-            // still sent with this call.
+            // ResetParameters is called first, so parameters set earlier on this instance are
+            // not sent with this call.
+            this.ResetParameters();
             this.SetInputParameter("@ProductsIds", System.Data.SqlDbType.NVarChar, csvProductsIds);
             SqlDataReader dr = this.ExecuteStoredProc("GCUSP_GetProductsSubsTypePriceLevelOverride");
             while (dr.Read())
