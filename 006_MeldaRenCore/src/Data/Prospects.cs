@@ -682,7 +682,7 @@ namespace MeldaRen.Core.Data
                     var outcomeSubTypes = new InteractionTypeWithOutcomeType
                     {
                         Id = Convert.ToString(row["InteractionId"]),
-                        Description = Convert.ToString(row["InteractionId"]),
+                        Description = Convert.ToString(row["InteractionDescription"]),
                         SecondLanguageDesc = Convert.ToString(row["InteractionSecondLanguage"]),
                         OutcomeTypeDescription = Convert.ToString(row["OutcomeTypeDescription"]),
                         OutcomeTypeId = Convert.ToInt32(row["OutcomeTypeId"]),
