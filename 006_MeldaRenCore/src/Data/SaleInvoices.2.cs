@@ -621,10 +621,9 @@ namespace MeldaRen.Core.Data
                     ticketPlaceHoldersData.ProductInfo.ProductTypeInd = product.TypeInd;
 
                     bool productReferenceFound = false;
-                    List<string> productReferences;
-                    // Called with salesInvoiceId.Value, so a product ticket without a sales
-                    // invoice id throws here.
-                    productReferenceFound = this.GetProductReferece(salesInvoiceId.Value, product.ID, out productReferences);
+                    List<string> productReferences = null;
+                    // Product references are only looked up when a sales invoice id is given.
+                    productReferenceFound = salesInvoiceId.HasValue && this.GetProductReferece(salesInvoiceId.Value, product.ID, out productReferences);
 
                     if (productReferenceFound)
                     {
@@ -673,19 +672,18 @@ namespace MeldaRen.Core.Data
                     }
                 }
 
-                // Runs even when no booking row was found, so BookingInfo may be null at this
-                // point.
-                PopulateProducts(ticketPlaceHoldersData.BookingInfo, salesInvoiceId, bookingId);
+                // Skipped when no booking row was found, as BookingInfo is then null.
+                if (ticketPlaceHoldersData.BookingInfo != null)
+                    PopulateProducts(ticketPlaceHoldersData.BookingInfo, salesInvoiceId, bookingId);
 
                 bool bookingReferenceFound = false;
-                string bookingReference;
-                // salesInvoiceId.Value throws InvalidOperationException when no sales invoice id
-                // was passed, so a booking ticket needs one. The same applies to
-                // GetProductReferece in the product section.
-                bookingReferenceFound = this.GetBookingReference(salesInvoiceId.Value, out bookingReference);
+                string bookingReference = null;
+                // The booking reference is only looked up when a sales invoice id is given, as
+                // with GetProductReferece in the product section.
+                bookingReferenceFound = salesInvoiceId.HasValue && this.GetBookingReference(salesInvoiceId.Value, out bookingReference);
                 if (bookingReferenceFound)
                 {
-                    if (bookingRef.HasValue && bookingRef > 0)
+                    if (bookingRef.HasValue && bookingRef > 0 && ticketPlaceHoldersData.BookingInfo != null)
                     {
                         ticketPlaceHoldersData.BookingInfo.BarcodeText = bookingRef.ToString();
                         // The ticket barcode uses the booking ref, not the booking reference read
