@@ -517,9 +517,9 @@ namespace MeldaRen.Core.Data
             }
 
             // Only reached when the procedure returns a second result set. The DataSet's Tables
-            // indexer throws for a missing index rather than returning null, so the null checks do
-            // not cover a single-table result.
-            if (dataSet != null && dataSet.Tables[1] != null && dataSet.Tables[1].Rows != null && dataSet.Tables[1].Rows.Count > 0)
+            // indexer throws for a missing index rather than returning null, so the table count is
+            // checked first.
+            if (dataSet != null && dataSet.Tables.Count > 1 && dataSet.Tables[1] != null && dataSet.Tables[1].Rows != null && dataSet.Tables[1].Rows.Count > 0)
             {
                 // Rows in the second result set become membership basket lines. Each line is built
                 // from the invoice total with a fixed quantity of 1, and SaleLinkID points back to
