@@ -117,9 +117,9 @@ namespace MeldaRen.Core.Data
                 returnBasketItems.Add(memberBasket);
             }
 
-            // Indexing Tables[1] throws if the procedure returns only one table. The null checks
-            // do not cover that case.
-            if (dst != null && dst.Tables[1] != null && dst.Tables[1].Rows != null && dst.Tables[1].Rows.Count > 0)
+            // Indexing Tables[1] throws if the procedure returns only one table, so the table
+            // count is checked first.
+            if (dst != null && dst.Tables.Count > 1 && dst.Tables[1] != null && dst.Tables[1].Rows != null && dst.Tables[1].Rows.Count > 0)
             {
                 foreach (DataRow productBasketItem in dst.Tables[1].Rows)
                 {
@@ -398,8 +398,8 @@ namespace MeldaRen.Core.Data
                     var creditNote = new SalesInvoiceCreditNote();
                     creditNote.CreditNoteID = salesInvoice.ID;
                     creditNote.CreditNoteRef = salesInvoice.Reference;
-                    // The returned amount is the negative of AmountPaid, not of newRefundAmount.
-                    creditNote.AmountRefunded = salesInvoice.AmountPaid * -1;
+                    // The returned amount is the negative of newRefundAmount, not of AmountPaid.
+                    creditNote.AmountRefunded = newRefundAmount * -1;
                     creditNotes.Add(creditNote);
 
                     //Create the new sales receipt allocations
