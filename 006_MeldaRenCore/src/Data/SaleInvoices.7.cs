@@ -449,9 +449,8 @@ namespace MeldaRen.Core.Data
                 // SalesInvoicesToAdd.
                 request.SalesInvoicesToRemove.Add(request.SalesInvoiceId);
 
-                // AmountPaid is overwritten with the amount taken from the credit here, not added
-                // to what was already paid.
-                invoice.AmountPaid = remainingAmount;
+                // The amount taken from the credit is added to what was already paid.
+                invoice.AmountPaid += remainingAmount;
                 invoice.PaymentMethodID = request.CreditNotePaymentMethodId ?? invoice.PaymentMethodID;
                 invoice.MemberID = request.OriginalPayingMemberId ?? invoice.MemberID;
 
@@ -464,7 +463,7 @@ namespace MeldaRen.Core.Data
                 if (invoice.StatusInd == (byte)SaleInvoiceConstants.StatusInd.Part_Paid)
                 {
                     invoice.PaymentMethodID = invoicePaymentMethod;
-                    ApplyPartPaymentToCourseTransferInvoice(request, invoice, remainingAmount);
+                    ApplyPartPaymentToCourseTransferInvoice(request, invoice, invoice.AmountPaid);
                     invoice.PaymentMethodID = request.CreditNotePaymentMethodId ?? invoice.PaymentMethodID;
                 }
 
