@@ -709,11 +709,10 @@ namespace MeldaRen.Core.Data
                                     }
                                     else
                                     {
-                                        // The invoice's full total is used here rather than the
-                                        // amount it still owed before this receipt. An invoice
-                                        // that is part paid across two receipts is therefore
-                                        // measured from its full total again.
-                                        si.RemainingTotalToPay = (sii.Total - tempSaleAmountAllocated);
+                                        // The amount allocated is taken off what the invoice
+                                        // still owed before this receipt, so an invoice that is
+                                        // part paid across several receipts keeps its balance.
+                                        si.RemainingTotalToPay = (si.RemainingTotalToPay - tempSaleAmountAllocated);
                                     }
 
                                     // Nothing is allocated when this receipt has nothing left for
@@ -739,7 +738,7 @@ namespace MeldaRen.Core.Data
 
 
                 
-                totalPaid = amountPaid;
+                totalPaid = amountPaid - Math.Max(remainingAmount, 0);
             }
             catch
             {
@@ -748,8 +747,8 @@ namespace MeldaRen.Core.Data
                 totalPaid = 0;
                 return -1;
             }
-            // Commit and close run only on success. totalPaid reports the full sum of the
-            // invoices, even when the receipts ran out first.
+            // Commit and close run only on success. totalPaid reports the part of the invoice
+            // total that the receipts covered.
             CommitSqlTransaction();
             CloseConnection();
             return salesReceiptId;
