@@ -32,8 +32,8 @@ namespace MeldaRen.Core.Data
         private string _applicationName;
 
         /// <summary>
-        /// This running total is a field, not a local, so it carries over between RefundSales calls
-        /// on the same instance. Each booking branch and HandleProducts add to it and rewrite the
+        /// This running total is a field, not a local, and RefundSales resets it at the start of
+        /// each call. Each booking branch and HandleProducts add to it and rewrite the
         /// refund receipt amount as its negation.
         /// </summary>
         private decimal totalSalesReceiptAmount = 0;
@@ -84,6 +84,7 @@ namespace MeldaRen.Core.Data
             var result = 0;
             var timeStamp = DateTime.Now;
             var totalRewardAmount = 0;
+            totalSalesReceiptAmount = 0;
 
             var refund = new SaleRefundSummary();
 
@@ -446,13 +447,13 @@ namespace MeldaRen.Core.Data
                             totalSalesReceiptAmount = totalSalesReceiptAmount + allInvoices.First().Total;
                             UpdateSalesReceiptAmount((Int32)refundSalesReceipt.ID, totalSalesReceiptAmount);
 
-                            // If the master invoice total differs from the running refund total,
+                            // If the master invoice total differs from this line's refund total,
                             // the linked invoice and allocation amounts are rewritten to the
                             // refunded figure. For example, a master total of 100 and a refund of
                             // 40 rewrite the linked amounts to -40.
-                            if (masterInvoice.Total != totalSalesReceiptAmount)
+                            if (masterInvoice.Total != allInvoices.First().Total)
                             {
-                                UpdateSalesInvoiceAndReceiptAllocationAmount(masterInvoice.SaleLinkID, totalSalesReceiptAmount, masterInvoice.Total);
+                                UpdateSalesInvoiceAndReceiptAllocationAmount(masterInvoice.SaleLinkID, allInvoices.First().Total, masterInvoice.Total);
 
                             }
                         }
@@ -754,13 +755,19 @@ namespace MeldaRen.Core.Data
         {
             foreach (var product in productsSales)
             {
+                //1. get product sales invoice info
+                if (refundedAlready.Contains(product.SalesInvoiceId))
+                {
+                    continue;
+                }
+
                 var currentSalesReceipt1 =
                     _salesInvoices.GetSalesReceiptByID(nextSalesReceiptID);
 
                 if (currentSalesReceipt1 != null)
                 {
-                    // The receipt total is increased before the duplicate check. A product line
-                    // whose invoice was already voided still adds its total to the refund amount.
+                    // The receipt total is increased after the duplicate check. A product line
+                    // whose invoice was already voided does not add its total to the refund amount.
                     totalSalesReceiptAmount = totalSalesReceiptAmount + product.Total;
                     currentSalesReceipt1.Amount = totalSalesReceiptAmount * -1;
 
@@ -768,13 +775,6 @@ namespace MeldaRen.Core.Data
                     {
                         throw new ApplicationException();
                     }
-                }
-
-
-                //1. get product sales invoice info
-                if (refundedAlready.Contains(product.SalesInvoiceId))
-                {
-                    continue;
                 }
 
                 //2. get all sales invoices with LinkID = invoice.SalesReceiptInfo.SalesInvoiceId
