@@ -74,8 +74,7 @@ namespace MeldaRen.Core.Data
 
        
         /// <summary>
-        /// The reader is not closed here, so it stays open until the base object disposes of the
-        /// connection.
+        /// The reader is closed here once all rows have been read.
         /// </summary>
         public List<ProfileInfo> GetProfileIds()
         {
@@ -85,6 +84,7 @@ namespace MeldaRen.Core.Data
             {
                 profileFieldDataTypeList.Add(ReadProfileIds(rDr));
             }
+            rDr.Close();
             return profileFieldDataTypeList;  
         }
 
@@ -113,6 +113,7 @@ namespace MeldaRen.Core.Data
                 dataInfo.DataType = Convert.ToString(rDr["DATA_TYPE"]);
                 profileFieldDataTypeList.Add(dataInfo);
             }
+            rDr.Close();
 
             return profileFieldDataTypeList;  
         }
@@ -131,7 +132,7 @@ namespace MeldaRen.Core.Data
 
         
         /// <summary>
-        /// Does the same work as GetProfileIds, and its reader is likewise left open.
+        /// Does the same work as GetProfileIds, and its reader is likewise closed after reading.
         /// </summary>
         public List<ProfileInfo> GetAndReadProfileIds()
         {
@@ -143,6 +144,7 @@ namespace MeldaRen.Core.Data
             {
                 profileIds.Add(ReadProfileIds(rDr));
             }
+            rDr.Close();
             return profileIds;
         }
      
