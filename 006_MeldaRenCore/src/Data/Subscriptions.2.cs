@@ -194,13 +194,13 @@ namespace MeldaRen.Core.Data
                             }
                             else if (numIter < numNonFix)
                             {
-                                // Each share is taken from the current remainder, not from the
-                                // starting total. Example: FinalPrice 100, no fixed products, and
+                                // Each share is taken from the starting total, not from the
+                                // current remainder. Example: FinalPrice 100, no fixed products, and
                                 // non-fixed amounts of 10, 20 and 30 (total 60). The first line
                                 // gets 10/60*100 = 16.67, leaving 83.33. The second gets
-                                // 20/60*83.33 = 27.78, leaving 55.55. The last gets 55.55, so the
+                                // 20/60*100 = 33.33, leaving 50.00. The last gets 50.00, so the
                                 // lines sum to 100.00.
-                                amt = Math.Round((prod.AllocatedAmount / totNonFix) * notYetAllocated, 2);
+                                amt = Math.Round((prod.AllocatedAmount / totNonFix) * (subDetails.FinalPrice - totFix), 2);
                                 notYetAllocated -= amt;
                             }
                             else
@@ -242,7 +242,7 @@ namespace MeldaRen.Core.Data
                 }
                 else
                 {
-                    foreach (SubscriptionProductResult prod in subDetails.lstMrmSubProducts)
+                    foreach (SubscriptionProductResult prod in subDetails.lstMrmSubProducts ?? new List<SubscriptionProductResult>())
                     {
                         var request = new SalesInvoiceProductRequest()
                         {
