@@ -423,6 +423,12 @@ namespace MeldaRen.Core.Data
                 SetInputParameter("@InstallmentDueDay", SqlDbType.SmallInt, installmentDueDay.Value);
             }
 
+            if (memConfigs != null)
+            {
+                SetInputParameter("@ContractTerm", SqlDbType.NVarChar, String.Format("{0}:{1}:{2}", memConfigs.ContractTermUnits, memConfigs.ContractTermsUnitType, memConfigs.ContractTermsType));
+                SetInputParameter("@CancellationNoticePeriod", SqlDbType.NVarChar, String.Format("{0}:{1}", memConfigs.CancellationUnits, memConfigs.CancellationUnitType));
+            }
+
             // Only Unsent is stored as 1. Never and every other status are stored as 0.
             SetInputParameter("@NewMembershipEmailSent", SqlDbType.TinyInt, newMembershipEmailSent == NewMembershipEmailSentStatus.Unsent ? 1 : 0);
 
