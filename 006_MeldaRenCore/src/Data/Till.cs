@@ -136,7 +136,7 @@ namespace MeldaRen.Core.Data
             // Not in a transaction, so the delete stands even if logging then fails.
             DeleteTill(tillId);
             associateChange = _eventLogger.WriteEventLog(siteId, (int)EventLogAction.Delete, userId, pcId, 0, 0,
-                                                   string.Format("{0}-{1}", till.Id, till.Description), "POS_TILL",
+                                                   string.Format("{0}-{1}", tillId, till != null ? till.Description : string.Empty), "POS_TILL",
                                                    string.Empty, string.Empty, string.Empty);
             return associateChange;
         }
@@ -322,7 +322,7 @@ namespace MeldaRen.Core.Data
                 tillmodel.DeviceTypeName = Convert.ToString(dr[DeviceTypeName]);
             }
 
-            if (ColumnExists(DeviceTypeName, dr))
+            if (ColumnExists(SiteGroupName, dr))
             {
                 tillmodel.SiteGroup = Convert.ToString(dr[SiteGroupName]);
             }
