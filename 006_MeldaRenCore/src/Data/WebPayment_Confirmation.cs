@@ -37,11 +37,11 @@ namespace MeldaRen.Core.Data
         {
             ResetParameters();
             SetInputParameter("@OLARef", SqlDbType.Int, olaRef);
+            SqlDataReader rdr = null;
             try
             {
-                // The reader is closed only on the success path; if an exception occurs it is left
-                // open.
-                SqlDataReader rdr = ExecuteStoredProc("GCUSP_GetWebPaymentConfirmationByOlaref");
+                // The reader is closed on the success path and also when an exception occurs.
+                rdr = ExecuteStoredProc("GCUSP_GetWebPaymentConfirmationByOlaref");
                 WebPaymentConfirmation paymentConfirmation = null;
                 // If several rows come back, only the last one is kept; with none the method
                 // returns null.
@@ -78,6 +78,7 @@ namespace MeldaRen.Core.Data
             }
             catch (Exception ex) {
                 AppException.LogError("Error in GetWebPaymentConfirmationByOlaref", ex);
+                if (rdr != null && !rdr.IsClosed) { rdr.Close(); }
                 return null;
             }
         }
