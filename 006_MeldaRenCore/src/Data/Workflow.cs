@@ -104,6 +104,7 @@ namespace MeldaRen.Core.Data
 
             while (workflow.Read())
             {
+                workflow.Close();
                 return true;
             }
             workflow.Close();
