@@ -25,7 +25,7 @@ namespace MeldaRen.Core.Devices.BarrierController
         private List<IBarrier> _barriers = new List<IBarrier>();
         private List<ISwipeReader> _readers = new List<ISwipeReader>();
 
-        private List<BarrierDetails> _barrierDetails;
+        private List<BarrierDetails> _barrierDetails = new List<BarrierDetails>();
         private List<SerialSetting> _comports;
         private string _currentComPort;
         private string _PCID;
@@ -81,8 +81,8 @@ namespace MeldaRen.Core.Devices.BarrierController
         }
 
         /// <summary>
-        /// Settings are applied before the port is opened. The enumerations need _barrierDetails to
-        /// have been loaded at least once.
+        /// Settings are applied before the port is opened. The enumerations use the last loaded
+        /// rows, which are empty until a load succeeds.
         /// </summary>
         private void SetComPort(string dbPrefix, string dbServer)
         {
@@ -178,13 +178,13 @@ namespace MeldaRen.Core.Devices.BarrierController
                     reader.DeviceId = Guid.NewGuid().ToString();
                 }
                 SwipeReaderStub stub = new SwipeReaderStub(reader.DeviceId, reader.CrcSlaveNo.ToString());
-                // Attached after construction, so the stub's own initial DeviceId assignment does
-                // not trigger a reload.
-                stub.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(Stub_PropertyChanged);
                 if (!String.IsNullOrEmpty(reader.Name))
                 {
                     stub.FriendlyDeviceName = reader.Name;
                 }
+                // Attached after construction and naming, so the stub's own initial DeviceId and
+                // name assignments do not trigger a reload.
+                stub.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(Stub_PropertyChanged);
                 _readers.Add(stub);
             }
             return success;
@@ -201,9 +201,9 @@ namespace MeldaRen.Core.Devices.BarrierController
                     barrier.DeviceId = Guid.NewGuid().ToString();
                 }
                 BarrierStub stub = new BarrierStub(barrier.DeviceId, barrier.CrcSlaveNo.ToString());
-                stub.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(Stub_PropertyChanged);
                 if (!String.IsNullOrEmpty(barrier.Name))
                     stub.FriendlyDeviceName = barrier.Name;
+                stub.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(Stub_PropertyChanged);
                 _barriers.Add(stub);
             }
             return success;
