@@ -19,21 +19,25 @@ namespace MeldaRen.Core.Errors
         }
 
         public AppException(string message)
+            : base(message)
         {
             LogEvent(message, GetSourceToLog());
         }
 
         public AppException(string message, string source)
+            : base(message)
         {
             LogEvent(message, source);
         }
 
         public AppException(string message, Exception innerException)
+            : base(message, innerException)
         {
             LogEvent(message, GetSourceToLog(), innerException);
         }
 
         public AppException(string message, string source, Exception innerException)
+            : base(message, innerException)
         {
             LogEvent(message, source, innerException);
         }
