@@ -1012,10 +1012,10 @@ namespace MeldaRen.Core.HelperClasses
                 return restriction;
             }
 
-            // Open bands must strictly contain the start instant; a band starting exactly at the
-            // session start does not match. The earliest-starting match wins.
+            // Open bands must contain the start instant; a band starting exactly at the
+            // session start matches. The earliest-starting match wins.
             var candidatePtbs = ptbs.Where(ptb => productId.Equals(ptb.ProductId, StringComparison.InvariantCultureIgnoreCase) &&
-                                                       ptb.StartDateTime < startDateTime &&
+                                                       ptb.StartDateTime <= startDateTime &&
                                                        ptb.EndDateTime > startDateTime &&
                                                        !ptb.RestrictEntryInd
                                                    ).OrderBy(ptb => ptb.StartDateTime);
