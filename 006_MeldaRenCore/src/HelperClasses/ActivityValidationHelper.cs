@@ -29,8 +29,8 @@ namespace MeldaRen.Core.HelperClasses
                 }
             }
 
-            // Products with a null ResourceGroupID throw at the Trim call.
-            List<Buisness.Product> resourseProductList = activityDetails.ProductsList.Where(p => p.ResourceGroupID.Trim() != string.Empty).ToList();
+            // Products with a null ResourceGroupID are skipped.
+            List<Buisness.Product> resourseProductList = activityDetails.ProductsList.Where(p => p.ResourceGroupID != null && p.ResourceGroupID.Trim() != string.Empty).ToList();
 
             List<string> resourseGroupList = (from a in resourseProductList select a.ResourceGroupID).Distinct().ToList();
             List<string> result = new List<string> { };
