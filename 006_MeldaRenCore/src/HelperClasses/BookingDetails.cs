@@ -1434,6 +1434,8 @@ namespace MeldaRen.Core.HelperClasses
             byte recordAttendanceInd = GetRecordAttendanceInd(request.BookingDetails.Activity.ID, request.BookingDetails.StartDateTime, request.BookingRequest.LocationInd);
 
             StartTransaction();
+            try
+            {
             // Skipped when joining an existing multi-bookee booking, whose rows already exist.
             if (!request.HasBookingRecords)
             {
@@ -1678,6 +1680,12 @@ namespace MeldaRen.Core.HelperClasses
 
                 return true;
             }
+            }
+            catch
+            {
+                RollbackSqlTransaction();
+                throw;
+            }
         }
          
         private void AssignLoyaltyPointsToSale(Member memberdetails, string siteIdForLogging, int nextSaleID)
@@ -1860,9 +1868,9 @@ namespace MeldaRen.Core.HelperClasses
                     return false;
                 }
             }
-            // The result is written to a new BookingInfo on the request, so the caller's
-            // BookingInfo is not changed here.
-            request.BookingInfo = new BookingInfo();
+            // The result is written to the BookingInfo on the request, which is the caller's
+            // BookingInfo when one was given.
+            request.BookingInfo = request.BookingInfo ?? new BookingInfo();
             request.BookingInfo.BookingRef = nextBooking;
 
             CommitSqlTransaction();
@@ -2495,9 +2503,9 @@ namespace MeldaRen.Core.HelperClasses
                             int counter = 0;
                             foreach (var prod in slotProducts)
                             {
-                                // Per-session lines pass the line total (price × quantity) as the
-                                // price together with the quantity.
-                                if (!saleDetails.InsertInvoiceProducts(nextSalesInvoiceId, (decimal)(prod.Price * prod.Quantity), prod.PricelevelID, counter++, prod.ProductID, prod.TaxCodeID, (decimal)prod.TaxRate, prod.TimeBandID, prod.Quantity, 1))
+                                // Per-session lines pass the unit price together with the
+                                // quantity.
+                                if (!saleDetails.InsertInvoiceProducts(nextSalesInvoiceId, (decimal)prod.Price, prod.PricelevelID, counter++, prod.ProductID, prod.TaxCodeID, (decimal)prod.TaxRate, prod.TimeBandID, prod.Quantity, 1))
                                 {
                                     RollbackSqlTransaction();
                                     CloseConnection();
