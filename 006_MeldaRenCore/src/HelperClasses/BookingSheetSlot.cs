@@ -908,6 +908,7 @@ namespace MeldaRen.Core.HelperClasses
                 return;
             // The query starts one second before the selected start, so a booking that begins
             // exactly at that start is still returned.
+            BookingsData = BookingsData ?? GetBookingsData();
             var bookingprods = BookingsData.GetMemberBookingsWithProducts(memberId, startTime.AddSeconds(-1), bookingId);
             if (bookingprods == null || bookingprods.Count == 0)
                 return;
@@ -919,10 +920,10 @@ namespace MeldaRen.Core.HelperClasses
             slots.ForEach(delegate(BookingSheetSlot p)
             {
                 // The slots are compared with the first returned booking product's times only. For
-                // grouped slots, resourceProdGroup must be non-null here.
+                // grouped slots, a match needs a resource group from the booking products.
                 if (p.StartTime == bookingprods.First().StartDateTime
                     && p.EndTime == bookingprods.First().EndDateTime
-                    && (string.IsNullOrEmpty(p.ResourceGroupID) || resourceProdGroup.Products.First().ID == p.ID)
+                    && (string.IsNullOrEmpty(p.ResourceGroupID) || (resourceProdGroup != null && resourceProdGroup.Products.First().ID == p.ID))
                     )
                 {
                     p.SlotStatus = SlotStatuses.Booked;
@@ -1410,7 +1411,7 @@ namespace MeldaRen.Core.HelperClasses
             {
                 // Density resources shared by several bookees: staff see the slot as booked once
                 // one more booking would exceed either the density limit or MaxBookees. Members
-                // are always shown it as unavailable while any booking exists.
+                // are shown it as unavailable while this slot has any booking.
                 if (resourceProductType == ProductType.DensityResource &&
                     activity.MaxBookees > 1)
                 {
@@ -1437,10 +1438,12 @@ namespace MeldaRen.Core.HelperClasses
                             }
                         }
                     }
-                    else
+                    else if (bookedSlots != null && bookedSlots.Select(String.Format("ProductID = '{0}' AND {1}", ID,
+                        GetBookedSlotWhereClause(StartTime, StartTime.AddMinutes(activity.Duration).AddSeconds(-1)))).Length > 0)
                     {
                         this.SlotStatus = SlotStatuses.Unavailable;
                         this.SlotDetailedStatus = SlotDetailedStatus.MaxBookeesExceeded;
+                        return;
                     }
                 }
                 else if (resourceProductType == ProductType.DensityResource)
@@ -1470,10 +1473,12 @@ namespace MeldaRen.Core.HelperClasses
                             }
                         }
                     }
-                    else
+                    else if (bookedSlots != null && bookedSlots.Select(String.Format("ProductID = '{0}' AND {1}", ID,
+                        GetBookedSlotWhereClause(StartTime, StartTime.AddMinutes(activity.Duration).AddSeconds(-1)))).Length > 0)
                     {
                         this.SlotStatus = SlotStatuses.Unavailable;
                         this.SlotDetailedStatus = SlotDetailedStatus.MaxBookeesExceeded;
+                        return;
                     }
                 }
                 else if (resourceProductType == ProductType.Resource &&
@@ -1966,7 +1971,7 @@ namespace MeldaRen.Core.HelperClasses
             }
 
             // Slot calculation uses the first activity's site for all activity ids.
-            var activityData = ActivityData ?? new Activities();
+            var activityData = ActivityData ?? GetActivityData();
             var slotHelper = this.SlotHelper ?? new SlotHelper(ProductData, activityData, SubscriptionData, MembersData);
             
             // set member facing on the next method parameters to have controlled configured available future booking days in member facing mode.
@@ -1983,8 +1988,9 @@ namespace MeldaRen.Core.HelperClasses
                 {
 
                     // Keeps a slot only when every requested product id is among its required
-                    // resources. A slot with no required resources makes the helper throw.
-                    if (AreAllItemsInSourceList(slot.ResourceProductIdsRequired.Select(e => e.Id), productIds))
+                    // resources. A slot with no required resources is skipped.
+                    if (slot.ResourceProductIdsRequired != null && slot.ResourceProductIdsRequired.Any()
+                        && AreAllItemsInSourceList(slot.ResourceProductIdsRequired.Select(e => e.Id), productIds))
                     {
                         resultsToReturn.Add(slot);
                     }
