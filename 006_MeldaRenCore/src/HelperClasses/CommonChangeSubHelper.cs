@@ -693,12 +693,12 @@ namespace MeldaRen.Core.HelperClasses
             else if (freezeStartDate < calculatedSubStartDate && freezeEndDate > calculatedSubEndDate)
             {
                 effectiveStartDate = calculatedSubStartDate;
-                effectiveEndDate = freezeEndDate;
+                effectiveEndDate = calculatedSubEndDate;
             }
             else if (freezeStartDate >= calculatedSubStartDate && freezeStartDate < calculatedSubEndDate)
             {
                 effectiveStartDate = freezeStartDate;
-                effectiveEndDate = freezeEndDate;
+                effectiveEndDate = calculatedSubEndDate;
             }
             else if (calculatedSubStartDate >= freezeStartDate && calculatedSubStartDate < freezeEndDate)
             {
