@@ -146,7 +146,7 @@ namespace MeldaRen.Core.HelperClasses
             // shown.
             var isPriceChange = lastpriceChange != null && lastpriceChange <= startDate.Date;
 
-            var discountRemainingPayments = sub.Discount == null ? 0 : sub.Discount.DiscountUntilUnit;
+            var discountRemainingPayments = sub.Discount == null || sub.Discount.IsActive != true ? 0 : sub.Discount.DiscountUntilUnit;
 
             var discountUntilDate = DateTime.MinValue;
 
