@@ -35,8 +35,8 @@ namespace MeldaRen.Core.HelperClasses
         {
             if (_priceChanges != null && _priceChanges.Any())
             {
-                // The list is sorted, so this returns the earliest change, not the latest.
-                return _priceChanges.Min(p => p.FuturePriceChangeDate);
+                // Returns the latest change date.
+                return _priceChanges.Max(p => p.FuturePriceChangeDate);
             }
             return null;
         }
