@@ -321,10 +321,14 @@ namespace MeldaRen.Core.HelperClasses
 
         public IEnumerable<ClassSpecificDetails> GetClassSpecificClassIds()
         {
-            // FirstOrDefault can give null here, and reading AreaId from it then throws.
+            // FirstOrDefault can give null here, and then there are no class-specific ids.
             MeldaRen.Core.Transport.AppConfiguration classSpecificAreaId = this._appConfigHelper
                 .GetListOfWebConfigValues("ClassSpecificConfig", "BookingsSettings", MemberFacingConfig.MemberFacingGlobalAppId)
                 .FirstOrDefault();
+            if (classSpecificAreaId == null)
+            {
+                return Enumerable.Empty<ClassSpecificDetails>();
+            }
 
             List<MeldaRen.Core.Transport.AppConfiguration> configuration =
                             this._appConfigHelper.GetListOfWebConfigValues("Activity", "BookingsSettings", MemberFacingConfig.MemberFacingGlobalAppId, classSpecificAreaId.AreaId);
