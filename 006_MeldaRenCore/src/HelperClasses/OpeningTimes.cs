@@ -133,7 +133,7 @@ namespace MeldaRen.Core.HelperClasses
                             DateTime st = (slotEndDateTime.Hour == timeOfClosing.Hour && slotEndDateTime.Minute == timeOfClosing.Minute
                                 ? slotEndDateTime.AddSeconds(1)
                                 : (slotEndDateTime.Second == 59 ? slotEndDateTime.AddSeconds(1)
-                                    : (slotEndDateTime.Minute == 59 ?
+                                    : (slotEndDateTime.Second == 0 || slotEndDateTime.Minute == 59 ?
                                     slotEndDateTime.AddMinutes(1) : slotEndDateTime)));
 
 
