@@ -149,8 +149,8 @@ namespace MeldaRen.Core.HelperClasses
         }
 
         /// <summary>
-        /// frequencyInterval is the weekday mask for a weekly schedule, but it is overwritten with
-        /// 1 whenever an end time is supplied.
+        /// frequencyInterval is the weekday mask for a weekly schedule, kept also when an end time
+        /// is supplied.
         /// </summary>
         public void CreateWeeklyJobSchedule(Job job, DateTime jobStartDateTime, DateTime? jobEndDateTime, int frequencyInterval)
         {
@@ -166,7 +166,7 @@ namespace MeldaRen.Core.HelperClasses
             if (jobEndDateTime.HasValue)
             {
                 weeklyTaxSchedule.ActiveEndTimeOfDay = GetTimeSpan((DateTime)jobEndDateTime);
-                weeklyTaxSchedule.FrequencyInterval = 1;
+                weeklyTaxSchedule.FrequencyInterval = frequencyInterval;
             }
 
             // Create the schedule.
