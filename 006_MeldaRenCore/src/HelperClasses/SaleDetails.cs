@@ -122,7 +122,7 @@ namespace MeldaRen.Core.HelperClasses
 
             // The receipt type is taken only from this invoice's type.
             ClearSaleInvoiceTypeInds();
-            _saleInvoiceTypeInds.Add((byte)invoice.TypeInd);
+            AddSaleInvoiceTypeInds(invoice.TypeInd);
             Buisness.SaleInvoice receipt = new Buisness.SaleInvoice(_locationInd, GetTypeIndForSalesReceipt());
 
             //Finalize the Payment
@@ -382,7 +382,13 @@ namespace MeldaRen.Core.HelperClasses
                         addedIdList.Add(newSalesInvoiceID);
                         
                         // Call method that inserts sales invoice                        
-                        InsertSalesInvoice(newSalesInvoiceID, saleInvoice.MemberId, saleInvoice.ForMemberId, paymentMethodId, partialAmount, saleInvoice.Reference, (byte)saleInvoice.TypeInd, saleInvoice.LinkId, saleInvoice.UserId, saleInvoice.PCID, saleInvoice.SiteId, 0, saleInvoice.DueDate, saleInvoice.RaisedSiteId, saleInvoice.SaleLinkId, locationInd, saleInvoice.AccountTypeInd, newInvoiceFirst);                                               
+                        if (!InsertSalesInvoice(newSalesInvoiceID, saleInvoice.MemberId, saleInvoice.ForMemberId, paymentMethodId, partialAmount, saleInvoice.Reference, (byte)saleInvoice.TypeInd, saleInvoice.LinkId, saleInvoice.UserId, saleInvoice.PCID, saleInvoice.SiteId, 0, saleInvoice.DueDate, saleInvoice.RaisedSiteId, saleInvoice.SaleLinkId, locationInd, saleInvoice.AccountTypeInd, newInvoiceFirst))
+                        {
+                            data.UpdateSalesInvoice(saleInvoice.ID, Constants.SaleInvoice.StatusInd.Unpaid, saleInvoice.ExternalAudit, 0,
+                                paymentMethodId, saleInvoice.Reference, saleInvoice.ProFormaInd,
+                                saleInvoice.Total, locationInd);
+                            throw new Exception("failed");
+                        }
                         
                         //create the sale invoice item objects
                         List<SalesInvoiceProduct> invoiceItems = saleInvoiceData.GetSalesInvoiceProductsBySalesInvoiceID(saleInvoice.ID);
@@ -808,13 +814,18 @@ namespace MeldaRen.Core.HelperClasses
                     if (totalInvoiceAmount > paymentRemainingAmount)
                     {
                         salesInvoice.Reference = string.IsNullOrEmpty(paymentAmount.PaymentReference) ? reference : paymentAmount.PaymentReference;
-                        si.Total = paymentRemainingAmount;
+                        salesInvoice.Total = paymentRemainingAmount;
                         totalInvoiceAmount = totalInvoiceAmount - paymentRemainingAmount;
                         paymentRemainingAmount = 0.0m;
                         saleInvoicesData.UpdateSalesInvoice(salesInvoice.ID, salesInvoice.StatusInd, salesInvoice.ExternalAudit, salesInvoice.AmountPaid, salesInvoice.PaymentMethodId, salesInvoice.Reference, (int)salesInvoice.ProFormaInd, salesInvoice.Total, 0);
                         SystemConfiguration idData = new SystemConfiguration();
                         int newSalesInvoiceID = Convert.ToInt32(idData.GetNextItemValue("NextSalesInvoiceID", paymentSiteID, true));
-                        InsertSalesInvoice(newSalesInvoiceID, memberID, memberID, salesInvoice.PaymentMethodId, totalInvoiceAmount, salesInvoice.Reference, (byte)salesInvoice.TypeInd, salesInvoice.LinkId, salesInvoice.UserId, salesInvoice.PCID, salesInvoice.SiteId, (byte)salesInvoice.StatusInd, salesInvoice.DueDate, salesInvoice.RaisedSiteId, salesInvoiceId, false, 3);
+                        if (!InsertSalesInvoice(newSalesInvoiceID, memberID, memberID, salesInvoice.PaymentMethodId, totalInvoiceAmount, salesInvoice.Reference, (byte)salesInvoice.TypeInd, salesInvoice.LinkId, salesInvoice.UserId, salesInvoice.PCID, salesInvoice.SiteId, (byte)salesInvoice.StatusInd, salesInvoice.DueDate, salesInvoice.RaisedSiteId, salesInvoiceId, false, 3))
+                        {
+                            salesInvoice.Total = salesInvoice.Total + totalInvoiceAmount;
+                            saleInvoicesData.UpdateSalesInvoice(salesInvoice.ID, salesInvoice.StatusInd, salesInvoice.ExternalAudit, salesInvoice.AmountPaid, salesInvoice.PaymentMethodId, salesInvoice.Reference, (int)salesInvoice.ProFormaInd, salesInvoice.Total, 0);
+                            throw new Exception("failed");
+                        }
                         Buisness.SaleInvoice receipt = new Buisness.SaleInvoice(_locationInd, GetTypeIndForSalesReceipt());
                         var receiptId = receipt.PayInvoicesWithSingleReceipt(new List<Buisness.SaleInvoice>() { salesInvoice }, memberID, string.IsNullOrEmpty(paymentAmount.PaymentMethod) ? paymentMethodID : paymentAmount.PaymentMethod, paymentSiteID, userId, onlineAuthID, salesInvoice.Reference, pcid, out totalPaid);
                         var r = new Transport.ResultObjects.PaymentAmount{ Amount = totalPaid, SalesReceiptId = receiptId, SalesInvoiceIds = new List<int> { salesInvoice.ID } };
@@ -835,6 +846,15 @@ namespace MeldaRen.Core.HelperClasses
                         var receiptId = receipt.PayInvoicesWithSingleReceipt(new List<Buisness.SaleInvoice>() { salesInvoice }, memberID, string.IsNullOrEmpty(paymentAmount.PaymentMethod) ? paymentMethodID : paymentAmount.PaymentMethod, paymentSiteID, userId, onlineAuthID, salesInvoice.Reference, pcid, out totalPaid);
                         var r = new Transport.ResultObjects.PaymentAmount { Amount = totalPaid, SalesReceiptId = receiptId, SalesInvoiceIds = new List<int> { salesInvoice.ID } };
                         result.Add(r);
+                        if (paymentAmountCounter + 1 < paymentAmounts.Count)
+                        {
+                            paymentAmount = paymentAmounts[++paymentAmountCounter];
+                            paymentRemainingAmount = paymentAmount.Amount;
+                        }
+                        else
+                        {
+                            paymentRemainingAmount = 0.0m;
+                        }
                         continue;
                     }
 
