@@ -504,7 +504,7 @@ namespace MeldaRen.Core.HelperClasses
                 // DensityLimit comes first. The product id and the dates are written straight into
                 // the filter text, so a quote inside productId changes the expression.
                 DataRow[] rows = densityLimits.Select(
-                    string.Format("Id = '{0}' AND ((CDate = '{1}' AND RecordTypeInd = 0) OR RecordTypeInd = {2}) AND '{4}' >= StartTime AND '{3}' <= EndTime",
+                    string.Format("Id = '{0}' AND ((CDate = '{1}' AND RecordTypeInd = 0) OR RecordTypeInd = {2}) AND '{3}' >= StartTime AND '{4}' <= EndTime",
                                   productId,
                                   startDateTime.Date,
                                   recordTypeInd,
