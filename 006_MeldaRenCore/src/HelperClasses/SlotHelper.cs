@@ -80,7 +80,7 @@ namespace MeldaRen.Core.HelperClasses
                     // Each site is handled by a recursive call in non-per-site mode, using that
                     // site's entry point. The slots for all sites are appended into one list in
                     // dictionary order.
-                    List<Slot> currentSlots = GetSlots(entryPoint.Key, activityIds, dateFrom, dateTo, memberId, entryPoint.Value, null, false);
+                    List<Slot> currentSlots = GetSlots(entryPoint.Key, activityIds, dateFrom, dateTo, memberId, entryPoint.Value, null, false, futureDaysVisible, bookingCutOffPeriod, cutOffType, facingType, infringeOnUnpaidSalesInBasket, nonMemberPriceLevelId, isAnonymousModeOn, pool);
                     slots.AddRange(currentSlots);
                 }
             }
