@@ -1330,7 +1330,7 @@ namespace MeldaRen.Core.HelperClasses
                                 // When the limits differ, the places left on the booked slot cap
                                 // this slot. Example: a booked limit of 10 with 7 taken leaves 3;
                                 // a found limit of 5 is then treated as 2 booked.
-                                if (foundSlot.DensityLimit.Value != bookedSlot.DensityLimit.Value)
+                                if (foundSlot.DensityLimit.HasValue && foundSlot.DensityLimit.Value != bookedSlot.DensityLimit.Value)
                                 {
                                     int remainingLimit = bookedSlot.DensityLimit.Value - bookedSlot.DensityBookingCount.Value;
                                     if (remainingLimit < foundSlot.DensityLimit.Value)
