@@ -822,6 +822,7 @@ namespace MeldaRen.Core.LoyaltyLink.BusinessObjects
             TITLEID_MAXLEN = properties.GetPropertyValue("titleID", 0);
             SITEID_MAXLEN = properties.GetPropertyValue("siteID", 0);
             STATUSID_MAXLEN = properties.GetPropertyValue("statusID", 0);
+            LOGINID_MAXLEN = properties.GetPropertyValue("loginID", 0);
             //Set values for properties in HomeContactDetails class
             if (this.HomeContactDetails != null)
             {
@@ -898,6 +899,7 @@ namespace MeldaRen.Core.LoyaltyLink.BusinessObjects
             TITLEID_MAXLEN = _max.titleID;
             SITEID_MAXLEN = _max.siteID;
             STATUSID_MAXLEN = _max.statusID;
+            LOGINID_MAXLEN = _max.loginID;
             // HomeContactDetails
             this.HomeContactDetails.HOMECOUNTRY_MAXLEN = _max.homeCountry;
             this.HomeContactDetails.HOMEEMAIL_MAXLEN = _max.homeEmail;
@@ -1646,7 +1648,7 @@ namespace MeldaRen.Core.LoyaltyLink.BusinessObjects
                 {
                     LoginID = dr["LoginID"].ToString(),
                     Password = dr["Password"].ToString(),
-                    PIN = (short)(dr["PIN"].ToString() == "" ? (object)0 : dr["PIN"])
+                    PIN = (short)(dr["PIN"].ToString() == "" ? (object)(short)0 : dr["PIN"])
                 };
 
 
