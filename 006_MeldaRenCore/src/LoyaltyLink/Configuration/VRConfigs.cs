@@ -531,7 +531,7 @@ namespace MeldaRen.Core.LoyaltyLink.Configuration
             set { _username = value; }
         }
 
-        [System.Xml.Serialization.XmlAttribute()]
+        [System.Xml.Serialization.XmlIgnore()]
         public string password
         {
             get
@@ -548,6 +548,17 @@ namespace MeldaRen.Core.LoyaltyLink.Configuration
                 }
                 return _password;
             }
+            set { _password = value; }
+        }
+
+        /// <summary>
+        /// Stored form of the password as read from and written to the file, without decryption.
+        /// </summary>
+        [System.Xml.Serialization.XmlAttribute("password")]
+        [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+        public string passwordStored
+        {
+            get { return _password; }
             set { _password = value; }
         }
 
