@@ -265,12 +265,11 @@ namespace MeldaRen.Core.LoyaltyLink.Configuration
             // ParentArea is this configuration's AreaId.
             Transport.AppConfiguration allBookingConfigurations = GetAppConfiguration(app, "BookingSettings", "BookingConfigurations");
             Transport.AppConfiguration allBookingConfigurationsGroup = app.ApplicationConfigurations.Where(c => c.Category.ToLower() == "BookingSettings".ToLower() && c.ParentArea == allBookingConfigurations.AreaId && c.Name.ToLower() == "BookingConfigInfo".ToLower()).FirstOrDefault();
-            // This is the highest PropertyGroup of the BookingConfigurations configuration itself,
-            // while the rows are read from and written to the child BookingConfigInfo
-            // configuration.
+            // This is the highest PropertyGroup of the child BookingConfigInfo configuration,
+            // which the rows are read from and written to.
             int count1 = 0;
-            if (allBookingConfigurations != null && allBookingConfigurations.AppConfigurationProperties.Count > 0)
-                count1 = allBookingConfigurations.AppConfigurationProperties.Select(acp => acp.PropertyGroup).Max();
+            if (allBookingConfigurationsGroup != null && allBookingConfigurationsGroup.AppConfigurationProperties.Count > 0)
+                count1 = allBookingConfigurationsGroup.AppConfigurationProperties.Select(acp => acp.PropertyGroup).Max();
 
             // AllBookingConfigInfos must not be null here.
             int numOfBookingConfiguration = ws.AllBookingConfigInfos.Count();
@@ -279,22 +278,21 @@ namespace MeldaRen.Core.LoyaltyLink.Configuration
                 for (int i = 0; i < numOfBookingConfiguration; i++)
                 {
                     // Booking rows vary by site, so the lookup also needs the site id of the
-                    // stored property at the same position. The stored collection must have at
-                    // least as many properties as there are incoming booking entries.
+                    // incoming entry at the same position.
                     Transport.AppConfigurationProperty bookingCutOffPeriodProperty = GetAppConfigurationProperty(
-                        allBookingConfigurationsGroup, "BookingsCutOffPeriod", i + 1, int.Parse(ws.AllBookingConfigInfos[i].AreaId),allBookingConfigurationsGroup.AppConfigurationProperties[i].SiteId);
+                        allBookingConfigurationsGroup, "BookingsCutOffPeriod", i + 1, int.Parse(ws.AllBookingConfigInfos[i].AreaId), ws.AllBookingConfigInfos[i].SiteId);
 
                     Transport.AppConfigurationProperty bookingsCutOffTypeProperty = GetAppConfigurationProperty(
-                        allBookingConfigurationsGroup, "BookingsCutOffType", i + 1, int.Parse(ws.AllBookingConfigInfos[i].AreaId), allBookingConfigurationsGroup.AppConfigurationProperties[i].SiteId);
+                        allBookingConfigurationsGroup, "BookingsCutOffType", i + 1, int.Parse(ws.AllBookingConfigInfos[i].AreaId), ws.AllBookingConfigInfos[i].SiteId);
 
                     Transport.AppConfigurationProperty cancellationCutOffPeriodProperty = GetAppConfigurationProperty(
-                        allBookingConfigurationsGroup, "CancellationCutOffPeriod", i + 1, int.Parse(ws.AllBookingConfigInfos[i].AreaId), allBookingConfigurationsGroup.AppConfigurationProperties[i].SiteId);
+                        allBookingConfigurationsGroup, "CancellationCutOffPeriod", i + 1, int.Parse(ws.AllBookingConfigInfos[i].AreaId), ws.AllBookingConfigInfos[i].SiteId);
 
                     Transport.AppConfigurationProperty moveCutOffPeriodProperty = GetAppConfigurationProperty(
-                        allBookingConfigurationsGroup, "MoveCutOffPeriod", i + 1, int.Parse(ws.AllBookingConfigInfos[i].AreaId), allBookingConfigurationsGroup.AppConfigurationProperties[i].SiteId);
+                        allBookingConfigurationsGroup, "MoveCutOffPeriod", i + 1, int.Parse(ws.AllBookingConfigInfos[i].AreaId), ws.AllBookingConfigInfos[i].SiteId);
 
                     Transport.AppConfigurationProperty siteIdProperty = GetAppConfigurationProperty(
-                        allBookingConfigurationsGroup, "siteID", i + 1, int.Parse(ws.AllBookingConfigInfos[i].AreaId), allBookingConfigurationsGroup.AppConfigurationProperties[i].SiteId);
+                        allBookingConfigurationsGroup, "siteID", i + 1, int.Parse(ws.AllBookingConfigInfos[i].AreaId), ws.AllBookingConfigInfos[i].SiteId);
 
 
                     // The same five-way block repeats for each key: update the existing row for
@@ -376,13 +374,13 @@ namespace MeldaRen.Core.LoyaltyLink.Configuration
             {
                 for (int i = 0; i < numOfAllowedLoginAttemptsPerSite; i++)
                 {
-                    // The per-site lookup takes its site id from the stored property at position
-                    // i. At least i + 1 stored properties must exist when this runs.
+                    // The per-site lookup takes its site id from the incoming entry at position
+                    // i.
                     Transport.AppConfigurationProperty loginAttemptProperty = GetAppConfigurationProperty(
-                        allowedLoginAttempts, "AllowedLoginAttempts", i + 1, int.Parse(ws.AllowedLoginAttemptsPerSite[i].AreaId),allowedLoginAttempts.AppConfigurationProperties[i].SiteId);
+                        allowedLoginAttempts, "AllowedLoginAttempts", i + 1, int.Parse(ws.AllowedLoginAttemptsPerSite[i].AreaId), ws.AllowedLoginAttemptsPerSite[i].SiteId);
 
                     Transport.AppConfigurationProperty siteIdProperty = GetAppConfigurationProperty(
-                        allowedLoginAttempts, "siteID", i + 1, int.Parse(ws.AllowedLoginAttemptsPerSite[i].AreaId), allowedLoginAttempts.AppConfigurationProperties[i].SiteId);
+                        allowedLoginAttempts, "siteID", i + 1, int.Parse(ws.AllowedLoginAttemptsPerSite[i].AreaId), ws.AllowedLoginAttemptsPerSite[i].SiteId);
 
 
                     if (i > numOfAllowedLoginAttempts - 1)
