@@ -153,9 +153,14 @@ namespace MeldaRen.Core.LoyaltyLink.Cryptography
                     plainTextBytes = new byte[cipherTextBytes.Length];
 
                     // Start decrypting.
-                    decryptedByteCount = cryptoStream.Read(plainTextBytes,
-                                                           0,
-                                                           plainTextBytes.Length);
+                    decryptedByteCount = 0;
+                    int bytesRead;
+                    while ((bytesRead = cryptoStream.Read(plainTextBytes,
+                                                           decryptedByteCount,
+                                                           plainTextBytes.Length - decryptedByteCount)) > 0)
+                    {
+                        decryptedByteCount += bytesRead;
+                    }
 
                     // Close both streams.
                     cryptoStream.Close();

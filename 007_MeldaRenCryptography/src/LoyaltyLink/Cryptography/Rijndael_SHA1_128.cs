@@ -134,7 +134,9 @@ namespace MeldaRen.Cryptography.LoyaltyLink.Cryptography
                 using (CryptoStream cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read))
                 {
                     plainTextBytes = new byte[cipherTextBytes.Length];
-                    decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
+                    int bytesRead;
+                    while ((bytesRead = cryptoStream.Read(plainTextBytes, decryptedByteCount, plainTextBytes.Length - decryptedByteCount)) > 0)
+                        decryptedByteCount += bytesRead;
 
                     // Close both streams.  
                     cryptoStream.Close();
