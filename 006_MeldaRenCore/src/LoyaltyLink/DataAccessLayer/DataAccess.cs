@@ -306,6 +306,7 @@ namespace MeldaRen.Core.LoyaltyLink.DataAccessLayer
                         // we want to bypass being set in sql procs, so set the value to dbnull
                         sqlCommand.Parameters.Add(parameters[i], types[i], sizes[i]).Value = DBNull.Value;
                     }
+                    sqlCommand.Parameters[i].Direction = directions[i];
                 }
             }
         }
