@@ -51,8 +51,8 @@ namespace MeldaRen.Core.LoyaltyLink.Security
         /// <param name="localhostOnly">Whether connection should only be allowed from localhost</param>
         public void Authenticate(HttpContext details, AuthHeader authentication, bool localhostOnly)
         {
-            // the caller's IP is only checked when we have the authentication and details and whitelist validation applies
-            if (details != null && authentication != null && ApplyWhitelistValidation(_config.ApplicationId))
+            // the caller's IP is only checked when we have the details and whitelist validation applies
+            if (details != null && ApplyWhitelistValidation(_config.ApplicationId))
             {
                 AuthenticateIP(details.Request.ServerVariables, authentication);
             }
