@@ -4,7 +4,7 @@ using MeldaRen.Core.Constants;
 namespace MeldaRen.Core.Transport.QueryObjects
 {
     /// <summary>
-    /// SiteId has no [DataMember], so the DataContract serializer leaves it out.
+    /// Request carrying the SiteId for which the entry point list is wanted.
     /// </summary>
     [DataContract]
     public class GetEntryPointListRequest
@@ -14,6 +14,7 @@ namespace MeldaRen.Core.Transport.QueryObjects
         /// <summary>
         /// Gets or sets the Site Id.
         /// </summary>
+        [DataMember]
         public string SiteId { get; set; }
 
         #endregion
