@@ -34,13 +34,13 @@ namespace MeldaRen.Core.Transport.ResultObjects
         public string BookeeName { get; set; }
 
 		/// <summary>
-		/// Lists the IDs of ResourceProductsBooked joined by commas, and reads that array without a
-		/// null check.
+		/// Lists the IDs of ResourceProductsBooked joined by commas, and treats a null array as
+		/// empty.
 		/// </summary>
 		public override String ToString()
 		{
 			return String.Format("Booking '{0}' [{1}]-[{2}] ({3})", ActivityId,
-				StartTime, EndTime, String.Join(",", ResourceProductsBooked.Select(p => p.ID).ToArray()));
+				StartTime, EndTime, String.Join(",", (ResourceProductsBooked ?? Enumerable.Empty<Product>()).Select(p => p.ID).ToArray()));
 		}
 
 		/// <summary>
