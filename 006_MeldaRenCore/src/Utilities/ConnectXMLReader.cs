@@ -53,10 +53,9 @@ namespace MeldaRen.Core.Utilities
                     case COURSEBOOKINGCONFIG:
                         ReadCourseBookingConfig(targetDirectory, fileInfo);
                         break;
-                    // A fresh install is always requested here, whatever value was passed to the
-                    // constructor.
+                    // The fresh-install value passed to the constructor is used here.
                     case CONNECTCONFIG:
-                        ReadConnectConfig(targetDirectory, fileInfo,true);
+                        ReadConnectConfig(targetDirectory, fileInfo,_freshInstall);
                         break;
                     case BOOKINGRESTRICTIONCONFIG:
                         ReadBookingRestrictionConfig(targetDirectory, fileInfo);
