@@ -224,10 +224,9 @@ namespace MeldaRen.Core.Utilities
                 builder.ConnectionString = constr;
                 var dbKey = builder["Initial Catalog"] as string;
 
-                // A catalog with no underscore makes LastIndexOf return -1, so Substring throws
-                // ArgumentOutOfRangeException.
+                // A catalog with no underscore, as in single-database mode, is returned whole.
                 if (!string.IsNullOrEmpty(dbKey))
-                    return dbKey.Substring(0, dbKey.LastIndexOf('_'));
+                    return dbKey.LastIndexOf('_') < 0 ? dbKey : dbKey.Substring(0, dbKey.LastIndexOf('_'));
             }
 
             return "";
