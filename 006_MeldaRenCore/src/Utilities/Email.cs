@@ -391,14 +391,15 @@ namespace MeldaRen.Core.Utilities
                 To.Add(mail);
             }
 
-            // Extra receivers are not validated; an empty or malformed address makes To.Add throw
+            // Extra receivers without an address are skipped; a malformed address makes To.Add throw
             // and the constructor fails.
             if (request.ExtraReceiversIDs != null && request.ExtraReceiversIDs.Count > 0)
             {
                 foreach (int receiverID in request.ExtraReceiversIDs)
                 {
                     Member receiver = new Member(receiverID);
-                    To.Add(receiver.GetPrimaryEmail());
+                    string receiverMail = receiver.GetPrimaryEmail();
+                    if (!string.IsNullOrEmpty(receiverMail)) To.Add(receiverMail);
                 }
             }
 
@@ -613,9 +614,10 @@ namespace MeldaRen.Core.Utilities
         /// <returns></returns>
         public string GetBodyToSend()
         {
-            // Reads and fills the template as plain text syntax even for an .html file, because
-            // isHTML is left at false.
-            return replacePlaceHolders(GetTemplate());
+            // Reads and fills the template, using the HTML placeholder syntax for an .html file.
+            bool isHtml = false;
+            string template = GetTemplate(out isHtml);
+            return replacePlaceHolders(template, isHtml);
         }
 
         /// <summary>
@@ -666,6 +668,8 @@ namespace MeldaRen.Core.Utilities
             }
 
             result = false;
+            //create new error message if required...
+            Message = Message ?? new ErrorWeighting<MailError>();
             if (To.Count > 0)
             {
                 if (From != null && !String.IsNullOrEmpty(From.Address))
