@@ -273,7 +273,8 @@ namespace MeldaRen.Core.Utilities
                     {
                         membersSalesInfoList.Add(member.CreateMembersSalesInfo(primaryMemberId, saleInvoice, products));
 
-                        if (member.LinkedMembers != null && member.LinkedMembers.Count > 0)
+                        if (member.LinkedMembers != null && member.LinkedMembers.Count > 0
+                            && salesInvoices.First(s => s.MemberId == member.MemberId).ID == saleInvoice.ID)
                         {
                             membersSalesInfoList.AddRange(CreateMembersSalesList(member.LinkedMembers, member.MemberId, salesInvoices, salesInvoiceProducts));
                         }
@@ -321,7 +322,7 @@ namespace MeldaRen.Core.Utilities
             if (application.ApplicationConfigurations != null && application.ApplicationConfigurations.Count > 0)
             {
                 var appConfiguration = application.ApplicationConfigurations.Where(apC => apC.Category.ToLower() == category.ToLower()).FirstOrDefault();
-                return appConfiguration.AreaId;
+                return appConfiguration != null ? appConfiguration.AreaId : 0;
             }
             return 0;
         }
@@ -332,7 +333,7 @@ namespace MeldaRen.Core.Utilities
             {
                 var appConfiguration = application.ApplicationConfigurations.Where(apC => apC.Category.ToLower() == category.ToLower()
                                 && apC.Name.ToLower() == areaName.ToLower()).FirstOrDefault();
-                return appConfiguration.AreaId;
+                return appConfiguration != null ? appConfiguration.AreaId : 0;
             }
             return 0;
         }
@@ -458,7 +459,7 @@ namespace MeldaRen.Core.Utilities
         private static decimal Round(decimal value, int decimalPlaces)
         {
             if (decimalPlaces >= 0) { return Math.Round(value, decimalPlaces, MidpointRounding.AwayFromZero); }
-            else { return Math.Round((value / (10 ^ decimalPlaces)), 0, MidpointRounding.AwayFromZero); }
+            else { decimal factor = (decimal)Math.Pow(10, -decimalPlaces); return Math.Round((value / factor), 0, MidpointRounding.AwayFromZero) * factor; }
         }
 
         private static int GetDecimalPlaces(decimal roundTo)
@@ -558,7 +559,7 @@ namespace MeldaRen.Core.Utilities
                 Description = productToCopy.Description,
                 ProductRenewalPrice = productToCopy.ProductRenewalPrice,
                 SubsequentProductRenewalPrice = productToCopy.SubsequentProductRenewalPrice,
-                OriginalSubsequentProductRenewalPrice = productToCopy.OriginalProductPrice,
+                OriginalSubsequentProductRenewalPrice = productToCopy.OriginalSubsequentProductRenewalPrice,
                 IsOneOff = productToCopy.IsOneOff,
                 VariablePriceInd = productToCopy.VariablePriceInd,
                 OriginalProductRenewalPrice = productToCopy.OriginalProductRenewalPrice,
