@@ -52,7 +52,7 @@ namespace Meldaren.Cryptography
             {
                 password = Crypto.Decryptor(password, AlgorithmType);
             }
-            else
+            else if (!_UseTrustedSecurity)
             {
                 throw new Exception("UserID and Password must not be empty");
             }
