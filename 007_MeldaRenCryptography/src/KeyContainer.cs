@@ -200,7 +200,7 @@ namespace Meldaren.Cryptography
             {
                 cspParameters.Flags = CspProviderFlags.UseExistingKey;
             }
-            cspParameters.Flags = cspParameters.Flags & CspProviderFlags.UseArchivableKey;
+            cspParameters.Flags = cspParameters.Flags | CspProviderFlags.UseArchivableKey;
             RSACryptoServiceProvider provider = new RSACryptoServiceProvider(KEY_SIZE, cspParameters);
             return provider;
         }
@@ -218,6 +218,7 @@ namespace Meldaren.Cryptography
         {
             CspParameters cspParameters = new CspParameters();
             cspParameters.KeyContainerName = keyContainerName;
+            cspParameters.Flags = CspProviderFlags.UseMachineKeyStore;
             RSACryptoServiceProvider provider = new RSACryptoServiceProvider(KEY_SIZE, cspParameters);
             return provider;
         }
