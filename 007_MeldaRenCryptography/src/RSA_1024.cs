@@ -165,7 +165,7 @@ namespace Meldaren.Cryptography
 
             RSACryptoServiceProvider provider = new RSACryptoServiceProvider();
 
-            provider.ImportParameters(publicKey);
+            provider.FromXmlString(key);
 
             return provider;
         }
@@ -178,7 +178,7 @@ namespace Meldaren.Cryptography
 
             RSACryptoServiceProvider provider = new RSACryptoServiceProvider();
 
-            provider.ImportParameters(publicKey);
+            provider.FromXmlString(key);
 
             return provider;
         }
