@@ -114,7 +114,7 @@ namespace Meldaren.Cryptography
                     //When decrypting the information must be decrypted in the same block size as well
                     //and reconstructed in the correct order in order to be of any use.
 
-                    byte[] clearBytes = Encoding.ASCII.GetBytes(plainText);
+                    byte[] clearBytes = Encoding.UTF8.GetBytes(plainText);
                     int clearByteLen = clearBytes.Length;
 
                     int pos = 0;
@@ -218,7 +218,7 @@ namespace Meldaren.Cryptography
 
                     // Convert decrypted byte array back to a string.
                     
-                    plainString = Encoding.ASCII.GetString(decryptedBytes.ToArray());
+                    plainString = Encoding.UTF8.GetString(decryptedBytes.ToArray());
                 }
                 else
                 {
