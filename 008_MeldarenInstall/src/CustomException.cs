@@ -17,7 +17,7 @@ namespace Meldaren.Install
 		{
 		}
 		
-        public CustomException(string message)
+        public CustomException(string message) : base(message)
 		{
 			_logger.LogMessage(message);
 		}
