@@ -115,6 +115,7 @@ CASE WHEN su.uid IS NULL THEN 0 ELSE 1 END AS hasPermission,
 CASE sp.action 
     WHEN 193 THEN 'SELECT'
     WHEN 224 THEN 'EXECUTE'
+    ELSE CASE so.xtype WHEN 'TF' THEN 'SELECT' ELSE 'EXECUTE' END
 END AS action
 from sysobjects so
 left outer join sysprotects sp
@@ -138,11 +139,11 @@ order by 1
                 string objectName = (string)row["name"];
                 bool hasPermission = (int)row["hasPermission"] == 1;
                 string action = (string)row["action"];
-                // A grant is revoked when the object no longer belongs to the application. A
+                // A grant is revoked when the object belongs to no application sharing the role. A
                 // missing grant is added only when the object does belong to it.
                 if (hasPermission)
                 {
-                    if (!appComponent.IsValidObjectName(objectName))
+                    if (!IsValidObjectNameForRole(appComponent.RoleName, objectName))
                     {
                         RevokePermission(objectName, appComponent.RoleName, action);
                     }
@@ -168,6 +169,18 @@ order by 1
         {
             string sql = string.Format("REVOKE {0} ON [{1}] TO [{2}]", action, EscapeSqlIdentifier(objectName), EscapeSqlIdentifier(roleName));
             ExecuteSqlScalar(sql);
+        }
+
+        private bool IsValidObjectNameForRole(string roleName, string objectName)
+        {
+            foreach (AppComponent component in _appComponents)
+            {
+                if (component.RoleName == roleName && component.IsValidObjectName(objectName))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         private static string EscapeSqlLiteral(string value)
@@ -205,6 +218,7 @@ order by 1
                         _appComponents.Add(new AppComponent(appName, "RMWS", "MWSUDF_", "MWSUSP_", "GCUDF_", "GCUSP_"));
                         break;
                     case "OR":
+                    case "ONLINEREGISTRATION":
                         // OR shares the RConnect role with Connect, Plus2 and UBM.
                         _appComponents.Add(new AppComponent(appName, "RConnect", "ORUDF_", "ORUSP_", "GCUDF_", "GCUSP_"));
                         break;
