@@ -54,9 +54,9 @@ namespace Meldaren.Install
             _password = password;
             _suffix = suffix;
 
+            _systemConnNotRequired = systemConnNotRequired;
             _allSuffixes = GetAllSuffixes(allSuffixes);
             _allPossibleSuffixes = GetAllPossibleSuffixes(allPossibleSuffixes);
-            _systemConnNotRequired = systemConnNotRequired;
         }
 
         private string GetAllPossibleSuffixes(string allPossibleSuffixes)
@@ -386,9 +386,9 @@ order by so.name, sc.colid
 
             if (_suffixRegex == null)
             {
-                // A match needs a following character. Only matches ending in a dot, as in a
+                // A match needs a following dot. Only matches ending in a dot, as in a
                 // db.schema reference, are kept below.
-                _suffixRegex = new Regex(string.Format(@"(\s)+[A-Za-z0-9]*_({0}).", _allPossibleSuffixes), RegexOptions.Multiline | RegexOptions.IgnoreCase);
+                _suffixRegex = new Regex(string.Format(@"(\s)+[A-Za-z0-9]*_({0})\.", _allPossibleSuffixes), RegexOptions.Multiline | RegexOptions.IgnoreCase);
             }
 
 
