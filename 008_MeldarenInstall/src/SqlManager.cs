@@ -358,7 +358,7 @@ namespace Meldaren.Install
 
         public string GetMDFFilePath()
         {
-            var fullDatabase = GetFullDatabaseName(DatabasePrefix, DatabaseSuffix);
+            var fullDatabase = _dbIsSingleDatabase ? DatabasePrefix : GetFullDatabaseName(DatabasePrefix, DatabaseSuffix);
             var sqlString = @"  SELECT FileName
                     FROM master..sysdatabases 
                     WHERE  name=@Name ";
@@ -385,9 +385,9 @@ namespace Meldaren.Install
         public string GetCollation()
         {
             var sqlString = "SELECT DATABASEPROPERTYEX(@DatabaseName, 'Collation')";
-            // Unlike GetMDFFilePath, this uses the prefix plus "_Members" and ignores both the
-            // current suffix and single-database mode.
-            var collation = ExecuteScalar(sqlString, new SqlParameter("@DatabaseName", DatabasePrefix + "_Members"));
+            // Unlike GetMDFFilePath, this uses the prefix plus "_Members" and ignores the current
+            // suffix. In single-database mode it uses the prefix alone.
+            var collation = ExecuteScalar(sqlString, new SqlParameter("@DatabaseName", _dbIsSingleDatabase ? DatabasePrefix : DatabasePrefix + "_Members"));
             return string.Format("{0}", collation);
         }
 
@@ -468,8 +468,11 @@ namespace Meldaren.Install
             using (SqlCommand cmd = new SqlCommand())
             {
                 // Opening again replaces _connection and _systemConnection with new objects
-                // without closing the old ones.
-                Open();
+                // without closing the old ones, so it is only done when not already open.
+                if (_connection == null || _connection.State != ConnectionState.Open)
+                {
+                    Open();
+                }
                 cmd.Connection = _connection;
                 cmd.CommandType = CommandType.StoredProcedure;
                 cmd.CommandText = spName;
@@ -530,7 +533,7 @@ namespace Meldaren.Install
             // preceded by "\r\n" still matches because the "\r" is left at the end of the previous
             // batch. A GO at the very start of the file, with no newline before it, is not treated
             // as a separator.
-            return Regex.Split(sqlString, @"\n{1,}\s*GO\n*", RegexOptions.IgnoreCase).Where(x => !string.IsNullOrEmpty(x)).ToArray();
+            return Regex.Split(sqlString, @"\n{1,}\s*GO\b\n*", RegexOptions.IgnoreCase).Where(x => !string.IsNullOrEmpty(x)).ToArray();
         }
         private string ReplaceSqlString(string sql, Dictionary<string, string> replaceStringList)
         {
