@@ -556,10 +556,9 @@ namespace Meldaren.Install
             string useString = "USE";
             for (var i = 1; i < 5; i++)
             {
-                // PadRight grows the string by i each pass, not by 1. Starting from "USE" (length
-                // 3), the lengths are 4, 6, 9 and 13, so the spaces after USE number 1, 3, 6 and
-                // 10.
-                useString = useString.PadRight(useString.Length + i, ' ');
+                // PadRight grows the string by 1 each pass. Starting from "USE" (length 3), the
+                // lengths are 4, 5, 6 and 7, so the spaces after USE number 1, 2, 3 and 4.
+                useString = useString.PadRight(useString.Length + 1, ' ');
                 replaceStringList.Add(useString + dbToReplace, "USE " + GetDbNameForPlaceholder(dbArea));
             }
             return replaceStringList;
