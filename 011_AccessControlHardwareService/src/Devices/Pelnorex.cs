@@ -85,8 +85,9 @@ namespace AccessControlHardwareService.Devices
 			_jsonManager.LockerDataReceived += _jsonManager_LockerDataReceived;
 			_jsonManager.CardIdReceived += _jsonManager_CardIdReceived;
 
-			// Readers accumulate in the list, so calling Start again through Continue adds the
-			// configured readers a second time.
+			// The reader list is rebuilt on each start, so calling Start again through Continue
+			// does not add the configured readers a second time.
+			Readers = new List<PelnorexReader>();
 			GetConfig();
 
 			IPAddress ipAddress;
