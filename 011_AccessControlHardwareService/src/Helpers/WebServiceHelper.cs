@@ -240,6 +240,7 @@ namespace AccessControlHardwareService.Helpers
             {
                 ILogInvoker li = new LogInvoker("Meldaren360 Access");
                 li.LogError(ex, "Exception in Validate");
+                response.OpenDoor = false;
             }
             finally
             {
