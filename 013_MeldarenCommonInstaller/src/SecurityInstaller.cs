@@ -255,7 +255,7 @@ namespace Meldaren.Common.Installer
                 applicationConfiguration.RoleConfigurations.Select(r => r.Role.RoleName).ToList();
 
             var userRoles =
-                applicationConfiguration.UserConfigurations.SelectMany(u => u.UserRoleConfigurations).Select(
+                applicationConfiguration.UserConfigurations.SelectMany(u => u.UserRoleConfigurations ?? Enumerable.Empty<UserRoleConfiguration>()).Select(
                     u => u.Role.RoleName).ToList();
             
             roleNames.AddRange(userRoles);
