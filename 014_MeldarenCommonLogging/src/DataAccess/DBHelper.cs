@@ -67,8 +67,9 @@ namespace Meldaren.Common.Logging.DataAccess
                 }
 
                 // Takes the value of the first item named "EventSource" from whichever set was
-                // found.
-                return result2.FirstOrDefault(c => c.ConfigItemName == "EventSource").ConfigItemValue;
+                // found, or null when that set has none.
+                var item = result2.FirstOrDefault(c => c.ConfigItemName == "EventSource");
+                return item != null ? (string)item.ConfigItemValue : null;
             }
         }
 
