@@ -107,7 +107,7 @@ namespace Meldaren.Common.Service
             IntPtr hSCM = OpenSCManager(ServiceManagerRights.Connect | ServiceManagerRights.CreateService);
             try
             {
-                IntPtr hService = OpenService(hSCM, ServiceName, ServiceRights.QueryStatus | ServiceRights.Delete);
+                IntPtr hService = OpenService(hSCM, ServiceName, ServiceRights.QueryStatus | ServiceRights.Stop | ServiceRights.Delete);
                 if (hService == IntPtr.Zero)
                     throw new ApplicationException("Service not found");
                 try
@@ -303,7 +303,7 @@ namespace Meldaren.Common.Service
             IntPtr hSCM = OpenSCManager(ServiceManagerRights.Connect);
             try
             {                
-                IntPtr hService = OpenService(hSCM, name, ServiceRights.QueryStatus | ServiceRights.Stop);
+                IntPtr hService = OpenService(hSCM, name, ServiceRights.QueryStatus);
                 if (hService == IntPtr.Zero)
                     throw new ApplicationException("Could not open service");
                 try
@@ -364,11 +364,11 @@ namespace Meldaren.Common.Service
         {
             SERVICE_STATUS status = new SERVICE_STATUS();
             // Zero arguments and a null vector start the service without command-line arguments.
-            // The return value is not checked, so a failed start shows up only as a wait that ends
-            // without the desired state.
+            // The return value is not checked, so a failed start shows up as a wait that ends
+            // without the desired state, which then throws.
             StartService(hService, 0, 0);
-            if (waitStarted)
-                WaitForServiceStatus(hService, ServiceState.Started);
+            if (waitStarted && !WaitForServiceStatus(hService, ServiceState.Started))
+                throw new ApplicationException("Service did not start");
         }
 
         /// <summary>
