@@ -57,7 +57,7 @@ namespace AccessControlWixCustomAction
                 // The shared SecurityInstaller is created once and reused by later actions in the
                 // same process; it logs through InstallerSession, which a deferred action (a process
                 // of its own) has not set up yet.
-                InstallerSession = InstallerSession ?? new InstallerSession(session);
+                InstallerSession = new InstallerSession(session);
                 SecurityInstaller = SecurityInstaller ?? new SecurityInstaller(InstallerSession);
                 ActionResult result = helper.RunSecurityInstaller(SecurityInstaller, null, session.CustomActionData, session);
                 return result;

@@ -15,8 +15,8 @@ namespace Meldaren.Common.WixBaseCustomAction
     public class BaseCustomAction
     {
         /// <summary>
-        /// Static, so every custom action in the same AppDomain shares these helpers; a value set
-        /// once is reused by later calls instead of being rebuilt.
+        /// Static, so every custom action in the same AppDomain shares these helpers; the SQL and
+        /// security helpers, once set, are reused by later calls instead of being rebuilt.
         /// </summary>
         public static IInstallerSession InstallerSession { get; set; }
         public static ISqlInstaller SqlInstaller { get; set; }
@@ -41,9 +41,9 @@ namespace Meldaren.Common.WixBaseCustomAction
         /// <param name="createSqlAndSecurityHelpers">True if we should create helpers for SQL and security</param>
         protected static void CreateHelperInstances(Session session, string dbName, bool checkPrerequisites, bool createSqlAndSecurityHelpers)
         {
-            // Keeps an existing session helper, so a second call with a different Session still
-            // logs through the first one.
-            InstallerSession = InstallerSession ?? new InstallerSession(session);
+            // Wraps the Session passed to this call, so each custom action logs through its own
+            // session.
+            InstallerSession = new InstallerSession(session);
             InstallerSession.Log("About to resolve assembly");
             // Subscribes again on every call, so repeated calls add the same handler more than
             // once and a single failed lookup can run it several times.
