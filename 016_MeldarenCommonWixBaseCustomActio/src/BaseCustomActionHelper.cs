@@ -911,8 +911,8 @@ namespace Meldaren.Common.WixBaseCustomAction
         /// <summary>
         /// Points the authentication and security admin client endpoints at the given base URL,
         /// adding a trailing "/" if needed. It returns true if at least one endpoint was updated.
-        /// Children without a contract or address attribute throw a NullReferenceException, and so
-        /// does a comment node.
+        /// Non-element children and children without a contract attribute are skipped. Children
+        /// without an address attribute throw a NullReferenceException.
         /// </summary>
         protected bool AddSecurityServiceUrlToApiConfig(IInstallerSession installerSession, string configFilePath, string securityServiceUrl)
         {
@@ -930,10 +930,15 @@ namespace Meldaren.Common.WixBaseCustomAction
 
             foreach (XmlNode serviceModelChild in serviceModelNode.ChildNodes)
             {
+                if (serviceModelChild == null || serviceModelChild.NodeType != XmlNodeType.Element || serviceModelChild.Attributes["contract"] == null)
+                {
+                    continue;
+                }
+
                 //Update web account module security service url
                 if (serviceModelChild != null && serviceModelChild.Attributes["contract"].Value == "AuthenticationService.IAuthenticationService" && !string.IsNullOrEmpty(serviceModelChild.Attributes["address"].Value))
                 {
-                    string originalSecurityService = serviceModelNode.FirstChild.Attributes["address"].Value;
+                    string originalSecurityService = serviceModelChild.Attributes["address"].Value;
 
                     if (!securityServiceUrl.EndsWith("/"))
                     {
@@ -954,7 +959,7 @@ namespace Meldaren.Common.WixBaseCustomAction
                 //Update web account module security admin service url
                 if (serviceModelChild != null && serviceModelChild.Attributes["contract"].Value == "SecurityAdminService.ISecurityAdminService" && !string.IsNullOrEmpty(serviceModelChild.Attributes["address"].Value))
                 {
-                    string originalSecurityAdminService = serviceModelNode.FirstChild.Attributes["address"].Value;
+                    string originalSecurityAdminService = serviceModelChild.Attributes["address"].Value;
 
                     if (!securityServiceUrl.EndsWith("/"))
                     {
