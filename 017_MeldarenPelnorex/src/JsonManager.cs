@@ -46,7 +46,18 @@ namespace Meldaren.Pelnorex
             if (_socketHelper == null)
             {
                 _socketHelper = new SocketHelper(ipAddress, port);
-                _socketHelper.Open();
+                try
+                {
+                    _socketHelper.Open();
+                }
+                catch
+                {
+                    // Open throws when the device is unreachable; the helper is dropped so a retry
+                    // connects again.
+                    _socketHelper.Dispose();
+                    _socketHelper = null;
+                    throw;
+                }
                 if (_socketHelper.Connected)
                 {
                     _socketHelper.TextReceived += _socketHelper_TextReceived;
@@ -61,6 +72,8 @@ namespace Meldaren.Pelnorex
                 {
                     _logger.LogError(string.Format("Failed to open connection to {0}:{1}", ipAddress.ToString(), port));
                     _state = JsonManagerState.Error;
+                    _socketHelper.Dispose();
+                    _socketHelper = null;
                 }
     }
             else
@@ -911,6 +924,8 @@ namespace Meldaren.Pelnorex
                     _logger.LogError(ex, "Error terminating all devices");
                 }
                 _socketHelper.Close();
+                _socketHelper.Dispose();
+                _socketHelper = null;
             }
         }
     }
