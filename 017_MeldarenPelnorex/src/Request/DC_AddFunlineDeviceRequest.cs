@@ -13,7 +13,7 @@ namespace Meldaren.Pelnorex.Request
         public Guid RequestId { get; set; }
 
         /// <summary>
-        /// RequestId is set here but not used in ToString, which creates another new Guid for Id.
+        /// RequestId is set here and sent as the Id in ToString.
         /// </summary>
         public DC_AddFunlineDeviceRequest(string deviceId, string deviceType, string ipAddress, int port)
         {
@@ -36,7 +36,7 @@ namespace Meldaren.Pelnorex.Request
                 },
                 ""UniqueDeviceId"": " + JsonConvert.ToString(DeviceId) + @",
                 ""Caption"": ""DC_AddFunlineDeviceRequest"",
-                ""Id"": """ + Guid.NewGuid().ToString() + @"""
+                ""Id"": """ + RequestId.ToString() + @"""
             }
             ";
         }
