@@ -30,8 +30,12 @@ namespace Meldaren.Security.Client.Common
             // Overwritten by the default invoker at the end; set here only because an out
             // parameter must be assigned.
             outputs = new object[] { };
-    
+            Authenticate(inputs);
+            return defaultInvoker.Invoke(instance, inputs, out outputs);
+        }
 
+        private void Authenticate(object[] inputs)
+        {
             // assumes all service method parameters are BaseRequest
             if (inputs != null && inputs.Length > 0)
             {
@@ -75,13 +79,11 @@ namespace Meldaren.Security.Client.Common
                         "Exception: " + ex.GetType().ToString() + ". Message: " + ex.Message);
                 }
             }
-
-            // Only the synchronous path authenticates; InvokeBegin passes straight through.
-            return defaultInvoker.Invoke(instance, inputs, out outputs);
         }
 
         public IAsyncResult InvokeBegin(object instance, object[] inputs, AsyncCallback callback, object state)
         {
+            Authenticate(inputs);
             return defaultInvoker.InvokeBegin(instance, inputs, callback, state);
         }
 
