@@ -105,9 +105,8 @@ namespace Meldaren.Security.Client.Common
 
 		public string GetConfigurationValue(string key, string appName, string defaultValue)
 		{
-            // appName is not passed on; the lookup always authenticates with an empty application
-            // name. Only the first match is used.
-            Configuration p = this.GetConfiguration(key, string.Empty).FirstOrDefault();
+            // The lookup authenticates with appName. Only the first match is used.
+            Configuration p = this.GetConfiguration(key, appName).FirstOrDefault();
 
 			if (p != null)
 			{
@@ -118,7 +117,7 @@ namespace Meldaren.Security.Client.Common
 
 		public Boolean GetBooleanConfigurationValue(string key, string appName, Boolean defaultValue)
 		{
-            Configuration p = this.GetConfiguration(key, string.Empty).FirstOrDefault();
+            Configuration p = this.GetConfiguration(key, appName).FirstOrDefault();
 
 			Boolean returnValue = defaultValue;
 			if (p != null)
@@ -132,7 +131,7 @@ namespace Meldaren.Security.Client.Common
 
 		public long GetNumericConfigurationValue(string key, string appName, long defaultValue)
 		{
-            Configuration p = this.GetConfiguration(key, string.Empty).FirstOrDefault();
+            Configuration p = this.GetConfiguration(key, appName).FirstOrDefault();
 
 			long returnValue = defaultValue;
 			if (p != null)
