@@ -1,3 +1,6 @@
+using System;
+using System.Runtime.Serialization;
+using MeldaRen.Core.Transport.ResultObjects;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Newtonsoft.Json.Linq;
 
@@ -38,6 +41,18 @@ namespace AccessControl.Tests
 
             Assert.AreEqual(false, (bool)booking["OpenDoor"], booking.ToString());
             Assert.AreEqual("No valid bookings found", (string)booking["Reason"]);
+        }
+
+        [TestMethod]
+        public void Barcode_ForTheEntryPointsId_OpensAtItsBoardsAddress()
+        {
+            var parameters = new AccessControlBarcodeParameters { SiteId = "1", DateFrom = DateTime.Now.AddHours(-1), DateTo = DateTime.Now.AddHours(1) };
+            parameters.EntryPointIds.Add("1");
+            // CreateBarcode reads no database: the encoder is taken without the data object's connection set-up
+            var encoder = (MeldaRen.Core.Data.AccessControl)FormatterServices.GetUninitializedObject(typeof(MeldaRen.Core.Data.AccessControl));
+            JObject barcode = AccessControlService.Validate("$X" + encoder.CreateBarcode(parameters), "$1:1:1", "ASP");
+
+            Assert.AreEqual(true, (bool)barcode["OpenDoor"], barcode.ToString());
         }
 
         [TestMethod]
