@@ -55,12 +55,11 @@ namespace Meldaren.Cryptography
             bool result = false;
             try
             {
-                RSACryptoServiceProvider provider = GetProviderWithExistingKey(keyContainerName);
+                GetProviderWithExistingKey(keyContainerName);
                 result = true;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string message = ex.Message;
                 result = false;
             }
             return result;

@@ -159,10 +159,6 @@ namespace Meldaren.Cryptography
 
         private RSACryptoServiceProvider GetEncryptProviderByKey(string key)
         {
-            RSAParameters publicKey = new RSAParameters();
-
-            publicKey.DP = GetBytesFromString(key);
-
             RSACryptoServiceProvider provider = new RSACryptoServiceProvider();
 
             provider.FromXmlString(key);
@@ -172,10 +168,6 @@ namespace Meldaren.Cryptography
 
         private RSACryptoServiceProvider GetDecryptProviderByKey(string key)
         {
-            RSAParameters publicKey = new RSAParameters();
-
-            publicKey.DQ = GetBytesFromString(key);
-
             RSACryptoServiceProvider provider = new RSACryptoServiceProvider();
 
             provider.FromXmlString(key);
