@@ -291,10 +291,10 @@ namespace MeldaRen.Core.Data
                 foreach (var partClassSale in partRefundSaleItem)
                 {
                     // Only the first row's total is added to the refund until the host's row is
-                    // found. After that, isFirstInvoice stops further totals, and PsItonire is
+                    // found. After that, isFirstInvoice stops further totals, and isHostedAndRefunded is
                     // passed as true to the later cancellations.
                     var isFirstInvoice = true;
-                    bool PsItonire = false;
+                    bool isHostedAndRefunded = false;
                     if (isDishonoured)
                     {
                         _businessBooking.ApplyDishonour(partClassSale.BookingId.Value, memberId, siteId, priceLevelId, pcId, userId, cancellationComments, noChargeInd, isDishonoured, out cancellationRefernceCode);
@@ -314,7 +314,7 @@ namespace MeldaRen.Core.Data
                                 CurrentSlotsAmount = CurrentSlotsAmount + Convert.ToDecimal(currentInvoice["total"]);
                             }
 
-                            CancelClassBookingRequest cancelRequest = new CancelClassBookingRequest(Convert.ToInt32(currentInvoice["BookingRef"]), pcId, Convert.ToInt32(currentInvoice["BookingId"]), Convert.ToInt32(currentInvoice["Id"]), true, userId, true, siteId, refundSalesReceipt.ID, paymentMethodId, PsItonire);
+                            CancelClassBookingRequest cancelRequest = new CancelClassBookingRequest(Convert.ToInt32(currentInvoice["BookingRef"]), pcId, Convert.ToInt32(currentInvoice["BookingId"]), Convert.ToInt32(currentInvoice["Id"]), true, userId, true, siteId, refundSalesReceipt.ID, paymentMethodId, isHostedAndRefunded);
 
                             _bookings.CancelClassBooking(cancelRequest);
 
@@ -326,7 +326,7 @@ namespace MeldaRen.Core.Data
                             if (partClassSale.HostId == salesInvoices.First(inv => inv.ID == partClassSale.SalesInvoiceId).ForMemberID)
                             {
                                 isFirstInvoice = false;
-                                PsItonire = true; 
+                                isHostedAndRefunded = true; 
                             }                       
                         }
                         totalSalesReceiptAmount = totalSalesReceiptAmount + CurrentSlotsAmount;
