@@ -176,11 +176,11 @@ namespace MeldaRen.Core.Data
             {
                 ResetParameters();
                 SetInputParameter("@Name", SqlDbType.NVarChar, 50, request.EmailTypeName);
-                DataTable dtTable = ExecuteDataTable("GCUSP_GetEmailPlaceholders", CommandType.StoredProcedure);
-                if (dtTable != null && dtTable.Rows.Count > 0)
+                DataTable placeholderTable = ExecuteDataTable("GCUSP_GetEmailPlaceholders", CommandType.StoredProcedure);
+                if (placeholderTable != null && placeholderTable.Rows.Count > 0)
                 {
                     List<EmailPlaceholderMappingWithColumn> rawMappings = new List<EmailPlaceholderMappingWithColumn>();
-                    foreach (DataRow row in dtTable.Rows)
+                    foreach (DataRow row in placeholderTable.Rows)
                     {
                         rawMappings.Add(new EmailPlaceholderMappingWithColumn
                         {
@@ -200,10 +200,10 @@ namespace MeldaRen.Core.Data
                         // returning two rows for the same id gives duplicate placeholders.
                         // ReplacePlaceholders then uses the first row's values, because the first
                         // replacement removes the placeholder text.
-                        dtTable = ExecuteDataTable("GCUSP_RunEmailPlaceholderProc", CommandType.StoredProcedure);
-                        if (dtTable != null && dtTable.Rows.Count > 0)
+                        placeholderTable = ExecuteDataTable("GCUSP_RunEmailPlaceholderProc", CommandType.StoredProcedure);
+                        if (placeholderTable != null && placeholderTable.Rows.Count > 0)
                         {
-                            foreach (DataRow row in dtTable.Rows)
+                            foreach (DataRow row in placeholderTable.Rows)
                             {
                                 foreach (EmailPlaceholderMappingWithColumn rawMapping in rawMappings)
                                 {
@@ -237,10 +237,10 @@ namespace MeldaRen.Core.Data
                         ResetParameters();
                         SetInputParameter("@Name", SqlDbType.NVarChar, 50, request.EmailTypeName);
                         SetInputParameter("@Ident", SqlDbType.Int, request.Id.Value);
-                        dtTable = ExecuteDataTable("GCUSP_GetEmailPlaceholderValues", CommandType.StoredProcedure);
-                        if (dtTable != null && dtTable.Rows.Count > 0)
+                        placeholderTable = ExecuteDataTable("GCUSP_GetEmailPlaceholderValues", CommandType.StoredProcedure);
+                        if (placeholderTable != null && placeholderTable.Rows.Count > 0)
                         {
-                            foreach (DataRow row in dtTable.Rows)
+                            foreach (DataRow row in placeholderTable.Rows)
                             {
                                 var name = Convert.ToString(row["Placeholder"]);
                                 foreach (var mapping in mappings)
@@ -283,10 +283,10 @@ namespace MeldaRen.Core.Data
             SetInputParameter("@Ident", SqlDbType.Int, request.Id);
             SetInputParameter("@SiteId", SqlDbType.NVarChar, 15, request.SiteId);
             SetInputParameter("@ReturnQueue", SqlDbType.Bit, true);
-            DataTable dtTable = ExecuteDataTable("GCUSP_CreateEmailPlaceholderQueue", CommandType.StoredProcedure);
-            if (dtTable != null && dtTable.Rows.Count > 0)
+            DataTable queueTable = ExecuteDataTable("GCUSP_CreateEmailPlaceholderQueue", CommandType.StoredProcedure);
+            if (queueTable != null && queueTable.Rows.Count > 0)
             {
-                queueId = Convert.ToInt32(dtTable.Rows[0]["QueueId"]);
+                queueId = Convert.ToInt32(queueTable.Rows[0]["QueueId"]);
             }
             return queueId;
         }
@@ -295,10 +295,10 @@ namespace MeldaRen.Core.Data
         {
             List<EmailTemplateDetails> templates = new List<EmailTemplateDetails>();
             ResetParameters();
-            DataTable dtTable = ExecuteDataTable("GCUSP_GetAllEmailTemplates", CommandType.StoredProcedure);
-            if (dtTable != null && dtTable.Rows.Count > 0)
+            DataTable templateTable = ExecuteDataTable("GCUSP_GetAllEmailTemplates", CommandType.StoredProcedure);
+            if (templateTable != null && templateTable.Rows.Count > 0)
             {
-                foreach (DataRow row in dtTable.Rows)
+                foreach (DataRow row in templateTable.Rows)
                 {
                     templates.Add(new EmailTemplateDetails
                     {
@@ -326,10 +326,10 @@ namespace MeldaRen.Core.Data
             SetInputParameter("@Language", SqlDbType.NVarChar, 50, request.Language);
             SetInputParameter("@AttachmentTemplateId", SqlDbType.Int, request.AttachmentTemplateId);
             SetInputParameter("@FileName", SqlDbType.NVarChar, 255, request.FileName);
-            DataTable dtTable = ExecuteDataTable("GCUSP_GetEmailTemplateAttachments", CommandType.StoredProcedure);
-            if (dtTable != null && dtTable.Rows.Count > 0)
+            DataTable attachmentTable = ExecuteDataTable("GCUSP_GetEmailTemplateAttachments", CommandType.StoredProcedure);
+            if (attachmentTable != null && attachmentTable.Rows.Count > 0)
             {
-                foreach (DataRow row in dtTable.Rows)
+                foreach (DataRow row in attachmentTable.Rows)
                 {
                     var fileName = Convert.ToString(row["FileName"]);
                     if (!string.IsNullOrEmpty(fileName))
@@ -367,10 +367,10 @@ namespace MeldaRen.Core.Data
             List<EmailTemplateProperty> template = new List<EmailTemplateProperty>();
             ResetParameters();
             SetInputParameter("@TemplateId", SqlDbType.Int, templateId);
-            DataTable dtTable = ExecuteDataTable("GCUSP_GetEmailTemplateSubscriptionTypes", CommandType.StoredProcedure);
-            if (dtTable != null && dtTable.Rows.Count > 0)
+            DataTable subscriptionTypeTable = ExecuteDataTable("GCUSP_GetEmailTemplateSubscriptionTypes", CommandType.StoredProcedure);
+            if (subscriptionTypeTable != null && subscriptionTypeTable.Rows.Count > 0)
             {
-                foreach (DataRow row in dtTable.Rows)
+                foreach (DataRow row in subscriptionTypeTable.Rows)
                 {
                     template.Add(new EmailTemplateProperty()
                     {
@@ -480,11 +480,11 @@ namespace MeldaRen.Core.Data
             ResetParameters();            
             SetInputParameter("@AttachmentID", SqlDbType.NVarChar, attachmentID);
             SetInputParameter("@AttachmentName", SqlDbType.NVarChar, attachmentName);
-            DataTable dtTable = ExecuteDataTable("GCUSP_GetTemplatesForAttachment", CommandType.StoredProcedure);
+            DataTable templateTable = ExecuteDataTable("GCUSP_GetTemplatesForAttachment", CommandType.StoredProcedure);
             List<EmailTemplateDetails> templates = new List<EmailTemplateDetails>();
-            if (dtTable != null && dtTable.Rows.Count > 0)
+            if (templateTable != null && templateTable.Rows.Count > 0)
             {
-                foreach (DataRow row in dtTable.Rows)
+                foreach (DataRow row in templateTable.Rows)
                 {
                     templates.Add(new EmailTemplateDetails
                     {
