@@ -163,16 +163,16 @@ namespace MeldaRen.Core.Data
           // value of -1 makes the first row always open a new object, as long as no real ID is -1.
           // For example, rows (5, cat 2), (5, cat 7), (9, no category) give item 5 with ["2","7"]
           // and item 9 with an empty array.
-          int _id = -1;
+          int currentId = -1;
           CorrespondenceDetail returnObj = null;
           List<string> categoryList = new List<string>();
           foreach (DataRow item in ds.Tables[0].Rows)
           {
-              var _thisId = _id;//initialize current ID
-              _id = Convert.ToInt32(item[Correspondences.ID]);//get new ID
+              var previousId = currentId;//keep the previous ID
+              currentId = Convert.ToInt32(item[Correspondences.ID]);//get new ID
               // If rows for one ID were not adjacent, the same item would be emitted twice, each
               // copy with only part of its categories.
-              if (_id != _thisId)//create new obj when found new ID. the union view is ordered by ID
+              if (currentId != previousId)//create new obj when found new ID. the union view is ordered by ID
               {
                   // A new ID means the previous item is complete, so its collected categories are
                   // attached and the item is stored before starting the next one.
@@ -185,7 +185,7 @@ namespace MeldaRen.Core.Data
                   returnObj = new CorrespondenceDetail();
                   categoryList = new List<string>();
 
-                  returnObj.ID = _id;
+                  returnObj.ID = currentId;
                   // Scalar fields are read from the first row of each ID only. Later rows for the
                   // same ID contribute just their category id.
                   returnObj.ActivateDate = Convert.ToDateTime(item[Correspondences.ActivateDate]);
