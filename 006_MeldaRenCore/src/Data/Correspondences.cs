@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Data;
-using System.Linq.Expressions;
 using System.Data.SqlClient;
 using MeldaRen.Core;
 using MeldaRen.Core.Constants;
