@@ -100,14 +100,14 @@ namespace MeldaRen.Core.Data
         public bool IsWorkflowAlreadyExist(string workflowName)
         {
 
-            var workflow = ExecuteCommand(string.Format("select top 1 ID from [dbo].WorkFlow_Detail where Lower(Name) = '{0}' ", workflowName.ToLower().Replace("'", "''")));
+            var reader = ExecuteCommand(string.Format("select top 1 ID from [dbo].WorkFlow_Detail where Lower(Name) = '{0}' ", workflowName.ToLower().Replace("'", "''")));
 
-            while (workflow.Read())
+            while (reader.Read())
             {
-                workflow.Close();
+                reader.Close();
                 return true;
             }
-            workflow.Close();
+            reader.Close();
 
             return false;
         }
