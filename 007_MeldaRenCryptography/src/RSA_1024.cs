@@ -139,7 +139,7 @@ namespace Meldaren.Cryptography
                 bytes.AddRange(provider.Decrypt(encryptedbytes, true));
             }
 
-            return GetStringFromBytes(bytes.ToArray(Type.GetType("System.Byte")) as byte[]);
+            return GetStringFromBytes(bytes.ToArray(typeof(byte)) as byte[]);
         }
 
         public string GetStringFromBytes(byte[] bytes)
