@@ -362,7 +362,6 @@ namespace Meldaren.Common.Service
         /// </param>
         private static void StartService(IntPtr hService, bool waitStarted)
         {
-            SERVICE_STATUS status = new SERVICE_STATUS();
             // Zero arguments and a null vector start the service without command-line arguments.
             // The return value is not checked, so a failed start shows up as a wait that ends
             // without the desired state, which then throws.

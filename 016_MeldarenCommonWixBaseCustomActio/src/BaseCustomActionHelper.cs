@@ -938,8 +938,6 @@ namespace Meldaren.Common.WixBaseCustomAction
                 //Update web account module security service url
                 if (serviceModelChild != null && serviceModelChild.Attributes["contract"].Value == "AuthenticationService.IAuthenticationService" && !string.IsNullOrEmpty(serviceModelChild.Attributes["address"].Value))
                 {
-                    string originalSecurityService = serviceModelChild.Attributes["address"].Value;
-
                     if (!securityServiceUrl.EndsWith("/"))
                     {
                         securityServiceUrl += "/";
@@ -959,8 +957,6 @@ namespace Meldaren.Common.WixBaseCustomAction
                 //Update web account module security admin service url
                 if (serviceModelChild != null && serviceModelChild.Attributes["contract"].Value == "SecurityAdminService.ISecurityAdminService" && !string.IsNullOrEmpty(serviceModelChild.Attributes["address"].Value))
                 {
-                    string originalSecurityAdminService = serviceModelChild.Attributes["address"].Value;
-
                     if (!securityServiceUrl.EndsWith("/"))
                     {
                         securityServiceUrl += "/";
