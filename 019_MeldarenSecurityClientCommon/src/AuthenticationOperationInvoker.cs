@@ -27,9 +27,6 @@ namespace Meldaren.Security.Client.Common
 
         public object Invoke(object instance, object[] inputs, out object[] outputs)
         {
-            // Overwritten by the default invoker at the end; set here only because an out
-            // parameter must be assigned.
-            outputs = new object[] { };
             Authenticate(inputs);
             return defaultInvoker.Invoke(instance, inputs, out outputs);
         }
