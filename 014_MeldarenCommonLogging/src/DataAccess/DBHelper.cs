@@ -52,23 +52,23 @@ namespace Meldaren.Common.Logging.DataAccess
 
             using (var db = GetDatabaseContext(connectionString))
             {
-                var result2 =
+                var entries =
                     db.Query<dynamic>(GetSpCommand(sp_GetConfigEntriesItems, "ConfigEntityTypeDescription",
                         "ConfigEntityDescription", "ApplicationName"), new { ConfigEntityTypeDescription = "Logging", ConfigEntityDescription = "Logger", ApplicationName = string.IsNullOrEmpty(applicationName) ? (string)null : applicationName });
 
                 // No record found. Use the generic default logger.
-                if (result2 == null || result2.Count() == 0)
+                if (entries == null || entries.Count() == 0)
                 {
                     // Falls back to the settings stored under "Default Logger", queried with a
                     // null application name.
-                    result2 =
+                    entries =
                         db.Query<dynamic>(GetSpCommand(sp_GetConfigEntriesItems, "ConfigEntityTypeDescription",
                                                        "ConfigEntityDescription", "ApplicationName"), new { ConfigEntityTypeDescription = "Logging", ConfigEntityDescription = "Default Logger", ApplicationName = string.IsNullOrEmpty("") ? (string)null : "" });
                 }
 
                 // Takes the value of the first item named "EventSource" from whichever set was
                 // found, or null when that set has none.
-                var item = result2.FirstOrDefault(c => c.ConfigItemName == "EventSource");
+                var item = entries.FirstOrDefault(c => c.ConfigItemName == "EventSource");
                 return item != null ? (string)item.ConfigItemValue : null;
             }
         }
