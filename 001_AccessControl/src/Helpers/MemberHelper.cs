@@ -138,8 +138,8 @@ namespace AccessControl.Helpers
 
             if (int.TryParse(cardId, out subscriptionSwipeId))
             {
-                var productObj = new Subscriptions();
-                SubscriptionSwipeDetails subsSwipe = productObj.GetSubscriptionSwipeDetails(subscriptionSwipeId);
+                var subscriptions = new Subscriptions();
+                SubscriptionSwipeDetails subsSwipe = subscriptions.GetSubscriptionSwipeDetails(subscriptionSwipeId);
                 if (subsSwipe != null)
                 {
                     // Both ends of the date range are inclusive, so a subscription is still valid
