@@ -394,7 +394,7 @@ order by so.name, sc.colid
 
             foreach (Match match in _suffixRegex.Matches(existingProcedure))
             {
-                string foundResult = match.Result("${0}").Trim();
+                string foundResult = match.Value.Trim();
                 if(foundResult.EndsWith("."))
                 {
                     allPrefixes.Add(foundResult.Replace(".", ""));
