@@ -1,4 +1,3 @@
-using Meldaren.Install;
 using System;
 using System.Collections.Generic;
 using System.Data;
