@@ -78,13 +78,13 @@ namespace MeldaRen.Core.Data
         /// </summary>
         public List<ProfileInfo> GetProfileIds()
         {
-            SqlDataReader rDr = base.ExecuteStoredProc("GCUSP_GetCOnfig_ScreenProfiles");
+            SqlDataReader reader = base.ExecuteStoredProc("GCUSP_GetCOnfig_ScreenProfiles");
             List<ProfileInfo> profileFieldDataTypeList = new List<ProfileInfo>(); 
-            while(rDr.Read())
+            while(reader.Read())
             {
-                profileFieldDataTypeList.Add(ReadProfileIds(rDr));
+                profileFieldDataTypeList.Add(ReadProfileIds(reader));
             }
-            rDr.Close();
+            reader.Close();
             return profileFieldDataTypeList;  
         }
 
@@ -95,25 +95,25 @@ namespace MeldaRen.Core.Data
         /// </summary>
         public List<DataInfo> GetAndReadFieldDataTypes(bool singledB=false)
         {
-            SqlDataReader rDr;
+            SqlDataReader reader;
             
             if(singledB.Equals(false))
             {
-                rDr = base.ExecuteCommand("select * from INFORMATION_SCHEMA.COLUMNS where TABLE_NAME = 'members'");
+                reader = base.ExecuteCommand("select * from INFORMATION_SCHEMA.COLUMNS where TABLE_NAME = 'members'");
             }
             else
             {
-                rDr = base.ExecuteCommand("select * from INFORMATION_SCHEMA.COLUMNS where TABLE_NAME = 'members' and TABLE_SCHEMA = 'Members'");
+                reader = base.ExecuteCommand("select * from INFORMATION_SCHEMA.COLUMNS where TABLE_NAME = 'members' and TABLE_SCHEMA = 'Members'");
             }
             List<DataInfo> profileFieldDataTypeList = new List<DataInfo>();
-            while (rDr.Read())
+            while (reader.Read())
             {
                 DataInfo dataInfo = new DataInfo();
-                dataInfo.FieldName = Convert.ToString(rDr["COLUMN_NAME"]);
-                dataInfo.DataType = Convert.ToString(rDr["DATA_TYPE"]);
+                dataInfo.FieldName = Convert.ToString(reader["COLUMN_NAME"]);
+                dataInfo.DataType = Convert.ToString(reader["DATA_TYPE"]);
                 profileFieldDataTypeList.Add(dataInfo);
             }
-            rDr.Close();
+            reader.Close();
 
             return profileFieldDataTypeList;  
         }
@@ -137,14 +137,14 @@ namespace MeldaRen.Core.Data
         public List<ProfileInfo> GetAndReadProfileIds()
         {
             
-            SqlDataReader rDr = base.ExecuteStoredProc("GCUSP_GetCOnfig_ScreenProfiles");
+            SqlDataReader reader = base.ExecuteStoredProc("GCUSP_GetCOnfig_ScreenProfiles");
             List<ProfileInfo> profileIds = new List<ProfileInfo>(); 
 
-            while(rDr.Read())
+            while(reader.Read())
             {
-                profileIds.Add(ReadProfileIds(rDr));
+                profileIds.Add(ReadProfileIds(reader));
             }
-            rDr.Close();
+            reader.Close();
             return profileIds;
         }
      
