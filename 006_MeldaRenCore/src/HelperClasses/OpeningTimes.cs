@@ -121,16 +121,16 @@ namespace MeldaRen.Core.HelperClasses
                     // as a gap, once for each slot row ending at that time.
                     if (slotEndDateTime < timeOfClosing)
                     {
-                        var rows1 = resultDataSet.Tables[ResultTableNames.ProductAvailableSlots.ToString()].AsEnumerable().Where(row => row.Field<DateTime>("StartDateTime") >= timeOfOpening
+                        var lastSlotRows = resultDataSet.Tables[ResultTableNames.ProductAvailableSlots.ToString()].AsEnumerable().Where(row => row.Field<DateTime>("StartDateTime") >= timeOfOpening
                         && row.Field<DateTime>("EndDateTime") == slotEndDateTime
                         && row.Field<string>("productId") == prd
                    );
-                        foreach (var row in rows1)
+                        foreach (var row in lastSlotRows)
                         {
 
                             // Example: a slot ending at 17:59:59 with closing at 21:00 gives a gap
                             // starting at 18:00:00.
-                            DateTime st = (slotEndDateTime.Hour == timeOfClosing.Hour && slotEndDateTime.Minute == timeOfClosing.Minute
+                            DateTime gapStart = (slotEndDateTime.Hour == timeOfClosing.Hour && slotEndDateTime.Minute == timeOfClosing.Minute
                                 ? slotEndDateTime.AddSeconds(1)
                                 : (slotEndDateTime.Second == 59 ? slotEndDateTime.AddSeconds(1)
                                     : (slotEndDateTime.Second == 0 || slotEndDateTime.Minute == 59 ?
@@ -139,7 +139,7 @@ namespace MeldaRen.Core.HelperClasses
 
                             BookingException closingException = new BookingException()
                             {
-                                StartTime = st,
+                                StartTime = gapStart,
                                 EndTime = timeOfClosing,
                                 ID = Convert.ToString(row["TimeBandId"]),
                                 Description = Convert.ToString(row["TimeBandDescription"]),
