@@ -322,16 +322,16 @@ namespace MeldaRen.Core.HelperClasses
         public IEnumerable<ClassSpecificDetails> GetClassSpecificClassIds()
         {
             // FirstOrDefault can give null here, and then there are no class-specific ids.
-            MeldaRen.Core.Transport.AppConfiguration classSpecificAreaId = this._appConfigHelper
+            MeldaRen.Core.Transport.AppConfiguration classSpecificConfig = this._appConfigHelper
                 .GetListOfWebConfigValues("ClassSpecificConfig", "BookingsSettings", MemberFacingConfig.MemberFacingGlobalAppId)
                 .FirstOrDefault();
-            if (classSpecificAreaId == null)
+            if (classSpecificConfig == null)
             {
                 return Enumerable.Empty<ClassSpecificDetails>();
             }
 
             List<MeldaRen.Core.Transport.AppConfiguration> configuration =
-                            this._appConfigHelper.GetListOfWebConfigValues("Activity", "BookingsSettings", MemberFacingConfig.MemberFacingGlobalAppId, classSpecificAreaId.AreaId);
+                            this._appConfigHelper.GetListOfWebConfigValues("Activity", "BookingsSettings", MemberFacingConfig.MemberFacingGlobalAppId, classSpecificConfig.AreaId);
 
             // Takes only the first property of each configuration, and that first property can be
             // null.
