@@ -54,7 +54,7 @@ namespace Meldaren.Common.Logging.DataAccess
             {
                 var entries =
                     db.Query<dynamic>(GetSpCommand(sp_GetConfigEntriesItems, "ConfigEntityTypeDescription",
-                        "ConfigEntityDescription", "ApplicationName"), new { ConfigEntityTypeDescription = "Logging", ConfigEntityDescription = "Logger", ApplicationName = string.IsNullOrEmpty(applicationName) ? (string)null : applicationName });
+                        "ConfigEntityDescription", "ApplicationName"), new { ConfigEntityTypeDescription = "Logging", ConfigEntityDescription = "Logger", ApplicationName = applicationName });
 
                 // No record found. Use the generic default logger.
                 if (entries == null || entries.Count() == 0)
@@ -63,7 +63,7 @@ namespace Meldaren.Common.Logging.DataAccess
                     // null application name.
                     entries =
                         db.Query<dynamic>(GetSpCommand(sp_GetConfigEntriesItems, "ConfigEntityTypeDescription",
-                                                       "ConfigEntityDescription", "ApplicationName"), new { ConfigEntityTypeDescription = "Logging", ConfigEntityDescription = "Default Logger", ApplicationName = string.IsNullOrEmpty("") ? (string)null : "" });
+                                                       "ConfigEntityDescription", "ApplicationName"), new { ConfigEntityTypeDescription = "Logging", ConfigEntityDescription = "Default Logger", ApplicationName = (string)null });
                 }
 
                 // Takes the value of the first item named "EventSource" from whichever set was
