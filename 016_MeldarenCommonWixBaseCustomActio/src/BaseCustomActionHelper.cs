@@ -936,7 +936,7 @@ namespace Meldaren.Common.WixBaseCustomAction
                 }
 
                 //Update web account module security service url
-                if (serviceModelChild != null && serviceModelChild.Attributes["contract"].Value == "AuthenticationService.IAuthenticationService" && !string.IsNullOrEmpty(serviceModelChild.Attributes["address"].Value))
+                if (serviceModelChild.Attributes["contract"].Value == "AuthenticationService.IAuthenticationService" && !string.IsNullOrEmpty(serviceModelChild.Attributes["address"].Value))
                 {
                     if (!securityServiceUrl.EndsWith("/"))
                     {
@@ -955,7 +955,7 @@ namespace Meldaren.Common.WixBaseCustomAction
                 }
 
                 //Update web account module security admin service url
-                if (serviceModelChild != null && serviceModelChild.Attributes["contract"].Value == "SecurityAdminService.ISecurityAdminService" && !string.IsNullOrEmpty(serviceModelChild.Attributes["address"].Value))
+                if (serviceModelChild.Attributes["contract"].Value == "SecurityAdminService.ISecurityAdminService" && !string.IsNullOrEmpty(serviceModelChild.Attributes["address"].Value))
                 {
                     if (!securityServiceUrl.EndsWith("/"))
                     {
