@@ -162,7 +162,7 @@ namespace Meldaren.Common.Service
 						AllocConsole();
 					}
 					Console.WriteLine("");
-					bool doInstallQueryStgate;
+					bool isInstalled;
 					string topic;
 					switch (args[0].ToLower())
 					{
@@ -285,8 +285,8 @@ namespace Meldaren.Common.Service
 							Console.WriteLine("============================================");
 							Console.WriteLine("Service Status : " + ServiceDisplayName + " (" + ServiceName + ")");
 							Console.WriteLine("============================================");
-							doInstallQueryStgate = ServiceControlHelper.ServiceIsInstalled(ServiceName);
-							if (doInstallQueryStgate)
+							isInstalled = ServiceControlHelper.ServiceIsInstalled(ServiceName);
+							if (isInstalled)
 							{
 								Console.WriteLine("Service installed : " + ServiceControlHelper.GetServiceState(ServiceName).ToString());
 							}
@@ -313,8 +313,8 @@ namespace Meldaren.Common.Service
 						case "-s":
 						case "--s":
 						case "/s":
-							doInstallQueryStgate = ServiceControlHelper.ServiceIsInstalled(ServiceName);
-							if (!doInstallQueryStgate)
+							isInstalled = ServiceControlHelper.ServiceIsInstalled(ServiceName);
+							if (!isInstalled)
 							{
 								Console.WriteLine("Service [" + ServiceDisplayName + "] is not installed, try using --install option");
 								retval = true;
@@ -348,8 +348,8 @@ namespace Meldaren.Common.Service
 						case "/x":
 						case "-x":
 						case "--x":
-							doInstallQueryStgate = ServiceControlHelper.ServiceIsInstalled(ServiceName);
-							if (!doInstallQueryStgate)
+							isInstalled = ServiceControlHelper.ServiceIsInstalled(ServiceName);
+							if (!isInstalled)
 							{
 								Console.WriteLine("Service [" + ServiceDisplayName + "] is not installed, try using --install option");
 								retval = true;
