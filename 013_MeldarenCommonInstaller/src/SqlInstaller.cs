@@ -770,7 +770,7 @@ namespace Meldaren.Common.Installer
                 // existed keeps its data after a failed script.
                 if (!dbAlreadyExists) /* Rolled Back but DB already existed then DONOT DELETE THE DB*/
                 {
-                    /* (Jira-1404) Clear all pool for drop database*/
+                    /* Clear all pool for drop database*/
                     SqlConnection.ClearAllPools();
                     UnInstallDatabase();
                 }
