@@ -267,9 +267,9 @@ namespace MeldaRen.Core.LoyaltyLink.Configuration
             Transport.AppConfiguration allBookingConfigurationsGroup = app.ApplicationConfigurations.Where(c => c.Category.ToLower() == "BookingSettings".ToLower() && c.ParentArea == allBookingConfigurations.AreaId && c.Name.ToLower() == "BookingConfigInfo".ToLower()).FirstOrDefault();
             // This is the highest PropertyGroup of the child BookingConfigInfo configuration,
             // which the rows are read from and written to.
-            int count1 = 0;
+            int highestBookingGroup = 0;
             if (allBookingConfigurationsGroup != null && allBookingConfigurationsGroup.AppConfigurationProperties.Count > 0)
-                count1 = allBookingConfigurationsGroup.AppConfigurationProperties.Select(acp => acp.PropertyGroup).Max();
+                highestBookingGroup = allBookingConfigurationsGroup.AppConfigurationProperties.Select(acp => acp.PropertyGroup).Max();
 
             // AllBookingConfigInfos must not be null here.
             int numOfBookingConfiguration = ws.AllBookingConfigInfos.Count();
@@ -297,7 +297,7 @@ namespace MeldaRen.Core.LoyaltyLink.Configuration
 
                     // The same five-way block repeats for each key: update the existing row for
                     // group i + 1, or create a new one once i passes the highest stored group.
-                    if (i > count1 - 1)
+                    if (i > highestBookingGroup - 1)
                     {
                         bookingCutOffPeriodProperty = new Transport.AppConfigurationProperty();
                         bookingCutOffPeriodProperty.PropertyKey = "BookingsCutOffPeriod";
@@ -309,7 +309,7 @@ namespace MeldaRen.Core.LoyaltyLink.Configuration
                     // moves the row to whichever site the caller sends for that position.
                     bookingCutOffPeriodProperty.SiteId = ws.AllBookingConfigInfos[i].SiteId;
 
-                    if (i > count1 - 1)
+                    if (i > highestBookingGroup - 1)
                     {
                         bookingsCutOffTypeProperty = new Transport.AppConfigurationProperty();
                         bookingsCutOffTypeProperty.PropertyKey = "BookingsCutOffType";
@@ -319,7 +319,7 @@ namespace MeldaRen.Core.LoyaltyLink.Configuration
                     bookingsCutOffTypeProperty.PropertyValue = ws.AllBookingConfigInfos[i].BookingsCutOffType;
                     bookingsCutOffTypeProperty.SiteId = ws.AllBookingConfigInfos[i].SiteId;
 
-                    if (i > count1 - 1)
+                    if (i > highestBookingGroup - 1)
                     {
                         cancellationCutOffPeriodProperty = new Transport.AppConfigurationProperty();
                         cancellationCutOffPeriodProperty.PropertyKey = "CancellationCutOffPeriod";
@@ -329,7 +329,7 @@ namespace MeldaRen.Core.LoyaltyLink.Configuration
                     cancellationCutOffPeriodProperty.PropertyValue = ws.AllBookingConfigInfos[i].CancellationCutOffPeriod;
                     cancellationCutOffPeriodProperty.SiteId = ws.AllBookingConfigInfos[i].SiteId;
 
-                    if (i > count1 - 1)
+                    if (i > highestBookingGroup - 1)
                     {
                         moveCutOffPeriodProperty = new Transport.AppConfigurationProperty();
                         moveCutOffPeriodProperty.PropertyKey = "MoveCutOffPeriod";
@@ -340,7 +340,7 @@ namespace MeldaRen.Core.LoyaltyLink.Configuration
                     moveCutOffPeriodProperty.SiteId = ws.AllBookingConfigInfos[i].SiteId;
 
                     
-                    if (i > count1 - 1)
+                    if (i > highestBookingGroup - 1)
                     {
                         siteIdProperty = new Transport.AppConfigurationProperty();
                         siteIdProperty.PropertyKey = "siteID";
