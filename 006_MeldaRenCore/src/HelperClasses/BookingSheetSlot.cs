@@ -786,7 +786,7 @@ namespace MeldaRen.Core.HelperClasses
                 var productObjectPool = GetProductPool(activityDetails, memberDetails, isInfringe, referenceStartTimeToLoadProdPriceDetails, referenceEndTimeToLoadProdPriceDetails);
                 var resourcesNotInGroup = GetResourcesNotInGroup(activityDetails, facing);
 
-                var ls_oDate = default(DateTime?);
+                var resourceSettingsDate = default(DateTime?);
                 foreach (var pair in startAndEndTimes)
                 {
                     var slotsList = new List<BookingSheetSlot>();
@@ -799,10 +799,10 @@ namespace MeldaRen.Core.HelperClasses
 
                     // Get the Activity ResourceSettings
                     // Avoid always calling the procedure. Cache result.
-                    if ((ls_oDate == null) || (((DateTime)ls_oDate).Date != pair.Key.Date))
+                    if ((resourceSettingsDate == null) || (((DateTime)resourceSettingsDate).Date != pair.Key.Date))
                     {
 
-                        ls_oDate = pair.Key;
+                        resourceSettingsDate = pair.Key;
                         resourceSet = activityDetails.GetActivityResourceSettings(memberDetails.MemberId, pair.Key, bookingId);
 
                     }
