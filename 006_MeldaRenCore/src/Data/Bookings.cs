@@ -874,21 +874,21 @@ namespace MeldaRen.Core.Data
         //produce sale invoice for 1 Sale only in case where ChargeProductsOnceInd is false (charge only for remaining sessions), if booking is cancelled for several bookings at a time
         private void CalculateChargePerSessionProduceOneSale(int memberId, List<int> saleInvoices, int totalSessions, int cancelledSessions, string userId, string siteId, string activityId = null, DateTime? bookingCancelFrom = null, string paymentMethodId = null)
         {
-            SaleInvoices saleInvoices1 = new SaleInvoices();
+            SaleInvoices saleInvoicesData = new SaleInvoices();
             // The first invoice in the list is the template, so an empty list throws
             // ArgumentOutOfRangeException here.
             int saleInvoiceId = saleInvoices[0];
-            var paidInvoice = saleInvoices1.GetSalesInvoiceByID(saleInvoiceId);
+            var paidInvoice = saleInvoicesData.GetSalesInvoiceByID(saleInvoiceId);
             // First() throws InvalidOperationException when the invoice has no product rows. Only
             // the first row's Amount is used as the per-session price.
-            var salesInvoice = saleInvoices1.GetSalesInvoiceProductsBySalesInvoiceID(saleInvoiceId).First();
+            var salesInvoice = saleInvoicesData.GetSalesInvoiceProductsBySalesInvoiceID(saleInvoiceId).First();
 
-            MeldaRen.Core.Buisness.SystemConfiguration scms = new Buisness.SystemConfiguration();
+            MeldaRen.Core.Buisness.SystemConfiguration systemConfiguration = new Buisness.SystemConfiguration();
 
             DateTime sysDate = DateTime.Now;
             // A fresh invoice id is taken from the site's counter. The loaded invoice object is
             // then overwritten field by field and inserted as a new row under that id.
-            int newSalesInvoiceId = Convert.ToInt32(scms.GetNextItemValue("NextSalesInvoiceID", siteId, true));
+            int newSalesInvoiceId = Convert.ToInt32(systemConfiguration.GetNextItemValue("NextSalesInvoiceID", siteId, true));
            
             paidInvoice.ID = newSalesInvoiceId;
             paidInvoice.AmountCredited = 0;
@@ -913,19 +913,19 @@ namespace MeldaRen.Core.Data
             // pointing at the old invoice.
             if (paidInvoice.Total > 0)
             {
-                if (!saleInvoices1.InsertSalesInvoice(paidInvoice))
+                if (!saleInvoicesData.InsertSalesInvoice(paidInvoice))
                 {
                     throw new ApplicationException();
                 }
                 // Product rows are re-read from the old invoice and re-inserted under the new id
                 // with credit note cleared. Every row gets the same quantity.
-                List<SalesInvoiceProduct> salesInvoiceProducts = saleInvoices1.GetSalesInvoiceProductsBySalesInvoiceID(saleInvoiceId);
+                List<SalesInvoiceProduct> salesInvoiceProducts = saleInvoicesData.GetSalesInvoiceProductsBySalesInvoiceID(saleInvoiceId);
                 foreach (var newSalesInvoiceProductRow in salesInvoiceProducts)
                 {
                     newSalesInvoiceProductRow.CreditNoteID = 0;
                     newSalesInvoiceProductRow.SalesInvoiceID = newSalesInvoiceId;
                     newSalesInvoiceProductRow.Quantity = (totalSessions - cancelledSessions);
-                    if (!saleInvoices1.InsertSalesInvoiceProduct(newSalesInvoiceProductRow))
+                    if (!saleInvoicesData.InsertSalesInvoiceProduct(newSalesInvoiceProductRow))
                     {
                         throw new ApplicationException();
                     }
@@ -977,21 +977,21 @@ namespace MeldaRen.Core.Data
 
                 if (request.CreditNoteInvoices != null && request.CreditNoteInvoices.Count > 0)
                 {
-                    SaleInvoices saleInvoices1 = new SaleInvoices();
+                    SaleInvoices saleInvoicesData = new SaleInvoices();
 
-                    MeldaRen.Core.Buisness.SystemConfiguration scms = new Buisness.SystemConfiguration();
+                    MeldaRen.Core.Buisness.SystemConfiguration systemConfiguration = new Buisness.SystemConfiguration();
 
                     foreach (int creditNoteInvoice in request.CreditNoteInvoices)
                     {
                         if (!processedCreditNotes.Add(creditNoteInvoice)) continue;
-                        var creditNote = saleInvoices1.GetSalesInvoiceByID(creditNoteInvoice);
+                        var creditNote = saleInvoicesData.GetSalesInvoiceByID(creditNoteInvoice);
                         // Only credit notes with money against them get a receipt. The receipt
                         // amount and its allocation both equal AmountPaid.
                         if (creditNote.AmountPaid != decimal.Zero)
                         {
                             // Receipt ids come from the booking site returned by the delete, not
                             // from request.SiteIdForLogging.
-                            int salesReceiptId = Convert.ToInt32(scms.GetNextItemValue("NextSalesReceiptID", bookingSiteId, true));
+                            int salesReceiptId = Convert.ToInt32(systemConfiguration.GetNextItemValue("NextSalesReceiptID", bookingSiteId, true));
                             DataEntities.SalesReceipt receipt = new DataEntities.SalesReceipt
                             {
                                 ID = salesReceiptId,
@@ -1007,7 +1007,7 @@ namespace MeldaRen.Core.Data
                                 ReceivedDate = DateTime.Now,
                                 PCID = request.PcId
                             };
-                            if (!saleInvoices1.InsertSalesReceipt(receipt))
+                            if (!saleInvoicesData.InsertSalesReceipt(receipt))
                             {
                                 throw new ApplicationException();
                             }
@@ -1022,7 +1022,7 @@ namespace MeldaRen.Core.Data
                                 SalesReceiptID = salesReceiptId,
                                 UserID = request.UserId
                             };
-                            if (!saleInvoices1.InsertSalesReceiptAllocation(salesReceiptsAllocations))
+                            if (!saleInvoicesData.InsertSalesReceiptAllocation(salesReceiptsAllocations))
                             {
                                 throw new ApplicationException();
                             }
@@ -1043,23 +1043,23 @@ namespace MeldaRen.Core.Data
         //produce sale invoice for 1 Sale only in case where ChargeProductsOnceInd is false (charge only for remaining sessions), if booking is cancelled for several bookings at a time
         private void CalculateChargePerSessionProduceOneSaleAfterCourseTransfer(CancelTransferredCourseBookingRequest request, int totalSessions, int cancelledSessions)
         {
-            SaleInvoices saleInvoices1 = new SaleInvoices();
+            SaleInvoices saleInvoicesData = new SaleInvoices();
             // An empty SaleInvoices list throws here. Only the first invoice is used as the
             // template.
             int saleInvoiceId = request.SaleInvoices[0];
-            var previousSalesInvoice = saleInvoices1.GetSalesInvoiceByID(saleInvoiceId);
-            List<SalesInvoiceProduct> salesInvoiceProducts = saleInvoices1.GetSalesInvoiceProductsBySalesInvoiceID(saleInvoiceId);
+            var previousSalesInvoice = saleInvoicesData.GetSalesInvoiceByID(saleInvoiceId);
+            List<SalesInvoiceProduct> salesInvoiceProducts = saleInvoicesData.GetSalesInvoiceProductsBySalesInvoiceID(saleInvoiceId);
             // The per-session price here is the sum of all product row amounts, unlike the
             // first-row-only rule in the non-transfer helper. Example: rows of 6 and 4 with 3
             // sessions before the cutoff take 30 off the total.
             decimal salesInvoiceProductsAmount = salesInvoiceProducts.Sum(s => s.Amount);
 
-            MeldaRen.Core.Buisness.SystemConfiguration scms = new Buisness.SystemConfiguration();
+            MeldaRen.Core.Buisness.SystemConfiguration systemConfiguration = new Buisness.SystemConfiguration();
 
             DateTime sysDate = DateTime.Now;
             decimal salesInvoicePaidAmount = previousSalesInvoice.AmountPaid;
 
-            int newSalesInvoiceId = Convert.ToInt32(scms.GetNextItemValue("NextSalesInvoiceID", request.SiteIdForLogging, true));
+            int newSalesInvoiceId = Convert.ToInt32(systemConfiguration.GetNextItemValue("NextSalesInvoiceID", request.SiteIdForLogging, true));
 
             previousSalesInvoice.ID = newSalesInvoiceId;
             previousSalesInvoice.AmountCredited = 0;
@@ -1082,7 +1082,7 @@ namespace MeldaRen.Core.Data
             {
                 previousSalesInvoice.StatusInd = (byte)SaleInvoice.StatusInd.Paid;
             }
-            if (!saleInvoices1.InsertSalesInvoice(previousSalesInvoice))
+            if (!saleInvoicesData.InsertSalesInvoice(previousSalesInvoice))
             {
                 throw new ApplicationException();
             }
@@ -1092,7 +1092,7 @@ namespace MeldaRen.Core.Data
                 newSalesInvoiceProductRow.CreditNoteID = 0;
                 newSalesInvoiceProductRow.SalesInvoiceID = newSalesInvoiceId;
                 newSalesInvoiceProductRow.Quantity = (totalSessions - cancelledSessions);
-                if (!saleInvoices1.InsertSalesInvoiceProduct(newSalesInvoiceProductRow))
+                if (!saleInvoicesData.InsertSalesInvoiceProduct(newSalesInvoiceProductRow))
                 {
                     throw new ApplicationException();
                 }
@@ -1109,16 +1109,16 @@ namespace MeldaRen.Core.Data
         //produce sale invoice for 1 Sale only in case where ChargeProductsOnceInd is false (charge only for remaining sessions), if booking is cancelled for several bookings at a time
         private void CalculateChargePerSessionProduceOneSaleForPaidCourses(int memberId, List<int> saleInvoices, int totalSessions, int cancelledSessions, string userId, string siteId, string activityId = null, DateTime? bookingCancelFrom = null,int salesReceiptId=0, string paymentMethodId = null)
         {
-            SaleInvoices saleInvoices1 = new SaleInvoices();
+            SaleInvoices saleInvoicesData = new SaleInvoices();
             int saleInvoiceId = saleInvoices[0];
-            var previousSalesInvoice = saleInvoices1.GetSalesInvoiceByID(saleInvoiceId);
-            var salesInvoice = saleInvoices1.GetSalesInvoiceProductsBySalesInvoiceID(saleInvoiceId).First();
-            MeldaRen.Core.Buisness.SystemConfiguration scms = new Buisness.SystemConfiguration();
+            var previousSalesInvoice = saleInvoicesData.GetSalesInvoiceByID(saleInvoiceId);
+            var salesInvoice = saleInvoicesData.GetSalesInvoiceProductsBySalesInvoiceID(saleInvoiceId).First();
+            MeldaRen.Core.Buisness.SystemConfiguration systemConfiguration = new Buisness.SystemConfiguration();
 
             DateTime sysDate = DateTime.Now;
             decimal salesInvoicePaidAmount = previousSalesInvoice.AmountPaid;
 
-            int newSalesInvoiceId = Convert.ToInt32(scms.GetNextItemValue("NextSalesInvoiceID", siteId, true));
+            int newSalesInvoiceId = Convert.ToInt32(systemConfiguration.GetNextItemValue("NextSalesInvoiceID", siteId, true));
 
             previousSalesInvoice.ID = newSalesInvoiceId;
             previousSalesInvoice.AmountCredited = 0;
@@ -1149,20 +1149,20 @@ namespace MeldaRen.Core.Data
 
             // The original invoice is re-read before any insert, so its Total and AmountPaid are
             // still the pre-split values.
-            SalesInvoice remainingOriginalSalesInvoice = saleInvoices1.GetSalesInvoiceByID(saleInvoiceId);
+            SalesInvoice remainingOriginalSalesInvoice = saleInvoicesData.GetSalesInvoiceByID(saleInvoiceId);
             if (previousSalesInvoice.Total > 0)
             {
-                if (!saleInvoices1.InsertSalesInvoice(previousSalesInvoice))
+                if (!saleInvoicesData.InsertSalesInvoice(previousSalesInvoice))
                 {
                     throw new ApplicationException();
                 }
-                List<SalesInvoiceProduct> salesInvoiceProducts = saleInvoices1.GetSalesInvoiceProductsBySalesInvoiceID(saleInvoiceId);
+                List<SalesInvoiceProduct> salesInvoiceProducts = saleInvoicesData.GetSalesInvoiceProductsBySalesInvoiceID(saleInvoiceId);
                 foreach (var newSalesInvoiceProductRow in salesInvoiceProducts)
                 {
                     newSalesInvoiceProductRow.CreditNoteID = 0;
                     newSalesInvoiceProductRow.SalesInvoiceID = newSalesInvoiceId;
                     newSalesInvoiceProductRow.Quantity = cancelledSessions;
-                    if (!saleInvoices1.InsertSalesInvoiceProduct(newSalesInvoiceProductRow))
+                    if (!saleInvoicesData.InsertSalesInvoiceProduct(newSalesInvoiceProductRow))
                     {
                         throw new ApplicationException();
                     }                    
@@ -1172,11 +1172,11 @@ namespace MeldaRen.Core.Data
                 {
                     // The receipt is split in two. 40 is allocated to the new invoice, and the old
                     // invoice's allocation becomes old total minus 40, e.g. 100 − 40 = 60.
-                    saleInvoices1.InsertSalesReceiptAllocation(new SalesReceiptsAllocations
+                    saleInvoicesData.InsertSalesReceiptAllocation(new SalesReceiptsAllocations
                     { AmountAllocated = previousSalesInvoice.AmountPaid, DateAllocated = DateTime.Now, SalesInvoiceID = previousSalesInvoice.ID,
                     UserID = previousSalesInvoice.UserID, PCID = previousSalesInvoice.PCID, SalesReceiptID = salesReceiptId });
 
-                    saleInvoices1.UpdateSalesReceiptAllocation(new SalesReceiptsAllocations{ AmountAllocated=salesInvoicePaidAmount-previousSalesInvoice.Total,DateAllocated=previousSalesInvoice.RaisedDate,SalesInvoiceID=saleInvoiceId,
+                    saleInvoicesData.UpdateSalesReceiptAllocation(new SalesReceiptsAllocations{ AmountAllocated=salesInvoicePaidAmount-previousSalesInvoice.Total,DateAllocated=previousSalesInvoice.RaisedDate,SalesInvoiceID=saleInvoiceId,
                     UserID=previousSalesInvoice.UserID, PCID=previousSalesInvoice.PCID, SalesReceiptID=salesReceiptId});
                 }
 
@@ -1184,7 +1184,7 @@ namespace MeldaRen.Core.Data
                 // same 40.
                 remainingOriginalSalesInvoice.Total = remainingOriginalSalesInvoice.Total - previousSalesInvoice.Total;
                 remainingOriginalSalesInvoice.AmountPaid = remainingOriginalSalesInvoice.AmountPaid - previousSalesInvoice.AmountPaid;
-                if(!saleInvoices1.UpdateSalesInvoice(remainingOriginalSalesInvoice))
+                if(!saleInvoicesData.UpdateSalesInvoice(remainingOriginalSalesInvoice))
                 {
                     throw new ApplicationException();
                 }
@@ -1192,13 +1192,13 @@ namespace MeldaRen.Core.Data
             // When the branch above did not run, this tests the original total unchanged.
             if (remainingOriginalSalesInvoice.Total > 0)
             {
-                List<SalesInvoiceProduct> salesInvoiceProducts = saleInvoices1.GetSalesInvoiceProductsBySalesInvoiceID(saleInvoiceId);
+                List<SalesInvoiceProduct> salesInvoiceProducts = saleInvoicesData.GetSalesInvoiceProductsBySalesInvoiceID(saleInvoiceId);
                 foreach (var newSalesInvoiceProductRow in salesInvoiceProducts)
                 {
                     // Original rows keep their amounts. Only the quantity becomes the remaining
                     // session count.
                     newSalesInvoiceProductRow.Quantity = (totalSessions - cancelledSessions);
-                    if (!saleInvoices1.UpdateSalesInvoiceProduct(newSalesInvoiceProductRow))
+                    if (!saleInvoicesData.UpdateSalesInvoiceProduct(newSalesInvoiceProductRow))
                     {
                         throw new ApplicationException();
                     }
@@ -2038,7 +2038,7 @@ namespace MeldaRen.Core.Data
 
             while (dr.Read())
             {
-                MeldaRen.Core.Business.BookingProduct bookingProduct1;
+                MeldaRen.Core.Business.BookingProduct currentBookingProduct;
 
                 string thisActivitId = Convert.ToString(dr[ActivityID]);
                 int thisBookingId = Convert.ToInt32(dr[ID]);
@@ -2051,30 +2051,30 @@ namespace MeldaRen.Core.Data
                     // HACK: This is so that the second facility in a d&r booking
                     // is not skipped!!! Will need to check for double bookings as well.
 
-                    bookingProduct1 = bookingProduct;
+                    currentBookingProduct = bookingProduct;
                 }
                 else
                 {
-                    bookingProduct1 = new BookingProduct();
-                    bookingProduct1.ActivityID = thisActivitId;
-                    bookingProduct1.BookingId = thisBookingId;
-                    bookingProduct1.Comments = Convert.ToString(dr[Comments]);
-                    bookingProduct1.EndDateTime = Convert.ToDateTime(dr[EndDateTime]);
-                    bookingProduct1.MaxBookees = Convert.ToInt16(dr[MaxBookees]);
-                    bookingProduct1.MergedSlotCount = Convert.ToInt16(dr[MergedSlotCount]);
-                    bookingProduct1.MinBookes = Convert.ToInt16(dr[MinBookees]);
-                    bookingProduct1.PCID = Convert.ToInt32(dr[PCID]);
-                    bookingProduct1.StartDateTime = Convert.ToDateTime(dr[StartDateTime]);
-                    bookingProduct1.UserID = Convert.ToString(dr[UserID]);
-                    bookingProduct1.BookingDisplayName = Convert.ToString(dr[BookingDisplayName]);
-                    bookingProduct1.Description = Convert.ToString(dr[Description]);
-                    bookingProduct1.IsAttended = Convert.ToBoolean(dr[IsAttended]);
-                    bookingProduct1.SiteId = Convert.ToString(dr[SiteID]);
-                    bookingProduct1.SecondLanguageDescription = Convert.ToString(dr[SecondLanguageDescription]);
-                    bookingProduct1.SiteDescription = Convert.ToString(dr[SiteDescription]);
-                    bookingProduct1.SecondLanguageSiteDescription = Convert.ToString(dr[SecondLanguageSiteDescription]);
-                    bookingProduct1.WaitingListPosition = Convert.ToInt32(dr[WaitingListPosition]);
-                    bookingProduct1.IsPartyBooking = Convert.ToBoolean(dr[PartyInd]);
+                    currentBookingProduct = new BookingProduct();
+                    currentBookingProduct.ActivityID = thisActivitId;
+                    currentBookingProduct.BookingId = thisBookingId;
+                    currentBookingProduct.Comments = Convert.ToString(dr[Comments]);
+                    currentBookingProduct.EndDateTime = Convert.ToDateTime(dr[EndDateTime]);
+                    currentBookingProduct.MaxBookees = Convert.ToInt16(dr[MaxBookees]);
+                    currentBookingProduct.MergedSlotCount = Convert.ToInt16(dr[MergedSlotCount]);
+                    currentBookingProduct.MinBookes = Convert.ToInt16(dr[MinBookees]);
+                    currentBookingProduct.PCID = Convert.ToInt32(dr[PCID]);
+                    currentBookingProduct.StartDateTime = Convert.ToDateTime(dr[StartDateTime]);
+                    currentBookingProduct.UserID = Convert.ToString(dr[UserID]);
+                    currentBookingProduct.BookingDisplayName = Convert.ToString(dr[BookingDisplayName]);
+                    currentBookingProduct.Description = Convert.ToString(dr[Description]);
+                    currentBookingProduct.IsAttended = Convert.ToBoolean(dr[IsAttended]);
+                    currentBookingProduct.SiteId = Convert.ToString(dr[SiteID]);
+                    currentBookingProduct.SecondLanguageDescription = Convert.ToString(dr[SecondLanguageDescription]);
+                    currentBookingProduct.SiteDescription = Convert.ToString(dr[SiteDescription]);
+                    currentBookingProduct.SecondLanguageSiteDescription = Convert.ToString(dr[SecondLanguageSiteDescription]);
+                    currentBookingProduct.WaitingListPosition = Convert.ToInt32(dr[WaitingListPosition]);
+                    currentBookingProduct.IsPartyBooking = Convert.ToBoolean(dr[PartyInd]);
                 }
 
                 //get productGroupDetails and build up product details
@@ -2093,16 +2093,16 @@ namespace MeldaRen.Core.Data
 
                 if (!String.IsNullOrEmpty(productGroupId))
                 {
-                    if (bookingProduct1.ResourceProductGroups == null)
+                    if (currentBookingProduct.ResourceProductGroups == null)
                     {
-                        bookingProduct1.ResourceProductGroups = new List<ResourceProductGroup>();
+                        currentBookingProduct.ResourceProductGroups = new List<ResourceProductGroup>();
                     }
                     ResourceProductGroup resourceProductGroup;
 
                     // same as HACK above?
-                    if (sameActivityAndBookingIds && productGroupId == previousProductGroupId && bookingProduct1.ResourceProductGroups.Count > 0)
+                    if (sameActivityAndBookingIds && productGroupId == previousProductGroupId && currentBookingProduct.ResourceProductGroups.Count > 0)
                     {
-                        resourceProductGroup = bookingProduct1.ResourceProductGroups.Last();
+                        resourceProductGroup = currentBookingProduct.ResourceProductGroups.Last();
                     }
                     else
                     {
@@ -2113,8 +2113,8 @@ namespace MeldaRen.Core.Data
                             SecondLanguageDesciption = productGroupSecondLangDescription
                         };
                     }
-                    if (!bookingProduct1.ResourceProductGroups.Contains(resourceProductGroup))
-                        bookingProduct1.ResourceProductGroups.Add(resourceProductGroup);
+                    if (!currentBookingProduct.ResourceProductGroups.Contains(resourceProductGroup))
+                        currentBookingProduct.ResourceProductGroups.Add(resourceProductGroup);
                     // The group id is tracked across bookings too, but reuse also needs the same
                     // booking, so a new booking always starts a new group.
                     previousProductGroupId = productGroupId;
@@ -2140,9 +2140,9 @@ namespace MeldaRen.Core.Data
                     // add normal product
                     if (!String.IsNullOrEmpty(resourceProductId))
                     {
-                        if (bookingProduct1.Products == null)
+                        if (currentBookingProduct.Products == null)
                         {
-                            bookingProduct1.Products = new List<ProductName>();
+                            currentBookingProduct.Products = new List<ProductName>();
                         }
                         ProductName productNameDetails = new ProductName
                         {
@@ -2151,16 +2151,16 @@ namespace MeldaRen.Core.Data
                             SecondLanguageDesciption = Convert.ToString(dr[ResourceProduct2ndLangDescription]),
                             ResourceIndicator = resourceIndicator == 0 ? ResourceTypeIndicator.Retail : ResourceTypeIndicator.ResourceProduct
                         };
-                        bookingProduct1.Products.Add(productNameDetails);                        
+                        currentBookingProduct.Products.Add(productNameDetails);                        
                     }
                 }
 
                 //set Booking's product 
                 if (!sameActivityAndBookingIds)
                 {
-                    bookingList.Add(bookingProduct1);
+                    bookingList.Add(currentBookingProduct);
                 }
-                bookingProduct = bookingProduct1;
+                bookingProduct = currentBookingProduct;
                 
             }
             dr.Close();
@@ -2857,7 +2857,7 @@ namespace MeldaRen.Core.Data
 
             while (dr.Read())
             {
-                BookingProductWithSalesDetails bookingProduct1;
+                BookingProductWithSalesDetails currentBookingProduct;
 
                 string thisActivitId = Convert.ToString(dr[ActivityID]);
                 int thisBookingId = Convert.ToInt32(dr[ID]);
@@ -2870,35 +2870,35 @@ namespace MeldaRen.Core.Data
                     // HACK: This is so that the second facility in a d&r booking
                     // is not skipped!!! Will need to check for double bookings as well.
 
-                    bookingProduct1 = bookingProduct;
+                    currentBookingProduct = bookingProduct;
                 }
                 else
                 {
-                    bookingProduct1 = new BookingProductWithSalesDetails();
-                    bookingProduct1.ActivityID = thisActivitId;
-                    bookingProduct1.BookingId = thisBookingId;
-                    bookingProduct1.Comments = Convert.ToString(dr[Comments]);
-                    bookingProduct1.EndDateTime = Convert.ToDateTime(dr[EndDateTime]);
-                    bookingProduct1.MaxBookees = Convert.ToInt16(dr[MaxBookees]);
-                    bookingProduct1.MergedSlotCount = Convert.ToInt16(dr[MergedSlotCount]);
-                    bookingProduct1.MinBookes = Convert.ToInt16(dr[MinBookees]);
-                    bookingProduct1.PCID = Convert.ToInt32(dr[PCID]);
-                    bookingProduct1.StartDateTime = Convert.ToDateTime(dr[StartDateTime]);
-                    bookingProduct1.UserID = Convert.ToString(dr[UserID]);
-                    bookingProduct1.BookingDisplayName = Convert.ToString(dr[BookingDisplayName]);
-                    bookingProduct1.Description = Convert.ToString(dr[Description]);
-                    bookingProduct1.IsAttended = Convert.ToBoolean(dr[IsAttended]);
-                    bookingProduct1.SiteId = Convert.ToString(dr[SiteID]);
-                    bookingProduct1.SecondLanguageDescription = Convert.ToString(dr[SecondLanguageDescription]);
-                    bookingProduct1.SiteDescription = Convert.ToString(dr[SiteDescription]);
-                    bookingProduct1.SecondLanguageSiteDescription = Convert.ToString(dr[SecondLanguageSiteDescription]);
-                    bookingProduct1.WaitingListPosition = Convert.ToInt32(dr[WaitingListPosition]);
-                    bookingProduct1.SalesInvoiceId = Convert.ToInt32(dr[SalesInvoiceId]);
-                    bookingProduct1.IsPartyBooking = Convert.ToBoolean(dr[PartyInd]);
-                    bookingProduct1.BookingRef = Convert.ToInt32(dr[BookingRef]);
+                    currentBookingProduct = new BookingProductWithSalesDetails();
+                    currentBookingProduct.ActivityID = thisActivitId;
+                    currentBookingProduct.BookingId = thisBookingId;
+                    currentBookingProduct.Comments = Convert.ToString(dr[Comments]);
+                    currentBookingProduct.EndDateTime = Convert.ToDateTime(dr[EndDateTime]);
+                    currentBookingProduct.MaxBookees = Convert.ToInt16(dr[MaxBookees]);
+                    currentBookingProduct.MergedSlotCount = Convert.ToInt16(dr[MergedSlotCount]);
+                    currentBookingProduct.MinBookes = Convert.ToInt16(dr[MinBookees]);
+                    currentBookingProduct.PCID = Convert.ToInt32(dr[PCID]);
+                    currentBookingProduct.StartDateTime = Convert.ToDateTime(dr[StartDateTime]);
+                    currentBookingProduct.UserID = Convert.ToString(dr[UserID]);
+                    currentBookingProduct.BookingDisplayName = Convert.ToString(dr[BookingDisplayName]);
+                    currentBookingProduct.Description = Convert.ToString(dr[Description]);
+                    currentBookingProduct.IsAttended = Convert.ToBoolean(dr[IsAttended]);
+                    currentBookingProduct.SiteId = Convert.ToString(dr[SiteID]);
+                    currentBookingProduct.SecondLanguageDescription = Convert.ToString(dr[SecondLanguageDescription]);
+                    currentBookingProduct.SiteDescription = Convert.ToString(dr[SiteDescription]);
+                    currentBookingProduct.SecondLanguageSiteDescription = Convert.ToString(dr[SecondLanguageSiteDescription]);
+                    currentBookingProduct.WaitingListPosition = Convert.ToInt32(dr[WaitingListPosition]);
+                    currentBookingProduct.SalesInvoiceId = Convert.ToInt32(dr[SalesInvoiceId]);
+                    currentBookingProduct.IsPartyBooking = Convert.ToBoolean(dr[PartyInd]);
+                    currentBookingProduct.BookingRef = Convert.ToInt32(dr[BookingRef]);
 
                     if (!(dr[SalesReceiptId] == DBNull.Value))
-                        bookingProduct1.SalesReceiptId = Convert.ToInt32(dr[SalesReceiptId]);
+                        currentBookingProduct.SalesReceiptId = Convert.ToInt32(dr[SalesReceiptId]);
 
                     int? invoiceStatusId = null;
                     if (!(dr[SaleStatusInd] == DBNull.Value)) 
@@ -2907,13 +2907,13 @@ namespace MeldaRen.Core.Data
                     decimal? total = null;
                     if (!(dr["Total"] == DBNull.Value))
                     {
-                        bookingProduct1.SalesInvoiceTotal = Convert.ToDecimal(dr["Total"]);
-                        total = bookingProduct1.SalesInvoiceTotal;
+                        currentBookingProduct.SalesInvoiceTotal = Convert.ToDecimal(dr["Total"]);
+                        total = currentBookingProduct.SalesInvoiceTotal;
                     }
 
                     //Booking invoice status set
-                    bookingProduct1.SalesInvoiceStatus = new SalesInvoiceStatusHelper(bookingProduct1.SalesInvoiceId, 
-                        invoiceStatusId, Convert.ToInt32(dr[UsedSubRef]), total, bookingProduct1.WaitingListPosition).SalesInvoiceStatus;
+                    currentBookingProduct.SalesInvoiceStatus = new SalesInvoiceStatusHelper(currentBookingProduct.SalesInvoiceId, 
+                        invoiceStatusId, Convert.ToInt32(dr[UsedSubRef]), total, currentBookingProduct.WaitingListPosition).SalesInvoiceStatus;
                 }
 
                 //get productGroupDetails and build up product details
@@ -2932,16 +2932,16 @@ namespace MeldaRen.Core.Data
 
                 if (!String.IsNullOrEmpty(productGroupId))
                 {
-                    if (bookingProduct1.ResourceProductGroups == null)
+                    if (currentBookingProduct.ResourceProductGroups == null)
                     {
-                        bookingProduct1.ResourceProductGroups = new List<ResourceProductGroup>();
+                        currentBookingProduct.ResourceProductGroups = new List<ResourceProductGroup>();
                     }
                     ResourceProductGroup resourceProductGroup;
 
                     // same as HACK above?
-                    if (sameActivityAndBookingIds && productGroupId == previousProductGroupId && bookingProduct1.ResourceProductGroups.Count > 0)
+                    if (sameActivityAndBookingIds && productGroupId == previousProductGroupId && currentBookingProduct.ResourceProductGroups.Count > 0)
                     {
-                        resourceProductGroup = bookingProduct1.ResourceProductGroups.Last();
+                        resourceProductGroup = currentBookingProduct.ResourceProductGroups.Last();
                     }
                     else
                     {
@@ -2952,8 +2952,8 @@ namespace MeldaRen.Core.Data
                             SecondLanguageDesciption = productGroupSecondLangDescription
                         };
                     }
-                    if (!bookingProduct1.ResourceProductGroups.Contains(resourceProductGroup))
-                        bookingProduct1.ResourceProductGroups.Add(resourceProductGroup);
+                    if (!currentBookingProduct.ResourceProductGroups.Contains(resourceProductGroup))
+                        currentBookingProduct.ResourceProductGroups.Add(resourceProductGroup);
                     previousProductGroupId = productGroupId;
 
                     if (!String.IsNullOrEmpty(resourceProductId))
@@ -2979,9 +2979,9 @@ namespace MeldaRen.Core.Data
                     // add normal product
                     if (!String.IsNullOrEmpty(resourceProductId))
                     {
-                        if (bookingProduct1.Products == null)
+                        if (currentBookingProduct.Products == null)
                         {
-                            bookingProduct1.Products = new List<ProductName>();
+                            currentBookingProduct.Products = new List<ProductName>();
                         }
                         ProductName productNameDetails = new ProductName
                         {
@@ -2990,16 +2990,16 @@ namespace MeldaRen.Core.Data
                             SecondLanguageDesciption = Convert.ToString(dr[ResourceProduct2ndLangDescription]),
                             ResourceIndicator = resourceIndicator == 0 ? ResourceTypeIndicator.Retail : ResourceTypeIndicator.ResourceProduct
                         };
-                        bookingProduct1.Products.Add(productNameDetails);
+                        currentBookingProduct.Products.Add(productNameDetails);
                     }
                 }
 
                 //set Booking's product 
                 if (!sameActivityAndBookingIds)
                 {
-                    bookingList.Add(bookingProduct1);
+                    bookingList.Add(currentBookingProduct);
                 }
-                bookingProduct = bookingProduct1;
+                bookingProduct = currentBookingProduct;
 
             }
             dr.Close();
