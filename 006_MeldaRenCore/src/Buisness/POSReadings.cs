@@ -161,8 +161,8 @@ namespace MeldaRen.Core.Buisness
         /// <returns>True if it has an existing Z Reading</returns>
         public bool HasZReadingBeenAlreadyDone(DateTime startTime, DateTime endTime, string siteId, out DateTime slotTime)
         {
-            var POSReadingsData = GetPOSReadingsData();
-            LastPOSReadingDate lastZReading = POSReadingsData.GetLastPOSZReadingDate(siteId);
+            var posReadingsData = GetPOSReadingsData();
+            LastPOSReadingDate lastZReading = posReadingsData.GetLastPOSZReadingDate(siteId);
             if (lastZReading == null)
             {
                 slotTime = DateTime.MinValue;
