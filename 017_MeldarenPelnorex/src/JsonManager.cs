@@ -669,8 +669,8 @@ namespace Meldaren.Pelnorex
 
         public void SendAllowAccess(Guid requestId, string message = null)
         {
-            var request = new FL_CardIdentificationResponse(true, requestId, message);
-            Send(request.ToString());
+            var response = new FL_CardIdentificationResponse(true, requestId, message);
+            Send(response.ToString());
         }
 
         public void SendWriteLockerInfo(string deviceName, Guid requestId, int lockerOneNumber)
@@ -681,8 +681,8 @@ namespace Meldaren.Pelnorex
 
         public void SendDenyAccess(Guid requestId, string message = null)
         {
-            var request = new FL_CardIdentificationResponse(false, requestId, message);
-            Send(request.ToString());
+            var response = new FL_CardIdentificationResponse(false, requestId, message);
+            Send(response.ToString());
         }
 
         private bool IsCardSwipe(string data, out string cardId, out Guid requestId, out string uniqueDeviceId, out bool canBeIgnored)
