@@ -530,10 +530,9 @@ namespace MeldaRen.Core.Buisness
 				// Now, when set, replaces the clock for the search window and the current time, so
 				// results can be reproduced for a fixed moment.
 				DateTime yourClassDate = ((Now != null) ? Now.Value : DateTime.Now);
-				Nullable<DateTime> nullValue = null;
 				List<Data.DataEntities.Course> result;
 				if (Now == null)
-					result = activity.GetAvailableCoursesByFreeSearchPeriod(siteId, freeSearchPeriod, tolerance, activityTypeGroup, bookingSheetId, activityDescription, dateTime, nullValue);
+					result = activity.GetAvailableCoursesByFreeSearchPeriod(siteId, freeSearchPeriod, tolerance, activityTypeGroup, bookingSheetId, activityDescription, dateTime, null);
 				else
 					result = activity.GetAvailableCoursesByFreeSearchPeriod(siteId, freeSearchPeriod, tolerance, activityTypeGroup, bookingSheetId, activityDescription, dateTime, Now);
 
