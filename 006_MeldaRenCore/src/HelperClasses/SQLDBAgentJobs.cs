@@ -166,7 +166,6 @@ namespace MeldaRen.Core.HelperClasses
             if (jobEndDateTime.HasValue)
             {
                 weeklyTaxSchedule.ActiveEndTimeOfDay = GetTimeSpan((DateTime)jobEndDateTime);
-                weeklyTaxSchedule.FrequencyInterval = frequencyInterval;
             }
 
             // Create the schedule.

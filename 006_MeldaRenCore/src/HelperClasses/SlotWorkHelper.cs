@@ -92,8 +92,7 @@ namespace MeldaRen.Core.HelperClasses
                                 slot.DensityLimit = SlotDatabaseHelper.GetDensityLimitForSlot(productId, slot.DateFrom, slot.DateTo, densityLimits);
                                 // A density limit of zero closes the slot outright, whatever
                                 // bookings exist.
-                                if (slot.DensityLimit.HasValue &&
-                                    slot.DensityLimit.HasValue && slot.DensityLimit == 0)
+                                if (slot.DensityLimit.HasValue && slot.DensityLimit == 0)
                                 {
                                     slot.SlotDetailedStatus = SlotDetailedStatus.MaxBookeesExceeded;
                                     slot.SlotStatus = SlotStatus.Unavailable;

@@ -286,7 +286,6 @@ namespace MeldaRen.Core.LoyaltyLink.DataAccessLayer
                         if (paramVals[i].GetType() != typeof(System.DateTime))
                         {
                             sqlCommand.Parameters.Add(parameters[i], types[i], sizes[i]).Value = paramVals[i];
-                            sqlCommand.Parameters[i].Direction = directions[i];
                         }
                         else
                         {
