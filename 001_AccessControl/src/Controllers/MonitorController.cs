@@ -81,12 +81,12 @@ namespace AccessControl.Controllers
                 using (var memoryStream = new MemoryStream(bytes))
                 {
                     using (var image = Image.FromStream(memoryStream))
-                    using (var image2 = ResizeImage(image, width, height))
-                    using (var memoryStream2 = new MemoryStream())
+                    using (var thumbnail = ResizeImage(image, width, height))
+                    using (var thumbnailStream = new MemoryStream())
                     {
-                        image2.Save(memoryStream2, ImageFormat.Jpeg);
-                        memoryStream2.Close();
-                        bytes = memoryStream2.ToArray();
+                        thumbnail.Save(thumbnailStream, ImageFormat.Jpeg);
+                        thumbnailStream.Close();
+                        bytes = thumbnailStream.ToArray();
                     }
                 }
 
