@@ -67,7 +67,7 @@ namespace MeldaRen.Core.Buisness
 
 			// Runs for every requirement, including Disallowed, but it skips null or empty values,
 			// so the numeric flag on a Disallowed field has no effect once that field has passed.
-			return CheckForNumeric(name, value, checkForNumeric); ;
+			return CheckForNumeric(name, value, checkForNumeric);
 		}
 
 		private bool CheckForNumeric(string name, string value, bool checkForNumeric)

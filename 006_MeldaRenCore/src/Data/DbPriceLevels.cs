@@ -94,9 +94,9 @@ namespace MeldaRen.Core.Data
                 priceLevelsInfo.AgeRangeStart = Convert.ToInt32(sqlDataReader["AgeRangeStart"]);
                 priceLevelsInfo.ConnectNonMembersInd = Convert.ToInt32(sqlDataReader["ConnectNonMembersInd"]);
                 priceLevelsInfo.Description = Convert.ToString(sqlDataReader["Description"]);
-                priceLevelsInfo.ForceBookingPaymentInd = Convert.ToInt32(sqlDataReader["ForceBookingPaymentInd"]); ;
+                priceLevelsInfo.ForceBookingPaymentInd = Convert.ToInt32(sqlDataReader["ForceBookingPaymentInd"]);
                 priceLevelsInfo.ID = Convert.ToString(sqlDataReader["ID"]);
-                priceLevelsInfo.MembersInd = Convert.ToInt32(sqlDataReader["MembersInd"]); ;
+                priceLevelsInfo.MembersInd = Convert.ToInt32(sqlDataReader["MembersInd"]);
 
                 priceLevelsList.Add(priceLevelsInfo);
             }

@@ -430,7 +430,7 @@ namespace MeldaRen.Core.Data
             template.Description = dr["Description"].ToString();
             template.TemplateId = int.Parse(dr["TemplateId"].ToString());
             // A missing TypeName column gives the literal text "null", not a null reference.
-            template.EmailTypeName = dr.FieldExists("TypeName") ? Convert.ToString(dr["TypeName"]) : "null"; ;
+            template.EmailTypeName = dr.FieldExists("TypeName") ? Convert.ToString(dr["TypeName"]) : "null";
             template.Status = EmailTemplateStatus.Found;
             // A missing Enabled column counts as enabled. A missing or DBNull IsAttachment counts
             // as no attachment.

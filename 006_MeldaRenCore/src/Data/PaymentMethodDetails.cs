@@ -87,7 +87,7 @@ namespace MeldaRen.Core.Data
         public DataTable GetPaymentMethodsWithDenomination()
         {
             ResetParameters();
-            return ExecuteDataTable("GCUSP_GetPaymentMethodsWithDenomination", CommandType.StoredProcedure); ;
+            return ExecuteDataTable("GCUSP_GetPaymentMethodsWithDenomination", CommandType.StoredProcedure);
         }
 
         /// <summary>

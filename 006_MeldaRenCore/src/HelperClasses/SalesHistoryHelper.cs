@@ -340,7 +340,7 @@ namespace MeldaRen.Core.HelperClasses
                     else
                     {
                         recentProduct.EntrypointResponse = entryPointBussinesEntity.EntryStatus;
-                        recentProduct.TotalPrice = decimal.Zero; ;
+                        recentProduct.TotalPrice = decimal.Zero;
                         recentProduct.ChargedPriceLevelId = priceLevelId;
                         recentProduct.IsPurchasedAllowed = false;
                         recentProduct.IsVariablePrice = false;
@@ -465,7 +465,7 @@ namespace MeldaRen.Core.HelperClasses
                     else
                     {
                         recentProduct.EntrypointResponse = entryPointBussinesEntity.EntryStatus;
-                        recentProduct.TotalPrice = decimal.Zero; ;
+                        recentProduct.TotalPrice = decimal.Zero;
                         recentProduct.ChargedPriceLevelId = priceLevelId;
                         recentProduct.IsPurchasedAllowed = false;
                         recentProduct.IsVariablePrice = false;

@@ -181,7 +181,7 @@ namespace MeldaRen.Core.HelperClasses
             {
                 if (slot.SlotStatus == SlotStatus.Unavailable || slot.SlotStatus == SlotStatus.PurchaseRestrictions)
                 {
-                    slot.Price = null; ;
+                    slot.Price = null;
                 }
             }
         }

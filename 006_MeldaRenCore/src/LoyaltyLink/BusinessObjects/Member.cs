@@ -1138,7 +1138,7 @@ namespace MeldaRen.Core.LoyaltyLink.BusinessObjects
             }
             catch (Exception exc)
             {
-                throw new Exception(exc.Message, exc.InnerException); ;
+                throw new Exception(exc.Message, exc.InnerException);
             }
             return oMember;
         }
