@@ -2680,7 +2680,7 @@ namespace MeldaRen.Core.Buisness
             IMembersData membersData = MembersData ?? new Data.Members();
             int res = 0;
             res = membersData.SetCanBookForOthersInd(memberId, canBookForOthers, linkedToMemberID);
-            return (res);
+            return res;
         }
 
         private bool CheckToUnlinkOrBecomePrimary(int memberId, Member primaryMember, List<MemberDetails> linkMembers)

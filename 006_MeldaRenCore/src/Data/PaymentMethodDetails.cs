@@ -40,7 +40,7 @@ namespace MeldaRen.Core.Data
             ResetParameters();
             SetInputParameter("@PaymentMethodID", SqlDbType.NVarChar, 15, paymentMethodId);
             var scalarValue = ExecuteScalar("GCUSP_GetEFTSystemIDForPaymentMethod");
-            return (scalarValue);
+            return scalarValue;
         }
 
         public object GetCollectionInterfaceInd(string paymentMethodId)
@@ -48,7 +48,7 @@ namespace MeldaRen.Core.Data
             ResetParameters();
             SetInputParameter("@PaymentMethodID", SqlDbType.NVarChar, 15, paymentMethodId);
             var scalarValue = ExecuteScalar("GCUSP_GetCollectionInterfaceForPaymentMethod");
-            return (scalarValue);
+            return scalarValue;
         }
 
         /// <summary>

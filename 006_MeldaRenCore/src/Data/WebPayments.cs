@@ -262,7 +262,7 @@ namespace MeldaRen.Core.Data
             // A null or DBNull result means the method was not found, so it counts as unverified.
             if (data == null || data is DBNull)
             {
-                return (false);
+                return false;
             }
 
             return (Convert.ToInt32(data) != 0);
