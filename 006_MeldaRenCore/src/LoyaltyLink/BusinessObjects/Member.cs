@@ -1097,7 +1097,6 @@ namespace MeldaRen.Core.LoyaltyLink.BusinessObjects
         public Member PopulateTemplateMember(Member member, string appId)
         {
             // The same instance that was passed in is modified and returned. No copy is made.
-            Member oMember = member;
             try
             {
                 AppConfigHelper appConfigHelper = new AppConfigHelper();
@@ -1122,8 +1121,8 @@ namespace MeldaRen.Core.LoyaltyLink.BusinessObjects
                                                                                                 , LengthExceptionType.Exception);
                         // The flag is set before the limits are loaded. Values already on the
                         // member are not checked until SelfValidateProperties runs.
-                        oMember.TemplateLoaded = true;
-                        oMember.ExceptionMode = exceptionMode;
+                        member.TemplateLoaded = true;
+                        member.ExceptionMode = exceptionMode;
                     }
 
                     // Max Length
@@ -1131,7 +1130,7 @@ namespace MeldaRen.Core.LoyaltyLink.BusinessObjects
                     if (maxLength != null)
                     {
                         // Uses the list overload, which skips any sub-objects that are null.
-                        oMember.PopulateMemberMaxLength(maxLength.AppConfigurationProperties);
+                        member.PopulateMemberMaxLength(maxLength.AppConfigurationProperties);
                     }
                 }
 
@@ -1140,7 +1139,7 @@ namespace MeldaRen.Core.LoyaltyLink.BusinessObjects
             {
                 throw new Exception(exc.Message, exc.InnerException);
             }
-            return oMember;
+            return member;
         }
 
         /// <summary>
