@@ -88,7 +88,6 @@ namespace MeldaRen.Core.Data
         /// </summary>
         /// <param name="siteId">siteID from which to find activities.</param>
         /// <returns>Activity result based on sites.</returns>
-        /// Ticket - 116401
         public List<ActivityBySiteID> GetActivitiesBySiteId(string siteId)
         {
             ResetParameters();

@@ -52,7 +52,6 @@ namespace MeldaRen.Core.Data
                     var dt1 = dataSet.Tables[1];
                     if (dt1 != null && dt1.Rows.Count > 0)
                     {
-                        //Issue:30277            
                         if (readingDate != null)
                         {
                             // Parsing goes through ToString, so it depends on the current

@@ -87,7 +87,6 @@ namespace MeldaRen.Core.LoyaltyLink.BusinessObjects
         private MembersPreferences _membersPreferences = null;
         private List<MemberUserField> _memberUserFields = null;
         private string _thirdPartySystemName = string.Empty;
-        //Ticket - 25020
         private bool _hotlistCard = false;
 
         /// <summary>
