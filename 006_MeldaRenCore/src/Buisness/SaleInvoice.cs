@@ -678,7 +678,7 @@ namespace MeldaRen.Core.Buisness
 			details.RowGuid = _RowGuid;
 			details.Information = _Information;
 			details.SaleLinkId = _SaleLinkId;
-			details.SaleModified = (byte)_SaleModified;
+			details.SaleModified = _SaleModified;
 			details.CorporateDiscountAmount = _CorporateDiscountAmount;
 			details.RaisedSiteId = _RaisedSiteId;
 			details.DishonourBookingId = _DishonourBookingId;

@@ -46,8 +46,7 @@ namespace MeldaRen.Core.Data
                
 			if (endDateTime == null)
 			{
-			   SetInputParameter("@EndDateTime", SqlDbType.DateTime, (System.Data.SqlTypes.SqlDateTime)
-			   System.Data.SqlTypes.SqlDateTime.Null);
+			   SetInputParameter("@EndDateTime", SqlDbType.DateTime, System.Data.SqlTypes.SqlDateTime.Null);
 			}
 			else
 			{
@@ -77,7 +76,7 @@ namespace MeldaRen.Core.Data
 
             if (endDateTime == null)
             {
-                SetInputParameter("@EndDateTime", SqlDbType.DateTime, (System.Data.SqlTypes.SqlDateTime)System.Data.SqlTypes.SqlDateTime.Null);
+                SetInputParameter("@EndDateTime", SqlDbType.DateTime, System.Data.SqlTypes.SqlDateTime.Null);
             }
             else
             {

@@ -261,7 +261,7 @@ namespace MeldaRen.Core.Data
                         totalSalesReceiptAmount = totalSalesReceiptAmount + CurrentSlotsAmount;
                         // The receipt amount is rewritten after every line, so at any point it
                         // equals the negated running total.
-                        UpdateSalesReceiptAmount((Int32)refundSalesReceipt.ID, totalSalesReceiptAmount);
+                        UpdateSalesReceiptAmount(refundSalesReceipt.ID, totalSalesReceiptAmount);
                     }
                     else
                     {
@@ -283,7 +283,7 @@ namespace MeldaRen.Core.Data
                         }
 
                         totalSalesReceiptAmount = totalSalesReceiptAmount + CurrentSlotsAmount;
-                        UpdateSalesReceiptAmount((Int32)refundSalesReceipt.ID, totalSalesReceiptAmount);
+                        UpdateSalesReceiptAmount(refundSalesReceipt.ID, totalSalesReceiptAmount);
                     }
 
                 }
@@ -330,7 +330,7 @@ namespace MeldaRen.Core.Data
                             }                       
                         }
                         totalSalesReceiptAmount = totalSalesReceiptAmount + CurrentSlotsAmount;
-                        UpdateSalesReceiptAmount((Int32)refundSalesReceipt.ID, totalSalesReceiptAmount);
+                        UpdateSalesReceiptAmount(refundSalesReceipt.ID, totalSalesReceiptAmount);
                     }
                     else
                     {
@@ -349,7 +349,7 @@ namespace MeldaRen.Core.Data
                         }
 
                         totalSalesReceiptAmount = totalSalesReceiptAmount + CurrentSlotsAmount;
-                        UpdateSalesReceiptAmount((Int32)refundSalesReceipt.ID, totalSalesReceiptAmount);
+                        UpdateSalesReceiptAmount(refundSalesReceipt.ID, totalSalesReceiptAmount);
                     }
                     
                 }
@@ -440,12 +440,12 @@ namespace MeldaRen.Core.Data
 
                         if (allInvoices.First().ProduceOneInvoiceInd == 1)
                         {
-                            UpdateSalesReceiptAmount((Int32)refundSalesReceipt.ID, totalSalesReceiptAmount);
+                            UpdateSalesReceiptAmount(refundSalesReceipt.ID, totalSalesReceiptAmount);
                         }
                         else
                         {
                             totalSalesReceiptAmount = totalSalesReceiptAmount + allInvoices.First().Total;
-                            UpdateSalesReceiptAmount((Int32)refundSalesReceipt.ID, totalSalesReceiptAmount);
+                            UpdateSalesReceiptAmount(refundSalesReceipt.ID, totalSalesReceiptAmount);
 
                             // If the master invoice total differs from this line's refund total,
                             // the linked invoice and allocation amounts are rewritten to the
@@ -541,7 +541,7 @@ namespace MeldaRen.Core.Data
                         }
 
                         totalSalesReceiptAmount = totalSalesReceiptAmount + CurrentSlotsAmount;
-                        UpdateSalesReceiptAmount((Int32)refundSalesReceipt.ID, totalSalesReceiptAmount);
+                        UpdateSalesReceiptAmount(refundSalesReceipt.ID, totalSalesReceiptAmount);
                     }
 
                 }

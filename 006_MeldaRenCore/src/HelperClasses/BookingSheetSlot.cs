@@ -1919,7 +1919,7 @@ namespace MeldaRen.Core.HelperClasses
                 {
                     if (!string.IsNullOrEmpty(product))
                     {
-                        var productDetailsOfProduct = ProductData.GetBasicProductDetails(product) as ProductDetails;
+                        var productDetailsOfProduct = ProductData.GetBasicProductDetails(product);
                         if (productDetailsOfProduct == null || string.IsNullOrEmpty(productDetailsOfProduct.ID))
                             throw new CustomException(new ErrorMessage(CustomErrorMessages.IdentifierNotFound, "product",
                                product));

@@ -351,7 +351,7 @@ namespace MeldaRen.Core.LoyaltyLink.BusinessObjects
                 {
                     // Only type 1 (Options) fields with an entry for this ID get options. The
                     // dictionary's list instance itself is assigned, not a copy.
-                    this.Options = (List<string>)options[this.ID];
+                    this.Options = options[this.ID];
                 }
             }
         }
