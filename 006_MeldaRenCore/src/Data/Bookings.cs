@@ -365,7 +365,7 @@ namespace MeldaRen.Core.Data
             SetInputParameter("@MemberID", SqlDbType.Int, memberID);
            
             //execute procceure
-            ReturnValue r = ExecuteStoredProc("GCUSP_CancelBookingMembers", ref returnValue);
+            ExecuteStoredProc("GCUSP_CancelBookingMembers", ref returnValue);
             // The procedure's return value is passed back as the result.
             return returnValue;
         }
@@ -1217,7 +1217,7 @@ namespace MeldaRen.Core.Data
             int returnValue = 0;
             // The procedure's return value comes back unchanged. Callers in this class treat a
             // negative value as failure.
-            ReturnValue r = ExecuteStoredProc("GCUSP_UpdateMemberBookingInvoice", ref returnValue);
+            ExecuteStoredProc("GCUSP_UpdateMemberBookingInvoice", ref returnValue);
             return returnValue;
         }
 
@@ -1381,7 +1381,7 @@ namespace MeldaRen.Core.Data
             int returnValue = 0;
 
             // do the cancel
-            ReturnValue r = ExecuteStoredProc("GCUSP_CancelSingleActivityBooking", ref returnValue);
+            ExecuteStoredProc("GCUSP_CancelSingleActivityBooking", ref returnValue);
 
             // reset parameters
             ResetParameters();
@@ -1637,7 +1637,7 @@ namespace MeldaRen.Core.Data
             int returnValue = 0;
 
             // do the cancel
-            ReturnValue r = ExecuteStoredProc("GCUSP_CancelClass", ref returnValue);
+            ExecuteStoredProc("GCUSP_CancelClass", ref returnValue);
 
             // reset parameters
             ResetParameters();
@@ -1808,7 +1808,7 @@ namespace MeldaRen.Core.Data
             int returnValue = 0;
 
             // do the void
-            ReturnValue r = ExecuteStoredProc("GCUSP_VoidSaleInvoiceAndRelatedEntries", ref returnValue);
+            ExecuteStoredProc("GCUSP_VoidSaleInvoiceAndRelatedEntries", ref returnValue);
 
             // reset parameters
             ResetParameters();
@@ -1842,7 +1842,7 @@ namespace MeldaRen.Core.Data
             int returnValue = 0;
 
             // do the void
-            ReturnValue r = ExecuteStoredProc("GCUSP_VoidSaleInvoiceAndRelatedEntriesAfterCourseTransfer", ref returnValue);
+            ExecuteStoredProc("GCUSP_VoidSaleInvoiceAndRelatedEntriesAfterCourseTransfer", ref returnValue);
 
             // reset parameters
             ResetParameters();

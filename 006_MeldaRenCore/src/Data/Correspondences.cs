@@ -528,7 +528,7 @@ namespace MeldaRen.Core.Data
           int result = 0;
           // The procedure's result comes back through the ref argument and is returned to the
           // caller.
-          var ret = ExecuteStoredProc("GCUSP_InsertMemberCorrespondence", ref result);
+          ExecuteStoredProc("GCUSP_InsertMemberCorrespondence", ref result);
           // Clearing the parameters here means a following call on the same object starts without
           // this insert's values.
           ResetParameters();

@@ -444,7 +444,7 @@ namespace MeldaRen.Core.Data
                 // and a null value goes as null.
                 SetInputParameter("@Value", SqlDbType.NVarChar, -1, Convert.ToString(item.Value));
                 SetInputParameter("@EmailTypeName", SqlDbType.NVarChar, 50, request.EmailTypeName);
-                DataTable dtTable = ExecuteDataTable("GCUSP_AddEmailPlaceholderValue", CommandType.StoredProcedure);
+                ExecuteDataTable("GCUSP_AddEmailPlaceholderValue", CommandType.StoredProcedure);
             }
             return queueId;
         }

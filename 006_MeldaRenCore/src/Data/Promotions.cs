@@ -268,7 +268,7 @@ namespace MeldaRen.Core.Data
 
                 this.SetInputParameter("@PromotionId", SqlDbType.Int, 25, p.ID);
 
-                DataTable results = this.ExecuteDataTable("GCUSP_UpdatePromotionCodeUsage", CommandType.StoredProcedure);
+                this.ExecuteDataTable("GCUSP_UpdatePromotionCodeUsage", CommandType.StoredProcedure);
             }
         }
 
@@ -378,7 +378,7 @@ namespace MeldaRen.Core.Data
             this.SetInputParameter("@SalesInvoiceID", SqlDbType.Int, usage.SalesInvoiceID);
             if (usage.AppliedDate.HasValue) this.SetInputParameter("@AppliedDate", SqlDbType.DateTime, usage.AppliedDate.Value);
 
-            DataTable results = this.ExecuteDataTable("GCUSP_SaveSubPromotionUsage", CommandType.StoredProcedure);
+            this.ExecuteDataTable("GCUSP_SaveSubPromotionUsage", CommandType.StoredProcedure);
 
         }
 

@@ -412,7 +412,7 @@ namespace MeldaRen.Core.Data
             int invoiceproductId = 0; //Receives identity column value
             // The inserted identity is written to invoiceproductId and then dropped. Parameters
             // are reset afterwards rather than before, so callers must start with a clean list.
-            var result = ExecuteStoredProc("GCUSP_ConnectInsertSalesInvProductsForSubs", ref invoiceproductId);
+            ExecuteStoredProc("GCUSP_ConnectInsertSalesInvProductsForSubs", ref invoiceproductId);
             ResetParameters();
         }
 
@@ -431,7 +431,7 @@ namespace MeldaRen.Core.Data
             SetInputParameter("@SubDiscount", SqlDbType.Decimal, 9, salesInvoiceProductRequest.SubDiscount, 18, 2);
             
             int invoiceproductId = 0; //Receives identity column value
-            var result = ExecuteStoredProc("GCUSP_ConnectInsertSalesInvProductsForSubs", ref invoiceproductId);
+            ExecuteStoredProc("GCUSP_ConnectInsertSalesInvProductsForSubs", ref invoiceproductId);
             ResetParameters();
         }
 
@@ -489,7 +489,7 @@ namespace MeldaRen.Core.Data
             SetInputParameter("@Information", SqlDbType.NText, information);
             
             int invoiceId = 0; //Receives identity column value
-            var result = ExecuteStoredProc("GCUSP_ConnectInsertSalesInvoiceForSub", ref invoiceId);
+            ExecuteStoredProc("GCUSP_ConnectInsertSalesInvoiceForSub", ref invoiceId);
             ResetParameters();
         }
         /// <summary>

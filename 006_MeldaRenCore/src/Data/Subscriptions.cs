@@ -265,7 +265,7 @@ namespace MeldaRen.Core.Data
 
             int recordsAffected = 0;
 
-            ReturnValue returnvalue = ExecuteStoredProc("GCUSP_AddFixedPriceSubscriptionProducts", ref recordsAffected);
+            ExecuteStoredProc("GCUSP_AddFixedPriceSubscriptionProducts", ref recordsAffected);
 
             result = (recordsAffected == 1);
 
