@@ -151,14 +151,14 @@ namespace MeldaRen.Core.Buisness
             // full list is also passed as BookingIds. A first item that is not a number makes
             // Convert throw.
             var originalBookingIds = request.OriginalBookingIds.Split(',').ToList();
-            var bookingId1 = Convert.ToInt32(originalBookingIds[0]);
+            var firstBookingId = Convert.ToInt32(originalBookingIds[0]);
 
             // Cancels with financials and late-cancellation override, skipping validation, from
             // FromDateTime onwards.
             var cancelRequest = new CancelBookingDetails
             {
                 MemberId = request.MemberId,
-                BookingId = bookingId1,
+                BookingId = firstBookingId,
                 ReturnUsage = false,
                 WebUserId = request.UserId,
                 AppId = null,

@@ -1797,7 +1797,7 @@ namespace MeldaRen.Core.Buisness
         {
             var prevSaleLinkId = 0;
             decimal summaryTotalRefund = 0.0M;
-            List<SaleRefundDetail> saleRefundDetails1 = new List<SaleRefundDetail>();
+            List<SaleRefundDetail> groupedRefundDetails = new List<SaleRefundDetail>();
             // This index points at the last line added to the output, so it starts at -1 and goes
             // up before each add.
             int refundCount = -1;
@@ -1822,14 +1822,14 @@ namespace MeldaRen.Core.Buisness
                         refundCount = refundCount + 1;
                         summaryTotalRefund = 0.0M;
                         prevReference = details.Reference;
-                        saleRefundDetails1.Add(details);
+                        groupedRefundDetails.Add(details);
                     }
                     if (prevSalesInvoiceId != details.SalesInvoiceId)
                     {
                         prevSalesInvoiceId = details.SalesInvoiceId;
                         summaryTotalRefund = summaryTotalRefund + details.Total;
-                        saleRefundDetails1[refundCount].Total = summaryTotalRefund;
-                        saleRefundDetails1[refundCount].UnitPrice = summaryTotalRefund/saleRefundDetails1[refundCount].Quantity;
+                        groupedRefundDetails[refundCount].Total = summaryTotalRefund;
+                        groupedRefundDetails[refundCount].UnitPrice = summaryTotalRefund/groupedRefundDetails[refundCount].Quantity;
                     }
                 }
                 else if (details.TypeInd == (int)MeldaRen.Core.Constants.SaleInvoice.TypeInd.Offline_Item)
@@ -1839,7 +1839,7 @@ namespace MeldaRen.Core.Buisness
                         refundCount = refundCount + 1;
                         summaryTotalRefund = 0.0M;
                         prevSaleLinkId = details.SaleLinkId;
-                        saleRefundDetails1.Add(details);
+                        groupedRefundDetails.Add(details);
                         summaryTotalRefund = summaryTotalRefund + details.Total;
                         details.Total = summaryTotalRefund;
                         // For split payments the unit price is taken from the row as it stands,
@@ -1849,8 +1849,8 @@ namespace MeldaRen.Core.Buisness
                     else
                     {
                         summaryTotalRefund = summaryTotalRefund + details.Total;
-                        saleRefundDetails1[refundCount].Total = summaryTotalRefund;
-                        saleRefundDetails1[refundCount].UnitPrice = isPaymentSplit ? details.UnitPrice : summaryTotalRefund / saleRefundDetails1[refundCount].Quantity;
+                        groupedRefundDetails[refundCount].Total = summaryTotalRefund;
+                        groupedRefundDetails[refundCount].UnitPrice = isPaymentSplit ? details.UnitPrice : summaryTotalRefund / groupedRefundDetails[refundCount].Quantity;
                     }
                 }
                 else
@@ -1860,7 +1860,7 @@ namespace MeldaRen.Core.Buisness
                         refundCount = refundCount + 1;
                         summaryTotalRefund = 0.0M;
                         prevSaleLinkId = details.SaleLinkId;
-                        saleRefundDetails1.Add(details);
+                        groupedRefundDetails.Add(details);
                         summaryTotalRefund = summaryTotalRefund + details.Total;
                         details.Total = summaryTotalRefund;
                         // quantity is taken from the db; if it is not set use 1
@@ -1872,8 +1872,8 @@ namespace MeldaRen.Core.Buisness
                     {
                         // basket disc line has percent as reference but null total.
                         summaryTotalRefund = summaryTotalRefund + details.Total;
-                        saleRefundDetails1[refundCount].Total = summaryTotalRefund;
-                        saleRefundDetails1[refundCount].UnitPrice = summaryTotalRefund / saleRefundDetails1[refundCount].Quantity;
+                        groupedRefundDetails[refundCount].Total = summaryTotalRefund;
+                        groupedRefundDetails[refundCount].UnitPrice = summaryTotalRefund / groupedRefundDetails[refundCount].Quantity;
                         // When a paid book-all-slots line is followed in the same sale link by a
                         // linked-payment row, the merged line takes the linked-payment status and
                         // refund reason. That keeps it out of the totals that skip linked
@@ -1882,17 +1882,17 @@ namespace MeldaRen.Core.Buisness
                         {
                             if (prevStatusInd == (int) StatusInd.Paid && details.StatusInd == (int)StatusInd.LinkedPayment)
                             {
-                                saleRefundDetails1[refundCount].StatusInd = (int) StatusInd.LinkedPayment;
-                                saleRefundDetails1[refundCount].RefundReason = details.RefundReason;
+                                groupedRefundDetails[refundCount].StatusInd = (int) StatusInd.LinkedPayment;
+                                groupedRefundDetails[refundCount].RefundReason = details.RefundReason;
                             }
                         }
                     }
                 }
             }
 
-            saleRefundDetails1 = CheckIfTransactionWasPaidWithLoyalty(saleRefundDetails1);
+            groupedRefundDetails = CheckIfTransactionWasPaidWithLoyalty(groupedRefundDetails);
 
-            return saleRefundDetails1;
+            return groupedRefundDetails;
         }
 
         /// <summary>

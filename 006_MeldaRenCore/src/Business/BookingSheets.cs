@@ -183,14 +183,14 @@ namespace MeldaRen.Core.Business
                 {
                     // Compares only the requested products each slot books, so a slot that also
                     // books other products still merges with one booking just the requested ones.
-                    var prod1 = new HashSet<string>(previousBooking.ResourceProductsBooked.Select(p => p.ID));
-                    prod1.IntersectWith(requestedIds);
-                    var prod2 = new HashSet<string>(booking.ResourceProductsBooked.Select(p => p.ID));
-                    prod2.IntersectWith(requestedIds);
+                    var previousProductIds = new HashSet<string>(previousBooking.ResourceProductsBooked.Select(p => p.ID));
+                    previousProductIds.IntersectWith(requestedIds);
+                    var currentProductIds = new HashSet<string>(booking.ResourceProductsBooked.Select(p => p.ID));
+                    currentProductIds.IntersectWith(requestedIds);
 
-                    if (prod1.Count > 0 && prod2.Count > 0)
+                    if (previousProductIds.Count > 0 && currentProductIds.Count > 0)
                     {
-                        if (prod1.SetEquals(prod2))
+                        if (previousProductIds.SetEquals(currentProductIds))
                         {
                             // Extends the kept booking; the merged slot itself is dropped from the
                             // result.

@@ -597,8 +597,8 @@ namespace MeldaRen.Core.Data
                     if (ploClasses != null && ploClasses.Count > 0)
                     {
                         List<string> ploClassIds = (from e in ploClasses select e.ID).ToList();
-                        var e1 = slots.Where(e => !ploClassIds.Contains(e.ID)).ToList();
-                        slotsBooking.AddRange(e1);
+                        var nonPloSlots = slots.Where(e => !ploClassIds.Contains(e.ID)).ToList();
+                        slotsBooking.AddRange(nonPloSlots);
                         // The working list is left holding only slots of PLO classes. Every other
                         // slot was already moved into slotsBooking above.
                         slots.RemoveAll(e => !ploClassIds.Contains(e.ID));
