@@ -1466,7 +1466,7 @@ namespace MeldaRen.Core.Buisness
                     detail.Quantity = (int)Quantity;
                     // A zero quantity is raised to 1 so that the unit price division below never
                     // divides by zero.
-                    detail.Quantity = detail.Quantity == 0 ? 1 : detail.Quantity; // I4G5 - 1124091
+                    detail.Quantity = detail.Quantity == 0 ? 1 : detail.Quantity;
                     if (hasBasketDiscount)
                     {
                         UpdateRefundTotal(percent, listOfUnroundedCalcTotals, detail);
@@ -1808,7 +1808,7 @@ namespace MeldaRen.Core.Buisness
             int prevStatusInd = 0;
             foreach (var details in saleRefundDetails)
             {
-                details.Quantity = details.Quantity == 0 ? 1 : details.Quantity; // I4G5 - 1124091
+                details.Quantity = details.Quantity == 0 ? 1 : details.Quantity;
                 if (details.BookAllSlotInd == (int) Constants.SaleInvoice.BookAllSlotsIndicator.BookAllSlots &&
                     details.ActivityType == (int) MeldaRen.Core.Constants.Activity.ActivityType.Booking &&
                     details.ChargeProductsOnceInd.HasValue &&
@@ -1864,7 +1864,7 @@ namespace MeldaRen.Core.Buisness
                         summaryTotalRefund = summaryTotalRefund + details.Total;
                         details.Total = summaryTotalRefund;
                         // quantity is taken from the db; if it is not set use 1
-                        details.Quantity = details.Quantity == 0 ? 1 : details.Quantity; // I4G5 - 1124091
+                        details.Quantity = details.Quantity == 0 ? 1 : details.Quantity;
                         details.UnitPrice = summaryTotalRefund / details.Quantity;
                         prevStatusInd = details.StatusInd;
                     }

@@ -550,7 +550,7 @@ namespace MeldaRen.Core.Utilities
         //Portal URL to post payment charges details
         public const string PortalURL = "Portalurl";
 
-        //PT-121 Language property in the return URL on CUML
+        //Language property in the return URL on CUML
         public const string Language = "language";
 
         /// <summary>
@@ -567,7 +567,7 @@ namespace MeldaRen.Core.Utilities
         public const string Plus2ReferenceFormat = "plus2ReferenceFormat";
         public const string CustomReferenceFormat = "CustomReferenceFormat";
 
-        //CT1-29203 PIN Generation Type
+        //PIN Generation Type
         public const string Mode = "mode";
 
         /// <summary>
@@ -575,7 +575,6 @@ namespace MeldaRen.Core.Utilities
         /// </summary>
         public const string PickupDirectoryLocation = "PickupDirectoryLocation";
 
-        //CT18-881-Mobile
         public const string ForcePriceLevelChange = "forcePriceLevelChange";
 
         /// <summary>
@@ -592,10 +591,8 @@ namespace MeldaRen.Core.Utilities
         public const string RegisterOnlyFlowProperty = "RegisterOnly";
         public const string AllowSubscriptionRenewals = "AllowSubscriptionRenewals";
 
-        //CT18-881
         public const string WSEntryPointID = "WSEntryPointID";
 
-        //CT19-1042
         public const string EmailValidationExpression = "EmailValidationExpression";
         /// <summary>
         /// EmailValidationMode and EmailValidationExpression are read together.
@@ -605,13 +602,10 @@ namespace MeldaRen.Core.Utilities
         public const string DirectDebitInstructionLocation = "DirectDebitInstructionLocation";
         public const string DirectDebitPdfTemplate = "DirectDebitPDFTemplate";
 
-        //CT19_983
         public const string WSPaymentMethod = "WSPaymentMethod";
 
-        //CT19_902
         public const string RollMembershipRenewal = "RollMembershipRenewal";
 
-        //CT19-912
         public const string NumberOfEFTDates = "NumberOfEFTDates";
 
         /// <summary>
@@ -619,26 +613,20 @@ namespace MeldaRen.Core.Utilities
         /// </summary>
         public const string UseRealCutOffDate = "UseRealCutOffDate";
 
-        //CT19-1452
         public const string ShowExpiredSubscriptionPeriod = "ShowExpiredSubscriptionPeriod";
 
-        //CT19-2114
         public const string ShowPrioritySubscriptions = "ShowPrioritySubscriptions";
 
-        //CT19-2074
         public const string ChargeOneOffFeeByDd = "ChargeOneOffFeeByDD";
         /// <summary>
         /// SubscriptionTypeGroups appears with the ChargeOneOffFeeByDd setting.
         /// </summary>
         public const string SubscriptionTypeGroups = "SubscriptionTypeGroups";
 
-        //CT19-2034
         public const string GracePeriod = "GracePeriod";
 
-        //CT19-2031
         public const string EarliestRenewalPeriod = "EarliestRenewalPeriod";
 
-        //CT19-2505
         public const string ChargeProRataOn = "ChargeProRata";
 
         /// <summary>
@@ -651,7 +639,6 @@ namespace MeldaRen.Core.Utilities
         public const string DetailedOneOffPayments = "DetailedOneOffPayments";
         public const string ShowMembershipTerm = "ShowMembershipTerm";
 
-        //CT19-2461
         public const string GlobalConcessionMessage = "GlobalConcessionMessage";
 
         /// <summary>
@@ -659,7 +646,6 @@ namespace MeldaRen.Core.Utilities
         /// </summary>
         public const string ShowOfficeOnly = "ShowOfficeOnly";
 
-        //CT19-2325
         public const string AllowOneOffAdjustments = "AllowOneOffAdjustments";
 
         /// <summary>
