@@ -569,9 +569,9 @@ namespace MeldaRen.Core.Data
                 {
                     // One reason row is written per entry in salesInvoices, so duplicated invoices
                     // get duplicate rows. A failed insert aborts the refund.
-                    var result2 = AddRefundReason(reasonCodeId, salesReceiptId, nextSalesReceiptId, salesInvoice.ID);
+                    var reasonAdded = AddRefundReason(reasonCodeId, salesReceiptId, nextSalesReceiptId, salesInvoice.ID);
 
-                    if (!result2)
+                    if (!reasonAdded)
                     {
                         throw new ApplicationException();
                     }
@@ -761,17 +761,17 @@ namespace MeldaRen.Core.Data
                     continue;
                 }
 
-                var currentSalesReceipt1 =
+                var refundReceipt =
                     _salesInvoices.GetSalesReceiptByID(nextSalesReceiptID);
 
-                if (currentSalesReceipt1 != null)
+                if (refundReceipt != null)
                 {
                     // The receipt total is increased after the duplicate check. A product line
                     // whose invoice was already voided does not add its total to the refund amount.
                     totalSalesReceiptAmount = totalSalesReceiptAmount + product.Total;
-                    currentSalesReceipt1.Amount = totalSalesReceiptAmount * -1;
+                    refundReceipt.Amount = totalSalesReceiptAmount * -1;
 
-                    if (!_salesInvoices.UpdateSalesReceipt(currentSalesReceipt1))
+                    if (!_salesInvoices.UpdateSalesReceipt(refundReceipt))
                     {
                         throw new ApplicationException();
                     }

@@ -70,21 +70,21 @@ namespace MeldaRen.Core.Data
             {
                 foreach (DataRow dataRow in dataTable.Rows)
                 {
-                    UserInfo userInfo1 = new UserInfo();
-                    userInfo1.CardId = Convert.ToString(dataRow["CardId"]);
-                    userInfo1.Email = Convert.ToString(dataRow["Email"]);
-                    userInfo1.Id = Convert.ToString(dataRow["ID"]);
-                    userInfo1.Name = Convert.ToString(dataRow["Name"]);
-                    userInfo1.UserGroupDesc = Convert.ToString(dataRow["UserGroupDesc"]);
-                    userInfo1.UserGroupID = Convert.ToString(dataRow["UserGroupId"]);
-                    userInfo1.PasswordResetInd = Convert.ToBoolean(dataRow["PasswordResetInd"]);
-                    userInfo1.UserLockedInd = Convert.ToBoolean(dataRow["UserLockedInd"]);
-                    userInfo1.ScreenOrientation = Convert.ToInt16(dataRow["ScreenOrientation"]);
-                    userInfo1.PasswordRenewalPeriod = Convert.ToInt32(dataRow["ChangePasswordPeriod"]);
-                    userInfo1.PreferredLanguage = Convert.ToInt32(dataRow["PreferredLanguage"]);
-                    userInfo1.SiteGroupID = Convert.ToString(dataRow["SiteGroupID"]);
-                    userInfo1.JobTitle = Convert.ToString(dataRow["JobTitle"]);
-                    userInfo.Add(userInfo1);
+                    UserInfo user = new UserInfo();
+                    user.CardId = Convert.ToString(dataRow["CardId"]);
+                    user.Email = Convert.ToString(dataRow["Email"]);
+                    user.Id = Convert.ToString(dataRow["ID"]);
+                    user.Name = Convert.ToString(dataRow["Name"]);
+                    user.UserGroupDesc = Convert.ToString(dataRow["UserGroupDesc"]);
+                    user.UserGroupID = Convert.ToString(dataRow["UserGroupId"]);
+                    user.PasswordResetInd = Convert.ToBoolean(dataRow["PasswordResetInd"]);
+                    user.UserLockedInd = Convert.ToBoolean(dataRow["UserLockedInd"]);
+                    user.ScreenOrientation = Convert.ToInt16(dataRow["ScreenOrientation"]);
+                    user.PasswordRenewalPeriod = Convert.ToInt32(dataRow["ChangePasswordPeriod"]);
+                    user.PreferredLanguage = Convert.ToInt32(dataRow["PreferredLanguage"]);
+                    user.SiteGroupID = Convert.ToString(dataRow["SiteGroupID"]);
+                    user.JobTitle = Convert.ToString(dataRow["JobTitle"]);
+                    userInfo.Add(user);
                 }
             }
             return userInfo; 
@@ -112,21 +112,21 @@ namespace MeldaRen.Core.Data
                 {
                     foreach (DataRow dataRow in dataTable.Rows)
                     {
-                        UserInfo userInfo1 = new UserInfo();
-                        userInfo1.CardId = Convert.ToString(dataRow["CardId"]);
-                        userInfo1.Email = Convert.ToString(dataRow["Email"]);
-                        userInfo1.Id = Convert.ToString(dataRow["ID"]);
-                        userInfo1.Name = Convert.ToString(dataRow["Name"]);
-                        userInfo1.UserGroupDesc = Convert.ToString(dataRow["UserGroupDesc"]);
-                        userInfo1.UserGroupID = Convert.ToString(dataRow["UserGroupId"]);
-                        userInfo1.PasswordResetInd = Convert.ToBoolean(dataRow["PasswordResetInd"]);
-                        userInfo1.UserLockedInd = Convert.ToBoolean(dataRow["UserLockedInd"]);
-                        userInfo1.ScreenOrientation = Convert.ToInt16(dataRow["ScreenOrientation"]);
-                        userInfo1.PasswordRenewalPeriod = Convert.ToInt32(dataRow["ChangePasswordPeriod"]);
-                        userInfo1.PreferredLanguage = Convert.ToInt32(dataRow["PreferredLanguage"]);
-                        userInfo1.SiteGroupID = Convert.ToString(dataRow["SiteGroupID"]);
-                        userInfo1.JobTitle = Convert.ToString(dataRow["JobTitle"]);
-                        userInfo.Add(userInfo1);
+                        UserInfo user = new UserInfo();
+                        user.CardId = Convert.ToString(dataRow["CardId"]);
+                        user.Email = Convert.ToString(dataRow["Email"]);
+                        user.Id = Convert.ToString(dataRow["ID"]);
+                        user.Name = Convert.ToString(dataRow["Name"]);
+                        user.UserGroupDesc = Convert.ToString(dataRow["UserGroupDesc"]);
+                        user.UserGroupID = Convert.ToString(dataRow["UserGroupId"]);
+                        user.PasswordResetInd = Convert.ToBoolean(dataRow["PasswordResetInd"]);
+                        user.UserLockedInd = Convert.ToBoolean(dataRow["UserLockedInd"]);
+                        user.ScreenOrientation = Convert.ToInt16(dataRow["ScreenOrientation"]);
+                        user.PasswordRenewalPeriod = Convert.ToInt32(dataRow["ChangePasswordPeriod"]);
+                        user.PreferredLanguage = Convert.ToInt32(dataRow["PreferredLanguage"]);
+                        user.SiteGroupID = Convert.ToString(dataRow["SiteGroupID"]);
+                        user.JobTitle = Convert.ToString(dataRow["JobTitle"]);
+                        userInfo.Add(user);
                     }
                 }
                 return userInfo; 

@@ -1464,11 +1464,11 @@ namespace MeldaRen.Core.Buisness.EntryPoint
                   IEnumerable<Restriction> subTypeRestrictions = restrictToCheck.Where(restrictionCheck => restrictionCheck.Type == RestrictionType.SubType);
                   // A sub type restriction counts as met when any member subscription carries its
                   // id. The match is case-sensitive, across all sites and dates.
-                  int result2 = subTypeRestrictions.Select(restrictionCheck => new { restrictionCheck, memberSubID = member.MemberSubscriptions.Select(subs => subs.SubTypeId) })
+                  int matchedRestrictionCount = subTypeRestrictions.Select(restrictionCheck => new { restrictionCheck, memberSubID = member.MemberSubscriptions.Select(subs => subs.SubTypeId) })
                                                    .Where(a => a.memberSubID.Contains(a.restrictionCheck.ID))
                                                    .Select(a => a.restrictionCheck).Count();
 
-                  if (result2 <= 0)
+                  if (matchedRestrictionCount <= 0)
                   {
                      Responses[MeldaRen.Core.Constants.EntrypointInfringementResponseType.NoPermittedSubscription].ApplyInfringement = true;
                   }
