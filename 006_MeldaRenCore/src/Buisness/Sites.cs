@@ -138,15 +138,15 @@ namespace MeldaRen.Core.Buisness
                 var groupedData = from row in data
                                   group row by row.Field<string>(Data.Map.SiteGroupSitesMap.SITE_ID);
 
-                var nData = groupedData.ToList();
-                for (int i = 0; i < nData.Count; i++)
+                var groupsBySite = groupedData.ToList();
+                for (int i = 0; i < groupsBySite.Count; i++)
                 {
-                    var allSiteGroupsForSite = nData[i].ToArray();
+                    var allSiteGroupsForSite = groupsBySite[i].ToArray();
 
                     var siteGroups = new List<SiteGroup>();
                     // Each group key is looked up with GetSiteByID; a key with no site row gives
                     // null here, and reading SiteId below then throws.
-                    var m = this.GetSiteByID(nData[i].Key);
+                    var m = this.GetSiteByID(groupsBySite[i].Key);
                     Site s = new Site()
                     {
                         Id = m.SiteId,

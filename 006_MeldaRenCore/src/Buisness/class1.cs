@@ -1026,14 +1026,14 @@ namespace MeldaRen.Core.Buisness
             AddRange(results);
             ChaffRemover(maxNoOfResults);
 
-            int t = 0;
+            int index = 0;
             foreach (SearchDetails sd in this)
             {
                 // Assigns by index rather than through sd, because the enumerator rejects changes
                 // to the list itself. Replacing an element's property leaves the list unchanged,
                 // so the loop keeps going.
-                this[t].Results = DeDupResults(sd.Results);
-                t++;
+                this[index].Results = DeDupResults(sd.Results);
+                index++;
             }
 
             // Compares groups by the Rank of their first result and treats an empty group as Rank

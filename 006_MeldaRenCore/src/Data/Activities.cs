@@ -1239,9 +1239,9 @@ namespace MeldaRen.Core.Data
             SetInputParameter("@DateFrom", SqlDbType.DateTime, dateFrom);
             SetInputParameter("@DateTo", SqlDbType.DateTime, dateTo);
 
-            DataSet dsntSlots = ExecuteDataSet("GCUSP_GetWork_Activities");
+            DataSet activityDetails = ExecuteDataSet("GCUSP_GetWork_Activities");
 
-            return dsntSlots;
+            return activityDetails;
         }
 
         /// <summary>

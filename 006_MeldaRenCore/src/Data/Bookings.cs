@@ -490,12 +490,12 @@ namespace MeldaRen.Core.Data
             int remainingSpaces = -1;
             object oRemainingSpaces = null;
 
-            string sSq = "SELECT [dbo].GCUDF_IsClassAvailable(@BookingID)";
+            string sql = "SELECT [dbo].GCUDF_IsClassAvailable(@BookingID)";
             SetInputParameter("@BookingID", SqlDbType.Int, bookingID);
 
             try
             {
-                oRemainingSpaces = ExecuteScalar(sSq, CommandType.Text);
+                oRemainingSpaces = ExecuteScalar(sql, CommandType.Text);
             }
             catch (Exception ex)
             {
@@ -537,12 +537,12 @@ namespace MeldaRen.Core.Data
             int waitingListCount = 0;
             object oWaitingListCount = null;
 
-            string sSq = "SELECT [dbo].GCUDF_GetWaitingListCount(@BookingID)";
+            string sql = "SELECT [dbo].GCUDF_GetWaitingListCount(@BookingID)";
             SetInputParameter("@BookingID", SqlDbType.Int, bookingID);
 
             try
             {
-                oWaitingListCount = ExecuteScalar(sSq, CommandType.Text);
+                oWaitingListCount = ExecuteScalar(sql, CommandType.Text);
             }
             catch (Exception ex)
             {
@@ -576,14 +576,14 @@ namespace MeldaRen.Core.Data
             int memberBookingsCount = -1;
             object oMemberBookingsCount = null;
 
-            string sSq = "SELECT [dbo].GCUDF_GetMemberBookingsCount(@MemberID, @FromDateTime, @ToDateTime)";
+            string sql = "SELECT [dbo].GCUDF_GetMemberBookingsCount(@MemberID, @FromDateTime, @ToDateTime)";
             SetInputParameter("@MemberID", SqlDbType.Int, memberID);
             SetInputParameter("@FromDateTime", SqlDbType.DateTime, fromDateTime);
             SetInputParameter("@ToDateTime", SqlDbType.DateTime, toDateTime);
 
             try
             {
-                oMemberBookingsCount = ExecuteScalar(sSq, CommandType.Text);
+                oMemberBookingsCount = ExecuteScalar(sql, CommandType.Text);
             }
             catch (Exception ex)
             {
@@ -617,7 +617,7 @@ namespace MeldaRen.Core.Data
             int memberActivityBookingsCount = -1;
             object oMemberActivityBookingsCount = null;
 
-            string sSq = "SELECT [dbo].GCUDF_GetMemberActivityBookingsCount(@MemberID, @ActivityID, @FromDateTime, @ToDateTime)";
+            string sql = "SELECT [dbo].GCUDF_GetMemberActivityBookingsCount(@MemberID, @ActivityID, @FromDateTime, @ToDateTime)";
             SetInputParameter("@MemberID", SqlDbType.Int, memberID);
             SetInputParameter("@ActivityID", SqlDbType.NVarChar, 15, activityID);
             SetInputParameter("@FromDateTime", SqlDbType.DateTime, fromDateTime);
@@ -625,7 +625,7 @@ namespace MeldaRen.Core.Data
 
             try
             {
-                oMemberActivityBookingsCount = ExecuteScalar(sSq, CommandType.Text);
+                oMemberActivityBookingsCount = ExecuteScalar(sql, CommandType.Text);
             }
             catch (Exception ex)
             {
@@ -1698,9 +1698,9 @@ namespace MeldaRen.Core.Data
             
             SetInputParameter("@endDateTime", SqlDbType.DateTime, endDateTime);
 
-            string sSq = "SELECT [dbo].[GCUDF_IsActivityBookingAvailable](@productIds,@startDatetime,@endDateTime)";
+            string sql = "SELECT [dbo].[GCUDF_IsActivityBookingAvailable](@productIds,@startDatetime,@endDateTime)";
 
-            object iResult = ExecuteScalar(sSq, CommandType.Text);
+            object iResult = ExecuteScalar(sql, CommandType.Text);
 
             // Only an exact 1 means available. DBNull, null, 0 or any other number all give false.
             if (iResult is DBNull)
@@ -1739,9 +1739,9 @@ namespace MeldaRen.Core.Data
 
             SetInputParameter("@PartySize",SqlDbType.Int, partySize);
 
-            string sSq = "SELECT [dbo].[GCUDF_IsPartyBookingAvailable](@productIds,@startDatetime,@endDateTime,@PartySize)";
+            string sql = "SELECT [dbo].[GCUDF_IsPartyBookingAvailable](@productIds,@startDatetime,@endDateTime,@PartySize)";
 
-            object iResult = ExecuteScalar(sSq, CommandType.Text);
+            object iResult = ExecuteScalar(sql, CommandType.Text);
 
             if (iResult is DBNull)
             {

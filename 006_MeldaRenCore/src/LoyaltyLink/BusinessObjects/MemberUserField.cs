@@ -504,10 +504,10 @@ namespace MeldaRen.Core.LoyaltyLink.BusinessObjects
                     }
                     else
                     {
-                        decimal test;
+                        decimal parsedValue;
                         // With a culture set, NumberStyles.Currency is used and no upper bound is
                         // applied.
-                        bool success = Decimal.TryParse(value, NumberStyles.Currency, this.BaseCultureInfo, out test);
+                        bool success = Decimal.TryParse(value, NumberStyles.Currency, this.BaseCultureInfo, out parsedValue);
                         if (!success)
                             throw new ArgumentException("Value specified [" + value + "] is not valid currency value.");
                     }
