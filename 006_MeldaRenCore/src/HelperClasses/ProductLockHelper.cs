@@ -86,7 +86,7 @@ namespace MeldaRen.Core.HelperClasses
 		{
 			// Pads the member id to 15 characters with the bar and part of a new GUID; a member id
 			// longer than 14 characters makes Substring throw.
-			return string.Format(@"{0}|{1}", memberId, Guid.NewGuid().ToString().Substring(0,14 - memberId.Length)).ToString();
+			return string.Format(@"{0}|{1}", memberId, Guid.NewGuid().ToString().Substring(0,14 - memberId.Length));
 		}
 		#endregion
 

@@ -249,7 +249,7 @@ namespace MeldaRen.Core.HelperClasses
             //
             // Now grant the users rights to save files there
             //
-            SelectQuery sq = new SelectQuery("Win32_Group", "Domain='" + Environment.UserDomainName.ToString() + "'");
+            SelectQuery sq = new SelectQuery("Win32_Group", "Domain='" + Environment.UserDomainName + "'");
 
             try
             {
