@@ -38,8 +38,8 @@ namespace MeldaRen.Core.Data
             db.AddJobCrieteria(runId, "PriceLevels", DateTime.Now, string.Empty, sitegroups);
             // Dates are inserted without escaping because they come from DateTime formatting, not
             // from caller text.
-            string jobDate1 = jobDate.ToString("yyyy-MM-dd HH:mm:ss");
-            string jobSelectedEndDateTime1 = jobSelectedEndDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+            string jobDateText = jobDate.ToString("yyyy-MM-dd HH:mm:ss");
+            string jobSelectedEndDateTimeText = jobSelectedEndDateTime.ToString("yyyy-MM-dd HH:mm:ss");
             AppSettingsReader reader = new AppSettingsReader();
             string dbName = (string)reader.GetValue("databasename", typeof(string));
             // A null PriceLevelIds throws here. An empty string splits into one empty element,
@@ -64,7 +64,7 @@ namespace MeldaRen.Core.Data
                 {
                     strIds = strIds == "" ? PriceLevelIdsArray[b] : strIds + "," + PriceLevelIdsArray[b];
                 }
-                sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartPriceLevelsArchiving] '" + jobDate1 + "'," + runId + ",'" + jobSelectedEndDateTime1 + "','" + EscapeSqlLiteral(sitegroups) + "','" + EscapeSqlLiteral(strIds) + "'";
+                sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartPriceLevelsArchiving] '" + jobDateText + "'," + runId + ",'" + jobSelectedEndDateTimeText + "','" + EscapeSqlLiteral(sitegroups) + "','" + EscapeSqlLiteral(strIds) + "'";
                 sqlAgentJob.CreateJobStep(job, sql, "ArchivePriceLevelsStep" + a);
                 // Reset so the next batch starts empty instead of carrying the previous ids.
                 strIds = string.Empty;
@@ -79,7 +79,7 @@ namespace MeldaRen.Core.Data
             // was empty. This keeps the procedure from being called with no ids.
             if (strIds != string.Empty)
             {
-                sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartPriceLevelsArchiving] '" + jobDate1 + "'," + runId + ",'" + jobSelectedEndDateTime1 + "','" + EscapeSqlLiteral(sitegroups) + "','" + EscapeSqlLiteral(strIds) + "'";
+                sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartPriceLevelsArchiving] '" + jobDateText + "'," + runId + ",'" + jobSelectedEndDateTimeText + "','" + EscapeSqlLiteral(sitegroups) + "','" + EscapeSqlLiteral(strIds) + "'";
                 // The remainder step is numbered noOfQuestionPulls so it continues the batch
                 // sequence. With 250 ids the steps are 0, 1 and 2.
                 sqlAgentJob.CreateJobStep(job, sql, "ArchivePriceLevelsStep" + noOfQuestionPulls);
@@ -97,10 +97,10 @@ namespace MeldaRen.Core.Data
             db.AddJobCrieteria(runId, "Products", DateTime.Now, string.Empty, sitegroups);
             // jobDate is an object, so it must be convertible by Convert.ToDateTime or this throws
             // before any step is added. runTime and olderthen are not used.
-            string jobDate1 = Convert.ToDateTime(jobDate).ToString("yyyy-MM-dd HH:mm:ss");
+            string jobDateText = Convert.ToDateTime(jobDate).ToString("yyyy-MM-dd HH:mm:ss");
             AppSettingsReader reader = new AppSettingsReader();
             string dbName = (string)reader.GetValue("databasename", typeof(string));
-            string jobSelectedEndDateTime1 = jobSelectedEndDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+            string jobSelectedEndDateTimeText = jobSelectedEndDateTime.ToString("yyyy-MM-dd HH:mm:ss");
             // A null ProductIds throws here. An empty string produces no step.
             string[] ProductIdArray = ProductIds.Split(',');
             int noOfProductPulls = ProductIdArray.Length / 100;
@@ -123,7 +123,7 @@ namespace MeldaRen.Core.Data
                     
                     strIds = strIds == "" ? ProductIdArray[b] : strIds + "," + ProductIdArray[b];
                 }
-                sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartProductsArchiving] '" + jobDate1 + "'," + runId + ",'" + jobSelectedEndDateTime1 + "','" + EscapeSqlLiteral(sitegroups) + "','" + EscapeSqlLiteral(strIds) + "'";
+                sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartProductsArchiving] '" + jobDateText + "'," + runId + ",'" + jobSelectedEndDateTimeText + "','" + EscapeSqlLiteral(sitegroups) + "','" + EscapeSqlLiteral(strIds) + "'";
                 sqlAgentJob.CreateJobStep(job, sql, "ProductsArchivingStep" + a);
                 // Cleared so each step carries only its own 100 ids.
                 strIds = string.Empty;
@@ -134,7 +134,7 @@ namespace MeldaRen.Core.Data
             }
             if (strIds != string.Empty)
             {
-                sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartProductsArchiving] '" + jobDate1 + "'," + runId + ",'" + jobSelectedEndDateTime1 + "','" + EscapeSqlLiteral(sitegroups) + "','" + EscapeSqlLiteral(strIds) + "'";
+                sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartProductsArchiving] '" + jobDateText + "'," + runId + ",'" + jobSelectedEndDateTimeText + "','" + EscapeSqlLiteral(sitegroups) + "','" + EscapeSqlLiteral(strIds) + "'";
                 // Numbered after the last full batch. With 100 ids there is no remainder and only
                 // step 0 exists.
                 sqlAgentJob.CreateJobStep(job, sql, "ProductsArchivingStep" + noOfProductPulls);
@@ -151,8 +151,8 @@ namespace MeldaRen.Core.Data
             // a final step.
             db.AddJobCrieteria(runId, "SubscriptionTypes", DateTime.Now, string.Empty, sitegroups);
             // jobDate must convert with Convert.ToDateTime. runTime and olderthen are not used.
-            string jobDate1 = Convert.ToDateTime(jobDate).ToString("yyyy-MM-dd HH:mm:ss");
-            string jobSelectedEndDateTime1 = jobSelectedEndDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+            string jobDateText = Convert.ToDateTime(jobDate).ToString("yyyy-MM-dd HH:mm:ss");
+            string jobSelectedEndDateTimeText = jobSelectedEndDateTime.ToString("yyyy-MM-dd HH:mm:ss");
             AppSettingsReader reader = new AppSettingsReader();
             string dbName = (string)reader.GetValue("databasename", typeof(string));
             string[] SubscriptionTypeIDsArray = SubscriptionTypeIDs.Split(',');
@@ -175,7 +175,7 @@ namespace MeldaRen.Core.Data
 
                     strIds = strIds == "" ? SubscriptionTypeIDsArray[b] : strIds + "," + SubscriptionTypeIDsArray[b];
                 }
-                sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartSubscriptionTypeArchiving] '" + jobDate1 + "'," + runId + ",'" + jobSelectedEndDateTime1 + "','" + EscapeSqlLiteral(sitegroups) + "','" + EscapeSqlLiteral(strIds) + "'";
+                sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartSubscriptionTypeArchiving] '" + jobDateText + "'," + runId + ",'" + jobSelectedEndDateTimeText + "','" + EscapeSqlLiteral(sitegroups) + "','" + EscapeSqlLiteral(strIds) + "'";
                 sqlAgentJob.CreateJobStep(job, sql, "SubscriptionTypesArchivingStep" + a);
                 // Cleared so the next batch does not include the previous ids.
                 strIds = string.Empty;
@@ -186,7 +186,7 @@ namespace MeldaRen.Core.Data
             }
             if (strIds != string.Empty)
             {
-                sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartSubscriptionTypeArchiving] '" + jobDate1 + "'," + runId + ",'" + jobSelectedEndDateTime1 + "','" + EscapeSqlLiteral(sitegroups) + "','" + EscapeSqlLiteral(strIds) + "'";
+                sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartSubscriptionTypeArchiving] '" + jobDateText + "'," + runId + ",'" + jobSelectedEndDateTimeText + "','" + EscapeSqlLiteral(sitegroups) + "','" + EscapeSqlLiteral(strIds) + "'";
                 // Numbered noOfPulls so the remainder step follows the full-batch steps in name
                 // order.
                 sqlAgentJob.CreateJobStep(job, sql, "SubscriptionTypesArchivingStep" + noOfPulls);
@@ -202,11 +202,11 @@ namespace MeldaRen.Core.Data
             // The history row records sitesDesc, while the step uses sites. Pictures take no age
             // cutoff, so the current time is recorded.
             db.AddJobCrieteria(runId, "Pictures", DateTime.Now, string.Empty, sitesDesc);
-            string jobDate1 = Convert.ToDateTime(jobDate).ToString("yyyy-MM-dd HH:mm:ss");
-            string jobSelectedEndDateTime1 = jobSelectedEndDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+            string jobDateText = Convert.ToDateTime(jobDate).ToString("yyyy-MM-dd HH:mm:ss");
+            string jobSelectedEndDateTimeText = jobSelectedEndDateTime.ToString("yyyy-MM-dd HH:mm:ss");
             AppSettingsReader reader = new AppSettingsReader();
             string dbName = (string)reader.GetValue("databasename", typeof(string));
-            string sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartPictureArchiving] '" + jobDate1 + "'," + runId + ",'" + jobSelectedEndDateTime1 + "','" + EscapeSqlLiteral(sites) + "'";
+            string sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartPictureArchiving] '" + jobDateText + "'," + runId + ",'" + jobSelectedEndDateTimeText + "','" + EscapeSqlLiteral(sites) + "'";
             SQLDBAgentJobs sqlAgentJob = new SQLDBAgentJobs();
             // One step per call. Calling twice with the same sites text gives two steps with the
             // same name.
@@ -222,14 +222,14 @@ namespace MeldaRen.Core.Data
             // Records olderthan as the criteria date, unlike the id-batched methods, which record
             // the current time.
             db.AddJobCrieteria(runId, "Bookings", olderthan, string.Empty, sitesDesc);
-            string olderthan1 = olderthan.ToString("yyyy-MM-dd HH:mm:ss");
-            string jobDate1 = Convert.ToDateTime(jobDate).ToString("yyyy-MM-dd HH:mm:ss");
-            string jobSelectedEndDateTime1 = jobSelectedEndDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+            string olderThanText = olderthan.ToString("yyyy-MM-dd HH:mm:ss");
+            string jobDateText = Convert.ToDateTime(jobDate).ToString("yyyy-MM-dd HH:mm:ss");
+            string jobSelectedEndDateTimeText = jobSelectedEndDateTime.ToString("yyyy-MM-dd HH:mm:ss");
             AppSettingsReader reader = new AppSettingsReader();
             string dbName = (string)reader.GetValue("databasename", typeof(string));
             // Parameter order is olderthan, jobDate, runId, end time, sites. It must match the
             // procedure's positional parameters.
-            string sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartBookingArchiving] '" + olderthan1 + "','" + jobDate1 + "'," + runId + ",'" + jobSelectedEndDateTime1 + "','" + EscapeSqlLiteral(sites) + "'";
+            string sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartBookingArchiving] '" + olderThanText + "','" + jobDateText + "'," + runId + ",'" + jobSelectedEndDateTimeText + "','" + EscapeSqlLiteral(sites) + "'";
             SQLDBAgentJobs sqlAgentJob = new SQLDBAgentJobs();
             sqlAgentJob.CreateJobStep(job, sql, "ArchiveBookingStepFor" + sites);
         }
@@ -242,14 +242,14 @@ namespace MeldaRen.Core.Data
             DBArchiveJobHistory db = new DBArchiveJobHistory();
             // Records the age cutoff, not the current time, in the job history.
             db.AddJobCrieteria(runId, "Attendance", olderthan, string.Empty, sitesDesc);
-            string olderthan1 = olderthan.ToString("yyyy-MM-dd HH:mm:ss");
-            string jobDate1 = Convert.ToDateTime(jobDate).ToString("yyyy-MM-dd HH:mm:ss");
-            string jobSelectedEndDateTime1 = jobSelectedEndDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+            string olderThanText = olderthan.ToString("yyyy-MM-dd HH:mm:ss");
+            string jobDateText = Convert.ToDateTime(jobDate).ToString("yyyy-MM-dd HH:mm:ss");
+            string jobSelectedEndDateTimeText = jobSelectedEndDateTime.ToString("yyyy-MM-dd HH:mm:ss");
             AppSettingsReader reader = new AppSettingsReader();
             string dbName = (string)reader.GetValue("databasename", typeof(string));
             // Parameter order is the same as for bookings: cutoff, job date, run id, end time,
             // sites.
-            string sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartAttendanceArchiving] '" + olderthan1 + "','" + jobDate1 + "'," + runId + ",'" + jobSelectedEndDateTime1 + "','" + EscapeSqlLiteral(sites) + "'";
+            string sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartAttendanceArchiving] '" + olderThanText + "','" + jobDateText + "'," + runId + ",'" + jobSelectedEndDateTimeText + "','" + EscapeSqlLiteral(sites) + "'";
             SQLDBAgentJobs sqlAgentJob = new SQLDBAgentJobs();
             sqlAgentJob.CreateJobStep(job, sql, "ArchiveAttendanceStepFor" + sites);
         }
@@ -263,12 +263,12 @@ namespace MeldaRen.Core.Data
             // The history category is "EventLog", singular. Keep it matching whatever reads the
             // history rows.
             db.AddJobCrieteria(runId, "EventLog", olderthen, string.Empty, sitesDesc);
-            string olderthen1 = olderthen.ToString("yyyy-MM-dd HH:mm:ss");
-            string jobDate1 = Convert.ToDateTime(jobDate).ToString("yyyy-MM-dd HH:mm:ss");
-            string jobSelectedEndDateTime1 = jobSelectedEndDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+            string olderThanText = olderthen.ToString("yyyy-MM-dd HH:mm:ss");
+            string jobDateText = Convert.ToDateTime(jobDate).ToString("yyyy-MM-dd HH:mm:ss");
+            string jobSelectedEndDateTimeText = jobSelectedEndDateTime.ToString("yyyy-MM-dd HH:mm:ss");
             AppSettingsReader reader = new AppSettingsReader();
             string dbName = (string)reader.GetValue("databasename", typeof(string));
-            string sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartEventLogArchiving] '" + olderthen1 + "','" + jobDate1 + "'," + runId + ",'" + jobSelectedEndDateTime1 + "','" + EscapeSqlLiteral(sites) + "'";
+            string sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartEventLogArchiving] '" + olderThanText + "','" + jobDateText + "'," + runId + ",'" + jobSelectedEndDateTimeText + "','" + EscapeSqlLiteral(sites) + "'";
             SQLDBAgentJobs sqlAgentJob = new SQLDBAgentJobs();
             sqlAgentJob.CreateJobStep(job, sql, "ArchiveEventLogStepFor" + sites);
         }
@@ -281,12 +281,12 @@ namespace MeldaRen.Core.Data
             DBArchiveJobHistory db = new DBArchiveJobHistory();
             // Records the cutoff under "Questionnaires" for this run.
             db.AddJobCrieteria(runId, "Questionnaires", olderthen, string.Empty, sitesDesc);
-            string olderthen1 = olderthen.ToString("yyyy-MM-dd HH:mm:ss");
-            string jobDate1 = Convert.ToDateTime(jobDate).ToString("yyyy-MM-dd HH:mm:ss");
-            string jobSelectedEndDateTime1 = jobSelectedEndDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+            string olderThanText = olderthen.ToString("yyyy-MM-dd HH:mm:ss");
+            string jobDateText = Convert.ToDateTime(jobDate).ToString("yyyy-MM-dd HH:mm:ss");
+            string jobSelectedEndDateTimeText = jobSelectedEndDateTime.ToString("yyyy-MM-dd HH:mm:ss");
             AppSettingsReader reader = new AppSettingsReader();
             string dbName = (string)reader.GetValue("databasename", typeof(string));
-            string sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartQuestionnairesArchiving] '" + olderthen1 + "','" + jobDate1 + "'," + runId + ",'" + jobSelectedEndDateTime1 + "','" + EscapeSqlLiteral(sites) + "'";
+            string sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartQuestionnairesArchiving] '" + olderThanText + "','" + jobDateText + "'," + runId + ",'" + jobSelectedEndDateTimeText + "','" + EscapeSqlLiteral(sites) + "'";
             SQLDBAgentJobs sqlAgentJob = new SQLDBAgentJobs();
             sqlAgentJob.CreateJobStep(job, sql, "ArchiveQuestionnairesStepFor" + sites);
         }
@@ -299,12 +299,12 @@ namespace MeldaRen.Core.Data
             DBArchiveJobHistory db = new DBArchiveJobHistory();
             // Sales are recorded under the category "SalesInvoice", not "Sales".
             db.AddJobCrieteria(runId, "SalesInvoice", olderthen, string.Empty, sitesDesc);
-            string olderthen1 = olderthen.ToString("yyyy-MM-dd HH:mm:ss");
-            string jobDate1 = Convert.ToDateTime(jobDate).ToString("yyyy-MM-dd HH:mm:ss");
-            string jobSelectedEndDateTime1 = jobSelectedEndDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+            string olderThanText = olderthen.ToString("yyyy-MM-dd HH:mm:ss");
+            string jobDateText = Convert.ToDateTime(jobDate).ToString("yyyy-MM-dd HH:mm:ss");
+            string jobSelectedEndDateTimeText = jobSelectedEndDateTime.ToString("yyyy-MM-dd HH:mm:ss");
             AppSettingsReader reader = new AppSettingsReader();
             string dbName = (string)reader.GetValue("databasename", typeof(string));
-            string sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartSalesArchiving] '" + olderthen1 + "','" + jobDate1 + "'," + runId + ",'" + jobSelectedEndDateTime1 + "','" + EscapeSqlLiteral(sites) + "'";
+            string sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartSalesArchiving] '" + olderThanText + "','" + jobDateText + "'," + runId + ",'" + jobSelectedEndDateTimeText + "','" + EscapeSqlLiteral(sites) + "'";
             SQLDBAgentJobs sqlAgentJob = new SQLDBAgentJobs();
             sqlAgentJob.CreateJobStep(job, sql, "ArchiveSalesStepFor" + sites);
         }
@@ -318,12 +318,12 @@ namespace MeldaRen.Core.Data
             // Communications are recorded under "Communications", but the step calls the
             // correspondence procedure.
             db.AddJobCrieteria(runId, "Communications", olderthen, string.Empty, sitesDesc);
-            string olderthen1 = olderthen.ToString("yyyy-MM-dd HH:mm:ss");
-            string jobDate1 = Convert.ToDateTime(jobDate).ToString("yyyy-MM-dd HH:mm:ss");
-            string jobSelectedEndDateTime1 = jobSelectedEndDateTime.ToString("yyyy-MM-dd HH:mm:ss");
+            string olderThanText = olderthen.ToString("yyyy-MM-dd HH:mm:ss");
+            string jobDateText = Convert.ToDateTime(jobDate).ToString("yyyy-MM-dd HH:mm:ss");
+            string jobSelectedEndDateTimeText = jobSelectedEndDateTime.ToString("yyyy-MM-dd HH:mm:ss");
             AppSettingsReader reader = new AppSettingsReader();
             string dbName = (string)reader.GetValue("databasename", typeof(string));
-            string sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartCorrespondenceArchiving] '" + olderthen1 + "','" + jobDate1 + "'," + runId + ",'" + jobSelectedEndDateTime1 + "','" + EscapeSqlLiteral(sites) + "'";
+            string sql = "Use " + QuoteDatabaseName(dbName + "_" + DBArchive.DatabasePrefix.Members.ToString()) + " EXECUTE [MC_StartCorrespondenceArchiving] '" + olderThanText + "','" + jobDateText + "'," + runId + ",'" + jobSelectedEndDateTimeText + "','" + EscapeSqlLiteral(sites) + "'";
             SQLDBAgentJobs sqlAgentJob = new SQLDBAgentJobs();
             sqlAgentJob.CreateJobStep(job, sql, "ArchiveCommunicationStepFor" + sites);
         }
