@@ -25,15 +25,15 @@ namespace MeldaRen.Core.HelperClasses
         public List<ArchiveUser> GetAllArchiveUsers()
         {
             DataTable dt = new User().GetAllArchiveJobUsers();
-            List<ArchiveUser> lstAuser = new List<ArchiveUser>();
+            List<ArchiveUser> archiveUsers = new List<ArchiveUser>();
             foreach (DataRow dr in dt.Rows)
             {
                 ArchiveUser au = new ArchiveUser();
                 // ToString turns a DBNull value into an empty string rather than throwing.
                 au.UserId = dr.ItemArray[0].ToString();
-                lstAuser.Add(au);
+                archiveUsers.Add(au);
             }
-            return lstAuser;
+            return archiveUsers;
         }
     }
 }
