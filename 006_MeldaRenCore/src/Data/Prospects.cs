@@ -43,14 +43,14 @@ namespace MeldaRen.Core.Data
 
             ResetParameters();
             SetInputParameter("@MemberID", SqlDbType.Int, memberId);
-            System.Data.DataTable dtTableResult = ExecuteDataTable("GCUSP_GetProspectSourceAndSubSource",
+            System.Data.DataTable sourceTable = ExecuteDataTable("GCUSP_GetProspectSourceAndSubSource",
                                                                              CommandType.StoredProcedure);
-            if (dtTableResult != null && dtTableResult.Rows.Count > 0)
+            if (sourceTable != null && sourceTable.Rows.Count > 0)
             {
-                subSourceId = Convert.ToString(dtTableResult.Rows[0]["SubSourceID"]);
-                source = Convert.ToString(dtTableResult.Rows[0]["SourceDescription"]);
-                subSource = Convert.ToString(dtTableResult.Rows[0]["SubSourceDescription"]);
-                sourceId = Convert.ToString(dtTableResult.Rows[0]["SourceID"]);
+                subSourceId = Convert.ToString(sourceTable.Rows[0]["SubSourceID"]);
+                source = Convert.ToString(sourceTable.Rows[0]["SourceDescription"]);
+                subSource = Convert.ToString(sourceTable.Rows[0]["SubSourceDescription"]);
+                sourceId = Convert.ToString(sourceTable.Rows[0]["SourceID"]);
             }
             return subSourceId;
         }
