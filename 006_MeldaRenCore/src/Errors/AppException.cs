@@ -1,80 +1,126 @@
 using System;
-using System.Data.SqlClient;
+using System.Diagnostics;
+using System.Configuration;
 
 namespace MeldaRen.Core.Errors
 {
     /// <summary>
-    /// Keeps only the SQL exception's message; the original SqlException is not kept as the inner
-    /// exception.
+    /// Every constructor writes straight to the Windows event log, so creating the exception logs
+    /// it even when it is never thrown.
     /// </summary>
-    public class SqlAppException : ApplicationException
+    public class AppException : ApplicationException
     {
-        public SqlAppException(SqlException exception):base(exception.Message)
-        {
-        }
-    }
-    
-    public class ErrorMessage
-    {
-		public ErrorMessage() { }
-		
-		/// <summary>
-		/// The code maps to an "Error" plus number property on ErrorMessages; if that property is
-		/// missing, the enum name UnknownError becomes the message.
-		/// </summary>
-		public ErrorMessage(CustomErrorMessages code, params object[] parameters)
-        {
-            Code = GetErrorNumber(code);
-            string formatMessage = GetFormatMessage(Code);
+        private const string EVENT_LOG_NAME = "Application";
+        private const string DEFAULT_SOURCE = "Meldaren.Core";
 
+        public AppException()
+        {
+            LogEvent("An unexpected error occurred.", GetSourceToLog());
+        }
+
+        public AppException(string message)
+            : base(message)
+        {
+            LogEvent(message, GetSourceToLog());
+        }
+
+        public AppException(string message, string source)
+            : base(message)
+        {
+            LogEvent(message, source);
+        }
+
+        public AppException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+            LogEvent(message, GetSourceToLog(), innerException);
+        }
+
+        public AppException(string message, string source, Exception innerException)
+            : base(message, innerException)
+        {
+            LogEvent(message, source, innerException);
+        }
+
+        private static void LogEvent(string message, string source)
+        {
+            LogEvent(message, source, EventLogEntryType.Error);
+        }
+
+        /// <summary>
+        /// Creating a new event source needs admin rights; the log it is put in is named after the
+        /// "databasename" app setting, not EVENT_LOG_NAME.
+        /// </summary>
+        private static void LogEvent(string message, string source, EventLogEntryType entryType)
+        {
             try
             {
-                // A template that does not fit the arguments gives a FormatException, in which
-                // case the raw template is used unformatted.
-                Message = parameters == null ? formatMessage : string.Format(formatMessage, parameters);
+                AppSettingsReader appSettings = new AppSettingsReader();
+                string databaseName = (string)appSettings.GetValue("databasename", typeof(String));
+
+                if (!EventLog.SourceExists(source))
+                {
+                    EventLog.CreateEventSource(source, databaseName);
+                }
+
+                EventLog.WriteEntry(source, message, entryType);
             }
-            catch (FormatException)
+            catch (Exception)
             {
-                Message = formatMessage; 
+                // We should never receive the error, but if we do
+                // swallow it just to stop the loadmanager crashing!
             }
         }
 
-        private string GetFormatMessage(int errorCode)
+        /// <summary>
+        /// The inner exception's message is added on a new line; its stack trace is not logged.
+        /// </summary>
+        private static void LogEvent(string message, string source, Exception innerException)
         {
-			string propertyName = ERROR_PREFIX + errorCode;
-			System.Reflection.PropertyInfo propertyInfo = typeof(ErrorMessages).GetProperty(propertyName);
+            if (innerException != null)
+            {
+                message += Environment.NewLine + innerException.Message;
+            }
 
-			if (propertyInfo != null) return (string)propertyInfo.GetValue(new ErrorMessages(), null);
-            else                      return CustomErrorMessages.UnknownError.ToString();
+            LogEvent(message, source);
+        }
+
+        public static void LogError(string message, string source)
+        {
+            LogEvent(message, source);
+        }
+
+        public static void LogError(string message)
+        {
+            LogEvent(message, GetSourceToLog());
+        }
+
+        public static void LogMessage(string message)
+        {
+            LogEvent(message, GetSourceToLog(), EventLogEntryType.Information);
+        }
+
+        public static void LogError(string message, string source, Exception innerException)
+        {
+            LogEvent(message, source, innerException);
+        }
+
+        public static void LogError(string message, Exception innerException)
+        {
+            LogEvent(message, GetSourceToLog(), innerException);
         }
 
         /// <summary>
-        /// Parsing the enum's own name back again just gives its numeric value.
+        /// The source is per database, e.g. databasename "Club1" gives "Meldaren.Core_Club1"; a
+        /// missing setting throws here, outside the swallowing catch.
         /// </summary>
-        private int GetErrorNumber(CustomErrorMessages code)
+        private static string GetSourceToLog()
         {
-            return (int) Enum.Parse(typeof (CustomErrorMessages), code.ToString());
+            AppSettingsReader appSettings = new AppSettingsReader();
+            string databaseName = (string)appSettings.GetValue("databasename", typeof(String));
+            string source = "Meldaren.Core_" + databaseName;
+
+            return source;
         }
-
-        /// <summary>
-        /// Gives "code : message", e.g. "42 : Not found"; the placeholders are out of order on
-        /// purpose so the separator sits in the middle.
-        /// </summary>
-        public override string ToString()
-        {
-            return string.Format("{0} {2} {1}",
-                Code, Message, MESSAGE_SEPERATOR);
-        }
-
-        public const char MESSAGE_SEPERATOR = ':';
-		public const string ERROR_PREFIX = "Error";
-
-		public const string BankAccountAddedMessage = "{0} : Bank account details for Member ID {1} added successfully." +
-										"Sort Code: {2} , Account: {3}";
-        public const string BankAccDetailsAdded = "Bank account details added";
-
-        public int Code { get; set; }
-        public string Message { get; set; }
-
     }
 }
