@@ -4,7 +4,7 @@
 set -eo pipefail
 cd "$(dirname "$0")"
 dotnet build LeisureSuite.slnx -nologo -v q -clp:ErrorsOnly
-cd 010_AccessControlTests/bin/Debug
+cd AccessControl.Tests/bin/Debug
 set +e
 out=$(MONO_IOMAP=all mono AccessControl.Tests.exe --no-progress 2>&1)
 code=$?

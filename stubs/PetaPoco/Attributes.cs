@@ -1,5 +1,5 @@
 // Stand-in for the mapping attributes of the PetaPoco micro-ORM, which no package registry here serves.
-// Only those 014_MeldarenCommonLogging and 018_MeldarenLeisureSecurityEntities put on their classes;
+// Only those Meldaren.Common.Logging and Meldaren.Leisure.Security.Entities put on their classes;
 // Database (Database.cs) reads them to map classes to tables and properties to columns.
 using System;
 

@@ -1,5 +1,5 @@
 // Stand-in for the Database class of the PetaPoco micro-ORM, which no package registry here serves.
-// Only the members 014_MeldarenCommonLogging calls, doing the work over ADO.NET (DbProviderFactories):
+// Only the members Meldaren.Common.Logging calls, doing the work over ADO.NET (DbProviderFactories):
 // SQL with @name or @0 placeholders filled from the arguments, queries whose columns fill the mapped
 // properties (or a dynamic row), Save as insert or update by primary key, and the shared connection.
 using System;

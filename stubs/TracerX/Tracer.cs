@@ -1,5 +1,5 @@
 // Stand-in for the TracerX logging library, which no package registry here serves.
-// Only what 004_DatabaseManager calls: Tracer.Log with Error, Info, Verbose and VerboseFormat,
+// Only what DatabaseManager calls: Tracer.Log with Error, Info, Verbose and VerboseFormat,
 // written to System.Diagnostics.Trace (so a trace listener in the config decides where it goes).
 using System;
 using System.Diagnostics;
