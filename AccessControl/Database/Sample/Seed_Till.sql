@@ -1,7 +1,7 @@
 -- SAMPLE till layouts (001 Till/*), after Seed.sql: the site groups the Till/siteGroups route names (ALL: sites HO
 -- and 1, COMBI: site 1, OTHER: HO), item types, and a desktop till of each till type with a few items
 -- (MonitorBase: the configuration layout GET Till/TillDetail/device/... reads), and the setting that lists the
--- item type AttendanceGlobal (ClassAttendanceWidget/InvokeAttendance: without "true" Till/tillItemTypes leaves it
+-- item type AttendanceGlobal (ClassAttendanceWidget/InvokeAttendance: only "false" makes Till/tillItemTypes leave it
 -- out). IDs 2000-2099; running it again puts them back as they were.
 INSERT IGNORE INTO AppConfiguration (ApplicationID, Category) VALUES ('Access', 'ClassAttendanceWidget');
 DELETE p FROM AppConfigProperty p JOIN AppConfiguration a ON a.AreaID = p.AreaID
