@@ -86,13 +86,9 @@ namespace MeldaRen.Core.Buisness
 
         private MeldaRen.Core.Data.ActivityGroups GetConcreteActivityGroupsData()
         {
-            var data = GetActivityGroupsData() as MeldaRen.Core.Data.ActivityGroups;
-            if (data != null)
-                return data;
-            if (_serverName == null)
-                return new MeldaRen.Core.Data.ActivityGroups();
-            return new MeldaRen.Core.Data.ActivityGroups(_dbName, _serverName, _userId, _password,
-                                                         _useTrustedSecurity, _applicationName);
+            // Only the injecting constructor gives a data object of another type, and it leaves
+            // _serverName null, so in its place the parameterless concrete one is built.
+            return GetActivityGroupsData() as MeldaRen.Core.Data.ActivityGroups ?? new MeldaRen.Core.Data.ActivityGroups();
         }
 
         /// <summary>
