@@ -620,12 +620,7 @@ namespace MeldaRen.Core.Buisness
                         && e.ProductId.ToLower() == currentProductId.ToLower()).FirstOrDefault();
                     if (salesInvoiceIdEntity != null && salesInvoiceIdEntity.SalesInvoiceId > 0)
                     {
-                        if (salesInvoiceIdEntity.ProductCounter == currentProductCounter 
-                            && salesInvoiceIdEntity.Quantity == currentProductQuantity
-                            && salesInvoiceIdEntity.ProductId.ToLower() == currentProductId.ToLower())
-                        {
-                            returnBool = false;
-                        }
+                        returnBool = false;
                     }
                 }
 
