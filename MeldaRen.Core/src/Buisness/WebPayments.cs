@@ -400,15 +400,7 @@ namespace MeldaRen.Core.Buisness
                     #endregion
 
                     // revert sessionid
-                    foreach (int webPaymentSalesID in newSalesReceiptIDs.Keys)
-                    {
-                        // Lines moved to top-up sessions are given the caller's session ID back
-                        // before commit. The comparison ignores case.
-                        if (sessionID.ToUpper() != newSalesReceiptIDs[webPaymentSalesID].SessionID.ToUpper())
-                        {
-                            _dataWebPayment.RevertSessionId(sessionID, newSalesReceiptIDs[webPaymentSalesID][0].SessionID);
-                        }
-                    }
+                    RevertSplitSessions(_dataWebPayment, sessionID, newSalesReceiptIDs);
 
                     // The audit entries below are written only after commit, so a rolled-back
                     // payment never leaves a log entry.
@@ -538,6 +530,10 @@ namespace MeldaRen.Core.Buisness
             return false;
         }
 
+        /// <summary>
+        /// Lines moved to top-up sessions are given the caller's session ID back. The comparison
+        /// ignores case.
+        /// </summary>
         private void RevertSplitSessions(MeldaRen.Core.Data.WebPayments dataWebPayment, string sessionID, Dictionary<int, WebPayments> newSalesReceiptIDs)
         {
             foreach (WebPayments split in newSalesReceiptIDs.Values)
