@@ -110,15 +110,14 @@ namespace AccessControl.Helpers
         }
 
         /// <summary>
-        /// Always returns true; the manager's result is stored on a local response that is never
-        /// returned.
+        /// Returns the manager's result.
         /// </summary>
         public bool Delete(int tillId, string siteId, int pcId, string userId)
         {
             TillResponse response = new TillResponse();
             TillManager objTillManager = new TillManager(GetDatabaseContext(), this.AppId);
             response.IsSuccess = objTillManager.Delete(tillId, siteId, pcId, userId);
-            return true;
+            return response.IsSuccess;
         }
 
        
