@@ -106,8 +106,8 @@ namespace MeldaRen.Core.Buisness.MemberLink
                 return false;
             }
 
-            // Loads the link, marks it as Linked, and saves it under this member's ID.
-            var link = new MemberLink(linkIdToAccept, true);
+            // Takes the stored link, marks it as Linked, and saves it under this member's ID.
+            var link = RelatedLinks.Find(related => related.LinkID.Equals(linkIdToAccept, System.StringComparison.InvariantCultureIgnoreCase));
             link.LinkStatus = Constants.MemberLink.LinkStatus.Linked;
             return link.Update(ID);
         }
