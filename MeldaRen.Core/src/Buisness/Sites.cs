@@ -20,8 +20,7 @@ namespace MeldaRen.Core.Buisness
 		private string _applicationName;
 
 		/// <summary>
-		/// The connection values are only stored here and exposed through DbName and ServerName;
-		/// the query methods below do not pass them on.
+		/// The query methods below run against the server and database given here.
 		/// </summary>
 		public Sites(string dbName, string serverName, string userId, string password, bool useTrustedSecurity, string applicationName)
 		{
@@ -56,37 +55,46 @@ namespace MeldaRen.Core.Buisness
 			}
 		}
 
+		/// <summary>
+		/// A null _serverName, as after the parameterless constructor, selects the default connection.
+		/// </summary>
+		private Data.Sites GetSitesData()
+		{
+			return _serverName == null ? new Data.Sites()
+				: new Data.Sites(_dbName, _serverName, _userId, _password, _useTrustedSecurity, _applicationName);
+		}
+
 		public Dictionary<string, string> GetBookingSheets(string siteId)
 		{
-			Data.Sites _siteData = new Data.Sites();
+			Data.Sites _siteData = GetSitesData();
 
 			return _siteData.GetBookingSheets(siteId);
 		}
 
 		public Dictionary<string, string> GetAllSitesAndDescriptions()
 		{
-			Data.Sites _siteData = new Data.Sites();
+			Data.Sites _siteData = GetSitesData();
 
 			return _siteData.GetSitesAndDescriptions();
 		}
         
         public Dictionary<string, Core.Transport.ResultObjects.Descriptions> GetSitesDetails()
         {
-            Data.Sites _siteData = new Data.Sites();
+            Data.Sites _siteData = GetSitesData();
 
             return _siteData.GetSitesDetails();
         }
 
         public List<Business.Site> GetSitesBySiteGroupId(string siteGroupId)
         {
-            Data.Sites _siteData = new Data.Sites();
+            Data.Sites _siteData = GetSitesData();
 
             return _siteData.GetSitesBySiteGroupId(siteGroupId);
         }
 
         public System.DateTime GetLocalDateTimeForSite(string siteId)
         {
-            Data.Sites _siteData = new Data.Sites();
+            Data.Sites _siteData = GetSitesData();
             return _siteData.GetLocalDateTimeForSite(siteId);
         }
 
@@ -95,7 +103,7 @@ namespace MeldaRen.Core.Buisness
         /// </summary>
         public SiteDetails GetSiteByID(string siteId)
         {
-            Data.Sites _siteData = new Data.Sites();
+            Data.Sites _siteData = GetSitesData();
             System.Data.DataTable result = _siteData.GetSiteById(siteId);
             List<SiteDetails> obj = new List<SiteDetails>();
 
@@ -114,7 +122,7 @@ namespace MeldaRen.Core.Buisness
 
         public Dictionary<string, Transport.ResultObjects.Descriptions> GetValidListOfSites(string applicationId)
         {
-            Data.Sites _siteData = new Data.Sites();
+            Data.Sites _siteData = GetSitesData();
             return _siteData.GetValidSiteList(applicationId);
         }
 
@@ -126,7 +134,7 @@ namespace MeldaRen.Core.Buisness
         public List<Site> GetSiteGroupsBySiteId(string siteId)
         {
             List<Site> sites = null;
-            Data.Sites _sites = new Data.Sites();
+            Data.Sites _sites = GetSitesData();
 
             if (string.IsNullOrEmpty(siteId))
             {
@@ -187,21 +195,21 @@ namespace MeldaRen.Core.Buisness
 
         public List<SiteGroup> GetAllSiteGroups()
         {
-            Data.Sites _3ddSites = new Data.Sites();
+            Data.Sites _3ddSites = GetSitesData();
             return _3ddSites.GetAllSiteGroups();
         }
 
 
         public Dictionary<string, string> GetSitesAndDescriptions()
         {
-            Data.Sites _siteData = new Data.Sites();
+            Data.Sites _siteData = GetSitesData();
 
             return _siteData.GetSitesAndDescriptions();
         }
 
         public Dictionary<string, string> GetAllowedSites()
         {
-            Data.Sites _siteData = new Data.Sites();
+            Data.Sites _siteData = GetSitesData();
 
             return _siteData.GetAllowedSites();
         }
