@@ -817,8 +817,7 @@ namespace MeldaRen.Core.Data
 
                 SetInputParameter("@MemberId", SqlDbType.Int, memberId);
                 SetInputParameter("@ActionID", SqlDbType.Int, actionId);
-                // This sends @ActionID to the same procedure that the by-date removal uses.
-                returnValue = ExecuteNonQuery("GCUSP_RemoveMemberActionsByDate");
+                returnValue = ExecuteNonQuery("GCUSP_RemoveMemberActionsById");
             }
             catch (Exception ex)
             {
