@@ -684,10 +684,11 @@ namespace MeldaRen.Core.Data
                             {
                                 if (tempRemainingAmount > 0)
                                 {
-                                    // The invoice row is updated with its full total before it is
-                                    // known how much of this receipt reaches it. The last argument
-                                    // passes 0 rather than the member id.
-                                    UpdateSalesInvoiceDetails(sii.ID, saleStatus, externalAuditId, sii.Total, sii.PaymentMethodId, sii.Reference, 0);
+                                    // The invoice takes the paid status only when what is left of
+                                    // this receipt covers what it still owes; else it is part paid.
+                                    // The last argument passes 0 rather than the member id.
+                                    UpdateSalesInvoiceDetails(sii.ID, Math.Min(tempRemainingAmount, remainingAmount) >= si.RemainingTotalToPay ? saleStatus : SaleInvoice.StatusInd.Part_Paid,
+                                        externalAuditId, sii.Total, sii.PaymentMethodId, sii.Reference, 0);
 
                                     if (tempRemainingAmount < remainingAmount)
                                     {
