@@ -295,9 +295,9 @@ namespace MeldaRen.Core.HelperClasses
 
                 reader.Close();
              
-                // A past time falls back to midnight of today's local date, e.g. a 09:00 request
-                // made at 10:00 becomes 00:00 today.
-                if (jobDateTime.CompareTo(dbNow) < 0) jobDateTime = System.DateTime.Now.Date;
+                // A past time is moved up to the database's now, e.g. a 09:00 request made at 10:00
+                // becomes 10:00.
+                if (jobDateTime.CompareTo(dbNow) < 0) jobDateTime = dbNow;
 
                 return jobDateTime;
             }
