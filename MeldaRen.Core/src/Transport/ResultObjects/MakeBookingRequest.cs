@@ -69,8 +69,7 @@ namespace MeldaRen.Core.Transport.ResultObjects
             copy.LocationInd = this.LocationInd;
             copy.Location = this.Location;
             copy.AmountDifference = this.AmountDifference;
-            // The copy takes every field except IsBookOnly, so the copy falls back to its default
-            // value of false.
+            copy.IsBookOnly = this.IsBookOnly;
             copy.AddItemInBasket = this.AddItemInBasket;
 
             copy.DisplayName = this.DisplayName;
