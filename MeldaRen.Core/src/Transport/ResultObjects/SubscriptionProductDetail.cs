@@ -5,8 +5,7 @@ using System.Xml.Serialization;
 namespace MeldaRen.Core.Transport.ResultObjects
 {
     /// <summary>
-    /// ProductId can only be set through the constructor, so it stays fixed once the object is
-    /// made. Properties marked XmlIgnore are left out of XML serialization and come back empty or
+    /// Properties marked XmlIgnore are left out of XML serialization and come back empty or
     /// zero after a round trip.
     /// </summary>
     public class SubscriptionProductDetail
@@ -17,7 +16,7 @@ namespace MeldaRen.Core.Transport.ResultObjects
         public decimal DiscountToApply { get; set; }
         public int DiscountTypeInd { get; set; }
         public decimal OriginalProductPrice { get; set; }
-        public string ProductId { get; private set; }
+        public string ProductId { get; set; }
         [XmlIgnore]
         public string Description { get; set; }
         public decimal ProductRenewalPrice { get; set; }
@@ -33,6 +32,10 @@ namespace MeldaRen.Core.Transport.ResultObjects
         public decimal OriginalProductRenewalPrice { get; set; }
         [XmlIgnore]
         public decimal ProductPriceOnStartOfSub { get; set; }
+
+        public SubscriptionProductDetail()
+        {
+        }
 
         public SubscriptionProductDetail(string productId)
         {
