@@ -749,46 +749,54 @@ namespace ClientMugshot
             if (!_inTimerEvent)
             {
                 _inTimerEvent = true;
-                if (Clipboard.ContainsText())
+                // A clipboard held by another process makes these calls throw; the flag is
+                // cleared all the same, so later ticks still look.
+                try
                 {
-                    string sClip = Clipboard.GetText();
-                    if (sClip.StartsWith(MEMBER_PREFIX))
+                    if (Clipboard.ContainsText())
                     {
-                        try
+                        string sClip = Clipboard.GetText();
+                        if (sClip.StartsWith(MEMBER_PREFIX))
                         {
-                            // Overwrite the clipboard so the next tick, a second later, does not
-                            // match the prefix again and reopen the form for the same member.
-                            // SetText can throw while another process holds the clipboard. A
-                            // failure here is ignored so the member number is still read.
-                            Clipboard.SetText("MRM.Plus2");
-                        }
-                        catch
-                        { 
-                        }
+                            try
+                            {
+                                // Overwrite the clipboard so the next tick, a second later, does not
+                                // match the prefix again and reopen the form for the same member.
+                                // SetText can throw while another process holds the clipboard. A
+                                // failure here is ignored so the member number is still read.
+                                Clipboard.SetText("MRM.Plus2");
+                            }
+                            catch
+                            { 
+                            }
 
-                        try
-                        {
-                            // Everything after the prefix must parse as an Int32. For example, the
-                            // prefix followed by "1234" gives 1234. Text that is not a number, or
-                            // is too large for an int, throws and is logged as an invalid member
-                            // ID.
-                            int iMemberID = Int32.Parse(sClip.Substring(MEMBER_PREFIX.Length));
+                            try
+                            {
+                                // Everything after the prefix must parse as an Int32. For example, the
+                                // prefix followed by "1234" gives 1234. Text that is not a number, or
+                                // is too large for an int, throws and is logged as an invalid member
+                                // ID.
+                                int iMemberID = Int32.Parse(sClip.Substring(MEMBER_PREFIX.Length));
 
-                            _configManager.MugshotConfig.MemberID = iMemberID;
+                                _configManager.MugshotConfig.MemberID = iMemberID;
 
-                            EnsureVisible();
+                                EnsureVisible();
 
-                        }
-                        catch (Exception excep)
-                        {
-                            ErrorHandler errHandler = new ErrorHandler();
-                            errHandler.LogError("Invalid Member ID", excep, true);
+                            }
+                            catch (Exception excep)
+                            {
+                                ErrorHandler errHandler = new ErrorHandler();
+                                errHandler.LogError("Invalid Member ID", excep, true);
+                            }
+
                         }
 
                     }
-
                 }
-                _inTimerEvent = false;
+                finally
+                {
+                    _inTimerEvent = false;
+                }
 
             }
         }
