@@ -49,6 +49,24 @@ namespace AccessControl.Tests
         }
 
         [TestMethod]
+        public void SqlInstaller_CreateDatabase_OnAServerThatDoesNotAnswer_ReportsTheServersError()
+        {
+            var session = new Session();
+            session["SQLSERVER"] = "127.0.0.1,1";
+            session["DBPREFIX"] = "Unreached";
+            session["DBUSER"] = "leisure";
+            session["DBPASSWORD"] = Crypto.Encryptor("leisure", CryptoAlgorithmTypeEnum.Simple256Aes);
+            var installer = new SqlInstaller(new InstallerSession(session), "Members");
+            Exception error = null;
+            bool alreadyExists;
+
+            try { installer.CreateDatabase("Members", out alreadyExists); }
+            catch (Exception ex) { error = ex; }
+
+            Assert.IsInstanceOfType(error.InnerException, typeof(System.Data.SqlClient.SqlException), error.ToString());
+        }
+
+        [TestMethod]
         public void PrefixUpdater_RewritesKnownSuffixesOnly_AndCreateBecomesAlter()
         {
             // The constructor reads the suffix lists from SQL Server; the rewrite itself needs only these three.

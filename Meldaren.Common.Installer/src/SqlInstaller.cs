@@ -684,15 +684,14 @@ namespace Meldaren.Common.Installer
         /// <param name="msg">The MSG.</param>
         private string RemoveUserFromException(string msg)
         {
-            // dbuser is treated as encrypted here, but GetConnectionString passes it unchanged as
-            // the UserID. The mask only replaces the value that Decryptor returns, and only when
-            // it appears wrapped in single quotes. Example: login 'sa' becomes '**'.
-            var decrypted = Crypto.Decryptor(dbuser, CryptoAlgorithmTypeEnum.DES3);
-            var masked = new string('*', decrypted.Length);
+            // dbuser holds the plain login, as GetConnectionString passes it as the UserID. The
+            // mask only replaces it when it appears wrapped in single quotes. Example: login 'sa'
+            // becomes '**'.
+            var masked = new string('*', dbuser.Length);
 
-            if (msg.Contains("'" + decrypted + "'"))
+            if (msg.Contains("'" + dbuser + "'"))
             {
-                msg = msg.Replace("'" + decrypted + "'", "'" + masked + "'");
+                msg = msg.Replace("'" + dbuser + "'", "'" + masked + "'");
             }
             return msg;
         }
