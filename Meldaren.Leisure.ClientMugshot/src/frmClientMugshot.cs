@@ -749,8 +749,9 @@ namespace ClientMugshot
             if (!_inTimerEvent)
             {
                 _inTimerEvent = true;
-                // A clipboard held by another process makes these calls throw; the flag is
-                // cleared all the same, so later ticks still look.
+                // A clipboard held by another process, or offering its text in a form that
+                // cannot be read, makes these calls throw. The failure is ignored, as for SetText
+                // below, and the next tick looks again.
                 try
                 {
                     if (Clipboard.ContainsText())
@@ -793,10 +794,10 @@ namespace ClientMugshot
 
                     }
                 }
-                finally
+                catch
                 {
-                    _inTimerEvent = false;
                 }
+                _inTimerEvent = false;
 
             }
         }
