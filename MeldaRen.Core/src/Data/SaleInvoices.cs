@@ -684,12 +684,6 @@ namespace MeldaRen.Core.Data
                             {
                                 if (tempRemainingAmount > 0)
                                 {
-                                    // The invoice takes the paid status only when what is left of
-                                    // this receipt covers what it still owes; else it is part paid.
-                                    // The last argument passes 0 rather than the member id.
-                                    UpdateSalesInvoiceDetails(sii.ID, Math.Min(tempRemainingAmount, remainingAmount) >= si.RemainingTotalToPay ? saleStatus : SaleInvoice.StatusInd.Part_Paid,
-                                        externalAuditId, sii.Total, sii.PaymentMethodId, sii.Reference, 0);
-
                                     if (tempRemainingAmount < remainingAmount)
                                     {
                                         tempSaleAmountAllocated = tempRemainingAmount;
@@ -715,6 +709,12 @@ namespace MeldaRen.Core.Data
                                         // part paid across several receipts keeps its balance.
                                         si.RemainingTotalToPay = (si.RemainingTotalToPay - tempSaleAmountAllocated);
                                     }
+
+                                    // The invoice takes the paid status once this receipt has
+                                    // covered what it still owed; else it is part paid. The last
+                                    // argument passes 0 rather than the member id.
+                                    UpdateSalesInvoiceDetails(sii.ID, si.IsPaidCompletely ? saleStatus : SaleInvoice.StatusInd.Part_Paid,
+                                        externalAuditId, sii.Total, sii.PaymentMethodId, sii.Reference, 0);
 
                                     // Nothing is allocated when this receipt has nothing left for
                                     // the invoice. This keeps zero-value allocation rows out.
