@@ -101,13 +101,13 @@ namespace MeldaRen.Core.Buisness.MemberLink
 
         public bool AcceptLink(string linkIdToAccept)
         {
-            if (!RelatedLinks.Exists(link => link.LinkID.Equals(linkIdToAccept, System.StringComparison.InvariantCultureIgnoreCase)))
+            // Takes the stored link, marks it as Linked, and saves it under this member's ID.
+            var link = RelatedLinks.Find(related => related.LinkID.Equals(linkIdToAccept, System.StringComparison.InvariantCultureIgnoreCase));
+            if (link == null)
             {
                 return false;
             }
 
-            // Takes the stored link, marks it as Linked, and saves it under this member's ID.
-            var link = RelatedLinks.Find(related => related.LinkID.Equals(linkIdToAccept, System.StringComparison.InvariantCultureIgnoreCase));
             link.LinkStatus = Constants.MemberLink.LinkStatus.Linked;
             return link.Update(ID);
         }
