@@ -46,6 +46,45 @@ namespace AccessControl.Tests
             CollectionAssert.AreEqual(new[] { "{\"Cmd\":\"A\"}", "{\"Cmd\":\"B\"}" }, received);
         }
 
+        // A frame with multi-byte characters and a bad "*ziped*" frame (the one read error) each
+        // leave the next frame whole, and two frames in one read both arrive; a peer that closes
+        // leaves the helper not connected.
+        [TestMethod]
+        public void SocketHelper_DeliversEveryFrameOfARead_AndSeesThePeerClose()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            List<string> received = new List<string>();
+            List<string> errors = new List<string>();
+            using (SocketHelper helper = new SocketHelper(IPAddress.Loopback, port))
+            {
+                helper.TextReceived += text => { lock (received) received.Add(text); };
+                helper.ReadError += text => { lock (errors) errors.Add(text); };
+                helper.Open();
+                using (Socket peer = listener.AcceptSocket())
+                {
+                    peer.Send(Encoding.UTF8.GetBytes("\u0002{\"Name\":\"Zoë Brontë\"}\u0003"));
+                    Thread.Sleep(100);
+                    peer.Send(Encoding.UTF8.GetBytes("\u0002{\"Cmd\":"));
+                    Thread.Sleep(100);
+                    peer.Send(Encoding.UTF8.GetBytes("\"C\"}\u0003"));
+                    Thread.Sleep(100);
+                    peer.Send(Encoding.UTF8.GetBytes("\u0002*ziped*not base64\u0003"));
+                    Thread.Sleep(100);
+                    peer.Send(Encoding.UTF8.GetBytes("\u0002{\"Cmd\":\"A\"}\u0003\u0002{\"Cmd\":\"B\"}\u0003"));
+                    for (int i = 0; i < 50 && received.Count < 4; i++) Thread.Sleep(20);
+                    Assert.IsTrue(helper.Connected);
+                    peer.Shutdown(SocketShutdown.Both);
+                }
+                for (int i = 0; i < 50 && helper.Connected; i++) Thread.Sleep(20);
+                Assert.IsFalse(helper.Connected);
+            }
+            listener.Stop();
+            CollectionAssert.AreEqual(new[] { "{\"Name\":\"Zoë Brontë\"}", "{\"Cmd\":\"C\"}", "{\"Cmd\":\"A\"}", "{\"Cmd\":\"B\"}" }, received);
+            Assert.AreEqual(1, errors.Count);
+        }
+
         private static string Zip(string text)
         {
             MemoryStream output = new MemoryStream();

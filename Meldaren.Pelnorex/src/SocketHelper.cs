@@ -84,8 +84,8 @@ namespace Meldaren.Pelnorex
         }
 
         /// <summary>
-        /// Receive callback. A count of zero means the peer closed the socket, and in that case no
-        /// further read is queued, which ends the loop.
+        /// Receive callback. A count of zero means the peer closed the socket, and in that case the
+        /// helper is closed and no further read is queued, which ends the loop.
         /// </summary>
         private void InternalDataReceived(IAsyncResult ar)
         {
@@ -112,12 +112,14 @@ namespace Meldaren.Pelnorex
 
                         string message = ConvertBytesToString(tmp);
 
-                        if (!string.IsNullOrEmpty(message))
+                        // One read may bring several complete frames; each is raised in turn.
+                        while (!string.IsNullOrEmpty(message))
                         {
                             if (TextReceived != null)
                             {
                                 TextReceived(message);
                             }
+                            message = ConvertBytesToString(new byte[0]);
                         }
                     }
                     catch (Exception ex)
@@ -141,6 +143,10 @@ namespace Meldaren.Pelnorex
                     // Re-arms the read only after a non-empty read.
                     _client.Client.BeginReceive(_inBuffer, 0, _inBuffer.Length, SocketFlags.None, InternalDataReceived, null);
                 }
+                else
+                {
+                    Close();
+                }
             }
             catch (Exception ex)
             {
@@ -154,8 +160,7 @@ namespace Meldaren.Pelnorex
         }
         /// <summary>
         /// Appends the new bytes and returns the first complete frame's payload, or null if none is
-        /// complete yet. Only one message is returned per read, so any later complete frames stay
-        /// buffered until more data arrives.
+        /// complete yet. Later complete frames stay buffered for the next call.
         /// </summary>
         string ConvertBytesToString(byte[] receivedData)
         {
@@ -168,8 +173,6 @@ namespace Meldaren.Pelnorex
 
             while (_datagramReceived.Contains(ETX) && _datagramReceived.Contains(STX))
             {
-                // The character index found in the decoded text is reused as a byte offset in Skip
-                // below, which matches only while the text before the ETX is single-byte UTF-8.
                 result = Encoding.UTF8.GetString(_datagramReceived.ToArray());
 
                 // just get the bit in the STX/ETX
@@ -178,15 +181,15 @@ namespace Meldaren.Pelnorex
 
                 result = result.Substring(startPos, endPos - startPos);
 
+                // we have received a complete datagram, need to remove everything up to and including the ETX from the incoming buffer
+                _datagramReceived = _datagramReceived.Skip(_datagramReceived.IndexOf(ETX, _datagramReceived.IndexOf(STX) + 1) + 1).ToList();
+
                 // A "*ziped*" prefix (7 characters) marks a base64 string of gzip data; the rest
                 // of the payload is unpacked before use.
                 if (result.StartsWith("*ziped*"))
                 {
                     result = DecompressString(result.Substring(7));
                 }
-
-                // we have received a complete datagram, need to remove everything up to and including the ETX from the incoming buffer
-                _datagramReceived = _datagramReceived.Skip(endPos + 1).ToList();
 
                 // Payloads of two characters or fewer, for example an empty "{}", are dropped, and
                 // the loop moves on to the next buffered frame.
