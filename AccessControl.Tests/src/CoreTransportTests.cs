@@ -1,12 +1,14 @@
 using System.IO;
 using System.Xml.Serialization;
+using MeldaRen.Core.Buisness;
 using MeldaRen.Core.Transport.ResultObjects;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 
 namespace AccessControl.Tests
 {
     /// <summary>
-    /// 006's request and result objects that bookings and subscriptions hand on.
+    /// 006's request and result objects that bookings and subscriptions hand on, and the discount
+    /// that subscription prices are worked out with.
     /// </summary>
     [TestClass]
     public class CoreTransportTests
@@ -31,6 +33,15 @@ namespace AccessControl.Tests
             var back = (SubscriptionProductDetail)serializer.Deserialize(new StringReader(writer.ToString()));
 
             Assert.AreEqual("GYM 30 25", back.ProductId + " " + back.OriginalProductPrice + " " + back.AdjustedPrice);
+        }
+
+        [TestMethod]
+        public void FixDiscount_GivesTheFixedPrice_EachTimeTheSameCalculatorIsAsked()
+        {
+            var discount = new MeldaRen.Core.Transport.SubscriptionTypesDiscount { DiscountTypeRegular = "Fix", DiscountTypeRegularValue = 20m };
+            var calculator = new DiscountCalculator(DiscountCategory.Regular, discount);
+
+            Assert.AreEqual("20 20", calculator.GetDiscountedPrice(30m) + " " + calculator.GetDiscountedPrice(30m));
         }
     }
 }

@@ -135,17 +135,14 @@ namespace MeldaRen.Core.Buisness
                 }
                 else if (DiscountTypeApplied == DiscountType.Fix)
                 {
-                    // Fix swaps the stored value: the price becomes the fixed value and
-                    // _discountValue becomes the saving. A second call on the same instance
-                    // therefore uses the changed value.
+                    // Fix makes the price the fixed value; the stored value is kept, so a second
+                    // call on the same instance gives the same fixed price.
                     if (actualPrice > 0)
                     {
                         discountedPrice = _discountValue;
-                        _discountValue = actualPrice - this._discountValue;
                     }
                     else
                     {
-                        _discountValue = 0;
                         discountedPrice = actualPrice;
                     }
                 }
