@@ -121,6 +121,8 @@ namespace MeldaRen.Core.Buisness.MemberLink
             if (Transport.DataState.Loaded == details.DataState)
             {
                 SetDetails(details);
+                Restrictions = new MemberLinkRestrictions(ID);
+                RelatedLinks = new MemberLinks(ID);
                 DataState = Transport.DataState.Loaded;
             }
             else
