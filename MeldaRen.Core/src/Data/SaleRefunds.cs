@@ -67,7 +67,10 @@ namespace MeldaRen.Core.Data
         public SaleRefunds(BaseDataObject shareConnectionWithObject)
             : base(shareConnectionWithObject)
         {
-
+            _salesInvoices = new SaleInvoices(shareConnectionWithObject);
+            _eventLogger = new EventLog(shareConnectionWithObject);
+            _bookings = new Bookings();
+            _businessBooking = new Booking();
         }
 
         /// <summary>
