@@ -763,10 +763,6 @@ namespace MeldaRen.Core.LoyaltyLink.DataAccessLayer
                 if (noRowsAffectedThrowsError)
                     throw new Exception("No rows were affected by the stored procedure");
             }
-            else if (returnResult == -1)
-            {
-                throw new Exception("Stored Procedure failed, check parameters are valid");
-            }
         }
 
         public DataTable CallDataTableStoredProc(string procName, string[] parameters, SqlDbType[] types, int[] sizes, object[] paramVals)
