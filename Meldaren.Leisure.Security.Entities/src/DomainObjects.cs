@@ -104,14 +104,12 @@ namespace Meldaren.Leisure.Security.Entities
     }
 
 
-    /// <summary>
-    /// Mapped to the same Permissions table as Permission and given ID as primary key, yet this
-    /// class declares no ID property.
-    /// </summary>
-    [TableName("Permissions")]
+    [TableName("UserPreferences")]
     [PrimaryKey("ID")]
     public class UserPreference
     {
+        public int ID { get; set; }
+
         public int UserId { get; set; }
 
         [ResultColumn]
